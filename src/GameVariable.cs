@@ -1,0 +1,6 @@
+public class GameVariable {
+	
+	public GameVariable() {}
+	
+	public void Init() {}
+}
