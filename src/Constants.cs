@@ -6,7 +6,7 @@ using UnityEngine.Purchasing;
 /// Holds the game-wide settings: grid and screen sizes, unit and item indices with their name
 /// lists, stage limits, rune caps, battle timing, colours and the rune skill enums.
 /// </summary>
-static class Constants
+static partial class Constants
 {
     public const string APP_VIRSON = "1.2.8";
     public const float BANJIRUM = 2.0f;

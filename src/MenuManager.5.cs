@@ -1,10 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
-using ralrarex;
 using UnityEngine;
-using Constants = ralrarex.Constants;
-using DataBase = ralrarex.DataBase;
-using Language = ralrarex.Language;
+using Constants = global::Constants;
+using DataBase = global::DataBase;
+using Language = global::Language;
 
 public partial class MenuManager : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Utility;
 using DG.Tweening;
 using System;
 using Newtonsoft.Json.Linq;

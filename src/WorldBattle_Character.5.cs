@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 public partial class WorldBattle_Character : MonoBehaviour
 {
-    float dirTime;
 
     void MoveRoad()
     {

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+static partial class Constants
+{
+	public const string CODE_GOLD = "gold";
+}

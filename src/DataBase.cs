@@ -1,0 +1,6 @@
+public class DataBase
+{
+	public class _tagMainMission
+	{
+	}
+}
