@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// Plays each sound on its own new child object under EffectSound or BgmSound, named by clip
 /// number, and stores volumes in PlayerPrefs.
 /// </summary>
-public class AudioManager : MonoBehaviour
+public partial class AudioManager : MonoBehaviour
 {
 	// 인스턴스 선언
 	static AudioManager s_instance = null;
@@ -227,7 +227,7 @@ public class AudioManager : MonoBehaviour
 	bool isPlaying;
 
 	// 게임 사운드 재생
-	public AudioSource Play(int clipnum, bool loop, string tag, int overlap = 1, int nextclip = -1, bool nextcliploop = false, float delay = 0){
+	public AudioSource Play(int clipnum, bool isLoop = false, string tag = "effect", int overlap = 1, int nextclip = -1, bool nextcliploop = false, float delay = 0){
 
 		GameObject tempObj;
 		Transform t_Trans;
@@ -292,9 +292,9 @@ public class AudioManager : MonoBehaviour
 		// Always 1; the stored pitch is not applied.
 		t_AudioSource.pitch = 1;
 		t_AudioSource.Play();
-		t_AudioSource.loop = loop;
+		t_AudioSource.loop = isLoop;
 		
-		if(!loop){
+		if(!isLoop){
 			// One-shot sounds delete themselves when the clip ends; looping ones stay until
 			// stopped.
 			Destroy (tempObj, t_AudioSource.clip.length);

@@ -396,9 +396,9 @@ public class Building : MonoBehaviour {
 			if(!menuMng.tempBuilding.gameObject.activeSelf){
 				if(myKind=="stone" || myKind=="tree"){
 					if(myName.Contains("tree"))
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.TREE);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.TREE);
 					else if(myName.Contains("stone"))
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.RATMINED);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.RATMINED);
 
 					menuMng.SetBuildCount(1);
 					menuMng.SetBuildInfo(0, false, "");
@@ -409,7 +409,7 @@ public class Building : MonoBehaviour {
 					switch(myName){
 					
 					case "tent":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.TENTMENU);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.TENTMENU);
 
 
 						menuMng.SetBuildCount(2);
@@ -419,7 +419,7 @@ public class Building : MonoBehaviour {
 						break;
 
 					case "guild":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.GUILD);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.GUILD);
 
 						menuMng.SetBuildCount(3);
 						menuMng.SetBuildInfo(0, true, "info");
@@ -427,7 +427,7 @@ public class Building : MonoBehaviour {
 						menuMng.SetBuildInfo(2, true, myName);
 						break;
 					case "myzip":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.MYZIP);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.MYZIP);
 
 						menuMng.SetBuildCount(3);
 						menuMng.SetBuildInfo(0, true, "info");
@@ -436,7 +436,7 @@ public class Building : MonoBehaviour {
 						break;
 
 					case "blacksmith":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.BLACKSMITH);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.BLACKSMITH);
 						menuMng.SetBuildCount(3);
 						menuMng.SetBuildInfo(0, true, "info");
 						menuMng.SetBuildInfo(1, true, "upgrade");
@@ -445,7 +445,7 @@ public class Building : MonoBehaviour {
 						BlackSmithSet();
 						break;
 					case "blackplace":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.BLACKZIP);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.BLACKZIP);
 
 
 						menuMng.SetBuildCount(3);
@@ -455,7 +455,7 @@ public class Building : MonoBehaviour {
 						break;
 
 					case "barracks":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.BARRACKS);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.BARRACKS);
 						
 						menuMng.SetBuildCount(3);
 						menuMng.SetBuildInfo(0, true, "info");
@@ -466,7 +466,7 @@ public class Building : MonoBehaviour {
 						break;
 						
 					case "lab":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.LAB);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.LAB);
 
 						
 						menuMng.SetBuildCount(3);
@@ -478,7 +478,7 @@ public class Building : MonoBehaviour {
 						break;
 						
 					case "foodmine":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.FOODMINE);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.FOODMINE);
 
 						
 						menuMng.SetBuildCount(2);
@@ -487,7 +487,7 @@ public class Building : MonoBehaviour {
 						menuMng.SetBuildInfo(2, true, "upgrade");
 						break;
 					case "goldmine":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.GOLDMINE);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.GOLDMINE);
 
 
 						menuMng.SetBuildCount(2);
@@ -496,7 +496,7 @@ public class Building : MonoBehaviour {
 						menuMng.SetBuildInfo(2, true, "upgrade");
 						break;
 					case "itemstorage":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.STORAGEENTER);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.STORAGEENTER);
 
 
 						menuMng.SetBuildCount(2);
@@ -506,7 +506,7 @@ public class Building : MonoBehaviour {
 						break;
 						
 					case "movie":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.STORAGEENTER);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.STORAGEENTER);
 
 
 						menuMng.SetBuildCount(1);
@@ -515,7 +515,7 @@ public class Building : MonoBehaviour {
 						menuMng.SetBuildInfo(2, false, "");
 						break;
 					case "goldstorage":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.GOLDSTORAGE);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.GOLDSTORAGE);
 						
 						
 						menuMng.SetBuildCount(2);
@@ -524,7 +524,7 @@ public class Building : MonoBehaviour {
 						menuMng.SetBuildInfo(2, true, "upgrade");
 						break;
 					case "foodstorage":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.FOODSTORAGE);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.FOODSTORAGE);
 
 						
 						menuMng.SetBuildCount(2);
@@ -533,7 +533,7 @@ public class Building : MonoBehaviour {
 						menuMng.SetBuildInfo(2, true, "upgrade");
 						break;
 					case "statueaibattle":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.FOODSTORAGE);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.FOODSTORAGE);
 						
 						
 						menuMng.SetBuildCount(0);
@@ -545,7 +545,7 @@ public class Building : MonoBehaviour {
 						break;
 						
 					case "statueinfinity":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.FOODSTORAGE);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.FOODSTORAGE);
 						
 						
 						menuMng.SetBuildCount(0);
@@ -566,7 +566,7 @@ public class Building : MonoBehaviour {
 					case "firemagictower":
 					case "icemagictower":
 					case "elementaltower":
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.TOWER2);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.TOWER2);
 
 						
 						menuMng.SetBuildCount(2);
@@ -608,7 +608,7 @@ public class Building : MonoBehaviour {
 					case "deco18":
 					case "deco19":
 					case "deco20":		
-						AudioManager.Instance.Play((int)DataBase.AUDIOENUM.DECOSELECT);
+						AudioManager.Instance.Play((int)AudioManager._soundEffect.DECOSELECT);
 						
 						
 						menuMng.SetBuildCount(3);
@@ -2060,10 +2060,10 @@ public class Building : MonoBehaviour {
 		Refresh(l);
 
 		if(myName == "foodmine"){
-			AudioManager.Instance.Play((int)DataBase.AUDIOENUM.FOODPIGGET);
+			AudioManager.Instance.Play((int)AudioManager._soundEffect.FOODPIGGET);
 		}
 		else if(myName=="goldmine"){
-			AudioManager.Instance.Play((int)DataBase.AUDIOENUM.GOLDBOX);
+			AudioManager.Instance.Play((int)AudioManager._soundEffect.GOLDBOX);
 		}
 
 		if(talkItem){
@@ -2279,7 +2279,7 @@ public class Building : MonoBehaviour {
 	/// drop-and-flash finish.
 	/// </summary>
 	public void BuildFinish(){
-		AudioManager.Instance.Play((int)DataBase.AUDIOENUM.LEVELUPCOMPLETE);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.LEVELUPCOMPLETE);
 		
 		stopUpgrade = false;
 		level = SaveLoadManager.Instance.GetBuildingLevel(myName, myCode);
@@ -2567,7 +2567,7 @@ public class Building : MonoBehaviour {
 	/// </summary>
 	public void Close(){
 		
-		AudioManager.Instance.Play((int)DataBase.AUDIOENUM.AIBATTLECHARUP);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.AIBATTLECHARUP);
 		
 		move = false;
 		isSelected=false;
@@ -2729,7 +2729,7 @@ public class Building : MonoBehaviour {
 	/// </summary>
 	public void RefreshDelete(){
 
-		AudioManager.Instance.Play((int)DataBase.AUDIOENUM.DESTROY);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.DESTROY);
 		
 		menuMng.EqualSelectBuildingX(this);		
 		
@@ -2949,7 +2949,7 @@ public class Building : MonoBehaviour {
 			yield return new WaitForSeconds(0.008f);
 		}
 		
-		AudioManager.Instance.Play((int)DataBase.AUDIOENUM.GROUND);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.GROUND);
 		
 		putColor = Color.white;
 		tempPutScale = Vector3.one;

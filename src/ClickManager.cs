@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using TELDETEC_PACKAGE;
 
 /// <summary>
 /// Shows a short animated marker at each left click, drawn from a fixed pool of "click" children.

@@ -2,7 +2,6 @@ using UnityEngine;
 using IgaworksUnityAOS;
 using System.Collections;
 using System.Collections.Generic;
-using SimpleJSON;
 using UnityEngine.SceneManagement;
 using System.IO;
 
@@ -485,7 +484,7 @@ public class DummyManager : MonoBehaviour
 		while (true) {
 			if(panel_promiss.activeSelf==false)
 			{
-				SceneManager.LoadScene("Title");
+				UnityEngine.SceneManagement.SceneManager.LoadScene("Title");
 			}
 
 			yield return new WaitForSeconds (0.005f);

@@ -135,7 +135,7 @@ public class FriendMapManager : MonoBehaviour
 		backCol.SetActive(false);
 		worldCol.gameObject.SetActive(false);
 
-		AudioManager.Instance.Play((int)AUD_LIST.EFFECT, true, "bgm");
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.EFFECT, true, "bgm");
 		SaveLoadManager.Instance.friendMng = this;
 
 		// Starts a chain that repeats every 60 seconds, because LightEffect schedules itself again
@@ -178,7 +178,7 @@ public class FriendMapManager : MonoBehaviour
 		// Opening the friends panel is blocked while a tutorial is running.
 		if (CommonValue.Instance.isTutoring == true) return;
 
-		AudioManager.Instance.Play((int)AUD_LIST.UI_OPEN);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.UI_OPEN);
 		// Deselects any building first so its info panel does not stay open under the friends
 		// panel.
 		BuildInfo_X();
@@ -450,29 +450,29 @@ public class FriendMapManager : MonoBehaviour
 
 	public void OpenNowUpgrade()
 	{
-		AudioManager.Instance.Play((int)AUD_LIST.UI_OPEN);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.UI_OPEN);
 	}
 
     void PopupViewClose()
     {
-        AudioManager.Instance.Play((int)AUD_LIST.UI_CLOSE);
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.UI_CLOSE);
     }
 
 	void RealParentClose(GameObject g)
 	{
-		AudioManager.Instance.Play((int)AUD_LIST.UI_CLOSE);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.UI_CLOSE);
 		g.transform.parent.gameObject.SetActive(false);
 	}
 
 	public void ClosePopupWindow()
 	{
-		AudioManager.Instance.Play((int)AUD_LIST.UI_CLOSE);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.UI_CLOSE);
 		popup_window.SetActive(false);
 	}
 
 	public void CloseBigPanel(GameObject g)
 	{
-		AudioManager.Instance.Play((int)AUD_LIST.UI_CLOSE);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.UI_CLOSE);
 		ClosePopupWindow();
 		panel_all.SetActive(false);
 
@@ -482,7 +482,7 @@ public class FriendMapManager : MonoBehaviour
 
 	void ParentClose(GameObject g)
 	{
-		AudioManager.Instance.Play((int)AUD_LIST.UI_CLOSE);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.UI_CLOSE);
 		worldCol.SetActive(false);
 		g.transform.parent.gameObject.SetActive(false);
 	}

@@ -5,8 +5,6 @@ using UnityEngine;
 using tk2dRuntime.TileMap;
 using Newtonsoft.Json;
 using UnityEngine.Advertisements;
-using CodeStage.AntiCheat.ObscuredTypes;
-using Spine.Unity;
 using Random = UnityEngine.Random;
 public partial class GameManager : MonoBehaviour {
     IEnumerator ServerData()

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Soomla;
-using Soomla.Store;
-using Soomla.Levelup;
 using System.Collections.Generic;
 using System;
 

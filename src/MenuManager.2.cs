@@ -336,7 +336,7 @@ public partial class MenuManager : MonoBehaviour {
     /// g is active. The world collider is shown only while some popup is open, so that it blocks
     /// touches on the world. g is excluded because that panel is in the middle of closing.
     /// </summary>
-    public void ClosePopupWorldCheck(GameObject g) {
+    public void ClosePopupWorldCheck(GameObject g = null) {
         isopenpopup = true;
 
         if (panel_setNick && g != panel_setNick && panel_setNick.activeSelf) isopenpopup = false;
@@ -510,7 +510,7 @@ public partial class MenuManager : MonoBehaviour {
     
 
     //팝업을 열어주면서, 재료를 체크하는 버튼에 대해서 텍스트를 붙여두는 함수.
-    public void BeforeWTF(string name1, string name2, string name3) {
+    public void BeforeWTF(string name1, string name2 = "", string name3 = "") {
         wtf1 = name1;
         wtf2 = name2;
         wtf3 = name3;

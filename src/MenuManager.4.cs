@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
-using ExitGames.Client.Photon;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 public partial class MenuManager : MonoBehaviour {
 	//갱신 유아이

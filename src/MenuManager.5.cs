@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Constants = global::Constants;
-using DataBase = global::DataBase;
-using Language = global::Language;
 
 public partial class MenuManager : MonoBehaviour
 {
@@ -697,7 +694,7 @@ public partial class MenuManager : MonoBehaviour
     /// null), walks the popup stack from the top down to reopen the nearest earlier panel. Passing
     /// null only closes and never reopens.
     /// </summary>
-    public void CloseBigPanel(GameObject g)
+    public void CloseBigPanel(GameObject g = null)
     {
         AudioManager.Instance.Play(72);
         ClosePopupWindow(false);

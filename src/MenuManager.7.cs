@@ -235,7 +235,7 @@ public partial class MenuManager : MonoBehaviour {
     {
         SaveLoadManager.Instance.SetReview(1);
         ClosePopupWindow(true);
-        if (DataBase.Instance.selectPlatform == TYPE_PLATFORM.ONE)
+        if (DataBase.Instance.selectPlatform == TYPE_PLATFORM.ONESTORE)
         {
             Application.OpenURL("onestore://common/product/ONESTORE_PRODUCT_ID");
         }
@@ -395,7 +395,7 @@ public partial class MenuManager : MonoBehaviour {
     /// value is used as the sprite name as it stands.
     /// </summary>
     public void OpenPopupWindow(string text, string _bluename, GameObject _obj, string _func, 
-        string name1, int count1, string name2, int count2, string name3, int count3)
+        string name1, int count1, string name2 = "", int count2 = 0, string name3 = "", int count3 = 0)
     {
         popup_window.SetActive(true);
         worldCol.SetActive(true);

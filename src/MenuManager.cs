@@ -126,6 +126,7 @@ public partial class MenuManager : MonoBehaviour
 		CommonValue.Instance.worldbattle_id = string.Empty;
 
 		beforeResetTime = DataBase.Instance.serverTime;
+		aliveTime = DataBase.Instance.serverTime;
 
 		PigraceFirstCheck();
 		GoldFirstCheck();
@@ -843,7 +844,7 @@ public partial class MenuManager : MonoBehaviour
 		form.AddField("uid",DataBase.Instance.uid);
 		form.AddField("consec", (int)conTime);
 
-		yield return (BackGround.Instance.StartCoroutine(BackGround.Instance.StartWWW(form, "USER/setConnectSec.php", "setconnectsec")));
+		yield return (BackGround.Instance.StartCoroutine(BackGround.Instance.StartWWW(form, "USER/setConnectSec.php", "setconnectsec", null)));
 	}
 
 	private IEnumerator CheckConnectTime()

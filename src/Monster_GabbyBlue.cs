@@ -118,7 +118,7 @@ public class Monster_GabbyBlue : BaseMonster
         nextAttack = -1;
         nextAttackComplete = false;
         skillUse = false;
-        AudioManager.Instance.Play(SoundEnum.ELF_MALE_BOSS1_WAR2, false, "voice", 3);
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.ELF_MALE_BOSS1_WAR2, false, "voice", 3);
     }
 
     public override void SetPositionNow(int _row, int _col)
@@ -276,7 +276,7 @@ public class Monster_GabbyBlue : BaseMonster
 
     public override void HitSound()
     {
-        AudioManager.Instance.Play(SoundEnum.ELF_MALE_BOSS1_WAR4, false, "voice", 3);
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.ELF_MALE_BOSS1_WAR4, false, "voice", 3);
     }
 
     public override bool ChangeHit()
@@ -481,7 +481,7 @@ public class Monster_GabbyBlue : BaseMonster
 
             if (num == attackCheckFrame && state == MonState.ATTACK)
             {
-                AudioManager.Instance.Play(SoundEnum.ELF_MALE_BOSS1_WAR3, false, "voice", 3);
+                AudioManager.Instance.Play((int)AudioManager._soundEffect.ELF_MALE_BOSS1_WAR3, false, "voice", 3);
                 attackPossible = false;
                 SetAttackPossibleInit();
                 bulletNum = GameManager.Instance.bulletMng.ActiveBullet("straight");

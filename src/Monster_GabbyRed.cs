@@ -102,7 +102,7 @@ public class Monster_GabbyRed : BaseMonster {
         hpCount = 0;
 
         nextState = MonState.WALK;
-        AudioManager.Instance.Play((int)MonsterAudio.WALK, false, "voice");
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.WALK, false, "voice");
     }
 
     void FinishHeal()
@@ -239,7 +239,7 @@ public class Monster_GabbyRed : BaseMonster {
 
     public override void HitSound()
     {
-        AudioManager.Instance.Play((int)MonsterAudio.HIT, false, "voice");
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.HIT, false, "voice");
     }
 
     public override bool ChangeHit()
@@ -606,7 +606,7 @@ public class Monster_GabbyRed : BaseMonster {
                                 }
                             }
 
-                            AudioManager.Instance.Play((int)MonsterAudio.ATTACK, false, "voice");
+                            AudioManager.Instance.Play((int)AudioManager._soundEffect.ATTACK, false, "voice");
                         }
                         // Reset so the next pass neither moves nor blasts again; the animation
                         // loop restarts motion on frame 11.

@@ -85,7 +85,7 @@ public class Monster_Ghost : BaseMonster
 		// instead of walking in.
 		this.ChangeState(MonState.SHOW, false);
 
-        AudioManager.Instance.Play((int)SOUND.GHOST_MOVE, false, "voice");
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.GHOST_MOVE, false, "voice");
 	}
 	
 	// Init()이나 SetPositionRandom()에서 호출
@@ -228,7 +228,7 @@ public class Monster_Ghost : BaseMonster
 
     public override void HitSound()
     {
-        AudioManager.Instance.Play((int)SOUND.GHOST_HIT, false, "voice");
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.GHOST_HIT, false, "voice");
     }
 
     public override bool ChangeHit()
@@ -466,7 +466,7 @@ public class Monster_Ghost : BaseMonster
 			
 			if(this.num == this.attackCheckFrame && this.state == MonState.ATTACK)
 			{
-                AudioManager.Instance.Play((int)SOUND.GHOST_ATTACK, false, "voice");
+                AudioManager.Instance.Play((int)AudioManager._soundEffect.GHOST_ATTACK, false, "voice");
 
 				this.searchAttackPos = GameManager.Instance.solidierMng.SearchNearSolidier(this.trans.localPosition, -1, 0);
 

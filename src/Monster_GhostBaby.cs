@@ -77,7 +77,7 @@ public class Monster_GhostBaby : BaseMonster
 
         this.ChangeState(MonState.WALK, false);
 
-        AudioManager.Instance.Play((int)SOUND.GHOST_MOVE, false, "voice");
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.GHOST_MOVE, false, "voice");
     }
 
     // Init()이나 SetPositionRandom()에서 호출
@@ -124,7 +124,7 @@ public class Monster_GhostBaby : BaseMonster
             // 일반 몬스터 패턴
             if (this.state == MonState.ATTACK && this.num == this.attackCheckFrame)
             {
-                AudioManager.Instance.Play((int)SOUND.GHOST_ATTACK, false, "voice");
+                AudioManager.Instance.Play((int)AudioManager._soundEffect.GHOST_ATTACK, false, "voice");
 
                 // The hit lands on attackCheckFrame before the frame clamps and the end-of-cycle
                 // check, so it fires once per attack animation.

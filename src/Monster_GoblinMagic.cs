@@ -75,7 +75,7 @@ public class Monster_GoblinMagic : BaseMonster {
 		nextAttack = -1;
 		nextAttackComplete = false;
 
-		AudioManager.Instance.Play(Sfx.monster_idle2, false,
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.monster_idle2, false,
 		                           "voice", 3, -1, false, 0f);
 	}
 	//소환시 트윈이 필요없는 경우(현재 홀만 존재)
@@ -230,7 +230,7 @@ public class Monster_GoblinMagic : BaseMonster {
 	}
 	//피격 모션 전환
 	public override void HitSound() {
-		AudioManager.Instance.Play(Sfx.monster_hit2, false,
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.monster_hit2, false,
 		                           "voice", 3, -1, false, 0f);
 	}
 	public override bool ChangeHit() {
@@ -390,7 +390,7 @@ public class Monster_GoblinMagic : BaseMonster {
 				// Fires once on frame 8: the meteor lands at searchAttackPos, which the walk state
 				// set to the nearest soldier's position.
 				if(num == 8) {
-					AudioManager.Instance.Play(Sfx.monster_attack2, false,
+					AudioManager.Instance.Play((int)AudioManager._soundEffect.monster_attack2, false,
 					                           "voice", 3, -1, false, 0f);
 					bulletNum = GameManager.Instance.bulletMng.ActiveBullet("meteo");
 					// Even with no free bullet, the cast still ends below so the goblin does not
@@ -441,7 +441,7 @@ public class Monster_GoblinMagic : BaseMonster {
 			////////////////////공격 버튼 생성////////////////////
 			//공격 체크 프레임일경우※공격가능 스프라이트가 적을경우 오류발생하므로 주의
 			if(num == attackCheckFrame && state == MonState.ATTACK) {
-				AudioManager.Instance.Play(Sfx.monster_attack2, false,
+				AudioManager.Instance.Play((int)AudioManager._soundEffect.monster_attack2, false,
 				                           "voice", 3, -1, false, 0f);
 				bulletNum = GameManager.Instance.bulletMng.ActiveBullet("straight");
 				if(bulletNum != -1) {

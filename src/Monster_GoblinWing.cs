@@ -232,8 +232,8 @@ public class Monster_GoblinWing : BaseMonster
 					}
 					else
 					{
-						MonsterManager.Instance.CreateMonster("monster_goblinwing", new Vector3((float)this.createcol1, GameManager.Instance.monTrackY[this.createrow1], 0f), this.createrow1, false, MonsterManager.Instance.levelInfo[(int)DataBase.Instance.monNumber["monster_goblinwing"]]);
-						MonsterManager.Instance.CreateMonster("monster_goblinwing", new Vector3((float)this.createcol2, GameManager.Instance.monTrackY[this.createrow2], 0f), this.createrow2, false, MonsterManager.Instance.levelInfo[(int)DataBase.Instance.monNumber["monster_goblinwing"]]);
+						MonsterManager.Instance.CreateMonster("monster_goblinwing", new Vector3((float)this.createcol1, GameManager.Instance.monTrackY[this.createrow1], 0f), this.createrow1, false, MonsterManager.Instance.levelInfo[DataBase.Instance.monNumber["monster_goblinwing"]]);
+						MonsterManager.Instance.CreateMonster("monster_goblinwing", new Vector3((float)this.createcol2, GameManager.Instance.monTrackY[this.createrow2], 0f), this.createrow2, false, MonsterManager.Instance.levelInfo[DataBase.Instance.monNumber["monster_goblinwing"]]);
 					}
 					this.nextAttack = -1;
 					this.nextAttackComplete = false;

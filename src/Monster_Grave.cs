@@ -98,7 +98,7 @@ public class Monster_Grave : BaseMonster
 		}
 		else
 		{
-			MonsterManager.Instance.CreateMonster("monster_skeletonhead", this.trans.localPosition, this.row, true, MonsterManager.Instance.levelInfo[(int)DataBase.Instance.monNumber["monster_skeletonhead"]]);
+			MonsterManager.Instance.CreateMonster("monster_skeletonhead", this.trans.localPosition, this.row, true, MonsterManager.Instance.levelInfo[DataBase.Instance.monNumber["monster_skeletonhead"]]);
 		}
 		// The grave is removed immediately after spawning, so the head replaces it in place.
 		this.NowDeathSet("nowdeath", string.Empty);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TELDETEC_PACKAGE;
 
 /// <summary>
 /// Drives one map creature: sprite animation, tile pathing, the work cycle and the timed removal.

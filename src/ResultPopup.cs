@@ -15,7 +15,7 @@ public class ResultPopup : MonoBehaviour
     /// </summary>
     public void Init(string str,bool yellowonly = false)
     {
-        AudioManager.Instance.Play(SoundList.EFFECT_RESULT, false, "effect");
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.EFFECT_RESULT, false, "effect");
         label_info.text = str;
         label_info.MakePixelPerfect();
         if (yellowonly)
@@ -36,7 +36,7 @@ public class ResultPopup : MonoBehaviour
     }
     private void Close()
     {
-        AudioManager.Instance.Play(SoundList.EFFECT_POPCLOSE, false, "effect");
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.EFFECT_POPCLOSE, false, "effect");
         // Stops the animations Init started before hiding the popup.
         for (int i = 0; i < anilist.Length; i++)
         {

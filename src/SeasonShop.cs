@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using DG.Tweening;
 using System;
 using Newtonsoft.Json.Linq;
 
@@ -316,7 +315,7 @@ public class SeasonShop : MonoBehaviour
     
     void ClickBuy(GameObject g)
     {
-        AudioManager.Instance.Play(Constants.SFX_BUTTON1);
+        AudioManager.Instance.Play((int)AudioManager._soundEffect.SFX_BUTTON1);
 
         selectObject = g;
         // The slot name is the item key. RealBuy and FinishSeasonShopBuy both read this field, so

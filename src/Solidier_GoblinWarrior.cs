@@ -55,7 +55,7 @@ public class Solidier_GoblinWarrior : BaseSolidier
 		this.callCheckEnemy = true;
 		this.searchXvalue = 115f;
 		this.airType = "short";
-		this.tribeType = BaseUnit.UnitTribe.GOBLIN;
+		this.tribeType = UnitTribe.GOBLIN;
 		this.attackLength = "short";
 		this.monNameStr = "goblinwarrior";
 		// The shader swap changes materials on the shared collection in DataBase, so every unit

@@ -690,7 +690,7 @@ public class Solidier_ReaperMagic : BaseSolidier {
             // The walk sound plays once per walk cycle, on frame 12 of 19.
             if (state == MonState.WALK && num == 12)
             {
-                AudioManager.Instance.Play((int)GameDefine.FILELIST_SOUND.reaperMagic_Walk, false, "effect", 3, -1, false, 0.0f);
+                AudioManager.Instance.Play((int)AudioManager._soundEffect.reaperMagic_Walk, false, "effect", 3, -1, false, 0.0f);
             }
 
             if (state == MonState.SKILL1)
@@ -702,7 +702,7 @@ public class Solidier_ReaperMagic : BaseSolidier {
                     case ATTACK_RP_ICECHARMER:
                         if (!isIceMagician)
                         {
-                            AudioManager.Instance.Play((int)GameDefine.FILELIST_SOUND.attackEffect_B, false, "effect", 4, -1, false, 0.0f);
+                            AudioManager.Instance.Play((int)AudioManager._soundEffect.attackEffect_B, false, "effect", 4, -1, false, 0.0f);
                             PlayRuneSound();
                             IceMagicianAni();
                         }
@@ -773,7 +773,7 @@ public class Solidier_ReaperMagic : BaseSolidier {
 			// Frame 10 (attackCheckFrame) of the attack animation is where projectiles launch.
 			// Moving attackCheckFrame above attacknum would mean no attack ever fires.
 			if(num == attackCheckFrame && state == MonState.ATTACK) {
-                AudioManager.Instance.Play((int)GameDefine.FILELIST_SOUND.reaperMagic_Attack, false, "effect", 3, -1, false, 0.0f);
+                AudioManager.Instance.Play((int)AudioManager._soundEffect.reaperMagic_Attack, false, "effect", 3, -1, false, 0.0f);
                 switch (nextAttack) {
                     // Ids 1 to 53 are all routed to LongRuneAttack. The named rune ids handled
                     // separately below start at 54 (ATTACK_RP_LUCKY, which goes through SKILL0),

@@ -55,7 +55,7 @@ public class Splash2DummyManager : MonoBehaviour
             // s.
             if (speed < 0 && blacksprite.alpha >= 1.0f)
             {
-                SceneManager.LoadScene("Dummy");
+                UnityEngine.SceneManagement.SceneManager.LoadScene("Dummy");
             }
         }
         else

@@ -149,9 +149,9 @@ public class SplashDummyManager : MonoBehaviour
         {
             // The BAZZAR platform goes through the extra logo splash scene, while every other
             // platform goes straight to "Dummy".
-            SceneManager.LoadScene("SplashDummy2");
+            UnityEngine.SceneManagement.SceneManager.LoadScene("SplashDummy2");
 		}else{
-            SceneManager.LoadScene("Dummy");
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Dummy");
 		}
 	}
 }

@@ -240,7 +240,7 @@ public class ViewRune : MonoBehaviour {
 	}
 	
 	public void Close(){
-		AudioManager.Instance.Play( AudioList.uiEffectClose, false, "effect" );
+		AudioManager.Instance.Play( (int)AudioManager._soundEffect.uiEffectClose, false, "effect" );
 		
 		// The menu manager is told before the panel is hidden.
 		menuMng.ClosePopupWorldCheck(gameObject);

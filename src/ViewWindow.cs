@@ -430,7 +430,7 @@ public class ViewWindow : MonoBehaviour
 	}
 	private void CloseSkillInfo()
 	{
-		AudioManager.Instance.Play(EFFECTSOUND.BUTTONCLICK_1);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.BUTTONCLICK_1);
 		obj_skillinfo.SetActive(false);
 	}
 	/// <summary>
@@ -581,7 +581,7 @@ public class ViewWindow : MonoBehaviour
 	/// </summary>
 	private void OpenBBS()
 	{
-		AudioManager.Instance.Play(EFFECTSOUND.BUTTONCLICK_1);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.BUTTONCLICK_1);
 
 		root_back.GetComponent<TweenPosition>().ResetToBeginning();
 		root_back.GetComponent<TweenPosition>().from = Vector3.zero;
@@ -996,7 +996,7 @@ public class ViewWindow : MonoBehaviour
 	/// </summary>
 	public void Close()
 	{
-		AudioManager.Instance.Play(EFFECTSOUND.BUTTONCLICK_16);
+		AudioManager.Instance.Play((int)AudioManager._soundEffect.BUTTONCLICK_16);
 
         if (isBBS)
         {

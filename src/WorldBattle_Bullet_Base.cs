@@ -692,7 +692,7 @@ public class WorldBattle_Bullet_Base : MonoBehaviour {
         }
 
 	}
-	public void SetBoom(tk2dSpriteCollectionData _atlas ,string _boomName, int _boomMaxNum, float _boomTime, int _colNum, bool _finish)
+	public void SetBoom(tk2dSpriteCollectionData _atlas ,string _boomName, int _boomMaxNum, float _boomTime, int _colNum = -1, bool _finish = false)
 	{
 		boomNum = 0;
 		boomName = _boomName;

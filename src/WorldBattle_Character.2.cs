@@ -1,5 +1,4 @@
 using UnityEngine;
-using MiniJSON;
 using UDebug = UnityEngine.Debug;
 
 public partial class WorldBattle_Character : MonoBehaviour

@@ -813,7 +813,7 @@ public partial class WorldBattle_Character : MonoBehaviour {
 		}
 	}
 
-	public void SetAttackInfo (string _attackType, string _buildIndex) {
+	public void SetAttackInfo (string _attackType, string _buildIndex = "") {
 		attackType = _attackType;
 		attackIndex = _buildIndex;
 	}

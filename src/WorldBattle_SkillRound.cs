@@ -1,4 +1,3 @@
-using JsonFx.Json;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;

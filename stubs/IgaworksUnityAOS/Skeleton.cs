@@ -1,2 +1,0 @@
-// Stand-in for the IGAWorks analytics SDK (records nothing): declaration skeleton (issue 6).
-namespace IgaworksUnityAOS { internal class PendingMarker { } }
