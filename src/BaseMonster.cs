@@ -180,7 +180,7 @@ public class BaseMonster : BaseUnit {
 		base.ReadTextFile();
 	}
 
-	public float GetFinalPower(float lastaddpower) {
+	public float GetFinalPower(float lastaddpower = 0f) {
 		tempAllPower = buff_power_per + lastaddpower;
 		// The GOBLINBIG_WARCRY buff overrides every other modifier and makes each hit deal exactly
 		// 1.

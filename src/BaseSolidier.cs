@@ -1306,7 +1306,7 @@ public class BaseSolidier : BaseUnit
 	/// + lastaddpower + defence conversion) * (1 + potionpower_per) + buff_power_ab. Example: power
 	/// 100, add 10, rune 0.2, guild 0.1, no other bonus, flat buff 5: 110 * 1.2 * 1.1 + 5 = 150.2.
 	/// </summary>
-	protected float GetFinalPower(float lastaddpower)
+	protected float GetFinalPower(float lastaddpower = 0f)
 	{
 		tempAllPower = buff_power_per + lastaddpower;
 		

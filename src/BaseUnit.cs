@@ -936,7 +936,7 @@ public class BaseUnit : MonoBehaviour
 	/// units still take it. Solidiers are forced to slide toward their own side unless _diregnore
 	/// is set: positive for AI, negative otherwise.
 	/// </summary>
-	public virtual void KnockbackSet(float _knockspeed, float _knocktime, bool _isair, float oneDamage = 0f, bool _diregnore=false) {
+	public virtual void KnockbackSet(float _knockspeed, float _knocktime, bool _isair = false, float oneDamage = 0f, bool _diregnore=false) {
 		if(!gameObject.activeSelf) {
 			return;
 		}
@@ -1021,7 +1021,7 @@ public class BaseUnit : MonoBehaviour
 		OutChangeState(MonState.ICICLE);
 	}
 
-	public void StunSet(float _stunMaxTime, bool _imgview, bool _isair) {
+	public void StunSet(float _stunMaxTime, bool _imgview = true, bool _isair = false) {
 		if(buff_egnore_statebad || egnore_statebad || egnore_stun || isInvincible) {
 			if(damageObj != null) {
 				damageObj.StartAni(gameObject.name, 102, Language.Instance.GetText(206), Moverotpos);
@@ -2836,7 +2836,7 @@ public class BaseUnit : MonoBehaviour
 		}
 	}
 	
-	public void PerHit(typeElemental elem, float _per, string _who, string _attackLength, string _attackType, BaseUnit _attacker, float _tempReduce) {
+	public void PerHit(typeElemental elem, float _per, string _who, string _attackLength, string _attackType, BaseUnit _attacker = null, float _tempReduce = 0f) {
 		Hit(elem, maxhp * _per, _who, _attackLength, _attackType, _attacker, _tempReduce, false, false);
 	}
 
@@ -2853,7 +2853,7 @@ public class BaseUnit : MonoBehaviour
 
 	bool isHitChange = false;
 
-	public virtual void Hit(typeElemental elem, float _damage, string _who, string _attackLength, string _attackType, BaseUnit attacker, float _tempReduce, bool _egnoredef, bool _egnoremdef, bool _isBansa = true) {
+	public virtual void Hit(typeElemental elem, float _damage, string _who, string _attackLength, string _attackType, BaseUnit attacker = null, float _tempReduce = 0f, bool _egnoredef = false, bool _egnoremdef = false, bool _isBansa = true) {
 		if(state == MonState.DEAD) {
 			return;
 		}
@@ -3205,7 +3205,7 @@ public class BaseUnit : MonoBehaviour
 	/// The "no" source removes the unit silently without drops. Only "bossdeath" may re-enter for
 	/// an already dead unit.
 	/// </summary>
-	public void NowDeathSet(string _who, string _attackLength) {
+	public void NowDeathSet(string _who, string _attackLength = "") {
 		if(state == MonState.DEAD && _who != "bossdeath") {
 			return;
 		}

@@ -306,7 +306,7 @@ public class Bullet_Base : MonoBehaviour
 	/// also starts a damage tick 0.1 s from now, which then repeats every second until Destroy
 	/// cancels all invokes.
 	/// </summary>
-	public void SetTargetInfo(int _num, string _whos, string _target, bool _scope, float _power, string _effectstate, float _conpower , float _time)
+	public void SetTargetInfo(int _num, string _whos, string _target, bool _scope, float _power, string _effectstate = "", float _conpower = 0f, float _time = 0f)
 	{
 		this.myNum = _num;
 		this.whosType = _whos;
@@ -570,7 +570,7 @@ public class Bullet_Base : MonoBehaviour
 		ignorePlayer = true;
 	}
 
-	public void SetUnder(tk2dSpriteCollectionData _atlas, string _underName, int _underMaxNum, float _underTime, int _colNum, bool _finish)
+	public void SetUnder(tk2dSpriteCollectionData _atlas, string _underName, int _underMaxNum = -1, float _underTime = 0f, int _colNum = -1, bool _finish = false)
 	{
 		this.underNum = 0;
 		this.underName = _underName;
@@ -594,7 +594,7 @@ public class Bullet_Base : MonoBehaviour
 			this.playUnder = true;
 	}
 	
-	public void SetBoom(tk2dSpriteCollectionData _atlas, string _boomName, int _boomMaxNum, float _boomTime, int _colNum, bool _finish)
+	public void SetBoom(tk2dSpriteCollectionData _atlas, string _boomName, int _boomMaxNum, float _boomTime, int _colNum = -1, bool _finish = false)
 	{
 		this.boomNum = 0;
 		this.boomName = _boomName;

@@ -19,7 +19,7 @@ public class Bullet_Bomb : Bullet_Base {
 	private void Start(){
 		BaseInit ();
 	}
-	public override void Init(typeElemental elem, string _attackType, BaseUnit _enemyunit, Vector3 _StartPos, Vector3 _TargetPos, tk2dSpriteCollectionData _atlas, string _spriteName, int _aniMaxNum, float _aniLoopTime, bool _isOnceLoop, bool _colUnder = false, bool _colBoom = false) {
+	public override void Init(typeElemental elem, string _attackType, BaseUnit _enemyunit, Vector3 _StartPos, Vector3 _TargetPos, tk2dSpriteCollectionData _atlas, string _spriteName, int _aniMaxNum = -1, float _aniLoopTime = 0f, bool _isOnceLoop = true, bool _colUnder = false, bool _colBoom = false) {
 		base.Init (elem, _attackType, _enemyunit, _StartPos, _TargetPos, _atlas, _spriteName, _aniMaxNum, _aniLoopTime, _isOnceLoop, _colUnder, _colBoom);
 		thisCollider.enabled = false;
 		isAlphaAni = false;

@@ -174,7 +174,7 @@ public partial class GameManager :MonoBehaviour {
 		ChangeAIGate[_gatenum] = false;
 	}
 
-	public void Hit(typeElemental elem, BaseUnit attacker, string _attackType, float _damage, float _damagereduce, bool ani, bool egnoredef, bool egnoremdef) {
+	public void Hit(typeElemental elem, BaseUnit attacker, string _attackType, float _damage, float _damagereduce = 0f, bool ani = true, bool egnoredef = false, bool egnoremdef = false) {
 		// While deathless is set every hit is ignored, including negative damage.
 		if(deathless) return;
 		_tempReduce = 0;
@@ -290,7 +290,7 @@ public partial class GameManager :MonoBehaviour {
 	/// Same damage formula as Hit but against the AI hero; there is no deathless check, no clamp to
 	/// zero or max here, and the gauge takes the damage amount instead of a ratio.
 	/// </summary>
-	public void AIHit(typeElemental elem, BaseUnit attacker, string _attackType, float _damage, float _damagereduce, bool ani, bool egnoredef, bool egnoremdef) {
+	public void AIHit(typeElemental elem, BaseUnit attacker, string _attackType, float _damage, float _damagereduce = 0f, bool ani = true, bool egnoredef = false, bool egnoremdef = false) {
 		_aitempReduce = 0;
 		damColorType = 10;
 

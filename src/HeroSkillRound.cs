@@ -156,7 +156,7 @@ public class HeroSkillRound : MonoBehaviour {
 			}
 			else
 			{
-				colScript.Buff_Heal(healhp);
+				colScript.Buff_Heal(healhp, true);
 			}
 			// A heal zone closes 0.1 s after the first unit it touches, so units entering in that
 			// window also get the effect.

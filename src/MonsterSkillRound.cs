@@ -103,7 +103,7 @@ public class MonsterSkillRound : MonoBehaviour
 				colScript.AddBuff(UnitBuffType.DEF_PER, power, powertime);
 				break;
 			case "heal":
-				colScript.Buff_Heal(healhp, isshowskillname: false);
+				colScript.Buff_Heal(healhp, false);
 				// Heal turns the area off 0.1s after the first unit healed, so later units
 				// entering within that window are healed too.
 				CallFinish();

@@ -214,9 +214,9 @@ public class Monster_BatBig : BaseMonster
 				if (bulletNum != -1)
 				{
 					bulletBomb = GameManager.Instance.bulletMng.GetBulletBomb(bulletNum);
-					bulletBomb.Init(elemental, attackType, this, trans.localPosition, Vector3.zero, GameManager.Instance.GetAtlas("common_effect"), "dead_", 4, 0.1f, isturnactive: true, islifesprite: false, isbanlance: false);
+					bulletBomb.Init(elemental, attackType, this, trans.localPosition, Vector3.zero, GameManager.Instance.GetAtlas("common_effect"), "dead_", 4, 0.1f, true, false, false);
 					bulletBomb.SetSpritePos(Vector3.up * 40f);
-					bulletBomb.SetTargetInfo(bulletNum, "Monster", "NotMonsterFoot", isCrack: true, 0f, "", 0f, 0f);
+					bulletBomb.SetTargetInfo(bulletNum, "Monster", "NotMonsterFoot", true, 0f, "", 0f, 0f);
 					bulletBomb.SetCollider(Vector3.zero, Vector3.zero);
 					bulletBomb.SetEgnoreGate();
 				}
@@ -258,7 +258,7 @@ public class Monster_BatBig : BaseMonster
 		{
 			ChangeState(MonState.HIDE);
 			addbuff = true;
-			AddBuff(UnitBuffType.MOVESPEED_AB, 800f, -1f, egnoreSearchTarget: false);
+			AddBuff(UnitBuffType.MOVESPEED_AB, 800f, -1f);
 		}
 	}
 

@@ -130,12 +130,12 @@ public class Monster_BeeKing : BaseMonster
                                 // Poison chance is a percent roll, suppressed by NOSKILL.
                                 if ((float)rand < DataBase.Instance.monHaveList[monNameStr + "_poison"] && !IsBuff(UnitBuffType.NOSKILL))
                                 {
-                                    bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", isCrack: false, GetFinalPower(0f), "Poison");
+                                    bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", false, GetFinalPower(0f), "Poison");
                                     bulletStraight.SetPoison(DataBase.Instance.monSkillData["poison_power"], DataBase.Instance.monSkillData["poison_damage"], DataBase.Instance.monSkillData["poison_time"]);
                                 }
                                 else
                                 {
-                                    bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", isCrack: false, GetFinalPower(0f), "");
+                                    bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", false, GetFinalPower(0f), "");
                                 }
                                 bulletStraight.SetTargetTrack(track);
                                 bulletStraight.SetCollider(Vector3.zero, new Vector3(40f, 25f, 1f));
@@ -155,7 +155,7 @@ public class Monster_BeeKing : BaseMonster
                                 bulletStraight = GameManager.Instance.bulletMng.GetBulletStraight(bulletNum);
                                 bulletStraight.Init(elemental, attackType, this, trans.localPosition + new Vector3(-30f, 40f, 0f), searchAttackPos, GameManager.Instance.GetAtlas("common_effect"), "bee_", 0, 0f, false, false);
                                 bulletStraight.SetTurn("", 180f);
-                                bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", isCrack: false, GetFinalPower(DataBase.Instance.monSkillData["fastattack_power"]), "");
+                                bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", false, GetFinalPower(DataBase.Instance.monSkillData["fastattack_power"]), "");
                                 bulletStraight.SetCollider(Vector3.zero, new Vector3(40f, 25f, 1f));
                                 bulletStraight.SetTargetTrack(track);
                                 bulletStraight.SetEgnoreGate();
@@ -172,7 +172,7 @@ public class Monster_BeeKing : BaseMonster
                                 bulletStraight = GameManager.Instance.bulletMng.GetBulletStraight(bulletNum);
                                 bulletStraight.Init(elemental, attackType, this, trans.localPosition + new Vector3(-30f, 40f, 0f), searchAttackPos, GameManager.Instance.GetAtlas("common_effect"), "bee_", 0, 0f, false, false);
                                 bulletStraight.SetTurn("", 180f);
-                                bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", isCrack: false, GetFinalPower(DataBase.Instance.monSkillData["passattack_power"]), "");
+                                bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", false, GetFinalPower(DataBase.Instance.monSkillData["passattack_power"]), "");
                                 bulletStraight.SetPass((int)DataBase.Instance.monSkillData["passattack_count"]);
                                 bulletStraight.SetCollider(Vector3.zero, new Vector3(40f, 25f, 1f));
                                 bulletStraight.SetTargetTrack(track);
@@ -496,7 +496,7 @@ public class Monster_BeeKing : BaseMonster
 			pos = trans.localPosition;
 			// A soldier within attackrange on this track stops the walk and picks the attack
 			// before descending.
-			if (GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange, track) < (float)attackrange)
+			if (GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange, track, false) < (float)attackrange)
 			{
 				ChangeState(MonState.IDLE1);
 				SelectAttackType();

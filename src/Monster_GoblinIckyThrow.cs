@@ -501,7 +501,7 @@ public class Monster_GoblinIckyThrow : BaseMonster
                     {
                         // SearchNearSolidier returns a distance; anything under attackrange counts
                         // as in range.
-                        if (GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, (float)attackrange, track) < attackrange)
+                        if (GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, (float)attackrange, track, false) < attackrange)
                         {
                             SelectAttack();
                         }
@@ -544,7 +544,7 @@ public class Monster_GoblinIckyThrow : BaseMonster
                 }
                 trans.localPosition = pos;
 
-                if (GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, (float)attackrange, track) < attackrange)
+                if (GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, (float)attackrange, track, false) < attackrange)
                 {
                     SelectAttack();
                 }

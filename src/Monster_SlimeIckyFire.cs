@@ -576,7 +576,7 @@ public class Monster_SlimeIckyFire : BaseMonster {
 					if(attackPossible) {	
 						if(helloPlayer) {
 							ChangeState(BaseUnit.MonState.IDLE0);
-						}else if(skillUse == false && GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange, track) < attackrange) {
+						}else if(skillUse == false && GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange, track, false) < attackrange) {
 							// The tutorial flag can hold the slime back from attacking even when a
 							// soldier is in range.
 							if(attackPossible && GameManager.Instance.tutoMonsterAttack) {
@@ -603,7 +603,7 @@ public class Monster_SlimeIckyFire : BaseMonster {
 				pos = trans.localPosition;
 
 //앞에 몬스터가 일정거리 있는지 체크해서 상태 변경
-				if(skillUse == false && GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange, track) < attackrange) {
+				if(skillUse == false && GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange, track, false) < attackrange) {
 //공격
 					if(attackPossible && GameManager.Instance.tutoMonsterAttack) {
 						searchAttackPos = Vector3.forward;

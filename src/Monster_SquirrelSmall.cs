@@ -476,7 +476,7 @@ public class Monster_SquirrelSmall : BaseMonster {
 			break;
 			
 			case MonState.IDLE1:
-				if(GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange) < attackrange) {
+				if(GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange, track, false) < attackrange) {
 					rand = Random.Range(0, 100);
 					// The bash chance is a percentage, compared against a roll of 0..99.
 					if(rand < DataBase.Instance.monHaveList[monNameStr + "_bash"] && IsBuff(UnitBuffType.NOSKILL) == false) {
@@ -492,7 +492,7 @@ public class Monster_SquirrelSmall : BaseMonster {
 			case MonState.WALK:
 				pos = trans.localPosition;				
 				if(evade == false) {
-					if(GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange) < attackrange) {
+					if(GameManager.Instance.solidierMng.SearchNearSolidier(trans.localPosition, attackrange, track, false) < attackrange) {
 						rand = Random.Range(0, 100);
 						if(rand < DataBase.Instance.monHaveList[monNameStr + "_bash"] && IsBuff(UnitBuffType.NOSKILL) == false) {
 							bash = true;

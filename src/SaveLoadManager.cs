@@ -5157,7 +5157,7 @@ public class SaveLoadManager : MonoBehaviour {
 		yield return BackGround.Instance.StartCoroutine(BackGround.Instance.StartWWW(form, "SHOP/AutoAddClover.php", "sl_autoaddclover", sv));
 	}
 	
-	public IEnumerator BuyOtherItem(string isShop, string itemname, int itemcount, string cashkind, int price, CallBack_Void callback1, CallBack_Void callback2)
+	public IEnumerator BuyOtherItem(string isShop, string itemname, int itemcount, string cashkind, int price, CallBack_Void callback1, CallBack_Void callback2 = null)
 	{
 		if(buyOtherItem) yield break;
 		

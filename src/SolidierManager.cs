@@ -581,7 +581,7 @@ public class SolidierManager : MonoBehaviour
 	}
 	
 	// 몬스터 기준 가까운 아군애
-	public Vector3 SearchNearSolidier(Vector3 monpos, int track, float range = 0)
+	public Vector3 SearchNearSolidier(Vector3 monpos, int track = -1, float range = 0)
 	{
 		if(range > 0)
 			dis = range;

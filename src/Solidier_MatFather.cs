@@ -54,8 +54,8 @@ public class Solidier_MatFather : BaseSolidier
 		// Reassigned after setting the collection, so the sprite used from here on is the child
 		// named "sprite".
 		thisSprite = moveRoot.transform.Find("sprite").GetComponent<tk2dSprite>();
-		width = 178f;
-		height = 165f;
+		width = 178;
+		height = 165;
 		deadPos = new Vector3(-11f, 60f, 0f);
 		knockObj = moveRootTrans.Find("knockbackcollider").gameObject;
 		knockCol = knockObj.GetComponent<BoxCollider>();

@@ -248,7 +248,7 @@ public class Solidier_SkeletonArcher : BaseSolidier {
 							PlayRuneSound();
 							SetDamageLabel(RUNELIST.SK_RAPIDSHOT.ToString());
 
-							NormalAttack(elemental,"m",DataBase.Instance.runeInfoList[RUNELIST.SK_RAPIDSHOT.ToString()].attrivalue[0]);
+							NormalAttack(elemental,"m",DataBase.Instance.runeInfoList[RUNELIST.SK_RAPIDSHOT.ToString()].attrivalue[0],"",0f,0f,0f);
 							
 							// Rapid shot keeps nextAttack at 107 until fastcount reaches
 							// attrivalue[1]; with a value of 3 the skill fires three arrows, then

@@ -533,7 +533,7 @@ public class ViewWindow : MonoBehaviour
 		sprite_arrow_icon[index].enabled = true;
 		label_info_arrow[index].enabled = true;			label_info_arrow[index].text = text;
 	}
-	public void SetSmallIcon(string atlas , string iconname , float scale)
+	public void SetSmallIcon(string atlas , string iconname , float scale=1.0f)
 	{
 		icon_elemental.enabled = true;
 		icon_elemental.atlas = menuMng.GetAtlas(atlas);

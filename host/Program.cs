@@ -1,0 +1,104 @@
+// The start: plays the Unity player's part for the game's scripts. Starts the game server's stand-in
+// on a free port of 127.0.0.1, points the game at it, registers the scene table (Scenes.cs), loads
+// the first scene and reads typed commands, one a line, until `quit` or the end of the input:
+//   frames N          runs N frames (each 1/30 s of game time)
+//   click NAME        what a touch on the active object of that name sends
+//   input NAME TEXT   sets the UIInput of that object to TEXT and submits it
+//   show NAME         the object's active state and the texts of the UILabels under it
+//   scene             the loaded scene
+//   quit
+// Each scene that loads is printed as "scene: NAME".
+using System;
+using System.IO;
+using System.Threading;
+using GameServerStandIn;
+using UnityEngine;
+
+static class Program
+{
+	static string shownScene;
+
+	static void Main()
+	{
+		string data = Path.Combine(Directory.GetCurrentDirectory(), ".host");
+		GameServer server = GameServer.Start(0, Path.Combine(data, "server"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+		Environment.SetEnvironmentVariable("GAME_CHAT_ADDRESS", "127.0.0.1:" + server.ChatPort);
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH")))
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(data, "persistent"));
+		Console.WriteLine("server stand-in at " + server.Url + ", chat on 127.0.0.1:" + server.ChatPort);
+
+		Scenes.Register();
+		Player.Start("SplashDummy");
+		PrintScene();
+
+		string line;
+		while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+		{
+			try { Run(line.Trim()); }
+			catch (Exception e) { Console.WriteLine("error: " + e); }
+		}
+		Player.Quit();
+		server.Stop();
+	}
+
+	static void Run(string line)
+	{
+		string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return;
+		string name = words.Length > 1 ? words[1] : "";
+		switch (words[0])
+		{
+		case "frames":
+			int n;
+			if (!int.TryParse(name, out n)) { Console.WriteLine("frames N"); return; }
+			for (int i = 0; i < n; i++)
+			{
+				Player.Frame();
+				PrintScene();
+				// The requests run on other threads: a short pause lets a frame's requests come back.
+				Thread.Sleep(1);
+			}
+			break;
+		case "click":
+			GameObject button = Find(name);
+			if (button != null) Player.Click(button);
+			break;
+		case "input":
+			GameObject field = Find(name);
+			UIInput input = field == null ? null : field.GetComponent<UIInput>();
+			if (field != null && input == null) Console.WriteLine(name + " has no UIInput");
+			if (input == null) return;
+			input.value = words.Length > 2 ? words[2] : "";
+			input.Submit();
+			break;
+		case "show":
+			GameObject shown = Find(name);
+			if (shown == null) return;
+			Console.WriteLine(name + ": active");
+			foreach (UILabel label in shown.GetComponentsInChildren<UILabel>(true))
+				Console.WriteLine("  " + label.name + ": " + label.text);
+			break;
+		case "scene":
+			Console.WriteLine("scene: " + Player.SceneName);
+			break;
+		default:
+			Console.WriteLine("commands: frames N, click NAME, input NAME TEXT, show NAME, scene, quit");
+			break;
+		}
+	}
+
+	static GameObject Find(string name)
+	{
+		GameObject go = Player.FindActive(name);
+		if (go == null) Console.WriteLine(name + ": no active object of that name");
+		return go;
+	}
+
+	static void PrintScene()
+	{
+		if (Player.SceneName == shownScene) return;
+		shownScene = Player.SceneName;
+		Console.WriteLine("scene: " + shownScene);
+	}
+}
