@@ -1,7 +1,7 @@
 // The start: plays the Unity player's part for the game's scripts. Starts the game server's stand-in
 // on a free port of 127.0.0.1, points the game at it, registers the scene table (Scenes.cs), loads
 // the first scene and reads typed commands, one a line, until `quit` or the end of the input:
-//   frames N          runs N frames (each 1/30 s of game time)
+//   frames N          runs N frames (each 1/30 s of game time and of real time)
 //   click NAME        what a touch on the active object of that name sends
 //   input NAME TEXT   sets the UIInput of that object to TEXT and submits it
 //   show NAME         the object's active state and the texts of the UILabels under it
@@ -9,6 +9,7 @@
 //   quit
 // Each scene that loads is printed as "scene: NAME".
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using GameServerStandIn;
@@ -52,12 +53,15 @@ static class Program
 		case "frames":
 			int n;
 			if (!int.TryParse(name, out n)) { Console.WriteLine("frames N"); return; }
+			// A frame also lasts 1/30 s of real time, as on a device, so that the server's answers
+			// (which come on other threads) arrive after as many frames as they would there.
+			Stopwatch clock = Stopwatch.StartNew();
 			for (int i = 0; i < n; i++)
 			{
 				Player.Frame();
 				PrintScene();
-				// The requests run on other threads: a short pause lets a frame's requests come back.
-				Thread.Sleep(1);
+				int wait = (int)((i + 1) * 1000L / 30 - clock.ElapsedMilliseconds);
+				if (wait > 0) Thread.Sleep(wait);
 			}
 			break;
 		case "click":

@@ -25,6 +25,9 @@ namespace GameServerStandIn
 			{ "text_mainstory", new[] { "mainstory" } },
 		};
 
+		/// <summary>Blank sound clips in each sound pack: up to the highest clip number the game plays.</summary>
+		static readonly Dictionary<string, int> SoundClips = new Dictionary<string, int> { { "sound_bgm", 2 }, { "sound_voice", 57 }, { "sound_effect", 117 } };
+
 		static readonly string[] Soldiers = { "shieldelemental", "goblinwarrior", "skeletonarcher", "goblinbig", "gabbywarrior", "goblinmagic", "mummybig", "reapermagic" };
 		static readonly string[] Monsters = {
 			"batbig", "batsmall", "beeking", "beesmall", "beeworker", "bomb", "cannon", "devilblackbig", "devilblacksmall", "devilredbig", "devilredsmall",
@@ -108,6 +111,8 @@ namespace GameServerStandIn
 						ZipArchiveEntry e = zip.CreateEntry(Path.GetRelativePath(stage, f).Replace('\\', '/'));
 						using(Stream s = e.Open()) s.Write(File.ReadAllBytes(f));
 					}
+					for(int i = 0; i < SoundClips.GetValueOrDefault(name); i++)
+						zip.CreateEntry("clip" + i.ToString("000") + ".ogg");
 				}
 				return m.ToArray();
 			}

@@ -2,6 +2,7 @@
 // asset: LoadAsset(name) matches the entry's file name without extension, case-insensitive. Text entries
 // (.txt .json .xml .csv .bytes or no extension) are TextAssets; prefabs and art are blank placeholders.
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -55,6 +56,8 @@ namespace UnityEngine
 				return null;
 			else
 				asset = Resources.Placeholder(type, name);
+			if (asset is GameObject prefab)
+				prefab.art = entries.Keys.Where(k => !textNames.Contains(k)).OrderBy(k => k, StringComparer.Ordinal).ToArray();
 			return loaded[key] = asset;
 		}
 

@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal bool isAsset;       // a prefab or art from Resources or an AssetBundle: not in the scene, no life cycle
 		internal bool isPlaceholder; // stands for what a scene or prefab held: grows the components and children asked of it
 		internal bool keep;          // DontDestroyOnLoad
+		internal string[] art; // a placeholder prefab from a bundle: the bundle's art, which the prefab's lists of art refer to
 		internal GameObject fieldOwner; // a placeholder for a script's field: kept while that script's object is
 		Transform transformComponent;
 
@@ -128,7 +129,9 @@ namespace UnityEngine
 		Component Grow(Type type)
 		{
 			if (!isPlaceholder || destroyed || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
-			return AddComponent(type);
+			Component grown = AddComponent(type);
+			if (art != null) Serialization.FillArtLists(grown, art);
+			return grown;
 		}
 
 		/// <summary>Calls the method on every script of this active object that has it (disabled scripts too, as Unity does).</summary>

@@ -60,6 +60,21 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>A component grown on a placeholder prefab from a bundle: its empty lists and arrays of art
+		/// (clips, textures ...) hold the bundle's art, in name order.</summary>
+		internal static void FillArtLists(Component c, string[] art)
+		{
+			foreach (FieldInfo f in Fields(c.GetType(), true))
+			{
+				Type item = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType.IsGenericType ? f.FieldType.GetGenericArguments()[0] : null;
+				if (item == null || !typeof(Object).IsAssignableFrom(item) || typeof(Component).IsAssignableFrom(item) || item == typeof(GameObject)) continue;
+				if (f.GetValue(c) is IList list && list.Count > 0) continue;
+				Array assets = Array.CreateInstance(item, art.Length);
+				for (int i = 0; i < art.Length; i++) assets.SetValue(NewAsset(item, art[i]), i);
+				f.SetValue(c, f.FieldType.IsArray ? assets : Activator.CreateInstance(f.FieldType, assets));
+			}
+		}
+
 		static object Blank(Type type, string name, GameObject owner)
 		{
 			if (type == typeof(string)) return "";
@@ -124,7 +139,7 @@ namespace UnityEngine
 
 		static GameObject CopyTree(GameObject source, Transform parent, Dictionary<object, object> map, List<Component> sources)
 		{
-			GameObject g = new GameObject(source.name) { isPlaceholder = source.isPlaceholder, tag = source.tag, layer = source.layer };
+			GameObject g = new GameObject(source.name) { isPlaceholder = source.isPlaceholder, art = source.art, tag = source.tag, layer = source.layer };
 			if (parent != null) g.transform.SetParent(parent, false);
 			g.activeSelfState = source.activeSelfState;
 			map[source] = g;

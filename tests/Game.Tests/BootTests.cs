@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
+using System.Threading.Tasks;
 using GameServerStandIn;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -40,7 +41,7 @@ public class BootTests
 	}
 
 	[Fact]
-	public void BootReachesTheVillageShowingTheServersGold()
+	public async Task BootReachesTheVillageShowingTheServersGold()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
 		GameServer server = GameServer.Start(0, Path.Combine(dir, "server"));
@@ -65,18 +66,24 @@ public class BootTests
 			Player.Frames(2);
 
 			// The gold that the server holds for the login the title made.
+			string label = Player.FindActive("label_gold").GetComponent<UILabel>().text;
 			string inventory;
 			using (HttpClient http = new HttpClient())
-				inventory = http.PostAsync(server.Url + "/SCRIPTS/MYZIP/getInventory.php",
-					new FormUrlEncodedContent(new Dictionary<string, string> { { "id", DataBase.Instance.id } })).Result.Content.ReadAsStringAsync().Result;
+			{
+				HttpResponseMessage reply = await http.PostAsync(server.Url + "/SCRIPTS/MYZIP/getInventory.php",
+					new FormUrlEncodedContent(new Dictionary<string, string> { { "id", DataBase.Instance.id } }));
+				inventory = await reply.Content.ReadAsStringAsync();
+			}
 			int gold = int.Parse((string)JObject.Parse(inventory)["gold"]);
 			Assert.True(gold > 0);
-			Assert.Equal(gold.ToString("##,##"), Player.FindActive("label_gold").GetComponent<UILabel>().text);
+			Assert.Equal(gold.ToString("##,##"), label);
 		}
 		finally
 		{
+			Player.Quit();
 			Player.Reset();
 			server.Stop();
+			try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 	}
 }

@@ -104,6 +104,7 @@ public class DataBaseTests
 	public void TreeRemovals_AreAllowedByTheMainBuildingsLevel()
 	{
 		DataBase db = DataBase.Instance;
+		db.treeDeleteList.Clear(); // the boot test may have read the shipped table first
 		db.SetTreeDelete(Table("{'key':1,'time':30,'price':100,'myziplevel':1}", "{'key':2,'time':60,'price':200,'myziplevel':1}",
 			"{'key':3,'time':90,'price':300,'myziplevel':2}"));
 

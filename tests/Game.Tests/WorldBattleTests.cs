@@ -78,25 +78,28 @@ public class WorldBattleTests
 
 		GameObject keeper = new GameObject("SaveLoadManager");
 		keeper.AddComponent<SaveLoadManager>().client = keeper.AddComponent<Client>();
+		WorldBattle_BuildingManager buildMng = new GameObject("buildMng").AddComponent<WorldBattle_BuildingManager>();
 		WorldBattle_Manager mng = new GameObject("WorldBattle_Manager").AddComponent<WorldBattle_Manager>();
+		buildMng.menuMng = mng;
 		mng.loadResult = true;
 
 		WorldBattle_Building storage = NewBuilding(mng, "goldstorage", "1");
 		NewBuilding(mng, "myzip", "2");
-		storage.SetMount(1000);
+		storage.SetMount(999);
 		Assert.Equal(new Vector3(20 * 34 + 34, -30 * 28 - 28, 0), storage.GetWorldCenterPos());
 
 		storage.SetHp(null, 50);
 		Assert.False(storage.GetDead());
-		Assert.Equal("250", mng.label_my_gold.text);
+		Assert.Equal("249", mng.label_my_gold.text);
 
-		// The last hit takes what is left, however large it is; a fallen building takes no more.
+		// The last hit takes all that is left, what the shares rounded down included; a fallen
+		// building takes no more.
 		storage.SetHp(null, 1000);
 		Assert.True(storage.GetDead());
-		Assert.Equal("1000", mng.label_my_gold.text);
+		Assert.Equal("999", mng.label_my_gold.text);
 		Assert.Equal("50%", mng.label_conquestpercent.text);
 		storage.SetHp(null, 100);
-		Assert.Equal("1000", mng.label_my_gold.text);
+		Assert.Equal("999", mng.label_my_gold.text);
 	}
 
 	[Fact]
