@@ -7,6 +7,8 @@ public partial class MenuManager : MonoBehaviour
 {
 	void Start ()
 	{
+		SaveLoadManager.Instance.menuMng = this;
+		BackGround.Instance.menuMng = this;
 		gridRoot.gameObject.SetActive(false);
 
 		worldDrag = false;
