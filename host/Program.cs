@@ -3,6 +3,7 @@
 // the first scene and reads typed commands, one a line, until `quit` or the end of the input:
 //   frames N          runs N frames (each 1/30 s of game time and of real time)
 //   click NAME        what a touch on the active object of that name sends
+//                     (NAME/CHILD: the active object CHILD under the active object NAME)
 //   input NAME TEXT   sets the UIInput of that object to TEXT and submits it
 //   show NAME         the object's active state and the texts of the UILabels under it
 //   scene             the loaded scene
@@ -92,9 +93,12 @@ static class Program
 		}
 	}
 
+	/// <summary>The active object of that name; "A/B": the active object B under the active object A.</summary>
 	static GameObject Find(string name)
 	{
-		GameObject go = Player.FindActive(name);
+		string[] path = name.Split(new[] { '/' }, 2);
+		GameObject go = Player.FindActive(path[0]);
+		if (go != null && path.Length > 1) go = Array.Find(go.GetComponentsInChildren<Transform>(), t => t.name == path[1])?.gameObject;
 		if (go == null) Console.WriteLine(name + ": no active object of that name");
 		return go;
 	}

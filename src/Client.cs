@@ -167,7 +167,12 @@ public class Client : MonoBehaviour
 	/// </summary>
 	public void Notice_Gacha(int kind, string soltitle, string runename)
 	{
-		SendNotice("world", "gacha", (DataBase.Instance.nick + " " + soltitle + " " + runename).Trim(), kind.ToString());
+		string text = DataBase.Instance.nick;
+		if (!string.IsNullOrEmpty(soltitle))
+			text += " " + soltitle;
+		if (!string.IsNullOrEmpty(runename))
+			text += " " + runename;
+		SendNotice("world", "gacha", text, kind.ToString());
 	}
 
 	/// <summary>

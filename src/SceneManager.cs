@@ -53,7 +53,7 @@ public class SceneManager : MonoBehaviour {
         {
             SaveLoadManager.Instance.menuMng = null;
         }
-        if (nowScene == "Friend")
+        if (nowScene == "FriendMap")
         {
             SaveLoadManager.Instance.friendMng = null;
         }

@@ -1,5 +1,5 @@
 // Stand-in for the game's server: building, upgrading, moving and clearing the village (BUILD).
-// Prices, times and outputs come from the buildstat tables (columns price_gold, time, exp, power, storage).
+// Prices, times and outputs come from the buildstat tables (columns price_gold, time, exp, range, storage).
 using System;
 using System.Linq;
 
@@ -78,8 +78,8 @@ namespace GameServerStandIn
 			return "gold|" + reward + "|" + u.S("cash") + "|" + u.S("gold") + "|" + u.S("food") + "|" + Store.Now + "|" + u.S("deletetree");
 		}
 
-		/// <summary>Collects a mine: its power per hour since the last collection, up to the mine's
-		/// storage and the village's room: "total|gained|now".</summary>
+		/// <summary>Collects a mine: its production per hour (the range column, as the game reads it) since
+		/// the last collection, up to the mine's storage and the village's room: "total|gained|now".</summary>
 		string BringMine(Req r)
 		{
 			User u = Me(r);
@@ -89,7 +89,7 @@ namespace GameServerStandIn
 			int room = MaxOf(u, kind) - u.I(kind);
 			if(room <= 0) return "full";
 			double hours = (DateTime.Now - Store.P(b.CreateTime)).TotalHours;
-			int gained = Math.Min(room, Math.Min(Stat(b.Type, b.Level, "storage", 1000), (int)(hours * Stat(b.Type, b.Level, "power", 100))));
+			int gained = Math.Min(room, Math.Min(Stat(b.Type, b.Level, "storage", 1000), (int)(hours * Stat(b.Type, b.Level, "range", 100))));
 			u.Add(kind, gained);
 			b.CreateTime = Store.Now;
 			return u.S(kind) + "|" + gained + "|" + Store.Now;

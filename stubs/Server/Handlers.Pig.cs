@@ -56,13 +56,14 @@ namespace GameServerStandIn
 			return t;
 		}
 
-		/// <summary>"grades|inning_0_end_break_winner|id_condition_tickets" for the six racers.</summary>
+		/// <summary>"id_place#..|inning_0_end_break_winner|id_condition_tickets" for the six racers.</summary>
 		string GetPigRaceInfo(Req r)
 		{
-			int n = Inning();
+			int n = Inning(), w = Winner(n);
 			int[] racers = Racers(n), totals = PigTotals(n);
 			Random rnd = new Random(n);
-			string grades = string.Join("#", racers.Select(id => id + "_" + (1 + id % 3)));
+			// Each racer's finishing place: the winner first, the others in lane order.
+			string grades = string.Join("#", racers.Select((id, i) => id + "_" + (i + 1 == w ? 1 : i + 1 < w ? i + 2 : i + 1)));
 			string race = n + "_0_" + Store.T(PigEnd(n)) + "_" + Store.T(PigBreakEnd(n)) + "_" + Winner(n);
 			return grades + "|" + race + "|" + string.Join("|", racers.Select((id, i) => id + "_" + Conditions[rnd.Next(5)] + "_" + totals[i]));
 		}

@@ -131,6 +131,8 @@ namespace UnityEngine
 			if (!isPlaceholder || destroyed || type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
 			Component grown = AddComponent(type);
 			if (art != null) Serialization.FillArtLists(grown, art);
+			// a script grown on a prefab: its inspector fields as the prefab held them (a prefab never wakes)
+			if (isAsset && grown is MonoBehaviour mb) Serialization.FillInspectorFields(mb);
 			return grown;
 		}
 

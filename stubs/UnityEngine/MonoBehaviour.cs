@@ -67,11 +67,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>SendMessage: true when the script has the method.</summary>
+		/// <summary>SendMessage: true when the script has the method. A coroutine method runs as a coroutine.</summary>
 		internal static bool Send(MonoBehaviour target, string name, object value)
 		{
 			if (Find(target.GetType(), name).Length == 0) return false;
-			Call(target, name, value, false);
+			if (Call(target, name, value, false) is IEnumerator routine) target.StartCoroutine(routine);
 			return true;
 		}
 

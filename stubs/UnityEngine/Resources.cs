@@ -17,6 +17,8 @@ namespace UnityEngine
 		public byte[] bytes { get { return data; } }
 		/// <summary>The bytes as UTF-8, without a byte order mark.</summary>
 		public string text { get { return Decode(data); } }
+		/// <summary>As in Unity, the text.</summary>
+		public override string ToString() { return text; }
 		internal static string Decode(byte[] data)
 		{
 			int skip = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: what its serialization does. Instantiate copies a hierarchy with its
 // components and their fields, pointing references inside the copy at the copies; a script's inspector
 // fields that no scene filled get what Unity would give them: a blank placeholder object named after the
-// field, an empty string, array, list or [Serializable] object.
+// field (on a placeholder prefab, its own transform and tweens), an empty string, array, list or
+// [Serializable] object; the empty elements of an array the script sized itself get placeholders too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -54,8 +55,19 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in Fields(mb.GetType(), true))
 			{
-				if (f.GetValue(mb) != null) continue;
-				object value = Blank(f.FieldType, f.Name, mb.gameObject);
+				object current = f.GetValue(mb);
+				if (current is Array sized && sized.Rank == 1 && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+				{
+					// an array the script sized itself: the prefab held each element
+					for (int i = 0; i < sized.Length; i++)
+						if (sized.GetValue(i) == null) sized.SetValue(Blank(f.FieldType.GetElementType(), f.Name + i, mb.gameObject), i);
+					continue;
+				}
+				if (current != null) continue;
+				// a script on a placeholder prefab: its own transform and tweens, as prefabs wire them
+				object value = mb.gameObject.isPlaceholder && (f.FieldType == typeof(Transform) || typeof(global::UITweener).IsAssignableFrom(f.FieldType))
+					? mb.gameObject.GetComponent(f.FieldType)
+					: Blank(f.FieldType, f.Name, mb.gameObject);
 				if (value != null) f.SetValue(mb, value);
 			}
 		}

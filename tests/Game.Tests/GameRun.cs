@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// One run of the game for a test, as the start (host/) joins it: the server stand-in on a free port, a
+/// data folder of its own, a fresh player with the scene table, started on the splash. The game's
+/// singletons are made anew, as in a new process.
+/// </summary>
+sealed class GameRun : IDisposable
+{
+	public readonly GameServer Server;
+	readonly string dir;
+
+	public GameRun()
+	{
+		dir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+		Server = GameServer.Start(0, Path.Combine(dir, "server"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
+		Environment.SetEnvironmentVariable("GAME_CHAT_ADDRESS", "127.0.0.1:" + Server.ChatPort);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "persistent"));
+		foreach (Type type in typeof(DataBase).Assembly.GetTypes())
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (f.FieldType == type && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
+		Player.Reset();
+		Scenes.Register();
+		Player.Start("SplashDummy");
+	}
+
+	/// <summary>Runs frames until the condition holds; the requests run on other threads, so each
+	/// frame leaves them a moment.</summary>
+	public static void RunUntil(Func<bool> done, string what)
+	{
+		Stopwatch watch = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "timed out waiting for " + what + " in scene " + Player.SceneName);
+			Player.Frame();
+			Thread.Sleep(1);
+		}
+	}
+
+	public static void Click(string name)
+	{
+		GameObject button = Player.FindActive(name);
+		Assert.True(button != null, name + " is not active in scene " + Player.SceneName);
+		Player.Click(button);
+	}
+
+	/// <summary>From the splash to the village: the terms accepted, the download taken, the title touched.</summary>
+	public void BootToVillage()
+	{
+		RunUntil(() => Player.FindActive("btn_promiss") != null, "the terms panel");
+		Click("btn_promiss1");
+		Click("btn_promiss2");
+		Click("btn_promiss");
+		RunUntil(() => Player.FindActive("popupBtn") != null, "the download prompt");
+		Click("popupBtn");
+		RunUntil(() => Player.SceneName == "Title", "the title");
+		Click("btn_start");
+		RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village");
+		Player.Frames(2);
+	}
+
+	public void Dispose()
+	{
+		Player.Quit();
+		Player.Reset();
+		Server.Stop();
+		try { Directory.Delete(dir, true); } catch (IOException) { }
+	}
+}
