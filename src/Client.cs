@@ -373,8 +373,10 @@ public class Client : MonoBehaviour
 		}
 		catch (Exception e)
 		{
-			// No server, or the socket was closed: the chat stays offline until ConnectCheck.
-			Debug.Log("chat: " + e.Message);
+			// No server, or the server closed it: the chat stays offline until ConnectCheck.
+			// (ConnectExit closing it on purpose says nothing.)
+			if (tcp == c)
+				Debug.Log("chat: " + e.Message);
 		}
 		finally
 		{
