@@ -1,0 +1,59 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The stage battle, through the game's own scripts as the start (host/) joins them: from the
+/// village the stage panel starts stage 1, the monsters of the stage file come, a soldier card
+/// sends a soldier down a lane, the battle ends in a win (its result sent to the server), a reward
+/// box is picked and the result screen goes back to the village with stage 2 open.
+/// </summary>
+public class BattleTests
+{
+	/// <summary>The active object of that name under the active object parent (stage tiles and boxes share their names).</summary>
+	static GameObject Child(string parent, string name)
+	{
+		GameObject root = Player.FindActive(parent);
+		Assert.True(root != null, parent + " is not active in scene " + Player.SceneName);
+		return Array.Find(root.GetComponentsInChildren<Transform>(), t => t.name == name).gameObject;
+	}
+
+	[Fact]
+	public void StageOne_FromTheVillage_FightsToAResultAndReturns()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+
+			// The tile of the first theme, the box of its stage 1, then the panel's start.
+			Player.Click(Child("bosstileboxRoot", "1"));
+			GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null, "the stage line");
+			Player.Click(Child("stagelinebox", "1"));
+			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+			GameRun.Click("btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
+			GameManager game = GameManager.Instance;
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+
+			// A soldier card, then a lane's arrow: the soldier goes out and the card counts it.
+			int cards = game.amountSolidier[1];
+			GameRun.Click("card_1");
+			GameRun.Click("arrow_2");
+			Assert.Equal(1, game.mySolidier[1]);
+			Assert.Equal(cards - 1, game.amountSolidier[1]);
+			GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
+			GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
+			Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
+
+			// A win: a reward box, the next button, the result and its button back to the village,
+			// where stage 2 is open.
+			GameRun.Click("real_item1");
+			GameRun.RunUntil(() => Array.Exists(Player.FindActive("ItemSelect").GetComponentsInChildren<Transform>(), t => t.name == "btn_next"), "the next button");
+			Player.Click(Child("ItemSelect", "btn_next"));
+			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+			GameRun.Click("btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
+			Assert.Equal(2, SaveLoadManager.Instance.GetMaxStage());
+		}
+	}
+}
