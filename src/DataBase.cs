@@ -27,32 +27,6 @@ public partial class DataBase
 		}
 	}
 
-	public enum AUDIOENUM
-	{
-		TREE,
-		RATMINED,
-		TENTMENU,
-		GUILD,
-		MYZIP,
-		BLACKSMITH,
-		BLACKZIP,
-		BARRACKS,
-		LAB,
-		FOODMINE,
-		GOLDMINE,
-		STORAGEENTER,
-		GOLDSTORAGE,
-		FOODSTORAGE,
-		TOWER2,
-		DECOSELECT,
-		FOODPIGGET,
-		GOLDBOX,
-		LEVELUPCOMPLETE,
-		AIBATTLECHARUP,
-		DESTROY,
-		GROUND,
-	}
-
 #region Session
 	public string uid = string.Empty;
 	public string id = string.Empty;
