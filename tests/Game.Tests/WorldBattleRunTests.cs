@@ -1,5 +1,7 @@
+using System.Linq;
 using System.Reflection;
 using GameServerStandIn;
+using UnityEngine;
 using Xunit;
 
 /// <summary>
@@ -11,33 +13,42 @@ using Xunit;
 public class WorldBattleRunTests
 {
 	[Fact]
-	public void SearchAttackAVillageAndComeHome()
+	public void SearchAVillageAttackItAndComeHome()
 	{
-		var __w = new System.IO.StreamWriter("/tmp/wb-log.txt") { AutoFlush = true }; System.Console.SetOut(__w);
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
 			Store store = (Store)typeof(GameServer).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(run.Server);
 			lock (store) store.State.Users[DataBase.Instance.uid].Set("playerlevel", 5);
-			UnityEngine.PlayerPrefs.SetInt("playerlevel", 5);
-			SceneManager.Instance.LoadScene("Menu");
-			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && UnityEngine.Player.FindActive("mainicon_worldbattle") != null, "the world battle icon");
+			PlayerPrefs.SetInt("playerlevel", 5);
+			SceneManager.Instance.LoadScene("Menu"); // the village again, through Loading: its Start sets menuMng anew
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_worldbattle") != null, "the world battle icon");
 
 			GameRun.Click("mainicon_worldbattle");
-			GameRun.RunUntil(() => UnityEngine.Player.FindActive("btn_search") != null, "the world battle panel");
+			GameRun.RunUntil(() => Player.FindActive("btn_search") != null, "the world battle panel");
 			GameRun.Click("btn_search");
-			string last = ""; GameRun.RunUntil(() => { if (UnityEngine.Player.SceneName != last) { last = UnityEngine.Player.SceneName; __w.WriteLine("scene " + last + " id=" + CommonValue.Instance.worldbattle_id + " popup " + (UnityEngine.Player.FindActive("PopupWindow") != null ? UnityEngine.Player.FindActive("Popup_info").GetComponent<UILabel>().text : "")); } return UnityEngine.Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0; }, "the enemy village");
+			GameRun.RunUntil(() => Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "the enemy village");
 			WorldBattle_Manager mng = SaveLoadManager.Instance.worldbattleMng;
-			System.Console.WriteLine("target " + CommonValue.Instance.worldbattle_id + " buildings " + mng.buildMng.realBuildingList.Count + " sol " + string.Join(",", mng.amountSolidier));
+			string target = CommonValue.Instance.worldbattle_id;
+			Assert.NotEmpty(mng.buildMng.realBuildingList);
 
+			// The map dragged so that the touch falls on a free cell ("row_col", drawn at col*34, -row*28).
+			string[] cell = mng.battleGridList[mng.battleGridList.Count / 2].Split('_');
+			Camera camera = mng.worldcamera;
+			Vector3 touch = camera.ScreenToWorldPoint(Input.mousePosition) - camera.transform.position;
+			camera.GetComponent<WorldBattle_WorldDragCamera>().SetPos(new Vector2(int.Parse(cell[1]) * 34 + 17 - touch.x, -int.Parse(cell[0]) * 28 - 14 - touch.y));
+			int before = mng.amountSolidier[0];
 			GameRun.Click("card_0");
 			GameRun.Click("btn_map");
 			GameRun.Click("btn_map");
-			System.Console.WriteLine("placed " + mng.npcMng.solidierList.Count + " sol " + string.Join(",", mng.amountSolidier));
-			GameRun.RunUntil(() => mng.loadResult, "the battle's end");
-			GameRun.RunUntil(() => UnityEngine.Player.FindActive("btn_start") != null, "the result");
+			Assert.Equal(2, mng.npcMng.solidierList.Count);
+			Assert.Equal(before - 2, mng.amountSolidier[0]);
+
+			GameRun.RunUntil(() => mng.loadResult && Player.FindActive("btn_start") != null, "the battle's result");
+			Assert.Contains(mng.buildMng.realBuildingList.Values, b => b.GetDead()); // the soldiers walked to buildings and felled some
+			lock (store) Assert.Contains(store.State.Battles, b => b.Owner == DataBase.Instance.uid && b.Enemy == target && b.Soldiers.StartsWith("shieldelemental_"));
 			GameRun.Click("btn_start");
-			GameRun.RunUntil(() => UnityEngine.Player.SceneName == "Menu" && UnityEngine.Player.FindActive("label_gold") != null, "the village again");
+			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 		}
 	}
 }
