@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using Xunit;
 
@@ -17,7 +16,7 @@ public class FriendTests
 		using (GameRun run = new GameRun())
 		{
 			// The friend (the village 501 that every new account has as a friend) upgrades his gold mine.
-			Store store = (Store)typeof(GameServer).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(run.Server);
+			Store store = run.Store;
 			GameServerStandIn.Building mine;
 			lock (store) mine = store.State.Users["501"].Buildings.First(b => b.Type == "goldmine");
 			using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())

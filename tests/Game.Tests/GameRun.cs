@@ -15,12 +15,15 @@ using Xunit;
 sealed class GameRun : IDisposable
 {
 	public readonly GameServer Server;
+	/// <summary>The server stand-in's state, for what a test sets up or reads back on the server's side.</summary>
+	public readonly Store Store;
 	readonly string dir;
 
 	public GameRun()
 	{
 		dir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Server = GameServer.Start(0, Path.Combine(dir, "server"));
+		Store = (Store)typeof(GameServer).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Server);
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
 		Environment.SetEnvironmentVariable("GAME_CHAT_ADDRESS", "127.0.0.1:" + Server.ChatPort);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "persistent"));
@@ -65,6 +68,16 @@ sealed class GameRun : IDisposable
 		Click("btn_start");
 		RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village");
 		Player.Frames(2);
+	}
+
+	/// <summary>The player at that level on the server and in PlayerPrefs, then the village again, through
+	/// Loading, until its Start has run (it sets menuMng anew) and the icon shows.</summary>
+	public void ReloadVillageAtLevel(int level, string icon)
+	{
+		lock (Store) Store.State.Users[DataBase.Instance.uid].Set("playerlevel", level);
+		PlayerPrefs.SetInt("playerlevel", level);
+		SceneManager.Instance.LoadScene("Menu");
+		RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive(icon) != null, icon);
 	}
 
 	public void Dispose()

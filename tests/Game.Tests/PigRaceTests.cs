@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Reflection;
-using GameServerStandIn;
 using Xunit;
 
 /// <summary>
@@ -15,11 +14,7 @@ public class PigRaceTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			Store store = (Store)typeof(GameServer).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(run.Server);
-			lock (store) store.State.Users[DataBase.Instance.uid].Set("playerlevel", 15);
-			UnityEngine.PlayerPrefs.SetInt("playerlevel", 15);
-			SceneManager.Instance.LoadScene("Menu"); // the village again, through Loading: its Start sets menuMng anew
-			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && UnityEngine.Player.FindActive("mainicon_pigrace") != null, "the race's icon");
+			run.ReloadVillageAtLevel(15, "mainicon_pigrace");
 
 			GameRun.Click("mainicon_pigrace");
 			GameRun.RunUntil(() => UnityEngine.Player.FindActive("popup_window_btn_blue") != null, "the confirm popup");

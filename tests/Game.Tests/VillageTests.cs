@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -21,7 +20,7 @@ public class VillageTests
 			// The gold mine that BuildManager built from the server's list, named after its index.
 			string mine = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("goldmine_")).Split('_')[1];
 			// Two hours pass: the mine was last emptied then, as the server and the game count it.
-			Store store = (Store)typeof(GameServer).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(run.Server);
+			Store store = run.Store;
 			lock (store) store.State.Users[DataBase.Instance.uid].B(mine).CreateTime = DateTime.Now.AddHours(-2).ToString("yyyy-MM-dd HH:mm:ss");
 			SaveLoadManager.Instance.mineCreateList["goldmine_" + mine] = DataBase.Instance.serverTime.AddHours(-2);
 			Transform bubble = Player.FindActive(mine).transform.Find("talkItem");

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -18,11 +17,8 @@ public class WorldBattleRunTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			Store store = (Store)typeof(GameServer).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(run.Server);
-			lock (store) store.State.Users[DataBase.Instance.uid].Set("playerlevel", 5);
-			PlayerPrefs.SetInt("playerlevel", 5);
-			SceneManager.Instance.LoadScene("Menu"); // the village again, through Loading: its Start sets menuMng anew
-			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_worldbattle") != null, "the world battle icon");
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			Store store = run.Store;
 
 			GameRun.Click("mainicon_worldbattle");
 			GameRun.RunUntil(() => Player.FindActive("btn_search") != null, "the world battle panel");
