@@ -133,6 +133,8 @@ namespace GameServerStandIn
 		public State State = new State();
 		public readonly Tables Tables;
 		readonly string file;
+		/// <summary>New users start past the tutorial, as the tests of later jobs take them.</summary>
+		public bool NewUsersPastStart = true;
 
 		/// <summary>The fixed users the game names (CommonValue.id_haetnim, id_battletuto, id_dreamtuto
 		/// of both countries) and a few more villages to battle, visit and rank against.</summary>
@@ -265,7 +267,7 @@ namespace GameServerStandIn
 				{ "scroll_electric", 0 }, { "scroll_tornado", 0 }, { "lab_kind", string.Empty }, { "lab_name", string.Empty }, { "lab_time", string.Empty },
 				{ "smithlab_name", string.Empty }, { "smithlab_time", string.Empty }, { "equippet0", string.Empty }, { "equippet1", string.Empty },
 				{ "clover", 30 }, { "clovertime", now }, { "ai_count", 5 }, { "ai_counttime", now }, { "daily_count", 5 }, { "daily_counttime", now },
-				{ "tutorial", 100 }, { "tutorialtrigger", "|" + string.Join("|", Enumerable.Range(1, 40)) + "|" }, { "guildindex", -1 },
+				{ "tutorial", NewUsersPastStart ? 100 : 0 }, { "tutorialtrigger", NewUsersPastStart ? "|" + string.Join("|", Enumerable.Range(1, 40)) + "|" : string.Empty }, { "guildindex", -1 },
 				{ "guildname", string.Empty }, { "guildprofile", 0 }, { "guildsolidier", string.Empty }, { "guildskill", string.Empty },
 				{ "deletetree", 0 }, { "infinitytype", 1 }, { "infinitystage", 1 }, { "rank_infinity", "--" }, { "rank_ai", "--" },
 				{ "rank_infinity_char", "hark" }, { "rank_ai_char", "hark" }, { "mypacklist", string.Empty }, { "cart_starttime", string.Empty },

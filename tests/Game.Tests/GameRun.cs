@@ -24,6 +24,7 @@ sealed class GameRun : IDisposable
 		dir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Server = GameServer.Start(0, Path.Combine(dir, "server"));
 		Store = (Store)typeof(GameServer).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Server);
+		Store.NewUsersPastStart = true;
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
 		Environment.SetEnvironmentVariable("GAME_CHAT_ADDRESS", "127.0.0.1:" + Server.ChatPort);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "persistent"));
