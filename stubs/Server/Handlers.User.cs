@@ -263,11 +263,14 @@ namespace GameServerStandIn
 			return u.S("movietime") + "|" + u.S("popuptime") + "|" + u.S("movie3time") + "|" + u.S("adviewcount");
 		}
 
-		/// <summary>No coupon was ever issued on this stand-in, so every code is unknown.</summary>
+		/// <summary>A known coupon's reward goes to the mail, once per player (again: "error").</summary>
 		string BringCoupon(Req r)
 		{
-			Me(r);
-			return "nocoupon";
+			User u = Me(r);
+			if(!Rules.Coupons.TryGetValue(r["code"], out KeyValuePair<string, int> reward)) return "nocoupon";
+			if(!u.Claimed.Add("coupon:" + r["code"])) return "error";
+			store.AddMail(u, "#coupon#", reward.Key, reward.Value);
+			return "ok";
 		}
 
 		/// <summary>The gold cart's offers (goldcart table ids with a quantity), made anew on a reset.</summary>

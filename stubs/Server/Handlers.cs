@@ -20,6 +20,9 @@ namespace GameServerStandIn
 		public const int BugleWin = 10, BugleLose = 5, TearPercent = 10;
 		/// <summary>The community page the options open.</summary>
 		public const string CafeLink = "https://community.example/village";
+		/// <summary>The coupons handed out: code to the reward's kind and count, each usable once per player.</summary>
+		public static readonly Dictionary<string, KeyValuePair<string, int>> Coupons = new Dictionary<string, KeyValuePair<string, int>> {
+			{ "WELCOME100", new KeyValuePair<string, int>("cash", 100) }, { "GOLD2000", new KeyValuePair<string, int>("gold", 2000) } };
 	}
 
 	public partial class Handlers

@@ -133,7 +133,7 @@ namespace GameServerStandIn
 		public State State = new State();
 		public readonly Tables Tables;
 		readonly string file;
-		/// <summary>New users start past the tutorial, as the tests of later jobs take them.</summary>
+		/// <summary>New users start past the tutorial (and with a nickname), as the tests of later jobs take them.</summary>
 		public bool NewUsersPastStart = true;
 
 		/// <summary>The fixed users the game names (CommonValue.id_haetnim, id_battletuto, id_dreamtuto
@@ -260,7 +260,7 @@ namespace GameServerStandIn
 			User u = new User { Uid = uid, Id = id };
 			string now = Now, past = "2017-01-01 00:00:00";
 			var d = new Dictionary<string, object> {
-				{ "nick", string.Empty }, { "playerlevel", 1 }, { "exp", 0 }, { "maxtema", 1 }, { "maxstage", 1 }, { "friendcount", 30 },
+				{ "nick", NewUsersPastStart ? "Chief" + uid : string.Empty }, { "playerlevel", 1 }, { "exp", 0 }, { "maxtema", 1 }, { "maxstage", 1 }, { "friendcount", 30 },
 				{ "gold", 5000 }, { "food", 5000 }, { "cash", 100 }, { "darksoul", 0 }, { "chuu", 0 }, { "sotang", 0 }, { "socketsuccess", 0 },
 				{ "runeoptionchange", 0 }, { "infinitycoin", 0 }, { "redsocks", 0 }, { "selectchar", "hark" }, { "hark", 1 }, { "frank", 0 },
 				{ "miho", 0 }, { "drain", 0 }, { "scroll_heal", 1 }, { "scroll_meteo", 0 }, { "scroll_buff", 0 }, { "scroll_ice", 0 },

@@ -1,0 +1,154 @@
+// The start's scene table, the village's guild part: the guild's icon and its panel (UI_MENU/GUILD)
+// with the guild list's row (UI/guild_list), the side menu's options with their popup (sound, coupon),
+// the help pages (UI_MENU/DOGHELP), the nickname popup (UI/SETNICKNAME); and the chat window that
+// the chat client (kept from Dummy on) opens.
+using System;
+using UnityEngine;
+
+static partial class Scenes
+{
+	/// <summary>The guild, options, help and nickname parts of the village.</summary>
+	static void GuildParts(MenuManager menu)
+	{
+		Set(menu, "mainicon_guild", Button(null, "mainicon_guild", menu.gameObject, "OpenGuild").gameObject);
+		GuildPanel();
+		Options(menu);
+		HelpPages();
+		NicknamePopup();
+	}
+
+	/// <summary>The guild panel as its prefab held it: the tabs of a player without a guild (list,
+	/// search, create) and of a member (info, members, search, tool), the lists the code fills with
+	/// rows, each member list in its clipped scroll panel, the create form and the join request
+	/// popup.</summary>
+	static void GuildPanel()
+	{
+		GameObject prefab = Resources.Load("UI_MENU/GUILD") as GameObject;
+		if (Built(prefab)) return;
+		Guild guild = prefab.AddComponent<Guild>();
+		GameObject not = Child(prefab, "rootpanel_not");
+		GameObject member = Child(prefab, "rootpanel_member");
+		guild.rootpanel_not = not;
+		guild.rootpanel_member = member;
+		guild.notmenuOut = Tabs(not, prefab, "ChangeNotMenu", "menu_list", "menu_search", "menu_create");
+		guild.memmenuOut = Tabs(member, prefab, "ChangeMemMenu", "menu_info", "menu_member", "menu_search", "menu_tool");
+
+		guild.root_not_list = Child(not, "root_not_list");
+		guild.root_not_list_subpanel = Child(guild.root_not_list, "root_not_list_subpanel", typeof(UIPanel), typeof(UIScrollView));
+		guild.root_not_list_table = Child(guild.root_not_list_subpanel, "root_not_list_table", typeof(UITable));
+		guild.root_search = Child(prefab, "root_search");
+		guild.root_searchlist = Child(guild.root_search, "root_searchlist", typeof(UIPanel), typeof(UIScrollView));
+		guild.root_search_table = Child(guild.root_searchlist, "root_search_table", typeof(UITable));
+
+		guild.root_not_make = Child(not, "root_not_make");
+		guild.create_input_guildname = Child(guild.root_not_make, "create_input_guildname", typeof(UIInput)).GetComponent<UIInput>();
+		guild.create_input_guildmotto = Child(guild.root_not_make, "create_input_guildmotto", typeof(UIInput)).GetComponent<UIInput>();
+		guild.create_input_guildinfo = Child(guild.root_not_make, "create_input_guildinfo", typeof(UIInput)).GetComponent<UIInput>();
+		Button(guild.root_not_make, "btn_create", prefab, "GuildCreate_Create");
+
+		guild.root_mem_info = Child(member, "root_mem_info");
+		guild.root_mem_info_memlist = Child(Child(guild.root_mem_info, "scroll_mem_info", typeof(UIPanel), typeof(UIScrollView)), "root_mem_info_memlist", typeof(UIGrid));
+		guild.root_mem_member = Child(member, "root_mem_member");
+		guild.root_mem_memlist = Child(Child(guild.root_mem_member, "scroll_mem_member", typeof(UIPanel), typeof(UIScrollView)), "root_mem_memlist", typeof(UIGrid));
+		guild.root_mem_tool = Child(member, "root_mem_tool");
+		guild.root_guildskill_scroll = Child(prefab, "root_guildskill_scroll").transform;
+
+		guild.popup_askguild = Child(prefab, "popup_askguild");
+		guild.askjoin_input_message = Child(guild.popup_askguild, "askjoin_input_message", typeof(UIInput)).GetComponent<UIInput>();
+		Button(guild.popup_askguild, "btn_askjoin", prefab, "OpenAskJoinMessage");
+
+		// A listed guild's row: its info panel's join button stands first, so that "click
+		// <table>/btn_join" finds it before the front's.
+		Transform row = (Resources.Load("UI/guild_list") as GameObject).transform;
+		row.Find("Tween/guild_list_info/btn_join");
+		row.Find("guild_list");
+	}
+
+	/// <summary>A prefab stays loaded from one load of the village to the next: its script and parts
+	/// are made once (the script added, not grown, so that no blank stands in for the parts).</summary>
+	static bool Built(GameObject prefab) { return prefab.transform.childCount > 0; }
+
+	/// <summary>Tab buttons, each sending function with itself; their sprites show the tab chosen.</summary>
+	static GameObject[] Tabs(GameObject parent, GameObject target, string function, params string[] names)
+	{
+		return Array.ConvertAll(names, n => { GameObject tab = Button(parent, n, target, function).gameObject; tab.AddComponent<UISprite>(); return tab; });
+	}
+
+	/// <summary>The side menu's option button ("menu_option") opens its panel, which holds the Option
+	/// script and its entries (each sending OpenMenu with its own name); the popup they open holds
+	/// the sound switches and the coupon entry.</summary>
+	static void Options(MenuManager menu)
+	{
+		MainUI main = (MainUI)UnityEngine.Object.FindObjectOfType(typeof(MainUI));
+		Button(main.gameObject, "menu_option", main.gameObject, "ClickOption");
+		GameObject side = main.optionPanel[3];
+		side.SetActive(false);
+		Option option = side.AddComponent<Option>();
+		option.menuMng = menu;
+		Set(menu, "panel_option", side);
+		foreach (string entry in new[] { "sound", "code", "review", "help", "cafe" }) Button(side, entry, side, "OpenMenu");
+
+		option.panel_back = Root("option_popup");
+		option.panel_back.SetActive(false);
+		option.optionTitle = Child(option.panel_back, "optionTitle", typeof(UILabel)).GetComponent<UILabel>();
+		Button(option.panel_back, "btn_option_close", side, "Close");
+		option.panel_sound = Child(option.panel_back, "panel_sound");
+		option.panel_sound.SetActive(false);
+		option.sound_bgm = Button(option.panel_sound, "sound_bgm", side, "ClickBGM").gameObject;
+		option.sound_bgm.AddComponent<UISprite>();
+		option.sound_effect = Button(option.panel_sound, "sound_effect", side, "ClickEffect").gameObject;
+		option.sound_effect.AddComponent<UISprite>();
+		option.panel_coupon = Child(option.panel_back, "panel_coupon");
+		option.panel_coupon.SetActive(false);
+		option.input_coupon_code = Child(option.panel_coupon, "input_coupon_code", typeof(UIInput)).GetComponent<UIInput>();
+		option.label_coupon_result = Child(option.panel_coupon, "label_coupon_result", typeof(UILabel)).GetComponent<UILabel>();
+		Button(option.panel_coupon, "btn_coupon", side, "BringCoupon");
+		option.panel_personal = Child(option.panel_back, "panel_personal");
+		option.panel_personal.SetActive(false);
+	}
+
+	/// <summary>The help panel: its choice (the pages, or the helper's farewell), the pages' list
+	/// that the code fills with a row a page (named by its index) and the page's text.</summary>
+	static void HelpPages()
+	{
+		GameObject prefab = Resources.Load("UI_MENU/DOGHELP") as GameObject;
+		if (Built(prefab)) return;
+		DogHelp help = prefab.AddComponent<DogHelp>();
+		help.panel_select = Child(prefab, "panel_select");
+		Button(help.panel_select, "btn_help", prefab, "OpenHelp");
+		Button(help.panel_select, "btn_closetuto", prefab, "OpenCloseTutorial");
+		help.panel_help = Child(prefab, "panel_help");
+		help.leftscroll = Child(help.panel_help, "leftscroll", typeof(UIPanel), typeof(UIScrollView)).GetComponent<UIScrollView>();
+		GameObject right = Child(help.panel_help, "rightscroll", typeof(UIPanel), typeof(UIScrollView));
+		help.rightscroll = right.GetComponent<UIScrollView>();
+		help.label_right = Child(right, "label_right", typeof(UILabel), typeof(BoxCollider)).GetComponent<UILabel>();
+		Button(prefab, "btn_doghelp_close", prefab, "Close");
+	}
+
+	/// <summary>The nickname popup: the name's input, the line telling what is wrong, the button that checks it.</summary>
+	static void NicknamePopup()
+	{
+		GameObject prefab = Resources.Load("UI/SETNICKNAME") as GameObject;
+		if (Built(prefab)) return;
+		SettingNickname nick = prefab.AddComponent<SettingNickname>();
+		nick.inputname = Child(prefab, "inputname", typeof(UIInput)).GetComponent<UIInput>();
+		nick.label_info = Child(prefab, "label_info", typeof(UILabel)).GetComponent<UILabel>();
+		Button(prefab, "btn_setnick", prefab, "CheckNickname");
+	}
+
+	/// <summary>The chat client's window: the icon that opens it, the channel buttons (world, guild),
+	/// the lines, the input and the send button; hidden until opened.</summary>
+	static void Chat(GameObject client)
+	{
+		Client chat = client.GetComponent<Client>();
+		chat.game_chat_icon = Button(client, "game_chat_icon", client, "OpenChat").gameObject;
+		chat.ChatPanel = Child(client, "ChatPanel");
+		chat.ChatPanel.SetActive(false);
+		Button(chat.ChatPanel, "btn_world", client, "ClickWorld");
+		Button(chat.ChatPanel, "btn_guild", client, "ClickGuild");
+		chat.label_chat = Child(chat.ChatPanel, "label_chat", typeof(UILabel)).GetComponent<UILabel>();
+		chat.input_chat = Child(chat.ChatPanel, "input_chat", typeof(UIInput)).GetComponent<UIInput>();
+		Button(chat.ChatPanel, "btn_send", client, "SendChat");
+		Button(chat.ChatPanel, "btn_chatclose", client, "Close");
+	}
+}
