@@ -65,26 +65,37 @@ public class GuildTests
 		}
 	}
 
+	/// <summary>Another account's guild, made through the server: its index.</summary>
+	static string CreateGuild(GameRun run, User owner, string name, int joinType)
+	{
+		using (HttpClient http = new HttpClient())
+			return http.PostAsync(run.Server.Url + "/SCRIPTS/GUILD/createGuild.php", new FormUrlEncodedContent(new Dictionary<string, string> {
+				{ "owneruid", owner.Uid }, { "guildname", name }, { "gold", "1000" }, { "joinlimit", joinType.ToString() } })).Result.Content.ReadAsStringAsync().Result.Split('|')[0];
+	}
+
 	[Fact]
-	public void JoinAListedGuildAndChatWithItsOwner()
+	public void AskToJoinAListedGuildJoinAnotherAndChatWithItsOwner()
 	{
 		using (GameRun run = new GameRun())
 		{
-			// Another player's guild, open to all.
-			User owner;
-			lock (run.Store) owner = run.Store.Login("second-player");
-			string index;
-			using (HttpClient http = new HttpClient())
-				index = http.PostAsync(run.Server.Url + "/SCRIPTS/GUILD/createGuild.php", new FormUrlEncodedContent(new Dictionary<string, string> {
-					{ "owneruid", owner.Uid }, { "guildname", "Owls" }, { "gold", "1000" }, { "joinlimit", "0" } })).Result.Content.ReadAsStringAsync().Result.Split('|')[0];
+			// Two other players' guilds: one open to all, one that takes requests.
+			User owner, third;
+			lock (run.Store) { owner = run.Store.Login("second-player"); third = run.Store.Login("third-player"); }
+			string index = CreateGuild(run, owner, "Owls", 0), asked = CreateGuild(run, third, "Bats", 1);
 
 			run.BootToVillage();
 			WithGuildBuilding(run);
 			GameRun.Click("mainicon_guild");
-			GameRun.RunUntil(() => Player.FindActive("root_not_list_table").transform.childCount == 1, "the guild list");
-			Transform row = Player.FindActive("root_not_list_table").transform.GetChild(0);
-			Assert.Equal("Owls", row.Find("guild_list/label_guildname").GetComponent<UILabel>().text);
-			Player.Click(row.GetComponentsInChildren<Transform>().First(t => t.name == "btn_join").gameObject);
+			GameRun.RunUntil(() => Player.FindActive("root_not_list_table").transform.childCount == 2, "the guild list");
+			Transform table = Player.FindActive("root_not_list_table").transform;
+			Assert.Equal("Bats", table.Find(asked + "/guild_list/label_guildname").GetComponent<UILabel>().text);
+			Player.Click(table.Find(asked + "/Tween/guild_list_info/btn_join").gameObject);
+			Type("askjoin_input_message", "let me in");
+			GameRun.Click("btn_askjoin");
+			GameRun.RunUntil(() => Label("label_window").text == Text(803), "the request's answer");
+			lock (run.Store) Assert.Equal("let me in", run.Store.State.Guilds[int.Parse(asked)].Asks[DataBase.Instance.uid]);
+
+			Player.Click(table.Find(index + "/Tween/guild_list_info/btn_join").gameObject);
 			GameRun.RunUntil(() => Player.FindActive("menu_member") != null, "the guild's tabs");
 			GameRun.Click("menu_member");
 			GameRun.RunUntil(() => Player.FindActive("root_mem_memlist").transform.childCount == 2, "the member list");
@@ -195,8 +206,8 @@ public class GuildTests
 		{
 			run.BootToVillage();
 			User me;
-			// A new account starts without a nickname (NewUsersPastStart false): the user's nick
-			// emptied on the server, as the tutorial's start would leave it, and the village again.
+			// A new account that starts at the tutorial has no nickname; the tutorial can't be played
+			// through yet, so here the user's nick is emptied on the server and the village loaded again.
 			lock (run.Store) (me = run.Store.Find(DataBase.Instance.uid)).Set("nick", string.Empty);
 			run.ReloadVillageAtLevel(1, "btn_setnick");
 			UILabel info = Player.FindActive("btn_setnick").transform.parent.Find("label_info").GetComponent<UILabel>();
