@@ -106,9 +106,13 @@ public class GuildTests
 			{
 				StreamReader read = new StreamReader(other.GetStream());
 				StreamWriter write = new StreamWriter(other.GetStream()) { AutoFlush = true, NewLine = "\n" };
+				// The owner's join and line come in order: once the line is shown, the owner hears the guild.
 				write.WriteLine("{\"type\":\"join\",\"channel\":\"guild:" + index + "\"}");
+				write.WriteLine("{\"type\":\"msg\",\"channel\":\"guild:" + index + "\",\"nick\":\"" + owner.S("nick") + "\",\"text\":\"welcome\"}");
 				GameRun.Click("game_chat_icon");
 				GameRun.Click("btn_guild");
+				GameRun.RunUntil(() => Label("label_chat").text == owner.S("nick") + " : welcome", "the owner's line");
+
 				// An empty line is not sent; the first line the owner gets is the typed one.
 				GameRun.Click("btn_send");
 				Type("input_chat", "hello owls");
@@ -116,10 +120,7 @@ public class GuildTests
 				System.Threading.Tasks.Task<string> line = read.ReadLineAsync();
 				GameRun.RunUntil(() => line.IsCompleted, "the line at the owner");
 				Assert.Equal("hello owls", (string)JObject.Parse(line.Result)["text"]);
-
-				write.WriteLine("{\"type\":\"msg\",\"channel\":\"guild:" + index + "\",\"nick\":\"" + owner.S("nick") + "\",\"text\":\"welcome\"}");
-				GameRun.RunUntil(() => Label("label_chat").text.Contains(owner.S("nick") + " : welcome"), "the owner's line");
-				Assert.StartsWith(DataBase.Instance.nick + " : hello owls\n", Label("label_chat").text);
+				Assert.EndsWith("\n" + DataBase.Instance.nick + " : hello owls", Label("label_chat").text);
 			}
 		}
 	}
