@@ -12,7 +12,7 @@ static partial class Scenes
 	{
 		Set(menu, "mainicon_guild", Button(null, "mainicon_guild", menu.gameObject, "OpenGuild").gameObject);
 		GuildPanel();
-		Options(menu);
+		OptionParts(menu);
 		HelpPages();
 		NicknamePopup();
 	}
@@ -24,14 +24,14 @@ static partial class Scenes
 	static void GuildPanel()
 	{
 		GameObject prefab = Resources.Load("UI_MENU/GUILD") as GameObject;
-		if (Built(prefab)) return;
+		if (PartsMade(prefab)) return;
 		Guild guild = prefab.AddComponent<Guild>();
 		GameObject not = Child(prefab, "rootpanel_not");
 		GameObject member = Child(prefab, "rootpanel_member");
 		guild.rootpanel_not = not;
 		guild.rootpanel_member = member;
-		guild.notmenuOut = Tabs(not, prefab, "ChangeNotMenu", "menu_list", "menu_search", "menu_create");
-		guild.memmenuOut = Tabs(member, prefab, "ChangeMemMenu", "menu_info", "menu_member", "menu_search", "menu_tool");
+		guild.notmenuOut = GuildTabs(not, prefab, "ChangeNotMenu", "menu_list", "menu_search", "menu_create");
+		guild.memmenuOut = GuildTabs(member, prefab, "ChangeMemMenu", "menu_info", "menu_member", "menu_search", "menu_tool");
 
 		guild.root_not_list = Child(not, "root_not_list");
 		guild.root_not_list_subpanel = Child(guild.root_not_list, "root_not_list_subpanel", typeof(UIPanel), typeof(UIScrollView));
@@ -66,10 +66,10 @@ static partial class Scenes
 
 	/// <summary>A prefab stays loaded from one load of the village to the next: its script and parts
 	/// are made once (the script added, not grown, so that no blank stands in for the parts).</summary>
-	static bool Built(GameObject prefab) { return prefab.transform.childCount > 0; }
+	static bool PartsMade(GameObject prefab) { return prefab.transform.childCount > 0; }
 
 	/// <summary>Tab buttons, each sending function with itself; their sprites show the tab chosen.</summary>
-	static GameObject[] Tabs(GameObject parent, GameObject target, string function, params string[] names)
+	static GameObject[] GuildTabs(GameObject parent, GameObject target, string function, params string[] names)
 	{
 		return Array.ConvertAll(names, n => { GameObject tab = Button(parent, n, target, function).gameObject; tab.AddComponent<UISprite>(); return tab; });
 	}
@@ -77,7 +77,7 @@ static partial class Scenes
 	/// <summary>The side menu's option button ("menu_option") opens its panel, which holds the Option
 	/// script and its entries (each sending OpenMenu with its own name); the popup they open holds
 	/// the sound switches and the coupon entry.</summary>
-	static void Options(MenuManager menu)
+	static void OptionParts(MenuManager menu)
 	{
 		MainUI main = (MainUI)UnityEngine.Object.FindObjectOfType(typeof(MainUI));
 		Button(main.gameObject, "menu_option", main.gameObject, "ClickOption");
@@ -112,7 +112,7 @@ static partial class Scenes
 	static void HelpPages()
 	{
 		GameObject prefab = Resources.Load("UI_MENU/DOGHELP") as GameObject;
-		if (Built(prefab)) return;
+		if (PartsMade(prefab)) return;
 		DogHelp help = prefab.AddComponent<DogHelp>();
 		help.panel_select = Child(prefab, "panel_select");
 		Button(help.panel_select, "btn_help", prefab, "OpenHelp");
@@ -129,7 +129,7 @@ static partial class Scenes
 	static void NicknamePopup()
 	{
 		GameObject prefab = Resources.Load("UI/SETNICKNAME") as GameObject;
-		if (Built(prefab)) return;
+		if (PartsMade(prefab)) return;
 		SettingNickname nick = prefab.AddComponent<SettingNickname>();
 		nick.inputname = Child(prefab, "inputname", typeof(UIInput)).GetComponent<UIInput>();
 		nick.label_info = Child(prefab, "label_info", typeof(UILabel)).GetComponent<UILabel>();
@@ -138,7 +138,7 @@ static partial class Scenes
 
 	/// <summary>The chat client's window: the icon that opens it, the channel buttons (world, guild),
 	/// the lines, the input and the send button; hidden until opened.</summary>
-	static void Chat(GameObject client)
+	static void ChatWindow(GameObject client)
 	{
 		Client chat = client.GetComponent<Client>();
 		chat.game_chat_icon = Button(client, "game_chat_icon", client, "OpenChat").gameObject;
