@@ -410,9 +410,6 @@ public class BlackSmith : MonoBehaviour
 
             label_make_scroll_time[i].text = tempStr;
         }
-
-        // Held scrolls against the fixed cap of 4 that CreateScroll enforces.
-        label_make_allcount.text = Language.Instance.GetText(48) + " " + SaveLoadManager.Instance.scrollInven.Count + " / " + 4;
     }
 
     // 스크롤 제작
@@ -561,6 +558,9 @@ public class BlackSmith : MonoBehaviour
         {
             menuMng.building_smith.BlackSmithSet();
         }
+
+        // Held scrolls against the fixed cap of 4 that CreateScroll enforces.
+        label_make_allcount.text = Language.Instance.GetText(48) + " " + SaveLoadManager.Instance.scrollInven.Count + " / " + 4;
 
         foreach (Transform checkObj in root_makeup.transform)
         {

@@ -155,10 +155,10 @@ namespace UnityEngine
 			pendingLoads.Clear();
 		}
 
-		/// <summary>Kept by DontDestroyOnLoad, or a placeholder for a field of a kept script.</summary>
+		/// <summary>Kept by DontDestroyOnLoad, or a placeholder for a field of a kept script or of a prefab's.</summary>
 		static bool Kept(GameObject g)
 		{
-			if (g.keep) return true;
+			if (g.keep || g.isAsset) return true;
 			GameObject owner = g.fieldOwner;
 			return owner != null && !owner.destroyed && Kept(owner.transform.root.gameObject);
 		}

@@ -1,0 +1,50 @@
+// The start's scene table, its blacksmith, black place and book part: what the UI_MENU prefabs
+// BLACKSMITH, BLACKPLACE and BOOK held that their scripts need, and the village's book icon.
+using UnityEngine;
+
+static partial class Scenes
+{
+	static void Smith(MenuManager menu)
+	{
+		Button(null, "mainicon_book", menu.gameObject, "OpenBook");
+		BlackSmith();
+	}
+
+	/// <summary>The blacksmith's panel: its two tabs ("menu_make", "menu_lab"), the make panel with the
+	/// scroll cards' root and the queue's root, the button that finishes the queue for cash
+	/// ("btn_make_complete"), and the lab panel with its cards' root; a queue row's "close" takes it off.</summary>
+	static void BlackSmith()
+	{
+		GameObject smith = Resources.Load("UI_MENU/BLACKSMITH") as GameObject;
+		BlackSmith blacksmith = smith.GetComponent<BlackSmith>();
+		// The prefab keeps what the first village set in it.
+		if (blacksmith.root_makeup != smith.transform) return;
+		GameObject[] tabs = { Button(smith, "menu_lab", smith, "ChangeMenu").gameObject, Button(smith, "menu_make", smith, "ChangeMenu").gameObject };
+		foreach (GameObject tab in tabs) tab.AddComponent<UISprite>();
+		Put(blacksmith, "outmenu", tabs);
+		GameObject make = Child(smith, "panel_make");
+		Put(blacksmith, "panel_make", make);
+		Put(blacksmith, "root_makescroll", Child(make, "root_makescroll").transform);
+		Put(blacksmith, "root_makeup", Child(make, "root_makeup", typeof(UIScrollView)).transform);
+		Put(blacksmith, "btn_make_complete", Button(make, "btn_make_complete", smith, "ClickScroll_Now").gameObject.AddComponent<UISprite>());
+		blacksmith.btn_make_complete.gameObject.AddComponent<BoxCollider>();
+		GameObject lab = Child(smith, "panel_lab");
+		Put(blacksmith, "panel_lab", lab);
+		Put(blacksmith, "root_lab_scroll", Child(lab, "root_lab_scroll"));
+		Put(blacksmith, "root_lab_down", Child(lab, "root_lab_down"));
+		(Resources.Load("UI/smith_createlist") as GameObject).transform.Find("close").GetComponent<UIButtonMessage>().functionName = "DeleteWaitList";
+	}
+
+	/// <summary>Sets a field of a script on a prefab to what the prefab held there, dropping the blank
+	/// object that stood in it (a blank for a prefab's field stands at the scene's root, found by its name).</summary>
+	static void Put(Component script, string field, object value)
+	{
+		object blank = script.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(script);
+		foreach (object o in blank is System.Array array ? (System.Collections.IEnumerable)array : new[] { blank })
+		{
+			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+			if (go != null && go.transform.root != script.transform.root) Object.Destroy(go);
+		}
+		Set(script, field, value);
+	}
+}
