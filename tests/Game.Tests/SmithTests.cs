@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Net.Http;
 using GameServerStandIn;
 using UnityEngine;
@@ -12,7 +11,7 @@ using Xunit;
 public class SmithTests
 {
 	/// <summary>The player builds a building of that kind (BUILD/CreateWorldBuilding.php, as the build
-	/// list sends it), its build time passes and the village loads again: its index.</summary>
+	/// list sends it) and its build time passes: its index, once the village has it at level 1.</summary>
 	static string Build(GameRun run, string kind, int row, int col)
 	{
 		string answer;
@@ -20,14 +19,21 @@ public class SmithTests
 			answer = http.PostAsync(run.Server.Url + "/SCRIPTS/BUILD/CreateWorldBuilding.php", new FormUrlEncodedContent(new Dictionary<string, string> {
 				{ "uid", DataBase.Instance.uid }, { "name", kind }, { "row", row.ToString() }, { "col", col.ToString() } })).Result.Content.ReadAsStringAsync().Result;
 		string index = answer.Split('|')[1];
-		lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].B(index).BuildTime = Store.T(System.DateTime.Now.AddHours(-1));
-		SceneManager.Instance.LoadScene("Menu");
-		GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive(index) != null, "the village with the " + kind);
-		GameRun.RunUntil(() => SaveLoadManager.Instance.GetBuildingLevel(kind, index) == 1, "the " + kind + " built");
+		Reload(run, kind, index, 1);
 		return index;
 	}
 
-	/// <summary>A touch on the active object child under the active object parent, as the start's "click parent/child".</summary>
+	/// <summary>The building's upgrade time passes and the village loads again, until the game has
+	/// finished the building at that level with the server.</summary>
+	static void Reload(GameRun run, string kind, string index, int level)
+	{
+		lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].B(index).BuildTime = Store.T(System.DateTime.Now.AddHours(-1));
+		SceneManager.Instance.LoadScene("Menu");
+		GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive(index) != null, "the village with the " + kind);
+		GameRun.RunUntil(() => SaveLoadManager.Instance.GetBuildingLevel(kind, index) == level, "the " + kind + " at level " + level);
+	}
+
+	/// <summary>A touch on the child of the active object parent, as the start's "click parent/child".</summary>
 	static void Tap(string parent, string child)
 	{
 		GameObject go = Player.FindActive(parent);
@@ -35,42 +41,65 @@ public class SmithTests
 		Player.Click(go.transform.Find(child).gameObject);
 	}
 
+	static string Text(string name) { return Player.FindActive(name).GetComponent<UILabel>().text; }
+
 	[Fact]
-	public void Blacksmith()
+	public void BlacksmithMakesScrollsFinishesTakesOffAndLevelsThem()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
+			User me = run.Store.State.Users[DataBase.Instance.uid];
 			string smith = Build(run, "blacksmith", 30, 38);
+			// A level 2 scroll needs a level 2 blacksmith: the building's upgrade from its menu.
+			Tap(smith, "tile");
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.buildingUpgradeList.ContainsKey("blacksmith_" + smith), "the upgrade started");
+			Reload(run, "blacksmith", smith, 2);
+			int gold = SaveLoadManager.Instance.GetProperty("gold");
+
+			// Two heal scrolls queued, 300 gold and two of item 200 each.
 			Tap(smith, "tile");
 			GameRun.Click("buildInfoIcon2");
-			Player.Frames(5);
-			System.Console.WriteLine("TUTO " + SaveLoadManager.Instance.menuMng.panel_tuto.activeSelf);
-			User me = run.Store.State.Users[DataBase.Instance.uid];
-			System.Console.WriteLine("ITEMS " + me.Item("200") + " gold " + me.I("gold"));
 			GameRun.Click("heal");
-			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "queued");
-			System.Console.WriteLine("ITEMS " + me.Item("200") + " gold " + me.I("gold"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the first scroll queued");
 			GameRun.Click("heal");
-			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList[0].count == 2, "queued 2");
-			System.Console.WriteLine("ITEMS " + me.Item("200") + " gold " + me.I("gold") + " " + Player.FindActive("root_makeup").transform.childCount);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList[0].count == 2, "the second scroll queued");
+			lock (run.Store) Assert.Equal(new[] { gold - 600, 6 }, new[] { me.I("gold"), me.Item("200") });
+			Assert.Equal(gold - 600, SaveLoadManager.Instance.GetProperty("gold"));
+			Assert.Equal("x 2", Player.FindActive("root_makeup").transform.Find("heal/label_createcount").GetComponent<UILabel>().text);
+
 			// The head scroll's 30 seconds pass: it ends by itself into the inventory.
 			lock (run.Store) me.MakeStart[smith] = Store.T(System.DateTime.Now.AddSeconds(-31));
 			SaveLoadManager.Instance.makeStartTimeList[smith] = DataBase.Instance.serverTime.AddSeconds(-31).ToString();
 			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollInven.Count == 1, "the first scroll made");
-			Player.Frames(5);
-			System.Console.WriteLine("SCROLLS " + me.Scrolls.Count + " " + Player.FindActive("label_make_allcount").GetComponent<UILabel>().text + " wait " + SaveLoadManager.Instance.scrollWaitList[0].count + " rows " + Player.FindActive("root_makeup").transform.childCount);
+			Assert.Equal("Scrolls 1 / 4", Text("label_make_allcount"));
+
+			// The rest at once for cash.
 			GameRun.Click("btn_make_complete");
-			Player.Frames(5);
-			System.Console.WriteLine("POPUP " + (Player.FindActive("popup_window_btn_blue") != null) + " cash " + me.I("cash"));
-			UIButtonMessage bm = Player.FindActive("popup_window_btn_blue").GetComponent<UIButtonMessage>();
-			System.Console.WriteLine("BM " + (bm.target == null ? "null" : bm.target.name) + " " + bm.functionName + " same " + (Player.FindActive("popup_window_btn_blue") == SaveLoadManager.Instance.menuMng.popup_window_btn_blue));
 			GameRun.Click("popup_window_btn_blue");
-			Player.Frames(10);
-			System.Console.WriteLine("AFTER " + SaveLoadManager.Instance.scrollInven.Count + " err " + BackGround.Instance.isError);
-			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollInven.Count == 2, "the rest made");
-			Player.Frames(5);
-			System.Console.WriteLine("SCROLLS " + me.Scrolls.Count + " " + Player.FindActive("label_make_allcount").GetComponent<UILabel>().text + " wait " + SaveLoadManager.Instance.scrollWaitList.Count + " rows " + Player.FindActive("root_makeup").transform.childCount+ " cash " + me.I("cash"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollInven.Count == 2, "the rest made for cash");
+			lock (run.Store) Assert.Equal(new[] { 2, 0, 99 }, new[] { me.Scrolls.Count, me.Makes.Count, me.I("cash") });
+			Assert.Equal("Scrolls 2 / 4", Text("label_make_allcount"));
+
+			// One more queued, then taken off the queue by its row's close: its items come back.
+			GameRun.Click("heal");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the third scroll queued");
+			Tap("root_makeup", "heal/close");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 0, "the scroll taken off");
+			lock (run.Store) Assert.Equal(new[] { 0, 6 }, new[] { me.Makes.Count, me.Item("200") });
+
+			// The heal scroll levelled up in the lab tab: 1600 gold and six items, then its 60 seconds pass.
+			GameRun.Click("menu_lab");
+			GameRun.Click("heal");
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.nowSmithLabName == "heal", "the level-up started");
+			lock (run.Store) Assert.Equal(new[] { gold - 2500, 0 }, new[] { me.I("gold"), me.Item("200") });
+			lock (run.Store) me.Set("smithlab_time", Store.T(System.DateTime.Now.AddSeconds(-61)));
+			SaveLoadManager.Instance.smithLabTime = DataBase.Instance.serverTime.AddSeconds(-61).ToString();
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetScrollLevel("heal") == 2, "the level-up finished");
+			lock (run.Store) Assert.Equal(2, me.I("scroll_heal"));
 		}
 	}
 }
