@@ -8,6 +8,38 @@ static partial class Scenes
 	{
 		Button(null, "mainicon_book", menu.gameObject, "OpenBook");
 		BlackSmith();
+		Book();
+	}
+
+	/// <summary>A button that the prefab held at that path: a click sends function to the prefab's script.</summary>
+	static GameObject PrefabButton(GameObject prefab, string path, string function)
+	{
+		UIButtonMessage button = prefab.transform.Find(path).GetComponent<UIButtonMessage>();
+		button.target = prefab;
+		button.functionName = function;
+		return button.gameObject;
+	}
+
+	/// <summary>The book's panel: its pet and rune tabs ("menu_pet", "menu_rune") over their panels; the
+	/// pet book's four element tabs ("menu_air" ...) over a panel each ("panel_AIR" ...), whose pets'
+	/// gifts ("gift", hidden until a pet is at its top level) take the pet book's reward; the rune book's
+	/// three kind tabs ("menu_attack" ...) over each soldier's rune lists ("rune_shieldelemental" ...).</summary>
+	static void Book()
+	{
+		GameObject book = Resources.Load("UI_MENU/BOOK") as GameObject;
+		Book script = book.GetComponent<Book>();
+		if (script.menupanel[0].transform.root == book.transform) return;
+		string[] tabs = { "pet", "rune" }, elements = { "air", "earth", "water", "fire" }, kinds = { "attack", "defence", "support" };
+		string[] pets = { "jjugurijjuguri", "lowest", "lower", "middle0", "middle1", "lock0", "lock1", "lock2", "lock3", "lock4", "lock5", "lock6", "lock7", "lock8", "lock9" };
+		string[] soldiers = { "shieldelemental", "goblinwarrior", "skeletonarcher", "goblinbig", "gabbywarrior", "goblinmagic", "mummybig", "reapermagic" };
+		Put(script, "menuout", System.Array.ConvertAll(tabs, t => PrefabButton(book, "menu_" + t, "ChangeMenu")));
+		Put(script, "menupanel", System.Array.ConvertAll(tabs, t => book.transform.Find("panel_" + t).gameObject));
+		Put(script, "petmenuout", System.Array.ConvertAll(elements, e => PrefabButton(book, "panel_pet/menu_" + e, "ChangePetMenu")));
+		Put(script, "petpanel", System.Array.ConvertAll(elements, e => book.transform.Find("panel_pet/panel_" + e.ToUpper()).gameObject));
+		foreach (GameObject panel in script.petpanel)
+			foreach (string pet in pets) PrefabButton(book, "panel_pet/" + panel.name + "/pet_" + pet + "/gift", "giftclick").SetActive(false);
+		Put(script, "runemenuout", System.Array.ConvertAll(kinds, k => PrefabButton(book, "panel_rune/menu_" + k, "ChangeRuneMenu")));
+		Put(script, "runelist", System.Array.ConvertAll(soldiers, s => book.transform.Find("panel_rune/rune_" + s).gameObject));
 	}
 
 	/// <summary>The blacksmith's panel: its two tabs ("menu_make", "menu_lab"), the make panel with the

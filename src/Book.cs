@@ -693,8 +693,8 @@ public class Book : MonoBehaviour {
 							}
 							
 							
-							user_rune.Add(tempstr[1] + "_" + tempstr[2]);
-							user_rune.Add(tempstr[1] + "_" + "x");
+							user_rune.Add(returntext[i.ToString()] + "_" + DataBase.Instance.runeInfoList[returntext[i.ToString()]].grade);
+							user_rune.Add(returntext[i.ToString()] + "_" + "x");
 						}
 					}
 					

@@ -10,15 +10,20 @@ using Xunit;
 /// </summary>
 public class SmithTests
 {
+	/// <summary>What the game would send to the server stand-in for a step that another panel takes.</summary>
+	static string Post(GameRun run, string script, params string[] fields)
+	{
+		Dictionary<string, string> form = new Dictionary<string, string> { { "uid", DataBase.Instance.uid } };
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		using (HttpClient http = new HttpClient())
+			return http.PostAsync(run.Server.Url + "/SCRIPTS/" + script, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+	}
+
 	/// <summary>The player builds a building of that kind (BUILD/CreateWorldBuilding.php, as the build
 	/// list sends it) and its build time passes: its index, once the village has it at level 1.</summary>
 	static string Build(GameRun run, string kind, int row, int col)
 	{
-		string answer;
-		using (HttpClient http = new HttpClient())
-			answer = http.PostAsync(run.Server.Url + "/SCRIPTS/BUILD/CreateWorldBuilding.php", new FormUrlEncodedContent(new Dictionary<string, string> {
-				{ "uid", DataBase.Instance.uid }, { "name", kind }, { "row", row.ToString() }, { "col", col.ToString() } })).Result.Content.ReadAsStringAsync().Result;
-		string index = answer.Split('|')[1];
+		string index = Post(run, "BUILD/CreateWorldBuilding.php", "name", kind, "row", row.ToString(), "col", col.ToString()).Split('|')[1];
 		Reload(run, kind, index, 1);
 		return index;
 	}
@@ -100,6 +105,42 @@ public class SmithTests
 			SaveLoadManager.Instance.smithLabTime = DataBase.Instance.serverTime.AddSeconds(-61).ToString();
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetScrollLevel("heal") == 2, "the level-up finished");
 			lock (run.Store) Assert.Equal(2, me.I("scroll_heal"));
+		}
+	}
+
+	[Fact]
+	public void BookShowsWhatIsCollectedAndGivesAPetBookRewardOnce()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A pet bought and raised to its top level in the lab (LAB/addPet, levelUpPet, FinishLab).
+			string pet = Post(run, "LAB/addPet.php").Split('|')[2];
+			Post(run, "LAB/levelUpPet.php", "code", pet, "food", "1000");
+			Post(run, "LAB/FinishLab.php");
+			SceneManager.Instance.LoadScene("Menu");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_book") != null, "the village again");
+
+			// The pet book shows the pet collected at its top level, with its gift, taken once for cash.
+			GameRun.Click("mainicon_book");
+			Transform jjuguri = Player.FindActive("panel_AIR").transform.Find("pet_jjugurijjuguri");
+			GameRun.RunUntil(() => jjuguri.Find("gift").gameObject.activeSelf, "the pet book's gift");
+			Assert.Equal("book_slot_on", jjuguri.Find("slot").GetComponent<UISprite>().spriteName);
+			Assert.Equal("book_slot_off", Player.FindActive("panel_AIR").transform.Find("pet_lowest/slot").GetComponent<UISprite>().spriteName);
+			Player.Click(jjuguri.Find("gift").gameObject);
+			User me = run.Store.State.Users[DataBase.Instance.uid];
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("cash") == 110, "the gift's cash");
+			lock (run.Store) Assert.Equal(110, me.I("cash"));
+			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
+
+			// Opened again in a new village, the gift is gone, and the server refuses it a second time.
+			SceneManager.Instance.LoadScene("Menu");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_book") != null, "the village again");
+			GameRun.Click("mainicon_book");
+			jjuguri = Player.FindActive("panel_AIR").transform.Find("pet_jjugurijjuguri");
+			GameRun.RunUntil(() => jjuguri.Find("slot").GetComponent<UISprite>().spriteName == "book_slot_on", "the pet book again");
+			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
+			Assert.Equal("error", Post(run, "MYZIP/bringPetBook.php", "pettype", "jjuguri", "petgrade", "jjuguri"));
 		}
 	}
 }
