@@ -8,7 +8,26 @@ static partial class Scenes
 	{
 		Button(null, "mainicon_book", menu.gameObject, "OpenBook");
 		BlackSmith();
+		BlackPlace();
 		Book();
+	}
+
+	/// <summary>The black place's panel: the grid its rune rows (named after the rune's uid) fill, the
+	/// buttons that put the picked rune in its soldier's slot ("equip0", "equip1") or empty a slot
+	/// ("release0", "release1"), change its options ("btn_runeoption") or delete it ("btn_runedelete").</summary>
+	static void BlackPlace()
+	{
+		GameObject place = Resources.Load("UI_MENU/BLACKPLACE") as GameObject;
+		BlackPlace script = place.GetComponent<BlackPlace>();
+		if (script.grid.transform.root == place.transform) return;
+		Put(script, "grid", Child(place, "grid", typeof(UIGrid)).GetComponent<UIGrid>());
+		for (int i = 0; i < 2; i++)
+		{
+			PrefabButton(place, "equip" + i, "ClickEquip");
+			PrefabButton(place, "release" + i, "ClickRelease");
+		}
+		PrefabButton(place, "btn_runeoption", "ClickOption");
+		PrefabButton(place, "btn_runedelete", "ClickDelete");
 	}
 
 	/// <summary>A button that the prefab held at that path: a click sends function to the prefab's script.</summary>

@@ -19,11 +19,13 @@ public class SmithTests
 			return http.PostAsync(run.Server.Url + "/SCRIPTS/" + script, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
 	}
 
-	/// <summary>The player builds a building of that kind (BUILD/CreateWorldBuilding.php, as the build
-	/// list sends it) and its build time passes: its index, once the village has it at level 1.</summary>
-	static string Build(GameRun run, string kind, int row, int col)
+	/// <summary>From the start to the village, where the player builds a building of that kind
+	/// (BUILD/CreateWorldBuilding.php, as the build list sends it) and its build time passes: its
+	/// index, once the village has it at level 1.</summary>
+	static string BootAndBuild(GameRun run, string kind)
 	{
-		string index = Post(run, "BUILD/CreateWorldBuilding.php", "name", kind, "row", row.ToString(), "col", col.ToString()).Split('|')[1];
+		run.BootToVillage();
+		string index = Post(run, "BUILD/CreateWorldBuilding.php", "name", kind, "row", "30", "col", "38").Split('|')[1];
 		Reload(run, kind, index, 1);
 		return index;
 	}
@@ -53,9 +55,8 @@ public class SmithTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
+			string smith = BootAndBuild(run, "blacksmith");
 			User me = run.Store.State.Users[DataBase.Instance.uid];
-			string smith = Build(run, "blacksmith", 30, 38);
 			// A level 2 scroll needs a level 2 blacksmith: the building's upgrade from its menu.
 			Tap(smith, "tile");
 			GameRun.Click("buildInfoIcon1");
@@ -141,6 +142,47 @@ public class SmithTests
 			GameRun.RunUntil(() => jjuguri.Find("slot").GetComponent<UISprite>().spriteName == "book_slot_on", "the pet book again");
 			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
 			Assert.Equal("error", Post(run, "MYZIP/bringPetBook.php", "pettype", "jjuguri", "petgrade", "jjuguri"));
+		}
+	}
+
+	[Fact]
+	public void BlackPlaceEquipsReleasesChangesAndDeletesRunes()
+	{
+		using (GameRun run = new GameRun())
+		{
+			string place = BootAndBuild(run, "blackplace");
+			User me = run.Store.State.Users[DataBase.Instance.uid];
+			Tap(place, "tile");
+			GameRun.Click("buildInfoIcon2");
+			SaveLoadManager._tagRuneInven rune = SaveLoadManager.Instance.runeInven[0];
+			string soldier = DataBase.Instance.runeInfoList[rune.name].solidier;
+			GameRun.RunUntil(() => Player.FindActive(rune.uid) != null, "the rune rows");
+			GameRun.Click(rune.uid);
+			Assert.Equal(new[] { "Blow I (Goblin warrior)", "-", "-" }, new[] { Text("label_select"), Text("label_slot0"), Text("label_slot1") });
+
+			// Put in the goblin warrior's first slot, then taken out, on both sides.
+			GameRun.Click("equip0");
+			GameRun.RunUntil(() => Text("label_slot0") == "Blow I", "the rune equipped");
+			lock (run.Store) Assert.Equal(new[] { rune.name, rune.uid }, new[] { me.Soldiers[soldier].Rune1, me.Soldiers[soldier].Uid1 });
+			Assert.Equal(rune.uid, SaveLoadManager.Instance.GetEquipRuneUID(soldier, 0));
+			GameRun.Click("release0");
+			GameRun.RunUntil(() => Text("label_slot0") == "-", "the rune released");
+			lock (run.Store) Assert.Equal("x", me.Soldiers[soldier].Rune1);
+			Assert.Equal("x", SaveLoadManager.Instance.GetEquipRune(soldier, 0));
+
+			// Its options: refused without a ticket, changed with one of the two the player then has.
+			GameRun.Click("btn_runeoption");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng.label_window.text == "You have no option change tickets.", "the refusal");
+			lock (run.Store) Assert.Equal(new[] { "ATK", "DEF" }, new[] { me.Runes[0].S1, me.Runes[0].S2 });
+			lock (run.Store) me.Set("runeoptionchange", 2);
+			GameRun.Click("btn_runeoption");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("runeoptionchange") == 1, "a ticket used");
+			lock (run.Store) Assert.Equal(new[] { "1", me.Runes[0].S1 + me.Runes[0].S2 }, new[] { me.S("runeoptionchange"), SaveLoadManager.Instance.runeInven[0].socket1_name + SaveLoadManager.Instance.runeInven[0].socket2_name });
+
+			// Deleted: its row goes, and the server holds one rune.
+			GameRun.Click("btn_runedelete");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Count == 1 && Player.FindActive(rune.uid) == null, "the rune deleted");
+			lock (run.Store) Assert.DoesNotContain(me.Runes, r => r.Uid == rune.uid);
 		}
 	}
 }
