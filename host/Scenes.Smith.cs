@@ -42,7 +42,8 @@ static partial class Scenes
 	/// <summary>The book's panel: its pet and rune tabs ("menu_pet", "menu_rune") over their panels; the
 	/// pet book's four element tabs ("menu_air" ...) over a panel each ("panel_AIR" ...), whose pets'
 	/// gifts ("gift", hidden until a pet is at its top level) take the pet book's reward; the rune book's
-	/// three kind tabs ("menu_attack" ...) over each soldier's rune lists ("rune_shieldelemental" ...).</summary>
+	/// three kind tabs ("menu_attack" ...) over each soldier's rune lists ("rune_shieldelemental" ...),
+	/// whose grids the sets' rows fill.</summary>
 	static void Book()
 	{
 		GameObject book = Resources.Load("UI_MENU/BOOK") as GameObject;
@@ -59,6 +60,12 @@ static partial class Scenes
 			foreach (string pet in pets) PrefabButton(book, "panel_pet/" + panel.name + "/pet_" + pet + "/gift", "giftclick").SetActive(false);
 		Put(script, "runemenuout", System.Array.ConvertAll(kinds, k => PrefabButton(book, "panel_rune/menu_" + k, "ChangeRuneMenu")));
 		Put(script, "runelist", System.Array.ConvertAll(soldiers, s => book.transform.Find("panel_rune/rune_" + s).gameObject));
+		// The soldiers' list ("btn_runesolidier" opens it) picks whose runes show; a set's gift
+		// ("gift_on" of its row) takes the rune book's reward.
+		PrefabButton(book, "panel_rune/btn_runesolidier", "OpenChangeList");
+		Put(script, "runeHide", book.transform.Find("panel_rune/runeHide").gameObject);
+		foreach (string soldier in soldiers) PrefabButton(book, "panel_rune/runeHide/" + soldier, "ChangeRuneList");
+		(Resources.Load("UI/book_rune") as GameObject).transform.Find("gift/gift_on").GetComponent<UIButtonMessage>().functionName = "giftclick_rune";
 	}
 
 	/// <summary>The blacksmith's panel: its two tabs ("menu_make", "menu_lab"), the make panel with the

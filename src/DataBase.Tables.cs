@@ -669,6 +669,10 @@ public partial class DataBase
 
 	public void SetRuneRemodelString(string text) { ReadTable(text, runeRemodelStringList); }
 
+	/// <summary>The rune book's sets, keyed "0", "1" ...: each set's runes are "solidier_runename_grade"
+	/// ("x" for any grade, "x" alone for no rune).</summary>
+	public void SetBookRune(string text) { ReadTable(text, bookRuneInfoList); }
+
 	public void SetShopPotion(string text, string info)
 	{
 		ReadTable(text, shop_potionList);

@@ -1166,6 +1166,9 @@ public class LoadingManager : MonoBehaviour
 							case "runeremodelinfo_string":
 								DataBase.Instance.SetRuneRemodelString(t.text); 
 							break;
+							case "bookrune":
+								DataBase.Instance.SetBookRune(t.text); 
+							break;
 							
 							case "monsterinfo": 
 								info_t = GetStringTextAsset(textBundle, "monsterinfo_string_" + DataBase.Instance.GetXMLStringLanguageName());

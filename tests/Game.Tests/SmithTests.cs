@@ -40,12 +40,22 @@ public class SmithTests
 		GameRun.RunUntil(() => SaveLoadManager.Instance.GetBuildingLevel(kind, index) == level, "the " + kind + " at level " + level);
 	}
 
-	/// <summary>A touch on the child of the active object parent, as the start's "click parent/child".</summary>
+	/// <summary>As the start's "click parent/child": a touch on the first active object of that name under the active object parent.</summary>
 	static void Tap(string parent, string child)
 	{
 		GameObject go = Player.FindActive(parent);
 		Assert.True(go != null, parent + " is not active");
-		Player.Click(go.transform.Find(child).gameObject);
+		Transform found = System.Array.Find(go.GetComponentsInChildren<Transform>(), t => t.name == child);
+		Assert.True(found != null, child + " is not active under " + parent);
+		Player.Click(found.gameObject);
+	}
+
+	/// <summary>The rune book's list of that soldier's sets, picked from its soldiers' list.</summary>
+	static void RuneSet(string soldier)
+	{
+		GameRun.Click("btn_runesolidier");
+		GameRun.Click(soldier);
+		Player.Frames(2);
 	}
 
 	static string Text(string name) { return Player.FindActive(name).GetComponent<UILabel>().text; }
@@ -92,7 +102,7 @@ public class SmithTests
 			// One more queued, then taken off the queue by its row's close: its items come back.
 			GameRun.Click("heal");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the third scroll queued");
-			Tap("root_makeup", "heal/close");
+			Tap("root_makeup", "close");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 0, "the scroll taken off");
 			lock (run.Store) Assert.Equal(new[] { 0, 6 }, new[] { me.Makes.Count, me.Item("200") });
 
@@ -110,7 +120,7 @@ public class SmithTests
 	}
 
 	[Fact]
-	public void BookShowsWhatIsCollectedAndGivesAPetBookRewardOnce()
+	public void BookShowsWhatIsCollectedAndGivesEachRewardOnce()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -134,7 +144,20 @@ public class SmithTests
 			lock (run.Store) Assert.Equal(110, me.I("cash"));
 			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
 
-			// Opened again in a new village, the gift is gone, and the server refuses it a second time.
+			// The rune book: the goblin warrior's two attack runes, both held, complete a set whose gift gives its cash once.
+			GameRun.Click("menu_rune");
+			RuneSet("goblinwarrior");
+			Transform set = Player.FindActive("rune_goblinwarrior").transform.Find("attack/Grid/1");
+			Assert.Equal(new[] { "The goblin warrior's blows", "book_slot_on", "book_slot_on" }, new[] { set.Find("label").GetComponent<UILabel>().text, set.Find("rune_0/slot").GetComponent<UISprite>().spriteName, set.Find("rune_1/slot").GetComponent<UISprite>().spriteName });
+			Tap("rune_goblinwarrior", "gift_on");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("cash") == 130, "the set's cash");
+			lock (run.Store) Assert.Equal(130, me.I("cash"));
+			Assert.False(set.Find("gift").gameObject.activeSelf);
+			// A set not held shows no gift.
+			RuneSet("skeletonarcher");
+			Assert.False(Player.FindActive("rune_skeletonarcher").transform.Find("attack/Grid/2/gift/gift_on").gameObject.activeSelf);
+
+			// Opened again in a new village, both gifts are gone, and the server refuses them a second time.
 			SceneManager.Instance.LoadScene("Menu");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_book") != null, "the village again");
 			GameRun.Click("mainicon_book");
@@ -142,6 +165,10 @@ public class SmithTests
 			GameRun.RunUntil(() => jjuguri.Find("slot").GetComponent<UISprite>().spriteName == "book_slot_on", "the pet book again");
 			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
 			Assert.Equal("error", Post(run, "MYZIP/bringPetBook.php", "pettype", "jjuguri", "petgrade", "jjuguri"));
+			GameRun.Click("menu_rune");
+			RuneSet("goblinwarrior");
+			Assert.False(Player.FindActive("rune_goblinwarrior").transform.Find("attack/Grid/1/gift").gameObject.activeSelf);
+			Assert.Equal("error", Post(run, "MYZIP/bringRuneBook.php", "setname", "1", "gift_count", "20"));
 		}
 	}
 
