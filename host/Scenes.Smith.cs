@@ -1,0 +1,108 @@
+// The start's scene table, its blacksmith, black place and book part: what the UI_MENU prefabs
+// BLACKSMITH, BLACKPLACE and BOOK held that their scripts need, and the village's book icon.
+using UnityEngine;
+
+static partial class Scenes
+{
+	static void Smith(MenuManager menu)
+	{
+		Button(null, "mainicon_book", menu.gameObject, "OpenBook");
+		BlackSmith();
+		BlackPlace();
+		Book();
+	}
+
+	/// <summary>The black place's panel: the grid its rune rows (named after the rune's uid) fill, the
+	/// buttons that put the picked rune in its soldier's slot ("equip0", "equip1") or empty a slot
+	/// ("release0", "release1"), change its options ("btn_runeoption") or delete it ("btn_runedelete").</summary>
+	static void BlackPlace()
+	{
+		GameObject place = Resources.Load("UI_MENU/BLACKPLACE") as GameObject;
+		BlackPlace script = place.GetComponent<BlackPlace>();
+		if (script.grid.transform.root == place.transform) return;
+		Put(script, "grid", Child(place, "grid", typeof(UIGrid)).GetComponent<UIGrid>());
+		for (int i = 0; i < 2; i++)
+		{
+			PrefabButton(place, "equip" + i, "ClickEquip");
+			PrefabButton(place, "release" + i, "ClickRelease");
+		}
+		PrefabButton(place, "btn_runeoption", "ClickOption");
+		PrefabButton(place, "btn_runedelete", "ClickDelete");
+	}
+
+	/// <summary>A button that the prefab held at that path: a click sends function to the prefab's script.</summary>
+	static GameObject PrefabButton(GameObject prefab, string path, string function)
+	{
+		UIButtonMessage button = prefab.transform.Find(path).GetComponent<UIButtonMessage>();
+		button.target = prefab;
+		button.functionName = function;
+		return button.gameObject;
+	}
+
+	/// <summary>The book's panel: its pet and rune tabs ("menu_pet", "menu_rune") over their panels; the
+	/// pet book's four element tabs ("menu_air" ...) over a panel each ("panel_AIR" ...), whose pets'
+	/// gifts ("gift", hidden until a pet is at its top level) take the pet book's reward; the rune book's
+	/// three kind tabs ("menu_attack" ...) over each soldier's rune lists ("rune_shieldelemental" ...),
+	/// whose grids the sets' rows fill.</summary>
+	static void Book()
+	{
+		GameObject book = Resources.Load("UI_MENU/BOOK") as GameObject;
+		Book script = book.GetComponent<Book>();
+		if (script.menupanel[0].transform.root == book.transform) return;
+		string[] tabs = { "pet", "rune" }, elements = { "air", "earth", "water", "fire" }, kinds = { "attack", "defence", "support" };
+		string[] pets = { "jjugurijjuguri", "lowest", "lower", "middle0", "middle1", "lock0", "lock1", "lock2", "lock3", "lock4", "lock5", "lock6", "lock7", "lock8", "lock9" };
+		string[] soldiers = { "shieldelemental", "goblinwarrior", "skeletonarcher", "goblinbig", "gabbywarrior", "goblinmagic", "mummybig", "reapermagic" };
+		Put(script, "menuout", System.Array.ConvertAll(tabs, t => PrefabButton(book, "menu_" + t, "ChangeMenu")));
+		Put(script, "menupanel", System.Array.ConvertAll(tabs, t => book.transform.Find("panel_" + t).gameObject));
+		Put(script, "petmenuout", System.Array.ConvertAll(elements, e => PrefabButton(book, "panel_pet/menu_" + e, "ChangePetMenu")));
+		Put(script, "petpanel", System.Array.ConvertAll(elements, e => book.transform.Find("panel_pet/panel_" + e.ToUpper()).gameObject));
+		foreach (GameObject panel in script.petpanel)
+			foreach (string pet in pets) PrefabButton(book, "panel_pet/" + panel.name + "/pet_" + pet + "/gift", "giftclick").SetActive(false);
+		Put(script, "runemenuout", System.Array.ConvertAll(kinds, k => PrefabButton(book, "panel_rune/menu_" + k, "ChangeRuneMenu")));
+		Put(script, "runelist", System.Array.ConvertAll(soldiers, s => book.transform.Find("panel_rune/rune_" + s).gameObject));
+		// The soldiers' list ("btn_runesolidier" opens it) picks whose runes show; a set's gift
+		// ("gift_on" of its row) takes the rune book's reward.
+		PrefabButton(book, "panel_rune/btn_runesolidier", "OpenChangeList");
+		Put(script, "runeHide", book.transform.Find("panel_rune/runeHide").gameObject);
+		foreach (string soldier in soldiers) PrefabButton(book, "panel_rune/runeHide/" + soldier, "ChangeRuneList");
+		(Resources.Load("UI/book_rune") as GameObject).transform.Find("gift/gift_on").GetComponent<UIButtonMessage>().functionName = "giftclick_rune";
+	}
+
+	/// <summary>The blacksmith's panel: its two tabs ("menu_make", "menu_lab"), the make panel with the
+	/// scroll cards' root and the queue's root, the button that finishes the queue for cash
+	/// ("btn_make_complete"), and the lab panel with its cards' root; a queue row's "close" takes it off.</summary>
+	static void BlackSmith()
+	{
+		GameObject smith = Resources.Load("UI_MENU/BLACKSMITH") as GameObject;
+		BlackSmith blacksmith = smith.GetComponent<BlackSmith>();
+		// The prefab keeps what the first village set in it.
+		if (blacksmith.root_makeup != smith.transform) return;
+		GameObject[] tabs = { Button(smith, "menu_lab", smith, "ChangeMenu").gameObject, Button(smith, "menu_make", smith, "ChangeMenu").gameObject };
+		foreach (GameObject tab in tabs) tab.AddComponent<UISprite>();
+		Put(blacksmith, "outmenu", tabs);
+		GameObject make = Child(smith, "panel_make");
+		Put(blacksmith, "panel_make", make);
+		Put(blacksmith, "root_makescroll", Child(make, "root_makescroll").transform);
+		Put(blacksmith, "root_makeup", Child(make, "root_makeup", typeof(UIScrollView)).transform);
+		Put(blacksmith, "btn_make_complete", Button(make, "btn_make_complete", smith, "ClickScroll_Now").gameObject.AddComponent<UISprite>());
+		blacksmith.btn_make_complete.gameObject.AddComponent<BoxCollider>();
+		GameObject lab = Child(smith, "panel_lab");
+		Put(blacksmith, "panel_lab", lab);
+		Put(blacksmith, "root_lab_scroll", Child(lab, "root_lab_scroll"));
+		Put(blacksmith, "root_lab_down", Child(lab, "root_lab_down"));
+		(Resources.Load("UI/smith_createlist") as GameObject).transform.Find("close").GetComponent<UIButtonMessage>().functionName = "DeleteWaitList";
+	}
+
+	/// <summary>Sets a field of a script on a prefab to what the prefab held there, dropping the blank
+	/// object that stood in it (a blank for a prefab's field stands at the scene's root, found by its name).</summary>
+	static void Put(Component script, string field, object value)
+	{
+		object blank = script.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(script);
+		foreach (object o in blank is System.Array array ? (System.Collections.IEnumerable)array : new[] { blank })
+		{
+			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
+			if (go != null && go.transform.root != script.transform.root) Object.Destroy(go);
+		}
+		Set(script, field, value);
+	}
+}

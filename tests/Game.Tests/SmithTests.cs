@@ -1,0 +1,215 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The blacksmith (scrolls), the black place (runes) and the book, through the game's own scripts as
+/// the start joins them, from the village's icons and the buildings' menus.
+/// </summary>
+public class SmithTests
+{
+	/// <summary>What the game would send to the server stand-in for a step that another panel takes.</summary>
+	static string Post(GameRun run, string script, params string[] fields)
+	{
+		Dictionary<string, string> form = new Dictionary<string, string> { { "uid", DataBase.Instance.uid } };
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		using (HttpClient http = new HttpClient())
+			return http.PostAsync(run.Server.Url + "/SCRIPTS/" + script, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	/// <summary>From the start to the village, where the player builds a building of that kind
+	/// (BUILD/CreateWorldBuilding.php, as the build list sends it) and its build time passes: its
+	/// index, once the village has it at level 1.</summary>
+	static string BootAndBuild(GameRun run, string kind)
+	{
+		run.BootToVillage();
+		string index = Post(run, "BUILD/CreateWorldBuilding.php", "name", kind, "row", "30", "col", "38").Split('|')[1];
+		Reload(run, kind, index, 1);
+		return index;
+	}
+
+	/// <summary>The building's upgrade time passes and the village loads again, until the game has
+	/// finished the building at that level with the server.</summary>
+	static void Reload(GameRun run, string kind, string index, int level)
+	{
+		lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].B(index).BuildTime = Store.T(System.DateTime.Now.AddHours(-1));
+		SceneManager.Instance.LoadScene("Menu");
+		GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive(index) != null, "the village with the " + kind);
+		GameRun.RunUntil(() => SaveLoadManager.Instance.GetBuildingLevel(kind, index) == level, "the " + kind + " at level " + level);
+	}
+
+	/// <summary>As the start's "click parent/child": a touch on the first active object of that name under the active object parent.</summary>
+	static void Tap(string parent, string child)
+	{
+		GameObject go = Player.FindActive(parent);
+		Assert.True(go != null, parent + " is not active");
+		Transform found = System.Array.Find(go.GetComponentsInChildren<Transform>(), t => t.name == child);
+		Assert.True(found != null, child + " is not active under " + parent);
+		Player.Click(found.gameObject);
+	}
+
+	/// <summary>The rune book's list of that soldier's sets, picked from its soldiers' list.</summary>
+	static void RuneSet(string soldier)
+	{
+		GameRun.Click("btn_runesolidier");
+		GameRun.Click(soldier);
+		Player.Frames(2);
+	}
+
+	static string Text(string name) { return Player.FindActive(name).GetComponent<UILabel>().text; }
+
+	[Fact]
+	public void BlacksmithMakesScrollsFinishesTakesOffAndLevelsThem()
+	{
+		using (GameRun run = new GameRun())
+		{
+			string smith = BootAndBuild(run, "blacksmith");
+			User me = run.Store.State.Users[DataBase.Instance.uid];
+			// A level 2 scroll needs a level 2 blacksmith: the building's upgrade from its menu.
+			Tap(smith, "tile");
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.buildingUpgradeList.ContainsKey("blacksmith_" + smith), "the upgrade started");
+			Reload(run, "blacksmith", smith, 2);
+			int gold = SaveLoadManager.Instance.GetProperty("gold");
+
+			// Two heal scrolls queued, 300 gold and two of item 200 each.
+			Tap(smith, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.Click("heal");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the first scroll queued");
+			GameRun.Click("heal");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList[0].count == 2, "the second scroll queued");
+			lock (run.Store) Assert.Equal(new[] { gold - 600, 6 }, new[] { me.I("gold"), me.Item("200") });
+			Assert.Equal(gold - 600, SaveLoadManager.Instance.GetProperty("gold"));
+			Assert.Equal("x 2", Player.FindActive("root_makeup").transform.Find("heal/label_createcount").GetComponent<UILabel>().text);
+
+			// The head scroll's 30 seconds pass: it ends by itself into the inventory.
+			lock (run.Store) me.MakeStart[smith] = Store.T(System.DateTime.Now.AddSeconds(-31));
+			SaveLoadManager.Instance.makeStartTimeList[smith] = DataBase.Instance.serverTime.AddSeconds(-31).ToString();
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollInven.Count == 1, "the first scroll made");
+			Assert.Equal("Scrolls 1 / 4", Text("label_make_allcount"));
+
+			// The rest at once for cash.
+			GameRun.Click("btn_make_complete");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollInven.Count == 2, "the rest made for cash");
+			lock (run.Store) Assert.Equal(new[] { 2, 0, 99 }, new[] { me.Scrolls.Count, me.Makes.Count, me.I("cash") });
+			Assert.Equal("Scrolls 2 / 4", Text("label_make_allcount"));
+
+			// One more queued, then taken off the queue by its row's close: its items come back.
+			GameRun.Click("heal");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the third scroll queued");
+			Tap("root_makeup", "close");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 0, "the scroll taken off");
+			lock (run.Store) Assert.Equal(new[] { 0, 6 }, new[] { me.Makes.Count, me.Item("200") });
+
+			// The heal scroll levelled up in the lab tab: 1600 gold and six items, then its 60 seconds pass.
+			GameRun.Click("menu_lab");
+			GameRun.Click("heal");
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.nowSmithLabName == "heal", "the level-up started");
+			lock (run.Store) Assert.Equal(new[] { gold - 2500, 0 }, new[] { me.I("gold"), me.Item("200") });
+			lock (run.Store) me.Set("smithlab_time", Store.T(System.DateTime.Now.AddSeconds(-61)));
+			SaveLoadManager.Instance.smithLabTime = DataBase.Instance.serverTime.AddSeconds(-61).ToString();
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetScrollLevel("heal") == 2, "the level-up finished");
+			lock (run.Store) Assert.Equal(2, me.I("scroll_heal"));
+		}
+	}
+
+	[Fact]
+	public void BookShowsWhatIsCollectedAndGivesEachRewardOnce()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A pet bought and raised to its top level in the lab (LAB/addPet, levelUpPet, FinishLab).
+			string pet = Post(run, "LAB/addPet.php").Split('|')[2];
+			Post(run, "LAB/levelUpPet.php", "code", pet, "food", "1000");
+			Post(run, "LAB/FinishLab.php");
+			SceneManager.Instance.LoadScene("Menu");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_book") != null, "the village again");
+
+			// The pet book shows the pet collected at its top level, with its gift, taken once for cash.
+			GameRun.Click("mainicon_book");
+			Transform jjuguri = Player.FindActive("panel_AIR").transform.Find("pet_jjugurijjuguri");
+			GameRun.RunUntil(() => jjuguri.Find("gift").gameObject.activeSelf, "the pet book's gift");
+			Assert.Equal("book_slot_on", jjuguri.Find("slot").GetComponent<UISprite>().spriteName);
+			Assert.Equal("book_slot_off", Player.FindActive("panel_AIR").transform.Find("pet_lowest/slot").GetComponent<UISprite>().spriteName);
+			Player.Click(jjuguri.Find("gift").gameObject);
+			User me = run.Store.State.Users[DataBase.Instance.uid];
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("cash") == 110, "the gift's cash");
+			lock (run.Store) Assert.Equal(110, me.I("cash"));
+			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
+
+			// The rune book: the goblin warrior's two attack runes, both held, complete a set whose gift gives its cash once.
+			GameRun.Click("menu_rune");
+			RuneSet("goblinwarrior");
+			Transform set = Player.FindActive("rune_goblinwarrior").transform.Find("attack/Grid/1");
+			Assert.Equal(new[] { "The goblin warrior's blows", "book_slot_on", "book_slot_on" }, new[] { set.Find("label").GetComponent<UILabel>().text, set.Find("rune_0/slot").GetComponent<UISprite>().spriteName, set.Find("rune_1/slot").GetComponent<UISprite>().spriteName });
+			Tap("rune_goblinwarrior", "gift_on");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("cash") == 130, "the set's cash");
+			lock (run.Store) Assert.Equal(130, me.I("cash"));
+			Assert.False(set.Find("gift").gameObject.activeSelf);
+			// A set not held shows no gift.
+			RuneSet("skeletonarcher");
+			Assert.False(Player.FindActive("rune_skeletonarcher").transform.Find("attack/Grid/2/gift/gift_on").gameObject.activeSelf);
+
+			// Opened again in a new village, both gifts are gone, and the server refuses them a second time.
+			SceneManager.Instance.LoadScene("Menu");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_book") != null, "the village again");
+			GameRun.Click("mainicon_book");
+			jjuguri = Player.FindActive("panel_AIR").transform.Find("pet_jjugurijjuguri");
+			GameRun.RunUntil(() => jjuguri.Find("slot").GetComponent<UISprite>().spriteName == "book_slot_on", "the pet book again");
+			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
+			Assert.Equal("error", Post(run, "MYZIP/bringPetBook.php", "pettype", "jjuguri", "petgrade", "jjuguri"));
+			GameRun.Click("menu_rune");
+			RuneSet("goblinwarrior");
+			Assert.False(Player.FindActive("rune_goblinwarrior").transform.Find("attack/Grid/1/gift").gameObject.activeSelf);
+			Assert.Equal("error", Post(run, "MYZIP/bringRuneBook.php", "setname", "1", "gift_count", "20"));
+		}
+	}
+
+	[Fact]
+	public void BlackPlaceEquipsReleasesChangesAndDeletesRunes()
+	{
+		using (GameRun run = new GameRun())
+		{
+			string place = BootAndBuild(run, "blackplace");
+			User me = run.Store.State.Users[DataBase.Instance.uid];
+			Tap(place, "tile");
+			GameRun.Click("buildInfoIcon2");
+			SaveLoadManager._tagRuneInven rune = SaveLoadManager.Instance.runeInven[0];
+			string soldier = DataBase.Instance.runeInfoList[rune.name].solidier;
+			GameRun.RunUntil(() => Player.FindActive(rune.uid) != null, "the rune rows");
+			GameRun.Click(rune.uid);
+			Assert.Equal(new[] { "Blow I (Goblin warrior)", "-", "-" }, new[] { Text("label_select"), Text("label_slot0"), Text("label_slot1") });
+
+			// Put in the goblin warrior's first slot, then taken out, on both sides.
+			GameRun.Click("equip0");
+			GameRun.RunUntil(() => Text("label_slot0") == "Blow I", "the rune equipped");
+			lock (run.Store) Assert.Equal(new[] { rune.name, rune.uid }, new[] { me.Soldiers[soldier].Rune1, me.Soldiers[soldier].Uid1 });
+			Assert.Equal(rune.uid, SaveLoadManager.Instance.GetEquipRuneUID(soldier, 0));
+			GameRun.Click("release0");
+			GameRun.RunUntil(() => Text("label_slot0") == "-", "the rune released");
+			lock (run.Store) Assert.Equal("x", me.Soldiers[soldier].Rune1);
+			Assert.Equal("x", SaveLoadManager.Instance.GetEquipRune(soldier, 0));
+
+			// Its options: refused without a ticket, changed with one of the two the player then has.
+			GameRun.Click("btn_runeoption");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng.label_window.text == "You have no option change tickets.", "the refusal");
+			lock (run.Store) Assert.Equal(new[] { "ATK", "DEF" }, new[] { me.Runes[0].S1, me.Runes[0].S2 });
+			lock (run.Store) me.Set("runeoptionchange", 2);
+			GameRun.Click("btn_runeoption");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("runeoptionchange") == 1, "a ticket used");
+			lock (run.Store) Assert.Equal(new[] { "1", me.Runes[0].S1 + me.Runes[0].S2 }, new[] { me.S("runeoptionchange"), SaveLoadManager.Instance.runeInven[0].socket1_name + SaveLoadManager.Instance.runeInven[0].socket2_name });
+
+			// Deleted: its row goes, and the server holds one rune.
+			GameRun.Click("btn_runedelete");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Count == 1 && Player.FindActive(rune.uid) == null, "the rune deleted");
+			lock (run.Store) Assert.DoesNotContain(me.Runes, r => r.Uid == rune.uid);
+		}
+	}
+}
