@@ -149,6 +149,9 @@ namespace UnityEngine
 			holdWake++;
 			try { build(); }
 			finally { holdWake--; }
+			// As a scene file is read: every script's fields are filled before the first Awake.
+			foreach (MonoBehaviour mb in behaviours.ToArray())
+				if (!mb.awoken && !mb.destroyed && !mb.transform.root.gameObject.isAsset) Serialization.FillInspectorFields(mb);
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 				if (!mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy) Wake(mb);
 			foreach (AsyncOperation op in pendingLoads) op.finished = () => true;

@@ -1,0 +1,53 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The village's other battle modes, through the game's own scripts as the start joins them: the daily
+/// stages, the infinity dungeon.
+/// </summary>
+public class ModeTests
+{
+	static GameObject Under(string parent, string name)
+	{
+		GameObject root = Player.FindActive(parent);
+		Assert.True(root != null, parent + " is not active in scene " + Player.SceneName);
+		return Array.Find(root.GetComponentsInChildren<Transform>(), t => t.name == name)?.gameObject;
+	}
+
+	/// <summary>From the stage panel's start to the battle's result.</summary>
+	static void PlayToTheResult()
+	{
+		GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
+		Player.Click(Under("root_info", "btn_start"));
+		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && !GameManager.Instance.readying, "the battle");
+		GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
+		GameRun.RunUntil(() => GameManager.Instance.GetGameFinish(), "the end of the battle");
+	}
+
+	[Fact]
+	public void DailyStage_FromItsIcon_IsPlayedToItsResult_AndASkullIsSpent()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(10, "btn_daily");
+			GameRun.Click("btn_daily");
+			GameRun.RunUntil(() => Player.FindActive("root_right") != null && Under("root_right", "btn_start") != null, "today's stages");
+			Player.Click(Under("root_right", "btn_start"));
+			PlayToTheResult();
+			// The stage's seed (2 in its row) in gold skulls, on both sides.
+			lock (run.Store) Assert.Equal(3, run.Store.State.Users[DataBase.Instance.uid].I("daily_count"));
+			Assert.Equal("3", SaveLoadManager.Instance.GetSaveData("daily_count"));
+
+			// With no gold skull left the stage is refused.
+			lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("daily_count", 0);
+			run.ReloadVillageAtLevel(10, "btn_daily");
+			GameRun.Click("btn_daily");
+			GameRun.RunUntil(() => Player.FindActive("root_right") != null && Under("root_right", "btn_start") != null, "today's stages");
+			Player.Click(Under("root_right", "btn_start"));
+			Assert.Equal("Not enough gold skulls.", SaveLoadManager.Instance.menuMng.label_window.text);
+			Assert.Null(Player.FindActive("root_info"));
+		}
+	}
+}
