@@ -50,4 +50,38 @@ public class ModeTests
 			Assert.Null(Player.FindActive("root_info"));
 		}
 	}
+
+	[Fact]
+	public void InfinityFloor_IsWon_AndItsCoinsBuyInTheDungeonsShop()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(300, "btn_infinity");
+			GameRun.Click("btn_infinity");
+			GameRun.RunUntil(() => Player.FindActive("INFINITY(Clone)") != null && Under("INFINITY(Clone)", "1") != null, "the floors");
+			Player.Click(Under("INFINITY(Clone)", "1"));
+			PlayToTheResult();
+			Assert.Equal(GameManager.RESULT_WIN, GameManager.Instance.GetWin());
+			lock (run.Store) Assert.Equal(2, run.Store.State.Users[DataBase.Instance.uid].I("infinitystage"));
+
+			// The result, the village; the coins won buy a sweep ticket in the dungeon's shop.
+			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+			Player.Click(Under("resultObj", "btn_start"));
+			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("btn_infinity") != null, "the village again");
+			int coins = SaveLoadManager.Instance.GetProperty("infinitycoin");
+			Assert.True(coins >= 5, "coins won: " + coins);
+			GameRun.Click("btn_infinity");
+			GameRun.RunUntil(() => Player.FindActive("INFINITY(Clone)") != null && Under("INFINITY(Clone)", "sotang") != null, "the dungeon's shop");
+			Player.Click(Under("INFINITY(Clone)", "menu_shop"));
+			GameRun.Click("sotang");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("infinitycoin") == coins - 5, "the coins paid");
+			lock (run.Store)
+			{
+				Assert.Equal(coins - 5, run.Store.State.Users[DataBase.Instance.uid].I("infinitycoin"));
+				Assert.Equal(1, run.Store.State.Users[DataBase.Instance.uid].I("sotang"));
+			}
+		}
+	}
 }
