@@ -2,6 +2,7 @@
 // the daily stages and the infinity dungeon, and what the UI_MENU prefabs DAILYSTAGE and INFINITY held
 // that their scripts need.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 static partial class Scenes
@@ -14,6 +15,17 @@ static partial class Scenes
 	{
 		GameObject prefab = Resources.Load(path) as GameObject;
 		return prepared.Add(prefab) ? prefab.GetComponent<T>() : null;
+	}
+
+	/// <summary>A part of a prefab that the code fills with rows and searches: a real object of its own
+	/// in place of the blank placeholder that grows every child asked for.</summary>
+	static GameObject Real(Component script, string field, params System.Type[] scripts)
+	{
+		FieldInfo f = script.GetType().GetField(field);
+		if (f.GetValue(script) is Object old) Object.Destroy(old is Component part ? part.gameObject : old);
+		GameObject go = Child(script.gameObject, field, scripts);
+		f.SetValue(script, f.FieldType == typeof(GameObject) ? go : (object)go.GetComponent(f.FieldType));
+		return go;
 	}
 
 	/// <summary>A child of a prefab that the prefab held: grown once, then the same.</summary>
@@ -52,8 +64,8 @@ static partial class Scenes
 				daily.outmenu[i] = tab.transform.Find("out").GetComponent<UISprite>();
 				Sends(tab, daily, "ChangeMenu");
 			}
-			daily.root_left = Child(daily.gameObject, "root_left", typeof(UIScrollView));
-			daily.root_right = Child(daily.gameObject, "root_right", typeof(UIScrollView));
+			Real(daily, "root_left", typeof(UIScrollView));
+			Real(daily, "root_right", typeof(UIScrollView));
 			Sends(Resources.Load<GameObject>("UI/daily_left"), daily, "RightChange");
 			Sends(Resources.Load<GameObject>("UI/daily_right").transform.Find("btn_start").gameObject, daily, "GameStart");
 		}
@@ -72,7 +84,7 @@ static partial class Scenes
 			infinity.btn_right = Sends(Part(infinity, "btn_right"), infinity, "PageRight").gameObject;
 			Sends(Part(infinity, "menu_stage"), infinity, "ChangeMenu");
 			Sends(Part(infinity, "menu_shop"), infinity, "ChangeMenu");
-			infinity.scroll_shop = Child(infinity.gameObject, "scroll_shop", typeof(UIScrollView)).GetComponent<UIScrollView>();
+			Real(infinity, "scroll_shop", typeof(UIScrollView));
 		}
 	}
 }

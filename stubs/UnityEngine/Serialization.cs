@@ -99,7 +99,9 @@ namespace UnityEngine
 				return Object.FindObjectOfType(type); // a game script: the scene's own, never a new one
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				GameObject g = new GameObject(name) { isPlaceholder = true, fieldOwner = owner };
+				// a prefab's field holds a part of the prefab, copied with it
+				GameObject g = new GameObject(name, owner.isAsset) { isPlaceholder = true, fieldOwner = owner };
+				if (owner.isAsset) g.transform.SetParent(owner.transform, false);
 				if (type == typeof(GameObject)) return g;
 				return type == typeof(Transform) ? g.transform : g.AddComponent(type);
 			}
