@@ -25,6 +25,21 @@ public class ModeTests
 		GameRun.RunUntil(() => GameManager.Instance.GetGameFinish(), "the end of the battle");
 	}
 
+	/// <summary>A win's reward box where the mode gives one, the result, and its button back to the village.</summary>
+	static void BackToTheVillage()
+	{
+		GameRun.RunUntil(() => Player.FindActive("resultObj") != null || Player.FindActive("ItemSelect") != null, "the result");
+		if (Player.FindActive("ItemSelect") != null)
+		{
+			GameRun.Click("real_item1");
+			GameRun.RunUntil(() => Under("ItemSelect", "btn_next") != null, "the next button");
+			Player.Click(Under("ItemSelect", "btn_next"));
+			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+		}
+		Player.Click(Under("resultObj", "btn_start"));
+		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
+	}
+
 	[Fact]
 	public void DailyStage_FromItsIcon_IsPlayedToItsResult_AndASkullIsSpent()
 	{
@@ -36,6 +51,7 @@ public class ModeTests
 			GameRun.RunUntil(() => Player.FindActive("root_right") != null && Under("root_right", "btn_start") != null, "today's stages");
 			Player.Click(Under("root_right", "btn_start"));
 			PlayToTheResult();
+			BackToTheVillage();
 			// The stage's seed (2 in its row) in gold skulls, on both sides.
 			lock (run.Store) Assert.Equal(3, run.Store.State.Users[DataBase.Instance.uid].I("daily_count"));
 			Assert.Equal("3", SaveLoadManager.Instance.GetSaveData("daily_count"));
@@ -65,10 +81,8 @@ public class ModeTests
 			Assert.Equal(GameManager.RESULT_WIN, GameManager.Instance.GetWin());
 			lock (run.Store) Assert.Equal(2, run.Store.State.Users[DataBase.Instance.uid].I("infinitystage"));
 
-			// The result, the village; the coins won buy a sweep ticket in the dungeon's shop.
-			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
-			Player.Click(Under("resultObj", "btn_start"));
-			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("btn_infinity") != null, "the village again");
+			// Back in the village, the coins won buy a sweep ticket in the dungeon's shop.
+			BackToTheVillage();
 			int coins = SaveLoadManager.Instance.GetProperty("infinitycoin");
 			Assert.True(coins >= 5, "coins won: " + coins);
 			GameRun.Click("btn_infinity");
