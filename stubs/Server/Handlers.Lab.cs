@@ -233,7 +233,7 @@ namespace GameServerStandIn
 			User u = Me(r);
 			ResolveBarracks(u);
 			List<string[]> clicks = r["str"].Split('|', StringSplitOptions.RemoveEmptyEntries).Select(c => c.Split('_')).Where(c => c.Length >= 4 && u.Soldiers.ContainsKey(c[0])).ToList();
-			int food = clicks.Sum(c => int.Parse(c[1]) * Tables.Int(tables.Row("barracks", c[0], u.Soldiers[c[0]].Level), "price_food", 0));
+			int food = clicks.Sum(c => int.Parse(c[1]) * Tables.Int(tables.Row("barracks", c[0], u.Soldiers[c[0]].Level), "price_buy", 0));
 			int army = u.Soldiers.Sum(s => s.Value.Count * SupplyOf(s.Key)) + u.Makes.Where(m => m.Building == "barracks").Sum(m => m.Count * SupplyOf(m.Item))
 				+ clicks.Sum(c => int.Parse(c[1]) * SupplyOf(c[0]));
 			if(army > Supply(u)) return "full";
