@@ -8,6 +8,7 @@ static partial class Scenes
 	{
 		ItemStorage(menu);
 		Barracks();
+		Lab();
 	}
 
 	/// <summary>The item storage's panel stands in the scene with its script (its Start loads the row
@@ -18,6 +19,13 @@ static partial class Scenes
 		GameObject view = Root("panel_viewWindow", typeof(ViewWindow));
 		Set(menu, "panel_viewWindow", view);
 		Set(view.GetComponent<ViewWindow>(), "root_up_storage", Child(view, "root_up_storage"));
+		// Its two buttons of an upgrade: the blue one (with food) and the yellow one (at once, for cash).
+		foreach (string kind in new[] { "blue", "now" })
+		{
+			GameObject holder = Child(view, "obj_upgrade_" + kind);
+			Set(view.GetComponent<ViewWindow>(), "obj_upgrade_" + kind, holder);
+			Set(view.GetComponent<ViewWindow>(), "btn_upgrade_" + kind, Child(holder, "btn_upgrade_" + kind, typeof(UISprite), typeof(UIButtonMessage), typeof(BoxCollider)).GetComponent<UISprite>());
+		}
 	}
 
 	/// <summary>The barracks' panel: the soldiers' slots (a tap on one makes a soldier) under their
@@ -49,6 +57,42 @@ static partial class Scenes
 		PartButton(discharge, "btn_close", prefab, "CloseDischarge");
 		// A soldier's slot: a tap on it makes one.
 		PartButton(Resources.Load("UI/barracks_sollist") as GameObject, "", null, "CreateSolidier");
+	}
+
+	/// <summary>The lab's panel: the tabs of heroes, pets and soldiers, the pets' tabs of the four
+	/// elements, the roots of the slots (real objects: the code looks slots up by name), the four
+	/// choices of an evolution.</summary>
+	static void Lab()
+	{
+		GameObject prefab = Resources.Load("UI_MENU/LAB") as GameObject;
+		if (prefab.transform.childCount > 0) return;
+		Lab lab = prefab.AddComponent<Lab>();
+		Set(lab, "item_char", new GameObject[4]);
+		Set(lab, "root_char", Child(prefab, "root_char"));
+		Set(lab, "root_solidier", Child(prefab, "root_solidier"));
+		GameObject pets = Child(prefab, "root_allpet");
+		Set(lab, "root_allpet", pets);
+		GameObject[] roots = new GameObject[4];
+		for (int i = 0; i < 4; i++) roots[i] = Child(pets, "root_pet" + i);
+		Set(lab, "root_pet", roots);
+		foreach (string tab in new[] { "menu_char", "menu_pet", "menu_solidier" }) PartButton(prefab, tab, prefab, "ChangeMenu");
+		GameObject petmenu = Part(prefab, "petmenu");
+		Set(lab, "petmenu", petmenu);
+		foreach (string tab in new[] { "menu_air", "menu_earth", "menu_water", "menu_fire" }) PartButton(petmenu, tab, prefab, "ChangePetMenu");
+		// An evolution's choices ("item_evo0".."item_evo3"): a tap on one's back_img picks it.
+		GameObject evolution = Part(prefab, "panel_evelo");
+		evolution.SetActive(false);
+		Set(lab, "panel_evelo", evolution);
+		GameObject[] choices = new GameObject[4];
+		UISprite[] images = new UISprite[4];
+		for (int i = 0; i < 4; i++)
+		{
+			choices[i] = Part(evolution, "item_evo" + i);
+			images[i] = Part(choices[i], "img", typeof(UISprite)).GetComponent<UISprite>();
+			PartButton(choices[i], "back_img" + i, prefab, "EvolutionPet_Real");
+		}
+		Set(lab, "item_evelo", choices);
+		Set(lab, "sprite_evelo_img", images);
 	}
 
 	/// <summary>The part of a prefab of that name, with those scripts ("" the prefab itself).</summary>

@@ -71,17 +71,18 @@ namespace GameServerStandIn
 			return u.S("food") + "|" + Store.Now;
 		}
 
-		/// <summary>A new pet (type and grade jjuguri, level 1) for the pet price in food: "food|now|code".</summary>
+		/// <summary>A new pet (type and grade jjuguri, level 1) for its level 1 price in food: "food|now|code".</summary>
 		string AddPet(Req r)
 		{
 			User u = Me(r);
-			if(!Pay(u, "food", Rules.PetPrice)) return "nofood";
+			if(!Pay(u, "food", Tables.Int(tables.Row("petstat", "jjugurijjuguri", 1), "price_food", 0))) return "nofood";
 			Pet p = new Pet { Code = store.NextId(), Type = "jjuguri", Grade = "jjuguri", Level = 1 };
 			u.Pets.Add(p);
 			return u.S("food") + "|" + Store.Now + "|" + p.Code;
 		}
 
-		/// <summary>Evolves a pet to a new type and grade at level 0; it then takes the lab.</summary>
+		/// <summary>Evolves a pet to a new type and grade at level 0 for that pet's level 1 food and items;
+		/// it then takes the lab.</summary>
 		string EvolutionPet(Req r)
 		{
 			User u = Me(r);
@@ -90,9 +91,9 @@ namespace GameServerStandIn
 			if(u.S("lab_kind") != string.Empty) return "already";
 			string pet = r["type"] + r["grade"];
 			string item = Tables.Str(tables.Row("petinfo", pet), "itemname", "x");
-			int count = Tables.Int(tables.Row("petstat", pet, 0), "itemcount", 0);
+			int count = Tables.Int(tables.Row("petstat", pet, 1), "itemcount", 0);
 			if(u.Item(item) < count) return "item";
-			if(!Pay(u, "food", Tables.Int(tables.Row("petstat", pet, 0), "price_food", 0))) return "money";
+			if(!Pay(u, "food", Tables.Int(tables.Row("petstat", pet, 1), "price_food", 0))) return "money";
 			u.AddItem(item, -count);
 			p.Type = r["type"];
 			p.Grade = r["grade"];

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -22,6 +24,32 @@ public class ArmyTests
 	}
 
 	static User Me(GameRun run) { return run.Store.State.Users[DataBase.Instance.uid]; }
+
+	static string Post(GameRun run, string path, params string[] fields)
+	{
+		Dictionary<string, string> form = new Dictionary<string, string> { { "uid", DataBase.Instance.uid } };
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		using (HttpClient http = new HttpClient())
+			return http.PostAsync(run.Server.Url + "/SCRIPTS/" + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	/// <summary>The village with a lab of level 2, then its panel open. The lab is built and raised on the
+	/// server through the build requests a player's build list and upgrade send, its times passed (the
+	/// build list is not this test's job), and the game loads the village again.</summary>
+	static void OpenLevelTwoLab(GameRun run)
+	{
+		run.BootToVillage();
+		string lab = Post(run, "BUILD/CreateWorldBuilding.php", "name", "lab", "row", "50", "col", "56").Split('|')[1];
+		Post(run, "BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
+		Post(run, "BUILD/LevelUpBuilding.php", "code", lab);
+		Post(run, "BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
+		SceneManager.Instance.LoadScene("Menu");
+		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive(lab) != null, "the village with its lab");
+		OpenBuilding("lab", "buildInfoIcon2");
+		GameRun.RunUntil(() => Player.FindActive("root_char") != null, "the lab");
+	}
+
+	static string Popup() { return Player.FindActive("label_window").GetComponent<UILabel>().text; }
 
 	[Fact]
 	public void ItemStorageListsTheItemsAndThrowsThreeAway()
@@ -85,6 +113,47 @@ public class ArmyTests
 			GameRun.RunUntil(() => count.text == "x 4", "the discharge");
 			Assert.Equal("Army 16 / 20", army.text);
 			lock (run.Store) Assert.Equal(4, Me(run).Soldiers["shieldelemental"].Count);
+		}
+	}
+
+	[Fact]
+	public void LabLevelsUpAHeroByItsTimeAndASoldierAtOnce()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenLevelTwoLab(run);
+			int food = SaveLoadManager.Instance.GetProperty("food"), cash = SaveLoadManager.Instance.GetProperty("cash");
+
+			// Frank has none of his 5 pieces.
+			Player.Click(Child("root_char", "frank"));
+			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			Assert.Equal("Not enough items.", Popup());
+
+			// Hark's level 2 takes 2000 food and his 10 pieces, then the lab's 120 seconds.
+			Player.Click(Child("root_char", "hark"));
+			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "char", "the hero in the lab");
+			Assert.Equal(food - 2000, SaveLoadManager.Instance.GetProperty("food"));
+			lock (run.Store) Assert.Equal((food - 2000, 0, "hark"), (Me(run).I("food"), Me(run).Item("0"), Me(run).S("lab_name")));
+			DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(121);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetCharLevel("hark") == 2, "the hero's level 2");
+			lock (run.Store) Assert.Equal((2, ""), (Me(run).I("hark"), Me(run).S("lab_name")));
+
+			// The shield elemental's level 2 (1600 food, 6 of item 100) goes in the lab, then is finished at once for cash.
+			GameRun.Click("menu_solidier");
+			Player.Click(Child("root_solidier", "shieldelemental"));
+			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "solidier", "the soldier in the lab");
+			Player.Click(Child("root_solidier", "shieldelemental"));
+			Player.Click(Child("panel_viewWindow", "btn_upgrade_now"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSolidierLevel("shieldelemental") == 2, "the soldier's level 2");
+			Assert.True(SaveLoadManager.Instance.GetProperty("cash") < cash);
+			lock (run.Store) Assert.Equal((2, food - 3600, 4, SaveLoadManager.Instance.GetProperty("cash"), ""), (Me(run).Soldiers["shieldelemental"].Level, Me(run).I("food"), Me(run).Item("100"), Me(run).I("cash"), Me(run).S("lab_kind")));
+
+			// The goblin warrior's 1600 food is more than the 1400 left.
+			Player.Click(Child("root_solidier", "goblinwarrior"));
+			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			Assert.Equal("Not enough food.", Popup());
 		}
 	}
 }
