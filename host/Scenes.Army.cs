@@ -8,7 +8,7 @@ static partial class Scenes
 	{
 		ItemStorage(menu);
 		Barracks();
-		Lab();
+		Lab(menu);
 	}
 
 	/// <summary>The item storage's panel stands in the scene with its script (its Start loads the row
@@ -61,9 +61,15 @@ static partial class Scenes
 
 	/// <summary>The lab's panel: the tabs of heroes, pets and soldiers, the pets' tabs of the four
 	/// elements, the roots of the slots (real objects: the code looks slots up by name), the four
-	/// choices of an evolution.</summary>
-	static void Lab()
+	/// choices of an evolution; and the village's effect of a finished level-up.</summary>
+	static void Lab(MenuManager menu)
 	{
+		// The effect of a finished level-up (moved onto the slot, and back under its root).
+		GameObject effects = Root("root_FullEffect");
+		Set(menu, "root_FullEffect", effects);
+		Set(menu, "fulleffectParent", effects.transform);
+		Set(menu, "fulleffect", Child(effects, "fulleffect", typeof(UISprite)).GetComponent<UISprite>());
+		Set(menu, "fullbackeffect", Child(effects, "fullbackeffect", typeof(UISprite)).GetComponent<UISprite>());
 		GameObject prefab = Resources.Load("UI_MENU/LAB") as GameObject;
 		if (prefab.transform.childCount > 0) return;
 		Lab lab = prefab.AddComponent<Lab>();
@@ -79,6 +85,8 @@ static partial class Scenes
 		GameObject petmenu = Part(prefab, "petmenu");
 		Set(lab, "petmenu", petmenu);
 		foreach (string tab in new[] { "menu_air", "menu_earth", "menu_water", "menu_fire" }) PartButton(petmenu, tab, prefab, "ChangePetMenu");
+		// The sprites of those four tabs (the code sizes the array for three).
+		Set(lab, "petmenuout", new GameObject[4]);
 		// An evolution's choices ("item_evo0".."item_evo3"): a tap on one's back_img picks it.
 		GameObject evolution = Part(prefab, "panel_evelo");
 		evolution.SetActive(false);

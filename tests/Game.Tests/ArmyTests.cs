@@ -36,13 +36,14 @@ public class ArmyTests
 	/// <summary>The village with a lab of level 2, then its panel open. The lab is built and raised on the
 	/// server through the build requests a player's build list and upgrade send, its times passed (the
 	/// build list is not this test's job), and the game loads the village again.</summary>
-	static void OpenLevelTwoLab(GameRun run)
+	static void OpenLevelTwoLab(GameRun run, Action<User> give = null)
 	{
 		run.BootToVillage();
 		string lab = Post(run, "BUILD/CreateWorldBuilding.php", "name", "lab", "row", "50", "col", "56").Split('|')[1];
 		Post(run, "BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
 		Post(run, "BUILD/LevelUpBuilding.php", "code", lab);
 		Post(run, "BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
+		if (give != null) lock (run.Store) give(Me(run));
 		SceneManager.Instance.LoadScene("Menu");
 		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive(lab) != null, "the village with its lab");
 		OpenBuilding("lab", "buildInfoIcon2");
@@ -154,6 +155,45 @@ public class ArmyTests
 			Player.Click(Child("root_solidier", "goblinwarrior"));
 			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
 			Assert.Equal("Not enough food.", Popup());
+		}
+	}
+
+	[Fact]
+	public void LabMakesAPetLevelsItUpAndEvolvesIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			// Two of the air pets' item 304, as battles bring.
+			OpenLevelTwoLab(run, u => u.AddItem("304", 2));
+			int food = SaveLoadManager.Instance.GetProperty("food");
+
+			// A new pet for 500 food: its slot stands in every element's tab.
+			GameRun.Click("menu_pet");
+			Player.Click(Child("root_pet0", "lab_pet(Clone)"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.petInven.Count == 1, "the new pet");
+			string pet = SaveLoadManager.Instance.petInven.Keys.Single();
+			lock (run.Store) Assert.Equal((food - 500, "jjuguri", 1), (Me(run).I("food"), Me(run).Pets.Single().Type, Me(run).Pets.Single().Level));
+
+			// Its level 2 (1000 food, 4 of item 300) in the lab's 120 seconds.
+			Player.Click(Child("root_pet0", pet));
+			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "pet", "the pet in the lab");
+			DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(121);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetPetLevel(pet) == 2, "the pet's level 2");
+
+			// At its top level it evolves into the air pet (500 food, 2 of item 304), which then takes the lab's 60 seconds.
+			Player.Click(Child("root_pet0", pet));
+			Player.Click(Child("panel_evelo", "back_img0"));
+			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetPetType(pet) == "air", "the evolution");
+			DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(61);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "" && SaveLoadManager.Instance.GetPetLevel(pet) == 1, "the air pet's level 1");
+			Assert.Equal(food - 2000, SaveLoadManager.Instance.GetProperty("food"));
+			lock (run.Store)
+			{
+				Pet p = Me(run).Pets.Single();
+				Assert.Equal(("air", "lowest", 1, food - 2000, 0, 6), (p.Type, p.Grade, p.Level, Me(run).I("food"), Me(run).Item("304"), Me(run).Item("300")));
+			}
 		}
 	}
 }
