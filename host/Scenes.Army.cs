@@ -6,16 +6,17 @@ static partial class Scenes
 {
 	static void Army(MenuManager menu)
 	{
-		ItemStorage(menu);
+		InfoWindow(menu);
+		// The item storage's panel stands in the scene with its script: its Start loads the row prefab, then hides it.
+		Set(menu, "panel_itemstorage", Root("panel_itemstorage", typeof(ItemStorage)));
 		Barracks();
 		Lab(menu);
 	}
 
-	/// <summary>The item storage's panel stands in the scene with its script (its Start loads the row
-	/// prefab, then hides it); the info window it fills holds the root of the item rows.</summary>
-	static void ItemStorage(MenuManager menu)
+	/// <summary>The info window that the item storage fills (the root of its item rows) and the lab
+	/// (an upgrade's two buttons).</summary>
+	static void InfoWindow(MenuManager menu)
 	{
-		Set(menu, "panel_itemstorage", Root("panel_itemstorage", typeof(ItemStorage)));
 		GameObject view = Root("panel_viewWindow", typeof(ViewWindow));
 		Set(menu, "panel_viewWindow", view);
 		Set(view.GetComponent<ViewWindow>(), "root_up_storage", Child(view, "root_up_storage"));
@@ -48,7 +49,6 @@ static partial class Scenes
 		}
 		Set(barracks, "label_count", counts);
 		Set(barracks, "btn_complete", PartButton(prefab, "btn_complete", prefab, "ClickSolidier_Now").GetComponent<UISprite>());
-		barracks.btn_complete.GetComponent<BoxCollider>();
 		GameObject discharge = Part(prefab, "popup_discharge");
 		Set(barracks, "popup_discharge", discharge);
 		Set(barracks, "label_dischargecount", Part(discharge, "label_dischargecount", typeof(UIInput)).GetComponent<UIInput>());
