@@ -44,19 +44,19 @@ static partial class Scenes
 		UILabel[] counts = new UILabel[8];
 		for (int i = 0; i < 8; i++)
 		{
-			counts[i] = Part(prefab, "label_count" + i, typeof(UILabel)).GetComponent<UILabel>();
-			PartButton(prefab, "btn_discharge_" + i, prefab, "DisCharge");
+			counts[i] = PrefabPart(prefab, "label_count" + i, typeof(UILabel)).GetComponent<UILabel>();
+			PrefabButton(prefab, "btn_discharge_" + i, prefab, "DisCharge");
 		}
 		Set(barracks, "label_count", counts);
-		Set(barracks, "btn_complete", PartButton(prefab, "btn_complete", prefab, "ClickSolidier_Now").GetComponent<UISprite>());
-		GameObject discharge = Part(prefab, "popup_discharge");
+		Set(barracks, "btn_complete", PrefabButton(prefab, "btn_complete", prefab, "ClickSolidier_Now").GetComponent<UISprite>());
+		GameObject discharge = PrefabPart(prefab, "popup_discharge");
 		Set(barracks, "popup_discharge", discharge);
-		Set(barracks, "label_dischargecount", Part(discharge, "label_dischargecount", typeof(UIInput)).GetComponent<UIInput>());
-		foreach (string step in new[] { "leftleft", "left", "right", "rightright" }) PartButton(discharge, step, prefab, "ClickCounting");
-		PartButton(discharge, "btn_ok", prefab, "DischargeOK");
-		PartButton(discharge, "btn_close", prefab, "CloseDischarge");
+		Set(barracks, "label_dischargecount", PrefabPart(discharge, "label_dischargecount", typeof(UIInput)).GetComponent<UIInput>());
+		foreach (string step in new[] { "leftleft", "left", "right", "rightright" }) PrefabButton(discharge, step, prefab, "ClickCounting");
+		PrefabButton(discharge, "btn_ok", prefab, "DischargeOK");
+		PrefabButton(discharge, "btn_close", prefab, "CloseDischarge");
 		// A soldier's slot: a tap on it makes one.
-		PartButton(Resources.Load("UI/barracks_sollist") as GameObject, "", null, "CreateSolidier");
+		PrefabButton(Resources.Load("UI/barracks_sollist") as GameObject, "", null, "CreateSolidier");
 	}
 
 	/// <summary>The lab's panel: the tabs of heroes, pets and soldiers, the pets' tabs of the four
@@ -81,30 +81,30 @@ static partial class Scenes
 		GameObject[] roots = new GameObject[4];
 		for (int i = 0; i < 4; i++) roots[i] = Child(pets, "root_pet" + i);
 		Set(lab, "root_pet", roots);
-		foreach (string tab in new[] { "menu_char", "menu_pet", "menu_solidier" }) PartButton(prefab, tab, prefab, "ChangeMenu");
-		GameObject petmenu = Part(prefab, "petmenu");
+		foreach (string tab in new[] { "menu_char", "menu_pet", "menu_solidier" }) PrefabButton(prefab, tab, prefab, "ChangeMenu");
+		GameObject petmenu = PrefabPart(prefab, "petmenu");
 		Set(lab, "petmenu", petmenu);
-		foreach (string tab in new[] { "menu_air", "menu_earth", "menu_water", "menu_fire" }) PartButton(petmenu, tab, prefab, "ChangePetMenu");
+		foreach (string tab in new[] { "menu_air", "menu_earth", "menu_water", "menu_fire" }) PrefabButton(petmenu, tab, prefab, "ChangePetMenu");
 		// The sprites of those four tabs (the code sizes the array for three).
 		Set(lab, "petmenuout", new GameObject[4]);
 		// An evolution's choices ("item_evo0".."item_evo3"): a tap on one's back_img picks it.
-		GameObject evolution = Part(prefab, "panel_evelo");
+		GameObject evolution = PrefabPart(prefab, "panel_evelo");
 		evolution.SetActive(false);
 		Set(lab, "panel_evelo", evolution);
 		GameObject[] choices = new GameObject[4];
 		UISprite[] images = new UISprite[4];
 		for (int i = 0; i < 4; i++)
 		{
-			choices[i] = Part(evolution, "item_evo" + i);
-			images[i] = Part(choices[i], "img", typeof(UISprite)).GetComponent<UISprite>();
-			PartButton(choices[i], "back_img" + i, prefab, "EvolutionPet_Real");
+			choices[i] = PrefabPart(evolution, "item_evo" + i);
+			images[i] = PrefabPart(choices[i], "img", typeof(UISprite)).GetComponent<UISprite>();
+			PrefabButton(choices[i], "back_img" + i, prefab, "EvolutionPet_Real");
 		}
 		Set(lab, "item_evelo", choices);
 		Set(lab, "sprite_evelo_img", images);
 	}
 
 	/// <summary>The part of a prefab of that name, with those scripts ("" the prefab itself).</summary>
-	static GameObject Part(GameObject prefab, string name, params System.Type[] scripts)
+	static GameObject PrefabPart(GameObject prefab, string name, params System.Type[] scripts)
 	{
 		GameObject part = name == "" ? prefab : prefab.transform.Find(name).gameObject;
 		foreach (System.Type script in scripts) part.GetComponent(script);
@@ -112,9 +112,9 @@ static partial class Scenes
 	}
 
 	/// <summary>A button of a prefab: a click sends function (with the button's object) to target.</summary>
-	static GameObject PartButton(GameObject prefab, string name, GameObject target, string function)
+	static GameObject PrefabButton(GameObject prefab, string name, GameObject target, string function)
 	{
-		UIButtonMessage button = Part(prefab, name, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+		UIButtonMessage button = PrefabPart(prefab, name, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
 		button.target = target;
 		button.functionName = function;
 		return button.gameObject;
