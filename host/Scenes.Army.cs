@@ -1,0 +1,122 @@
+// The start's scene table, the village's army part: the item storage's panel, the barracks' panel
+// (UI_MENU/BARRACKS) and the lab's panel (UI_MENU/LAB), with what the code reads of them.
+using UnityEngine;
+
+static partial class Scenes
+{
+	static void Army(MenuManager menu)
+	{
+		InfoWindow(menu);
+		// The item storage's panel stands in the scene with its script: its Start loads the row prefab, then hides it.
+		Set(menu, "panel_itemstorage", Root("panel_itemstorage", typeof(ItemStorage)));
+		Barracks();
+		Lab(menu);
+	}
+
+	/// <summary>The info window that the item storage fills (the root of its item rows) and the lab
+	/// (an upgrade's two buttons).</summary>
+	static void InfoWindow(MenuManager menu)
+	{
+		GameObject view = Root("panel_viewWindow", typeof(ViewWindow));
+		Set(menu, "panel_viewWindow", view);
+		Set(view.GetComponent<ViewWindow>(), "root_up_storage", Child(view, "root_up_storage"));
+		// Its two buttons of an upgrade: the blue one (with food) and the yellow one (at once, for cash).
+		foreach (string kind in new[] { "blue", "now" })
+		{
+			GameObject holder = Child(view, "obj_upgrade_" + kind);
+			Set(view.GetComponent<ViewWindow>(), "obj_upgrade_" + kind, holder);
+			Set(view.GetComponent<ViewWindow>(), "btn_upgrade_" + kind, Child(holder, "btn_upgrade_" + kind, typeof(UISprite), typeof(UIButtonMessage), typeof(BoxCollider)).GetComponent<UISprite>());
+		}
+	}
+
+	/// <summary>The barracks' panel: the soldiers' slots (a tap on one makes a soldier) under their
+	/// scroll view, the queue's rows, the army's counts with their discharge buttons and popup, the
+	/// finish-now button. The prefab is the same on each load of the village.</summary>
+	static void Barracks()
+	{
+		GameObject prefab = Resources.Load("UI_MENU/BARRACKS") as GameObject;
+		if (prefab.transform.childCount > 0) return;
+		// Added, not grown: a script grown on a prefab gets blank objects for the fields set here.
+		Barracks barracks = prefab.AddComponent<Barracks>();
+		// The roots of the slots and of the queue's rows are real objects: the code looks rows up by name.
+		Set(barracks, "root_sol", Child(Child(prefab, "scroll_sol", typeof(UIScrollView)), "root_sol"));
+		Set(barracks, "root_up", Child(prefab, "root_up", typeof(UIScrollView)));
+		UILabel[] counts = new UILabel[8];
+		for (int i = 0; i < 8; i++)
+		{
+			counts[i] = PrefabPart(prefab, "label_count" + i, typeof(UILabel)).GetComponent<UILabel>();
+			PrefabButton(prefab, "btn_discharge_" + i, prefab, "DisCharge");
+		}
+		Set(barracks, "label_count", counts);
+		Set(barracks, "btn_complete", PrefabButton(prefab, "btn_complete", prefab, "ClickSolidier_Now").GetComponent<UISprite>());
+		GameObject discharge = PrefabPart(prefab, "popup_discharge");
+		Set(barracks, "popup_discharge", discharge);
+		Set(barracks, "label_dischargecount", PrefabPart(discharge, "label_dischargecount", typeof(UIInput)).GetComponent<UIInput>());
+		foreach (string step in new[] { "leftleft", "left", "right", "rightright" }) PrefabButton(discharge, step, prefab, "ClickCounting");
+		PrefabButton(discharge, "btn_ok", prefab, "DischargeOK");
+		PrefabButton(discharge, "btn_close", prefab, "CloseDischarge");
+		// A soldier's slot: a tap on it makes one.
+		PrefabButton(Resources.Load("UI/barracks_sollist") as GameObject, "", null, "CreateSolidier");
+	}
+
+	/// <summary>The lab's panel: the tabs of heroes, pets and soldiers, the pets' tabs of the four
+	/// elements, the roots of the slots (real objects: the code looks slots up by name), the four
+	/// choices of an evolution; and the village's effect of a finished level-up.</summary>
+	static void Lab(MenuManager menu)
+	{
+		// The effect of a finished level-up (moved onto the slot, and back under its root).
+		GameObject effects = Root("root_FullEffect");
+		Set(menu, "root_FullEffect", effects);
+		Set(menu, "fulleffectParent", effects.transform);
+		Set(menu, "fulleffect", Child(effects, "fulleffect", typeof(UISprite)).GetComponent<UISprite>());
+		Set(menu, "fullbackeffect", Child(effects, "fullbackeffect", typeof(UISprite)).GetComponent<UISprite>());
+		GameObject prefab = Resources.Load("UI_MENU/LAB") as GameObject;
+		if (prefab.transform.childCount > 0) return;
+		Lab lab = prefab.AddComponent<Lab>();
+		Set(lab, "item_char", new GameObject[4]);
+		Set(lab, "root_char", Child(prefab, "root_char"));
+		Set(lab, "root_solidier", Child(prefab, "root_solidier"));
+		GameObject pets = Child(prefab, "root_allpet");
+		Set(lab, "root_allpet", pets);
+		GameObject[] roots = new GameObject[4];
+		for (int i = 0; i < 4; i++) roots[i] = Child(pets, "root_pet" + i);
+		Set(lab, "root_pet", roots);
+		foreach (string tab in new[] { "menu_char", "menu_pet", "menu_solidier" }) PrefabButton(prefab, tab, prefab, "ChangeMenu");
+		GameObject petmenu = PrefabPart(prefab, "petmenu");
+		Set(lab, "petmenu", petmenu);
+		foreach (string tab in new[] { "menu_air", "menu_earth", "menu_water", "menu_fire" }) PrefabButton(petmenu, tab, prefab, "ChangePetMenu");
+		// The sprites of those four tabs (the code sizes the array for three).
+		Set(lab, "petmenuout", new GameObject[4]);
+		// An evolution's choices ("item_evo0".."item_evo3"): a tap on one's back_img picks it.
+		GameObject evolution = PrefabPart(prefab, "panel_evelo");
+		evolution.SetActive(false);
+		Set(lab, "panel_evelo", evolution);
+		GameObject[] choices = new GameObject[4];
+		UISprite[] images = new UISprite[4];
+		for (int i = 0; i < 4; i++)
+		{
+			choices[i] = PrefabPart(evolution, "item_evo" + i);
+			images[i] = PrefabPart(choices[i], "img", typeof(UISprite)).GetComponent<UISprite>();
+			PrefabButton(choices[i], "back_img" + i, prefab, "EvolutionPet_Real");
+		}
+		Set(lab, "item_evelo", choices);
+		Set(lab, "sprite_evelo_img", images);
+	}
+
+	/// <summary>The part of a prefab of that name, with those scripts ("" the prefab itself).</summary>
+	static GameObject PrefabPart(GameObject prefab, string name, params System.Type[] scripts)
+	{
+		GameObject part = name == "" ? prefab : prefab.transform.Find(name).gameObject;
+		foreach (System.Type script in scripts) part.GetComponent(script);
+		return part;
+	}
+
+	/// <summary>A button of a prefab: a click sends function (with the button's object) to target.</summary>
+	static GameObject PrefabButton(GameObject prefab, string name, GameObject target, string function)
+	{
+		UIButtonMessage button = PrefabPart(prefab, name, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+		button.target = target;
+		button.functionName = function;
+		return button.gameObject;
+	}
+}
