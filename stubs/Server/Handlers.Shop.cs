@@ -90,6 +90,8 @@ namespace GameServerStandIn
 				store.AddMail(u, "#shop_package#", item, count);
 				return paid + "|" + item + "_" + count;
 			}
+			// The shop's shields ("battleshield_N") last N days each; Give counts a shield in hours.
+			if(item.StartsWith("battleshield_")) { count *= 24 * int.Parse(item.Substring(13)); item = "battleshield"; }
 			return paid + "|" + Give(u, item, count);
 		}
 

@@ -1,0 +1,93 @@
+// The start's scene table: the shop (UI_MENU/SHOP) and the village icons that open it.
+using UnityEngine;
+
+static partial class Scenes
+{
+	/// <summary>The shop: the village icon and the top bar's gold and cash icons that open it, the
+	/// close button of the big panels (it closes the panel it targets), and the shop's prefab.</summary>
+	static void Shop(MenuManager menu)
+	{
+		Button(null, "mainicon_shop", menu.gameObject, "OpenShop");
+		Button(null, "btn_addgold", menu.gameObject, "OpenGold");
+		Button(null, "btn_addcash", menu.gameObject, "OpenCash");
+		Set(menu, "btn_all_close", Button(null, "btn_all_close", null, "Close"));
+		// The side menu's potion list (MainUI.ClickOption opens it by the button's name).
+		Button(null, "menu_itemlist", GameObject.Find("MainUI"), "ClickOption");
+		ShopPrefab();
+		Movies(menu);
+	}
+
+	/// <summary>The theater's ad panel (its Start hides it, so it stands active): the three ads'
+	/// buttons ("btn_movie", "btn_popup", "btn_movie3", locked by their colliders while the ad cools
+	/// down), their cooldown labels and the close button.</summary>
+	static void Movies(MenuManager menu)
+	{
+		GameObject panel = Root("panel_movie", typeof(Movie));
+		Set(menu, "panel_movie", panel);
+		Movie movie = panel.GetComponent<Movie>();
+		foreach (string[] ad in new[] { new[] { "movie", "ViewMovie" }, new[] { "popup", "ViewPopup" }, new[] { "movie3", "ViewMovie3" } })
+		{
+			GameObject button = Button(panel, "btn_" + ad[0], panel, ad[1]).gameObject;
+			Set(movie, "btn_" + ad[0], button.AddComponent<UISprite>());
+			button.AddComponent<BoxCollider>();
+			Set(movie, "label_time_" + ad[0], Child(panel, "label_time_" + ad[0], typeof(UILabel)).GetComponent<UILabel>());
+		}
+		Set(movie, "label_mycashcount", Child(panel, "label_mycashcount", typeof(UILabel)).GetComponent<UILabel>());
+		Button(panel, "btn_movieclose", panel, "Close");
+	}
+
+	/// <summary>UI_MENU/SHOP as the prefab held it: its seven tabs ("menu_gold" ... "menu_deco", each
+	/// sending its own name to ChangeMenu), the six panels with their scroll views and the roots the
+	/// shop fills with its items ("gold10", "clover20", "potionattack" ...), the pack info panel with
+	/// its buy and close buttons, and the gacha: its start button, the reveal ("real_item0".. under
+	/// gacha_back) and its next and close buttons.</summary>
+	static void ShopPrefab()
+	{
+		GameObject prefab = Resources.Load("UI_MENU/SHOP") as GameObject;
+		if (prefab.GetComponentsInChildren<Shop>(true).Length > 0) return;
+		Shop shop = prefab.AddComponent<Shop>();
+		Set(shop, "shake", prefab.AddComponent<ShakeCamera>());
+		string[] tabs = { "gold", "cash", "potion", "package", "gacharune", "gachaitem", "deco" };
+		UISprite[] outmenu = new UISprite[tabs.Length];
+		for (int i = 0; i < tabs.Length; i++) outmenu[i] = Button(prefab, "menu_" + tabs[i], prefab, "ChangeMenu").gameObject.AddComponent<UISprite>();
+		Set(shop, "outmenu", outmenu);
+		// The panels of gold (and food), cash, potions, packages, the gachas and decorations.
+		string[] panels = { "gold", "cash", "potion", "package", "gacha", "deco" };
+		GameObject[] panel = new GameObject[panels.Length];
+		UIScrollView[] scroll = new UIScrollView[panels.Length];
+		for (int i = 0; i < panels.Length; i++)
+		{
+			panel[i] = Child(prefab, "panel_" + panels[i]);
+			scroll[i] = Child(panel[i], "scroll_" + panels[i], typeof(UIScrollView)).GetComponent<UIScrollView>();
+			if (i != 4) Set(shop, "root_" + panels[i], Child(scroll[i].gameObject, "list_" + panels[i]));
+		}
+		Set(shop, "panel", panel);
+		Set(shop, "scrollview", scroll);
+		// A pack's (or a cash pack's) contents, its buy button (the shop names its function) and close.
+		GameObject info = Child(prefab, "panel_package");
+		Set(shop, "panel_package", info);
+		Set(shop, "btn_packinfo_buy", Button(info, "btn_packinfo_buy", prefab, null));
+		Button(info, "btn_packinfo_close", prefab, "ClosePackInfo");
+		Set(shop, "label_packinfo_title", Child(info, "label_packinfo_title", typeof(UILabel)).GetComponent<UILabel>());
+		Set(shop, "label_packinfo_price", Child(info, "label_packinfo_price", typeof(UILabel)).GetComponent<UILabel>());
+		Set(shop, "root_package_info", Child(Child(info, "scroll_packinfo", typeof(UIScrollView)), "root_package_info", typeof(UIGrid)));
+		// The gacha: normal (gold) and special (cash), ten or thirty-three items, the start button.
+		GameObject gacha = panel[4];
+		Button(gacha, "menu_normal", prefab, "ChangeGachaMenu");
+		Button(gacha, "menu_special", prefab, "ChangeGachaMenu");
+		Button(gacha, "btn_startgacha", prefab, "StartNewGacha");
+		GameObject items = Blank("gacharoot_item");
+		items.transform.SetParent(gacha.transform, false);
+		Set(shop, "gacharoot_item", items);
+		Set(shop, "gacha_item_selectcount0", Button(items, "selectcount_0", prefab, "SelectBringCount").gameObject);
+		Set(shop, "gacha_item_selectcount1", Button(items, "selectcount_1", prefab, "SelectBringCount").gameObject);
+		Set(shop, "label_itemstorage", Child(gacha, "label_itemstorage", typeof(UILabel)).GetComponent<UILabel>());
+		Elements(shop, "gacha_smalleffect", 4);
+		// The reveal: the items ("real_item0".."real_item10", grown with their parts), then next or close.
+		GameObject reveal = Blank("gacha_back");
+		reveal.transform.SetParent(prefab.transform, false);
+		Set(shop, "gacha_back", reveal.GetComponent<UISprite>());
+		Set(shop, "btn_nextGacha", Button(reveal, "btn_nextGacha", prefab, "ResetNext").gameObject);
+		Set(shop, "btn_closeGacha", Button(reveal, "btn_closeGacha", prefab, "GachaClose").gameObject);
+	}
+}
