@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The shop and the theater's ads, through the game's own scripts as the start joins them: the shop's
+/// village icon, its tabs and items with their confirm popup (SHOP/buyOtherItem.php), cash through
+/// the platform's wallet (SHOP/buyCash.php, never paid here), the day shields, the item gacha
+/// (SHOP/addGachaItem.php) and its reveal, and the three ads (SHOP/adviewResult_movie.php).
+/// </summary>
+public class ShopTests
+{
+	static User Me(GameRun run)
+	{
+		lock (run.Store) return run.Store.State.Users[DataBase.Instance.uid];
+	}
+
+	static string Text(string name)
+	{
+		return Player.FindActive(name).GetComponent<UILabel>().text;
+	}
+
+	/// <summary>An item of the open tab bought through its confirm popup, until the cash left shows.</summary>
+	static void Buy(string item, int cashLeft)
+	{
+		GameRun.Click(item);
+		GameRun.Click("popup_window_btn_blue");
+		GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("cash") == cashLeft, item + "'s purchase");
+		Player.Frames(2);
+	}
+
+	[Fact]
+	public void GoldFoodCloverAndAPotionAreBoughtForCashButNotWithTooLittleAndCashStaysUnpaid()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			User me = Me(run);
+			GameRun.Click("mainicon_shop");
+			GameRun.Click("menu_gold");
+			// A tenth of the storages (8000) for 8 cash each: 100 cash, 5000 gold and food at the start.
+			Buy("gold10", 92);
+			Buy("food10", 84);
+			lock (run.Store) Assert.Equal(new[] { 5800, 5800, 84 }, new[] { me.I("gold"), me.I("food"), me.I("cash") });
+			Assert.Equal(new[] { "5,800", "5,800", "84" }, new[] { Text("label_gold"), Text("label_food"), Text("label_cash") });
+
+			GameRun.Click("menu_potion");
+			Buy("clover20", 64);
+			Buy("potionattack", 54);
+			lock (run.Store) Assert.Equal(new[] { 50, 1 }, new[] { me.I("clover"), me.Potions["potionattack"].Count });
+			Assert.Equal("50 / 30", Text("label_clover"));
+
+			// The gold chest costs 80: the shop sends the player to the cash tab and the server nothing.
+			GameRun.Click("menu_gold");
+			GameRun.Click("gold100");
+			GameRun.Click("popup_window_btn_blue");
+			Player.Frames(30);
+			Assert.Equal("Not enough cash.", Text("label_window"));
+			lock (run.Store) Assert.Equal(new[] { 5800, 54 }, new[] { me.I("gold"), me.I("cash") });
+
+			// Cash for money: the platform's wallet holds none, nothing is granted.
+			GameRun.Click("menu_cash");
+			GameRun.Click("cash100");
+			Assert.Equal("x100", Player.FindActive("root_package_info").transform.GetChild(0).Find("label_much").GetComponent<UILabel>().text);
+			GameRun.Click("btn_packinfo_buy");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Player.FindActive("label_window").GetComponent<UILabel>().text == "Not enough platform cash.", "the wallet's answer");
+			lock (run.Store) Assert.Equal(new[] { "54", string.Empty }, new[] { me.S("cash"), me.S("mypacklist") });
+
+			// The potion in the side menu's list.
+			GameRun.Click("btn_all_close");
+			GameRun.Click("menu_itemlist");
+			Assert.Equal("1", Player.FindActive("potionattack").transform.Find("count").GetComponent<UILabel>().text);
+		}
+	}
+
+	[Fact]
+	public void ABoughtShieldShowsItsTimeAndHidesThePlayerFromTheWorldBattleSearch()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			User me = Me(run);
+			GameRun.Click("mainicon_shop");
+			GameRun.Click("menu_potion");
+			Buy("battleshield_1", 90);
+			Assert.Equal(" 23h 59m", Text("label_worldattacktime"));
+			Potion shield;
+			lock (run.Store) shield = me.Potions["battleshield"];
+			Assert.InRange(Store.P(shield.End) - DateTime.Now, TimeSpan.FromHours(23.9), TimeSpan.FromHours(24));
+
+			// Another player's searches pass the shielded player by, and find him once it is over.
+			Func<bool> found = () => Enumerable.Range(0, 150).Any(i => Search(run) == me.Uid);
+			Assert.False(found());
+			lock (run.Store) shield.End = Store.T(DateTime.Now.AddMinutes(-1));
+			Assert.True(found());
+		}
+	}
+
+	static string Search(GameRun run)
+	{
+		using (HttpClient http = new HttpClient())
+			return http.PostAsync(run.Server.Url + "/SCRIPTS/WORLDBATTLE/searchUser.php", new FormUrlEncodedContent(new Dictionary<string, string> {
+				{ "uid", "501" }, { "first", "1" }, { "beforeid", "" }, { "pricetype", "" } })).Result.Content.ReadAsStringAsync().Result.Split('|')[0];
+	}
+
+	[Fact]
+	public void TheItemGachaTakesItsCashRevealsTenItemsIntoStorageAndIsRefusedWithoutCash()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			User me = Me(run);
+			int items;
+			lock (run.Store) items = me.Items.Values.Sum();
+			GameRun.Click("mainicon_shop");
+			GameRun.Click("menu_gachaitem");
+			GameRun.Click("btn_startgacha");
+			GameRun.RunUntil(() => Player.FindActive("btn_closeGacha") != null, "the end of the reveal");
+			Transform reveal = Player.FindActive("gacha_back").transform;
+			Assert.Equal(10, Enumerable.Range(0, 10).Count(i => reveal.Find("real_item" + i).gameObject.activeSelf));
+			GameRun.Click("btn_closeGacha");
+			Assert.Null(Player.FindActive("gacha_back"));
+			lock (run.Store) Assert.Equal(0, me.I("cash"));
+			lock (run.Store) Assert.Equal(SaveLoadManager.Instance.GetItemCount(), me.Items.Values.Sum());
+			Assert.InRange(SaveLoadManager.Instance.GetItemCount() - items, 10, 30);
+
+			GameRun.Click("btn_startgacha");
+			Player.Frames(30);
+			Assert.Equal("Not enough cash.", Text("label_window"));
+			Assert.Null(Player.FindActive("btn_closeGacha"));
+		}
+	}
+
+	[Fact]
+	public void TheTheatersThreeAdsEachGiveCashAndCoolDown()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A theater built (from the build list) beside the house.
+			GameServerStandIn.Building theater = new GameServerStandIn.Building { Type = "movie", Row = 45, Col = 52, Level = 1 };
+			lock (run.Store) { theater.Index = run.Store.NextId(); Me(run).Buildings.Add(theater); }
+			run.ReloadVillageAtLevel(1, theater.Index);
+			Player.Click(Player.FindActive(theater.Index).transform.Find("tile").gameObject);
+			GameRun.Click("buildInfoIcon1");
+			GameRun.RunUntil(() => Text("label_time_movie").Length > 0 && Player.FindActive("btn_movie").GetComponent<BoxCollider>().enabled, "the ads ready");
+			string[] ads = { "movie", "popup", "movie3" };
+			for (int i = 0; i < ads.Length; i++)
+			{
+				GameRun.Click("btn_" + ads[i]);
+				GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("cash") == 105 + 5 * i, ads[i] + "'s cash");
+			}
+			Player.Frames(31);
+			lock (run.Store) Assert.Equal(new[] { 115, 3 }, new[] { Me(run).I("cash"), Me(run).I("adviewcount") });
+			Assert.Equal("115", Text("label_cash"));
+			Assert.Equal(new[] { "00:59", "00:29", "00:59" }, ads.Select(ad => Text("label_time_" + ad).Substring(0, 5)).ToArray());
+			Assert.All(ads, ad => Assert.False(Player.FindActive("btn_" + ad).GetComponent<BoxCollider>().enabled));
+		}
+	}
+}
