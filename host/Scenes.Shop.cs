@@ -15,6 +15,19 @@ static partial class Scenes
 		Button(null, "menu_itemlist", GameObject.Find("MainUI"), "ClickOption");
 		ShopPrefab();
 		Movies(menu);
+		SeasonShopPrefab(menu);
+	}
+
+	/// <summary>The season shop's village icon and UI_MENU/SEASONSHOP: the scroll view it fills with its
+	/// items (named after their keys) and the red socks' label.</summary>
+	static void SeasonShopPrefab(MenuManager menu)
+	{
+		Button(null, "mainicon_seasonshop", menu.gameObject, "OpenSeasonShop");
+		GameObject prefab = Resources.Load("UI_MENU/SEASONSHOP") as GameObject;
+		if (prefab.GetComponentsInChildren<SeasonShop>(true).Length > 0) return;
+		SeasonShop shop = prefab.AddComponent<SeasonShop>();
+		Set(shop, "scroll_shop", Child(prefab, "scroll_seasonshop", typeof(UIScrollView)).GetComponent<UIScrollView>());
+		Set(shop, "label_coin", Child(prefab, "label_redsocks", typeof(UILabel)).GetComponent<UILabel>());
 	}
 
 	/// <summary>The theater's ad panel (its Start hides it, so it stands active): the three ads'

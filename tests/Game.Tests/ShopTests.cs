@@ -162,4 +162,37 @@ public class ShopTests
 			Assert.All(ads, ad => Assert.False(Player.FindActive("btn_" + ad).GetComponent<BoxCollider>().enabled));
 		}
 	}
+
+	[Fact]
+	public void TheSeasonShopSellsForRedSocksCountsWhatIsLeftAndRefusesTooFew()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			User me = Me(run);
+			// Red socks, which battles bring.
+			lock (run.Store) me.Set("redsocks", 12);
+			run.ReloadVillageAtLevel(1, "mainicon_seasonshop");
+			GameRun.Click("mainicon_seasonshop");
+			GameRun.RunUntil(() => Player.FindActive("sotang") != null, "the season shop's items");
+			Assert.Equal(new[] { "Sweep ticket", "5", "10 left" }, Labels("sotang"));
+			GameRun.Click("sotang");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Labels("sotang")[2] == "9 left", "the sweep ticket's purchase");
+			Assert.Equal("7", Text("label_redsocks"));
+			lock (run.Store) Assert.Equal(new[] { 7, 1, 1 }, new[] { me.I("redsocks"), me.I("sotang"), me.ShopBought["season:sotang"] });
+
+			GameRun.Click("socketsuccess");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Text("label_window") == "Not enough red socks.", "the refusal");
+			Assert.Equal("5 left", Labels("socketsuccess")[2]);
+			lock (run.Store) Assert.Equal(new[] { 7, 0 }, new[] { me.I("redsocks"), me.I("socketsuccess") });
+		}
+	}
+
+	static string[] Labels(string row)
+	{
+		Transform t = Player.FindActive(row).transform;
+		return new[] { "label_name", "label_input", "label_much" }.Select(l => t.Find(l).GetComponent<UILabel>().text).ToArray();
+	}
 }
