@@ -1,4 +1,5 @@
 // The start's scene table: the shop (UI_MENU/SHOP) and the village icons that open it.
+using System;
 using UnityEngine;
 
 static partial class Scenes
@@ -16,6 +17,71 @@ static partial class Scenes
 		ShopPrefab();
 		Movies(menu);
 		SeasonShopPrefab(menu);
+		Packages(menu);
+	}
+
+	/// <summary>The packages: the village icons of the shop's package tab, the monthly, level-up and
+	/// character packs (the first two with the mark of an owned pack) and the star pack's sale (shown
+	/// while it lasts); the level-up pack's panel with its levels' rows ("1" .. "40", each with its
+	/// "button" that takes the level's present); the monthly, star and character packs' prefabs with
+	/// their buy and close buttons.</summary>
+	static void Packages(MenuManager menu)
+	{
+		Button(null, "mainicon_package", menu.gameObject, "OpenShopPack");
+		Set(menu, "obj_pack_monthcash", Child(Button(null, "mainicon_packmonth", menu.gameObject, "OpenMonthPack").gameObject, "obj_pack_monthcash"));
+		Set(menu, "obj_pack_levelup", Child(Button(null, "mainicon_packlevelup", menu.gameObject, "OpenLevelupPack").gameObject, "obj_pack_levelup"));
+		Button(null, "mainicon_packchar", menu.gameObject, "OpenCharacterPack");
+		GameObject star = Button(null, "obj_banjjack", menu.gameObject, "OpenBanjjackPack").gameObject;
+		Set(menu, "obj_banjjack", star);
+		Set(menu, "label_banjjack_time", Child(star, "label_banjjack_time", typeof(UILabel)).GetComponent<UILabel>());
+
+		// The level-up pack's panel stands in the scene (its Start fills it, then hides it).
+		GameObject level = Root("panel_packlevel", typeof(Package_Levelup));
+		Set(menu, "panel_packlevel", level);
+		Package_Levelup levelup = level.GetComponent<Package_Levelup>();
+		GameObject rows = Child(level, "scroll_packlevel", typeof(UIScrollView));
+		Set(levelup, "scrollview", rows.GetComponent<UIScrollView>());
+		Set(levelup, "transScroll", rows.transform);
+		foreach (int lv in new[] { 1, 5, 10, 15, 20, 25, 30, 35, 40 })
+		{
+			GameObject row = Child(rows, lv.ToString());
+			foreach (string label in new[] { "label_name", "label_gold", "label_food", "label_cash" }) Child(row, label, typeof(UILabel));
+			GameObject take = Button(row, "button", level, "BringLevelPresent").gameObject;
+			take.AddComponent<UISprite>();
+			take.AddComponent<BoxCollider>();
+			Child(take, "label_btn", typeof(UILabel));
+		}
+		Button(level, "btn_packlevel_close", level, "ClosePackInfo");
+
+		GameObject month = PackPrefab("MONTH_PACKAGE", typeof(Package_Month));
+		if (month != null) Button(month, "btn_packmonth_close", month, "ClosePackInfo");
+		GameObject starPack = PackPrefab("BANJJACK_PACKAGE", typeof(Package_BanJjack));
+		if (starPack != null)
+		{
+			Package_BanJjack sale = starPack.GetComponent<Package_BanJjack>();
+			sale.itemroot_view = Child(starPack, "scroll_banjjack", typeof(UIScrollView)).GetComponent<UIScrollView>();
+			sale.itemroot_trans = Child(sale.itemroot_view.gameObject, "root_banjjack").transform;
+			sale.label_time = Child(starPack, "label_banjjack_left", typeof(UILabel)).GetComponent<UILabel>();
+			Button(starPack, "btn_banjjack_buy", starPack, "BuyPackage");
+			Button(starPack, "btn_banjjack_close", starPack, "ClosePackInfo");
+		}
+		GameObject character = PackPrefab("CHARACTER_PACKAGE", typeof(Package_Character));
+		if (character != null)
+		{
+			foreach (string hero in new[] { "hark", "frank", "miho", "drain" })
+				Set(character.GetComponent<Package_Character>(), "label_" + hero, Child(character, "label_" + hero, typeof(UILabel)).GetComponent<UILabel>());
+			Button(character, "btn_packchar_buy", character, "BuyPackage");
+			Button(character, "btn_packchar_close", character, "ClosePackInfo");
+		}
+	}
+
+	/// <summary>A pack's prefab with its script, the first time (null when already set up).</summary>
+	static GameObject PackPrefab(string name, Type script)
+	{
+		GameObject prefab = Resources.Load("UI_MENU/" + name) as GameObject;
+		if (prefab.GetComponentsInChildren<MonoBehaviour>(true).Length > 0) return null;
+		prefab.AddComponent(script);
+		return prefab;
 	}
 
 	/// <summary>The season shop's village icon and UI_MENU/SEASONSHOP: the scroll view it fills with its
@@ -77,7 +143,7 @@ static partial class Scenes
 		Set(shop, "panel", panel);
 		Set(shop, "scrollview", scroll);
 		// A pack's (or a cash pack's) contents, its buy button (the shop names its function) and close.
-		GameObject info = Child(prefab, "panel_package");
+		GameObject info = Child(prefab, "panel_packinfo");
 		Set(shop, "panel_package", info);
 		Set(shop, "btn_packinfo_buy", Button(info, "btn_packinfo_buy", prefab, null));
 		Button(info, "btn_packinfo_close", prefab, "ClosePackInfo");

@@ -42,16 +42,19 @@ namespace GameServerStandIn
 			return u.S("cash") + "|" + gained + "|" + u.S(slot) + "|" + u.S("adviewcount");
 		}
 
-		/// <summary>The level-up pack's present of a level, once, into the mail.</summary>
+		/// <summary>The level-up pack's present of a level ("lvN-kind_count#..." in its item list), once,
+		/// into the mail.</summary>
 		string BringLevelupPresent(Req r)
 		{
 			User u = Me(r);
 			int level = r.Int("clicklevel");
 			if(u.I("havepack_levelup") != 1) return "noitem";
 			if(u.Claimed.Contains("levelpack:" + level)) return "already";
-			if(u.I("playerlevel") < level) return "nolevel";
+			string present = Tables.Str(tables.RowBy("shop_inapp", "packcode", "levelup"), "itemlist", string.Empty).Split('|').FirstOrDefault(x => x.StartsWith("lv" + level + "-"));
+			if(u.I("playerlevel") < level || present == null) return "nolevel";
 			u.Claimed.Add("levelpack:" + level);
-			store.AddMail(u, "#leveluppack#", "cash", Rules.LevelpackCash);
+			foreach(string[] it in present.Split('-')[1].Split('#').Select(x => x.Split('_')))
+				store.AddMail(u, "#leveluppack#", it[0], int.Parse(it[1]));
 			return "ok";
 		}
 
@@ -119,7 +122,7 @@ namespace GameServerStandIn
 			if(once && u.S("mypacklist").Contains(code + "|")) return "noagain";
 			if(code != "free" && (r["receipt"] == "no_order" || !S.PaidReceipts.Remove(r["receipt"]))) return "nosign";
 			foreach(string[] it in Tables.Str(row, "itemlist", string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries).Select(x => x.Split('_')))
-				if(code != "monthcash" && it.Length > 1) store.AddMail(u, "#shop_package#", it[0], int.Parse(it[1]));
+				if(code != "monthcash" && code != "levelup" && it.Length > 1) store.AddMail(u, "#shop_package#", it[0], int.Parse(it[1]));
 			if(code == "levelup") u.Set("havepack_levelup", 1);
 			if(code == "monthcash") { u.Set("havepack_monthcash", 1); u.Set("monthcash_start", Store.Now); u.Set("monthcash", string.Empty); }
 			if(code == "star") u.Set("banjjack_endtime", Store.T(DateTime.Now.AddDays(1)));

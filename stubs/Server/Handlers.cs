@@ -11,7 +11,7 @@ namespace GameServerStandIn
 	/// <summary>The server's own amounts that no data table of the game holds.</summary>
 	static class Rules
 	{
-		public const int PetPrice = 1000, PetbookGift = 10, AttendWeekCash = 50, MovieCash = 5, LevelpackCash = 100;
+		public const int PetPrice = 1000, PetbookGift = 10, AttendWeekCash = 50, MovieCash = 5;
 		public const int AnimalGain = 100, AnimalRespawn = 60, TreedeleteGold = 100, SmithMaxcount = 10;
 		public const int DailymissionCount = 3, DailymissionGold = 300, SupportmissionCount = 10, SupportmissionGold = 500;
 		public const int AibattleJoinprice = 1, WorldbattleSearchprice = 100, GuildSupportmax = 50;

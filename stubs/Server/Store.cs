@@ -271,7 +271,7 @@ namespace GameServerStandIn
 				{ "guildname", string.Empty }, { "guildprofile", 0 }, { "guildsolidier", string.Empty }, { "guildskill", string.Empty },
 				{ "deletetree", 0 }, { "infinitytype", 1 }, { "infinitystage", 1 }, { "rank_infinity", "--" }, { "rank_ai", "--" },
 				{ "rank_infinity_char", "hark" }, { "rank_ai_char", "hark" }, { "mypacklist", string.Empty }, { "cart_starttime", string.Empty },
-				{ "cart_endtime", string.Empty }, { "banjjack_endtime", string.Empty }, { "viewnewattend", 1 }, { "runeinven", 50 },
+				{ "cart_endtime", string.Empty }, { "banjjack_endtime", T(DateTime.Now.AddDays(7)) }, { "viewnewattend", 1 }, { "runeinven", 50 },
 				{ "ai_battlescore", 1000 }, { "ai_attackcount", 0 }, { "ai_shieldcount", 0 }, { "ai_attack_win", 0 }, { "ai_attack_lose", 0 },
 				{ "ai_shield_win", 0 }, { "ai_shield_lose", 0 }, { "ai_allcount", 0 }, { "ai_nowwin", 0 }, { "ai_nowround", 0 },
 				{ "ai_usertime", past }, { "ai_result_rank_count", 0 }, { "ai_result_join_count", 0 }, { "ai_result_rank_price", 0 },

@@ -71,11 +71,12 @@ namespace UnityEngine
 
 	public static class SleepTimeout { public const int NeverSleep = -1; }
 
-	public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
 
 	public static class Application
 	{
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		/// <summary>The device the build runs on: the splash sets an Android build.</summary>
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
 		/// <summary>The folder beside the assembly (where Resources/ is copied).</summary>
 		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }

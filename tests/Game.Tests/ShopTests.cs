@@ -190,6 +190,67 @@ public class ShopTests
 		}
 	}
 
+	[Fact]
+	public void EachPackShowsItsContentsBuyingEndsUnpaidAndAPaidLevelupPackGivesItsPresent()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			User me = Me(run);
+			// The shop's package tab: the star pack's contents; bought, it ends unpaid.
+			GameRun.Click("mainicon_package");
+			GameRun.Click("star");
+			Assert.Equal(new[] { "x300", "x1", "x2" }, Player.FindActive("root_package_info").GetComponentsInChildren<UILabel>().Where(l => l.name == "label_much").Select(l => l.text));
+			GameRun.Click("btn_packinfo_buy");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.Click("btn_all_close");
+			// The star pack's sale, with its time left; bought there, it ends unpaid too.
+			GameRun.Click("obj_banjjack");
+			Assert.Equal(3, Player.FindActive("root_banjjack").transform.childCount);
+			Assert.StartsWith("Time left 167:59:", Text("label_banjjack_left"));
+			GameRun.Click("btn_banjjack_buy");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.Click("btn_banjjack_close");
+			Player.Frames(30);
+			lock (run.Store) Assert.Equal(new[] { string.Empty, "100", "0" }, new[] { me.S("mypacklist"), me.S("cash"), me.Mails.Count.ToString() });
+			// The character packs; the monthly and level-up packs to a player who has none.
+			GameRun.Click("mainicon_packchar");
+			Assert.Equal("Hark\npack", Text("label_hark"));
+			GameRun.Click("btn_packchar_close");
+			foreach (string pack in new[] { "mainicon_packmonth", "mainicon_packlevelup" })
+			{
+				GameRun.Click(pack);
+				GameRun.RunUntil(() => Player.FindActive("popup_window") != null, pack + "'s answer");
+				Assert.Equal("You have no monthly package.", Text("label_window"));
+				GameRun.Click("popup_window_btn_blue");
+				Assert.NotNull(Player.FindActive("levelup"));
+				GameRun.Click("btn_all_close");
+			}
+
+			// The level-up pack paid with the store's receipt (the shop's package tab, as the popup leads).
+			run.Server.AcceptReceipt("order-levelup");
+			UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt("{\"Payload\":\"{\\\"json\\\":\\\"order\\\",\\\"signature\\\":\\\"signed\\\"}\",\"TransactionID\":\"order-levelup\"}");
+			try
+			{
+				GameRun.Click("mainicon_package");
+				GameRun.Click("levelup");
+				GameRun.Click("btn_packinfo_buy");
+				GameRun.Click("popup_window_btn_blue");
+				GameRun.RunUntil(() => Player.FindActive("obj_pack_levelup") != null, "the level-up pack's mark");
+			}
+			finally { UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt(null); }
+			lock (run.Store) Assert.Equal(new[] { "levelup|", "1" }, new[] { me.S("mypacklist"), me.S("havepack_levelup") });
+			GameRun.Click("btn_all_close");
+			GameRun.Click("mainicon_packlevelup");
+			GameRun.RunUntil(() => Player.FindActive("panel_packlevel") != null, "the level-up pack's panel");
+			GameObject level1 = Player.FindActive("panel_packlevel").transform.Find("scroll_packlevel/1/button").gameObject;
+			Assert.True(level1.GetComponent<BoxCollider>().enabled);
+			Player.Click(level1);
+			GameRun.RunUntil(() => !level1.GetComponent<BoxCollider>().enabled, "the level 1 present taken");
+			lock (run.Store) Assert.Equal(new[] { "cash 10", "gold 100", "food 100" }, me.Mails.Select(m => m.Kind + " " + m.Count));
+		}
+	}
+
 	static string[] Labels(string row)
 	{
 		Transform t = Player.FindActive(row).transform;
