@@ -62,8 +62,8 @@ public class ShopTests
 			Assert.Equal("Not enough cash.", Text("label_window"));
 			lock (run.Store) Assert.Equal(new[] { 5800, 54 }, new[] { me.I("gold"), me.I("cash") });
 
-			// Cash for money: the platform's wallet holds none, nothing is granted.
-			GameRun.Click("menu_cash");
+			// The popup's blue button leads to cash for money: the platform's wallet holds none, nothing is granted.
+			GameRun.Click("popup_window_btn_blue");
 			GameRun.Click("cash100");
 			Assert.Equal("x100", Player.FindActive("root_package_info").transform.GetChild(0).Find("label_much").GetComponent<UILabel>().text);
 			GameRun.Click("btn_packinfo_buy");
