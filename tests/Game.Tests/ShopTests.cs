@@ -88,10 +88,12 @@ public class ShopTests
 			GameRun.Click("mainicon_shop");
 			GameRun.Click("menu_potion");
 			Buy("battleshield_1", 90);
-			Assert.Equal(" 23h 59m", Text("label_worldattacktime"));
 			Potion shield;
 			lock (run.Store) shield = me.Potions["battleshield"];
 			Assert.InRange(Store.P(shield.End) - DateTime.Now, TimeSpan.FromHours(23.9), TimeSpan.FromHours(24));
+			// A day left (the game's clock, a second either way).
+			Assert.Equal(shield.End, SaveLoadManager.Instance.potionList["battleshield"].endtime);
+			Assert.Matches("^( 23h 59m|1d)$", Text("label_worldattacktime"));
 
 			// Another player's searches pass the shielded player by, and find him once it is over.
 			Func<bool> found = () => Enumerable.Range(0, 150).Any(i => Search(run) == me.Uid);
@@ -207,7 +209,7 @@ public class ShopTests
 			// The star pack's sale, with its time left; bought there, it ends unpaid too.
 			GameRun.Click("obj_banjjack");
 			Assert.Equal(3, Player.FindActive("root_banjjack").transform.childCount);
-			Assert.StartsWith("Time left 167:59:", Text("label_banjjack_left"));
+			Assert.Matches("^Time left (167:59:..|168:00:00)$", Text("label_banjjack_left"));
 			GameRun.Click("btn_banjjack_buy");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.Click("btn_banjjack_close");
