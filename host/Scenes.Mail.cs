@@ -9,6 +9,32 @@ static partial class Scenes
 	static void MailAndEvents(MenuManager menu)
 	{
 		MailPanel(menu);
+		Events(menu);
+	}
+
+	/// <summary>The attendance icon ("mainicon_attend", UI_MENU/ATTEND: its four week gifts "week1..4"
+	/// under root_attend, each claiming its week), the new event's icon (obj_newattend, UI_MENU/ATTEND_NEWEVENT: the days under its scroll view)
+	/// and the banners' pull tab (MainEvent's btn_down, which the code turns between ClickDown and
+	/// ClickUp) with the arrows between the banners ("btn_eventleft", "btn_eventright").</summary>
+	static void Events(MenuManager menu)
+	{
+		Button(null, "mainicon_attend", menu.gameObject, "OpenEvent");
+		GameObject attend = Resources.Load("UI_MENU/ATTEND") as GameObject;
+		EventPage page = attend.GetComponent<EventPage>();
+		page.root_attend = attend.transform.Find("root_attend").gameObject;
+		for (int i = 1; i <= 4; i++)
+		{
+			UIButtonMessage week = page.root_attend.transform.Find("week" + i).GetComponent<UIButtonMessage>();
+			week.target = attend;
+			week.functionName = "ClickWeek";
+		}
+		GameObject newevent = Resources.Load("UI_MENU/ATTEND_NEWEVENT") as GameObject;
+		newevent.GetComponent<Attend_NewEvent>().scrollview = newevent.transform.Find("scrollview").GetComponent<UIScrollView>();
+		Set(menu, "obj_newattend", Button(null, "obj_newattend", menu.gameObject, "OpenNewEvent").gameObject);
+		MainEvent banners = (MainEvent)UnityEngine.Object.FindObjectOfType(typeof(MainEvent));
+		banners.btn_down = Button(banners.gameObject, "btn_down", banners.gameObject, "ClickDown");
+		Button(banners.gameObject, "btn_eventleft", banners.gameObject, "ClickLeft");
+		Button(banners.gameObject, "btn_eventright", banners.gameObject, "ClickRight");
 	}
 
 	/// <summary>The mail icon ("mainicon_mail") and UI_MENU/MAIL: its six tabs (the sprites the code

@@ -66,4 +66,55 @@ public class MailTests
 			lock (run.Store) { Assert.Empty(Me(run).Mails); Assert.Equal(110, Me(run).I("cash")); Assert.Equal(5000, Me(run).I("food")); }
 		}
 	}
+
+	[Fact]
+	public void AttendanceWeekReachedClaimedNotYetAndAlready()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Six days attended, the last one yesterday: today's login is the seventh.
+			lock (run.Store) { Me(run).Set("attendcount", 6); Me(run).Set("lastlogin", System.DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd")); }
+			run.ReloadVillageAtLevel(1, "mainicon_attend");
+			MenuManager menu = SaveLoadManager.Instance.menuMng;
+
+			GameRun.Click("mainicon_attend");
+			Assert.Equal("7", Label("main_day_7", "label_day"));
+			Assert.True(Player.FindActive("main_day_7").transform.Find("img_complete").GetComponent<UISprite>().enabled);
+			Assert.Equal(string.Empty, Label("week1", "label_text"));
+			Assert.Equal(Language.Instance.GetText(103), Label("week2", "label_text"));
+
+			GameRun.Click("week2");
+			GameRun.RunUntil(() => menu.label_window.text == Language.Instance.GetText(120), "not yet");
+			GameRun.Click("week1");
+			GameRun.RunUntil(() => Label("week1", "label_text") == Language.Instance.GetText(104), "the week's present");
+			lock (run.Store) { Assert.Equal(2, Me(run).I("attend_week1")); Assert.Contains(Me(run).Mails, m => m.Tag == "#attend#" && m.Kind == "cash"); }
+			Assert.Equal("1", menu.label_mailcount.text);
+			GameRun.Click("week1");
+			GameRun.RunUntil(() => menu.label_window.text == Language.Instance.GetText(304), "already");
+		}
+	}
+
+	[Fact]
+	public void NewEventAndBannersShowFromTheirIcons()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.Click("obj_newattend");
+			Assert.Equal("x1", Label("ATTEND_NEWEVENT(Clone)", "label_much"));
+
+			MainEvent banners = SaveLoadManager.Instance.menuMng.mainEvent;
+			GameRun.Click("btn_down");
+			GameRun.RunUntil(() => banners.updownState == "open", "the banners down");
+			Assert.Equal(360f, banners.transform.localPosition.y);
+			// One banner of the event table's two shows; the arrow shows the other.
+			GameObject shown = banners.transform.Find("0").gameObject.activeSelf ? banners.transform.Find("0").gameObject : banners.transform.Find("1").gameObject;
+			Assert.True(shown.activeSelf);
+			GameRun.Click("btn_eventright");
+			Assert.False(shown.activeSelf);
+			GameRun.Click("btn_down");
+			GameRun.RunUntil(() => banners.updownState == "close", "the banners up");
+		}
+	}
 }
