@@ -10,6 +10,29 @@ static partial class Scenes
 	{
 		MailPanel(menu);
 		Events(menu);
+		Missions(menu);
+	}
+
+	/// <summary>MainUI's side menu buttons of the daily and support missions ("menu_dailymission",
+	/// "menu_supportmission"), their panels (hidden until opened; the rows fill root_dailymission and
+	/// the support panel itself, named after their mission) and the mission popup with its claim
+	/// button ("btn_bring", whose function the code sets) and "btn_missionclose".</summary>
+	static void Missions(MenuManager menu)
+	{
+		MainUI ui = (MainUI)UnityEngine.Object.FindObjectOfType(typeof(MainUI));
+		string[] kinds = { "dailymission", "supportmission" };
+		for (int i = 0; i < kinds.Length; i++)
+		{
+			ui.optionPanel[i] = Child(ui.gameObject, "panel_" + kinds[i]);
+			ui.optionPanel[i].SetActive(false);
+			Set(menu, "mainicon_" + kinds[i], Button(ui.gameObject, "menu_" + kinds[i], ui.gameObject, "ClickOption").gameObject);
+		}
+		ui.root_dailymission = Child(ui.optionPanel[0], "root_dailymission", typeof(UIScrollView));
+		ui.popup_mission = Child(ui.gameObject, "popup_mission");
+		ui.popup_mission.SetActive(false);
+		ui.btn_bring = Button(ui.popup_mission, "btn_bring", ui.gameObject, null).gameObject.AddComponent<UISprite>();
+		ui.btn_bring.gameObject.AddComponent<BoxCollider>();
+		Button(ui.popup_mission, "btn_missionclose", ui.gameObject, "MissionClose");
 	}
 
 	/// <summary>The attendance icon ("mainicon_attend", UI_MENU/ATTEND: its four week gifts "week1..4"

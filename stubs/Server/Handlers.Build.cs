@@ -102,6 +102,7 @@ namespace GameServerStandIn
 			if(b == null || b.BuildTime != string.Empty) return "error";
 			if(!Pay(u, "gold", Stat(b.Type, b.Level + 1, "price_gold", 0))) return "gold";
 			b.BuildTime = Store.Now;
+			CountDaily(u, "dm_build");
 			return u.S("gold") + "|" + Store.Now + TowerTail(u, b.Type);
 		}
 

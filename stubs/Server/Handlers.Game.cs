@@ -90,7 +90,7 @@ namespace GameServerStandIn
 				int cut = f.Value.LastIndexOf('_');
 				if(cut > 0 && int.TryParse(f.Value.Substring(cut + 1), out int kills)) Hunt(u, f.Key.StartsWith("main"), f.Value.Substring(0, cut), kills);
 			}
-			foreach(var m in u.DailyMissions.Values) m[0]++;
+			CountDaily(u, "dm_stage");
 
 			Dictionary<string, string> d = new Dictionary<string, string>();
 			bool levelup = false;
@@ -252,18 +252,26 @@ namespace GameServerStandIn
 			return m.Value[0].ToString();
 		}
 
-		/// <summary>Daily missions (the dailymission table's keys): each counts the day's battles up to
-		/// Rules.DailymissionCount and gives Rules.DailymissionGold to the mail:
+		/// <summary>A step toward the day's mission of that key.</summary>
+		void CountDaily(User u, string key)
+		{
+			if(!u.DailyMissions.ContainsKey(key)) u.DailyMissions[key] = new[] { 0, 0 };
+			u.DailyMissions[key][0]++;
+		}
+
+		/// <summary>Daily missions (the dailymission table's keys): each counts the day's steps up to
+		/// its Rules.DailymissionGoal and gives Rules.DailymissionGold to the mail:
 		/// "key|now|max|restype|rescount|claimed".</summary>
 		string SelectDailyMission(Req r)
 		{
 			User u = Me(r);
 			Dictionary<string, string> d = new Dictionary<string, string>();
-			int i = 0, max = Rules.DailymissionCount;
+			int i = 0;
 			foreach(string key in tables.Column("dailymission", "key"))
 			{
 				if(!u.DailyMissions.ContainsKey(key)) u.DailyMissions[key] = new[] { 0, 0 };
 				int[] m = u.DailyMissions[key];
+				int max = Rules.DailymissionGoal[key];
 				d["dailymission" + (++i)] = string.Join("|", key, Math.Min(m[0], max), max, "gold", Rules.DailymissionGold, m[1]);
 			}
 			d["dailymissioncount"] = i.ToString();
@@ -275,7 +283,7 @@ namespace GameServerStandIn
 			User u = Me(r);
 			if(!u.DailyMissions.TryGetValue(r["misKey"], out int[] m)) return "error";
 			if(m[1] == 1) return "already";
-			if(m[0] < Rules.DailymissionCount) return "not";
+			if(m[0] < Rules.DailymissionGoal[r["misKey"]]) return "not";
 			m[1] = 1;
 			store.AddMail(u, "#dailymission#", "gold", Rules.DailymissionGold);
 			return "ok";

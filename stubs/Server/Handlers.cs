@@ -13,7 +13,10 @@ namespace GameServerStandIn
 	{
 		public const int PetPrice = 1000, PetbookGift = 10, AttendWeekCash = 50, MovieCash = 5, LevelpackCash = 100;
 		public const int AnimalGain = 100, AnimalRespawn = 60, TreedeleteGold = 100, SmithMaxcount = 10;
-		public const int DailymissionCount = 3, DailymissionGold = 300, SupportmissionCount = 10, SupportmissionGold = 500;
+		public const int DailymissionGold = 300, SupportmissionCount = 1, SupportmissionGold = 500;
+		/// <summary>The day's count each daily mission needs, by the dailymission table's key: battles
+		/// count toward dm_stage, upgrades toward dm_build.</summary>
+		public static readonly Dictionary<string, int> DailymissionGoal = new Dictionary<string, int> { { "dm_stage", 3 }, { "dm_build", 1 } };
 		public const int AibattleJoinprice = 1, WorldbattleSearchprice = 100, GuildSupportmax = 50;
 		/// <summary>World battle: bugles won by a win and lost by a defeat, and the rank bonus in
 		/// percent of the loot.</summary>

@@ -13,7 +13,7 @@ public class MailTests
 
 	static string Label(string parent, string name)
 	{
-		return Player.FindActive(parent).GetComponentsInChildren<UILabel>(true).First(l => l.name == name).text;
+		return Player.FindActive(parent)?.GetComponentsInChildren<UILabel>(true).FirstOrDefault(l => l.name == name)?.text;
 	}
 
 	[Fact]
@@ -115,6 +115,54 @@ public class MailTests
 			Assert.False(shown.activeSelf);
 			GameRun.Click("btn_down");
 			GameRun.RunUntil(() => banners.updownState == "close", "the banners up");
+		}
+	}
+
+	/// <summary>A touch on the active object name under the active object parent.</summary>
+	static void ClickUnder(string parent, string name)
+	{
+		Player.Click(System.Array.Find(Player.FindActive(parent).GetComponentsInChildren<Transform>(), t => t.name == name).gameObject);
+	}
+
+	/// <summary>An unfinished mission's popup: its claim button is off and sends nothing.</summary>
+	static void Refused(MainUI ui, string panel, string row, System.Func<int> claimed)
+	{
+		ClickUnder(panel, row);
+		Assert.False(ui.btn_bring.GetComponent<BoxCollider>().enabled);
+		GameRun.Click("btn_bring");
+		Player.Frames(10);
+		Assert.Equal(0, claimed());
+		GameRun.Click("btn_missionclose");
+	}
+
+	[Fact]
+	public void MissionFinishedByAnUpgradeClaimedUnfinishedRefused()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			MainUI ui = SaveLoadManager.Instance.menuMng.mainUimng;
+			// The day's mission of an upgrade: the gold mine's upgrade paid.
+			string mine = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("goldmine_")).Split('_')[1];
+			ClickUnder(mine, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => { lock (run.Store) return Me(run).DailyMissions.TryGetValue("dm_build", out int[] m) && m[0] == 1; }, "the upgrade");
+
+			GameRun.Click("menu_dailymission");
+			GameRun.RunUntil(() => Label("dm_build", "label_value") == "Buildings upgraded: 1 / 1", "the day's missions");
+			Refused(ui, "panel_dailymission", "dm_stage", () => { lock (run.Store) return Me(run).DailyMissions["dm_stage"][1]; });
+			// Finished: claimed, its reward by mail.
+			ClickUnder("panel_dailymission", "dm_build");
+			Assert.True(ui.btn_bring.GetComponent<BoxCollider>().enabled);
+			GameRun.Click("btn_bring");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.dailymissionInven["dm_build"].success == 1 && Player.FindActive("popup_mission") == null, "the claim");
+			lock (run.Store) Assert.Contains(Me(run).Mails, m => m.Tag == "#dailymission#" && m.Count == 300);
+
+			// The support missions, none hunted yet.
+			GameRun.Click("menu_supportmission");
+			GameRun.RunUntil(() => Label("panel_supportmission", "label_value") == "Defeat Goblin warrior: 0 / 1", "the support missions");
+			Refused(ui, "panel_supportmission", "0", () => { lock (run.Store) return Me(run).SupportMissions["0"][1]; });
 		}
 	}
 }
