@@ -57,6 +57,12 @@ namespace GameServerStandIn
 			ResolveBarracks(u);
 			u.Set("weekend", (int)DateTime.Now.DayOfWeek);
 			u.Set("logintime", Store.Now);
+			// The gold cart's first hour starts with the account's first load, as the village reads its times.
+			if(u.S("cart_starttime") == string.Empty)
+			{
+				u.Set("cart_starttime", Store.Now);
+				u.Set("cart_endtime", Store.T(DateTime.Now.AddHours(1)));
+			}
 			u.Set("newmail", u.Mails.Count(m => !m.Read));
 			Dictionary<string, string> d = new Dictionary<string, string>(u.Data);
 			d["useruid"] = u.Uid;
@@ -282,11 +288,6 @@ namespace GameServerStandIn
 				u.CartItems = ids.OrderBy(i => random.Next()).Take(6).ToList();
 				u.CartBought.Clear();
 				if(reset) u.Set("cart_reset", 1);
-			}
-			if(u.S("cart_starttime") == string.Empty)
-			{
-				u.Set("cart_starttime", Store.Now);
-				u.Set("cart_endtime", Store.T(DateTime.Now.AddHours(1)));
 			}
 			return Json(new Dictionary<string, string> {
 				{ "buylist", string.Join("|", u.CartBought) },

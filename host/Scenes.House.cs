@@ -1,0 +1,67 @@
+// The start's scene table, the village's part for the tutorial panel, the notice, the gold cart,
+// the house with its heroes and pets, and the state board: what the Menu scene and these UI_MENU
+// prefabs held that the code needs.
+using UnityEngine;
+
+static partial class Scenes
+{
+	static void House(MenuManager menu)
+	{
+		// The tutorial panel stands hidden; a tutorial shows it while it runs.
+		GameObject tuto = Root("panel_tuto", typeof(TutorialManager));
+		tuto.SetActive(false);
+		Set(menu, "panel_tuto", tuto);
+
+		// A notice's close button.
+		GameObject notice = Resources.Load("UI_MENU/NOTICE") as GameObject;
+		notice.GetComponent<MSBNotice>();
+		Button(notice, "btn_close", notice, "Close");
+
+		GoldCart(menu);
+		MyZip();
+	}
+
+	/// <summary>The cart's icon in the village (shown while the cart is in), and its panel: the row
+	/// root the offers fill ("root_shop/N" buys offer N).</summary>
+	static void GoldCart(MenuManager menu)
+	{
+		Set(menu, "obj_goldcart", Button(null, "obj_goldcart", menu.gameObject, "OpenGoldCart").gameObject);
+		GameObject cart = Resources.Load("UI_MENU/GOLDCART") as GameObject;
+		Set(cart.GetComponent<GoldCart>(), "root_shop", Child(cart, "root_shop", typeof(UIScrollView)));
+	}
+
+	/// <summary>The house's panel: the hero's story in its scroll view; "btn_changechar" opens the
+	/// four heroes (their "btn" selects one); a pet slot's "pet0/btn_pet" opens the pet tabs
+	/// ("menu_all", "menu_air" ...), each a root of rows whose "btn" equips that pet.</summary>
+	static void MyZip()
+	{
+		GameObject prefab = Resources.Load("UI_MENU/MYZIP") as GameObject;
+		MyZip zip = prefab.GetComponent<MyZip>();
+		Set(zip, "label_info", Child(Child(prefab, "scroll_info", typeof(UIScrollView)), "label_info", typeof(UILabel)).GetComponent<UILabel>());
+		Button(prefab, "btn_changechar", prefab, "ChangeChar");
+		GameObject back = Child(prefab, "inven_back");
+		Set(zip, "inven_back", back);
+		GameObject chars = Child(back, "inven_char");
+		Set(zip, "inven_char", chars);
+		string[] heroes = { "hark", "frank", "miho", "drain" };
+		for (int i = 0; i < heroes.Length; i++)
+		{
+			zip.root_char[i] = Blank(heroes[i]);
+			zip.root_char[i].transform.SetParent(chars.transform, false);
+			Button(zip.root_char[i], "btn", prefab, "SelectChar").gameObject.AddComponent<UISprite>().gameObject.AddComponent<BoxCollider>();
+		}
+		for (int i = 0; i < 2; i++) Button(Child(prefab, "pet" + i), "btn_pet", prefab, "ChangePet");
+		// The tabs share one parent, where ChangePet finds "menu_all"; the roots are in the order of MyZip's PET_* values.
+		GameObject tabs = Child(back, "inven_menu");
+		Set(zip, "inven_menu", tabs);
+		GameObject pets = Child(back, "inven_pet");
+		Set(zip, "inven_pet", pets);
+		string[] elements = { "all", "air", "earth", "water", "fire" };
+		for (int i = 0; i < elements.Length; i++)
+		{
+			zip.petmenuout[i] = Button(tabs, "menu_" + elements[i], prefab, "ClickPetMenu").gameObject;
+			zip.petmenuout[i].AddComponent<UISprite>();
+			zip.root_pet[i] = Child(pets, "root_" + elements[i]);
+		}
+	}
+}

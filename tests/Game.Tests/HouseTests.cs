@@ -1,0 +1,67 @@
+using System.Linq;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The village's house jobs through the game's own scripts as the start joins them: the tutorial
+/// panel hidden after the tutorial, the notice, the gold cart, the house's heroes and pets, the state
+/// board and the animals.
+/// </summary>
+public class HouseTests
+{
+	/// <summary>A touch on the active object CHILD under the active object PARENT, as the start's `click PARENT/CHILD`.</summary>
+	static void Click(string parent, string child)
+	{
+		Assert.True(Has(parent, child), child + " is not active under " + parent);
+		Player.Click(Player.FindActive(parent).GetComponentsInChildren<Transform>().First(t => t.name == child).gameObject);
+	}
+
+	static bool Has(string parent, string child)
+	{
+		GameObject root = Player.FindActive(parent);
+		return root != null && root.GetComponentsInChildren<Transform>().Any(t => t.name == child);
+	}
+
+	static string PopupText() { return Player.FindActive("label_window")?.GetComponent<UILabel>().text; }
+
+	[Fact]
+	public void TheNoticeOpensAndTheGoldCartSellsForItsPrice()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Past the tutorial its panel is hidden, so the notice opens and purchases are not the tutorial's free ones.
+			Assert.Null(Player.FindActive("panel_tuto"));
+			Click("NOTICE(Clone)", "btn_close");
+			Player.Frames(2);
+			Assert.Null(Player.FindActive("NOTICE(Clone)"));
+
+			// The cart came with the account's first load; its offers come from the server.
+			GameRun.Click("obj_goldcart");
+			GameRun.RunUntil(() => Has("GOLDCART(Clone)", "3"), "the cart's offers");
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			int pieces = SaveLoadManager.Instance.GetItemInven("0");
+			// Offer 1: two hero pieces at 1000 gold each.
+			Click("GOLDCART(Clone)", "1");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("gold") != 5000, "the purchase");
+			// The bought offer's slot takes no more touches, once the server has it in its bought list.
+			UIButtonMessage slot = Player.FindActive("GOLDCART(Clone)").GetComponentsInChildren<UIButtonMessage>().First(b => b.name == "1");
+			GameRun.RunUntil(() => slot.functionName == string.Empty, "the bought slot");
+			lock (run.Store) Assert.Equal(new[] { 1 }, user.CartBought);
+			Assert.Equal(3000, SaveLoadManager.Instance.GetProperty("gold"));
+			Assert.Equal("3,000", Player.FindActive("label_gold").GetComponent<UILabel>().text);
+			lock (run.Store) Assert.Equal(3000, user.I("gold"));
+			Assert.Equal(pieces + 2, SaveLoadManager.Instance.GetItemInven("0"));
+			lock (run.Store) Assert.Equal(pieces + 2, user.Item("0"));
+
+			// Offer 3 costs five dark souls, which a new player lacks.
+			// (The cart takes touches again once its purchase has ended.)
+			GameRun.RunUntil(() => { Click("GOLDCART(Clone)", "3"); return Player.FindActive("popup_window") != null; }, "the confirm popup");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => PopupText() == "Not enough dark souls.", "the dark souls refused");
+			lock (run.Store) Assert.Equal(3000, user.I("gold"));
+		}
+	}
+}
