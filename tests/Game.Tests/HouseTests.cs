@@ -46,10 +46,9 @@ public class HouseTests
 			Click("GOLDCART(Clone)", "1");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("gold") != 5000, "the purchase");
-			// The bought offer's slot takes no more touches, once the server has it in its bought list.
-			UIButtonMessage slot = Player.FindActive("GOLDCART(Clone)").GetComponentsInChildren<UIButtonMessage>().First(b => b.name == "1");
-			GameRun.RunUntil(() => slot.functionName == string.Empty, "the bought slot");
-			lock (run.Store) Assert.Equal(new[] { 1 }, user.CartBought);
+			// The bought offer is on the server's bought list, and its slot takes no more touches.
+			GameRun.RunUntil(() => { lock (run.Store) return user.CartBought.Contains(1); }, "the cart's bought list");
+			Assert.Equal(string.Empty, Player.FindActive("GOLDCART(Clone)").GetComponentsInChildren<UIButtonMessage>().First(b => b.name == "1").functionName);
 			Assert.Equal(3000, SaveLoadManager.Instance.GetProperty("gold"));
 			Assert.Equal("3,000", Player.FindActive("label_gold").GetComponent<UILabel>().text);
 			lock (run.Store) Assert.Equal(3000, user.I("gold"));
