@@ -63,4 +63,49 @@ public class HouseTests
 			lock (run.Store) Assert.Equal(3000, user.I("gold"));
 		}
 	}
+
+	[Fact]
+	public void TheHouseChangesTheHeroForTheBattleAndEquipsAPet()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A second hero and a pet, as the lab would have given them in time.
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			string pet;
+			lock (run.Store)
+			{
+				user.Set("frank", 1);
+				pet = run.Store.NextId();
+				user.Pets.Add(new Pet { Code = pet, Type = "water", Grade = "lowest", Level = 1 });
+			}
+			run.ReloadVillageAtLevel(1, "label_gold");
+
+			// The house's menu, its icon to the house, the heroes, Frank.
+			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
+			Click(house, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			Click("MYZIP(Clone)", "btn_changechar");
+			Click("frank", "btn");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSelectChar() == "frank", "the hero changed");
+			lock (run.Store) Assert.Equal("frank", user.S("selectchar"));
+
+			// The first pet slot, then the pet's row in its tab.
+			Click("pet0", "btn_pet");
+			Click(pet, "btn");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetEquipPet(0) == pet, "the pet equipped");
+			lock (run.Store) Assert.Equal(pet, user.S("equippet0"));
+			Assert.All(Player.FindActive("MYZIP(Clone)").GetComponentsInChildren<Transform>(true).Where(t => t.name == pet), row => Assert.True(row.Find("icon_check").gameObject.activeSelf));
+
+			// The battle brings Frank.
+			Player.Click(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>().First(t => t.name == "1").gameObject);
+			GameRun.RunUntil(() => Has("stagelinebox", "1"), "the stage line");
+			Click("stagelinebox", "1");
+			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+			GameRun.Click("btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "Game" && (BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero)) != null, "the battle's hero");
+			Assert.Equal("frank", typeof(BaseHero).GetField("heroName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue((BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero))));
+		}
+	}
 }
