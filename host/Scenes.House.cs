@@ -19,6 +19,7 @@ static partial class Scenes
 
 		GoldCart(menu);
 		MyZip();
+		StateBoard(menu);
 	}
 
 	/// <summary>The cart's icon in the village (shown while the cart is in), and its panel: the row
@@ -63,5 +64,17 @@ static partial class Scenes
 			zip.petmenuout[i].AddComponent<UISprite>();
 			zip.root_pet[i] = Child(pets, "root_" + elements[i]);
 		}
+	}
+
+	/// <summary>The state board's village icon and its panel: the root its left rows fill (the stages,
+	/// today's daily dungeons, the AI battle: each row's "btn_play"), the right rows of the buildings
+	/// and the pig race ("btn_myzip" opens the house ...), and its close button.</summary>
+	static void StateBoard(MenuManager menu)
+	{
+		Button(null, "btn_stateboard", menu.gameObject, "OpenStateBoard");
+		GameObject board = Resources.Load("UI_MENU/STATEBOARD") as GameObject;
+		Set(board.GetComponent<StateBoard>(), "root_left", Child(board, "root_left"));
+		foreach (string row in new[] { "pigrace", "myzip", "barracks", "lab", "scroll", "rune" }) Button(Child(board, row), "btn_" + row, board, "ClickRight");
+		Button(board, "btn_close", board, "Close");
 	}
 }

@@ -108,4 +108,22 @@ public class HouseTests
 			Assert.Equal("frank", typeof(BaseHero).GetField("heroName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue((BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero))));
 		}
 	}
+
+	[Fact]
+	public void TheStateBoardShowsTheArmyAndTheStagesAndOpensTheHouse()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.Click("btn_stateboard");
+			GameRun.RunUntil(() => Has("STATEBOARD(Clone)", "ai"), "the board's rows");
+			StateBoard board = Player.FindActive("STATEBOARD(Clone)").GetComponent<StateBoard>();
+			// The starting army (4, 3 and 2 soldiers of supply 1, 2 and 3) in the supply of 20.
+			Assert.Equal("Army : 16 / 20", board.label_barracks.text);
+			Assert.Equal("1 - 1", board.root_left.transform.Find("stage/label_time").GetComponent<UILabel>().text);
+			GameRun.Click("btn_myzip");
+			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			Assert.False(board.gameObject.activeSelf);
+		}
+	}
 }
