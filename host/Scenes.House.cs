@@ -20,6 +20,8 @@ static partial class Scenes
 		GoldCart(menu);
 		MyZip();
 		StateBoard(menu);
+		// A tap on a village animal (the pig, the squirrel) opens its menu, whose middle icon catches it.
+		(Resources.Load("UI/npc_animal") as GameObject).GetComponent<tk2dUIItem>().SendMessageOnClickMethodName = "Hit";
 	}
 
 	/// <summary>The cart's icon in the village (shown while the cart is in), and its panel: the row

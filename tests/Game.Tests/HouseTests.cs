@@ -126,4 +126,25 @@ public class HouseTests
 			Assert.False(board.gameObject.activeSelf);
 		}
 	}
+
+	[Fact]
+	public void ACaughtPigsFoodShowsOnceTheWorkerHasTakenIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			NPC_Character pig = Player.FindActive("NPCManager").GetComponentsInChildren<NPC_Character>().First(n => n.GetAnimalName() == "pig");
+			Player.Click(pig.gameObject);
+			GameRun.Click("buildInfoIcon1");
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			GameRun.RunUntil(() => SaveLoadManager.Instance.killList.Count == 1, "the pig caught");
+			// The server gave the food; the top bar holds it back while the worker takes the pig.
+			lock (run.Store) Assert.Equal(5100, user.I("food"));
+			UILabel food = Player.FindActive("label_food").GetComponent<UILabel>();
+			Assert.Equal("5,000", food.text);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.killList.Count == 0, "the pig taken");
+			Player.Frames(2);
+			Assert.Equal("5,100", food.text);
+		}
+	}
 }
