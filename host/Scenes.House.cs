@@ -19,6 +19,8 @@ static partial class Scenes
 
 		GoldCart(menu);
 		MyZip();
+		// The stage panel's hero opens the house's heroes.
+		Button(menu.panel_stageinfo.GetComponent<StageInfo>().root_info, "btn_changehero", menu.gameObject, "OpenChangeChar");
 		StateBoard(menu);
 		// A tap on a village animal (the pig, the squirrel) opens its menu, whose middle icon catches it.
 		(Resources.Load("UI/npc_animal") as GameObject).GetComponent<tk2dUIItem>().SendMessageOnClickMethodName = "Hit";
