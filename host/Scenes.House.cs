@@ -15,7 +15,7 @@ static partial class Scenes
 		// A notice's close button.
 		GameObject notice = Resources.Load("UI_MENU/NOTICE") as GameObject;
 		notice.GetComponent<MSBNotice>();
-		Button(notice, "btn_close", notice, "Close");
+		PrefabButton(notice, "btn_close", notice, "Close");
 
 		GoldCart(menu);
 		MyZip();
@@ -32,7 +32,7 @@ static partial class Scenes
 	{
 		Set(menu, "obj_goldcart", Button(null, "obj_goldcart", menu.gameObject, "OpenGoldCart").gameObject);
 		GameObject cart = Resources.Load("UI_MENU/GOLDCART") as GameObject;
-		Set(cart.GetComponent<GoldCart>(), "root_shop", Child(cart, "root_shop", typeof(UIScrollView)));
+		Set(cart.GetComponent<GoldCart>(), "root_shop", PrefabPart(cart, "root_shop", typeof(UIScrollView)));
 	}
 
 	/// <summary>The house's panel: the hero's story in its scroll view; "btn_changechar" opens the
@@ -42,31 +42,34 @@ static partial class Scenes
 	{
 		GameObject prefab = Resources.Load("UI_MENU/MYZIP") as GameObject;
 		MyZip zip = prefab.GetComponent<MyZip>();
-		Set(zip, "label_info", Child(Child(prefab, "scroll_info", typeof(UIScrollView)), "label_info", typeof(UILabel)).GetComponent<UILabel>());
-		Button(prefab, "btn_changechar", prefab, "ChangeChar");
-		GameObject back = Child(prefab, "inven_back");
+		Set(zip, "label_info", PrefabPart(PrefabPart(prefab, "scroll_info", typeof(UIScrollView)), "label_info", typeof(UILabel)).GetComponent<UILabel>());
+		PrefabButton(prefab, "btn_changechar", prefab, "ChangeChar");
+		GameObject back = PrefabPart(prefab, "inven_back");
 		Set(zip, "inven_back", back);
-		GameObject chars = Child(back, "inven_char");
+		GameObject chars = PrefabPart(back, "inven_char");
 		Set(zip, "inven_char", chars);
 		string[] heroes = { "hark", "frank", "miho", "drain" };
 		for (int i = 0; i < heroes.Length; i++)
 		{
+			zip.root_char[i] = PrefabChild(chars, heroes[i]);
+			if (zip.root_char[i] != null) continue;
+			// A hero's row grows its labels; its button has the sprite and collider the code sets.
 			zip.root_char[i] = Blank(heroes[i]);
 			zip.root_char[i].transform.SetParent(chars.transform, false);
 			Button(zip.root_char[i], "btn", prefab, "SelectChar").gameObject.AddComponent<UISprite>().gameObject.AddComponent<BoxCollider>();
 		}
-		for (int i = 0; i < 2; i++) Button(Child(prefab, "pet" + i), "btn_pet", prefab, "ChangePet");
+		for (int i = 0; i < 2; i++) PrefabButton(PrefabPart(prefab, "pet" + i), "btn_pet", prefab, "ChangePet");
 		// The tabs share one parent, where ChangePet finds "menu_all"; the roots are in the order of MyZip's PET_* values.
-		GameObject tabs = Child(back, "inven_menu");
+		GameObject tabs = PrefabPart(back, "inven_menu");
 		Set(zip, "inven_menu", tabs);
-		GameObject pets = Child(back, "inven_pet");
+		GameObject pets = PrefabPart(back, "inven_pet");
 		Set(zip, "inven_pet", pets);
 		string[] elements = { "all", "air", "earth", "water", "fire" };
 		for (int i = 0; i < elements.Length; i++)
 		{
-			zip.petmenuout[i] = Button(tabs, "menu_" + elements[i], prefab, "ClickPetMenu").gameObject;
-			zip.petmenuout[i].AddComponent<UISprite>();
-			zip.root_pet[i] = Child(pets, "root_" + elements[i]);
+			zip.petmenuout[i] = PrefabButton(tabs, "menu_" + elements[i], prefab, "ClickPetMenu").gameObject;
+			if (zip.petmenuout[i].GetComponent<UISprite>() == null) zip.petmenuout[i].AddComponent<UISprite>();
+			zip.root_pet[i] = PrefabPart(pets, "root_" + elements[i]);
 		}
 	}
 
@@ -77,8 +80,31 @@ static partial class Scenes
 	{
 		Button(null, "btn_stateboard", menu.gameObject, "OpenStateBoard");
 		GameObject board = Resources.Load("UI_MENU/STATEBOARD") as GameObject;
-		Set(board.GetComponent<StateBoard>(), "root_left", Child(board, "root_left"));
-		foreach (string row in new[] { "pigrace", "myzip", "barracks", "lab", "scroll", "rune" }) Button(Child(board, row), "btn_" + row, board, "ClickRight");
-		Button(board, "btn_close", board, "Close");
+		Set(board.GetComponent<StateBoard>(), "root_left", PrefabPart(board, "root_left"));
+		foreach (string row in new[] { "pigrace", "myzip", "barracks", "lab", "scroll", "rune" }) PrefabButton(PrefabPart(board, row), "btn_" + row, board, "ClickRight");
+		PrefabButton(board, "btn_close", board, "Close");
+	}
+
+	/// <summary>The prefab's child of that name, made when the village is first built: a prefab outlives
+	/// the scenes, which build it again each time the village loads.</summary>
+	static GameObject PrefabPart(GameObject parent, string name, params System.Type[] scripts)
+	{
+		return PrefabChild(parent, name) ?? Child(parent, name, scripts);
+	}
+
+	static GameObject PrefabChild(GameObject parent, string name)
+	{
+		foreach (Transform child in parent.transform)
+			if (child.name == name) return child.gameObject;
+		return null;
+	}
+
+	static UIButtonMessage PrefabButton(GameObject parent, string name, GameObject target, string function)
+	{
+		GameObject part = PrefabPart(parent, name);
+		UIButtonMessage button = part.GetComponent<UIButtonMessage>() ?? part.AddComponent<UIButtonMessage>();
+		button.target = target;
+		button.functionName = function;
+		return button;
 	}
 }
