@@ -90,6 +90,7 @@ public class HouseTests
 			Click("frank", "btn");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSelectChar() == "frank", "the hero changed");
 			lock (run.Store) Assert.Equal("frank", user.S("selectchar"));
+			GameRun.RunUntil(() => Player.FindActive("label_charname")?.GetComponent<UILabel>().text == "Frank", "the hero's name");
 
 			// The first pet slot, then the pet's row in its tab.
 			Click("pet0", "btn_pet");
