@@ -168,7 +168,7 @@ public class ArmyTests
 			int food = SaveLoadManager.Instance.GetProperty("food");
 
 			// A new pet for 500 food: its slot stands in every element's tab.
-			GameRun.Click("menu_pet");
+			Player.Click(Child("LAB(Clone)", "menu_pet"));
 			Player.Click(Child("root_pet0", "lab_pet(Clone)"));
 			GameRun.RunUntil(() => SaveLoadManager.Instance.petInven.Count == 1, "the new pet");
 			string pet = SaveLoadManager.Instance.petInven.Keys.Single();

@@ -1,0 +1,112 @@
+// The start's scene table, the village's part for the tutorial panel, the notice, the gold cart,
+// the house with its heroes and pets, and the state board: what the Menu scene and these UI_MENU
+// prefabs held that the code needs.
+using UnityEngine;
+
+static partial class Scenes
+{
+	static void House(MenuManager menu)
+	{
+		// The tutorial panel stands hidden; a tutorial shows it while it runs.
+		GameObject tuto = Root("panel_tuto", typeof(TutorialManager));
+		tuto.SetActive(false);
+		Set(menu, "panel_tuto", tuto);
+
+		// A notice's close button.
+		GameObject notice = Resources.Load("UI_MENU/NOTICE") as GameObject;
+		notice.GetComponent<MSBNotice>();
+		RealButton(notice, "btn_close", notice, "Close");
+
+		GoldCart(menu);
+		MyZip();
+		// The stage panel's hero opens the house's heroes.
+		Button(menu.panel_stageinfo.GetComponent<StageInfo>().root_info, "btn_changehero", menu.gameObject, "OpenChangeChar");
+		StateBoard(menu);
+		// A tap on a village animal (the pig, the squirrel) opens its menu, whose middle icon catches it.
+		(Resources.Load("UI/npc_animal") as GameObject).GetComponent<tk2dUIItem>().SendMessageOnClickMethodName = "Hit";
+	}
+
+	/// <summary>The cart's icon in the village (shown while the cart is in), and its panel: the row
+	/// root the offers fill ("root_shop/N" buys offer N).</summary>
+	static void GoldCart(MenuManager menu)
+	{
+		Set(menu, "obj_goldcart", Button(null, "obj_goldcart", menu.gameObject, "OpenGoldCart").gameObject);
+		GameObject cart = Resources.Load("UI_MENU/GOLDCART") as GameObject;
+		Put(cart.GetComponent<GoldCart>(), "root_shop", RealPart(cart, "root_shop", typeof(UIScrollView)));
+	}
+
+	/// <summary>The house's panel: the hero's story in its scroll view; "btn_changechar" opens the
+	/// four heroes (their "btn" selects one); a pet slot's "pet0/btn_pet" opens the pet tabs
+	/// ("menu_all", "menu_air" ...), each a root of rows whose "btn" equips that pet.</summary>
+	static void MyZip()
+	{
+		GameObject prefab = Resources.Load("UI_MENU/MYZIP") as GameObject;
+		MyZip zip = prefab.GetComponent<MyZip>();
+		Put(zip, "label_info", RealPart(RealPart(prefab, "scroll_info", typeof(UIScrollView)), "label_info", typeof(UILabel)).GetComponent<UILabel>());
+		RealButton(prefab, "btn_changechar", prefab, "ChangeChar");
+		GameObject back = RealPart(prefab, "inven_back");
+		Put(zip, "inven_back", back);
+		GameObject chars = RealPart(back, "inven_char");
+		Put(zip, "inven_char", chars);
+		// The arrays' elements are the prefab's own, not the blanks that stood in them.
+		foreach (string field in new[] { "root_char", "petmenuout", "root_pet" }) Put(zip, field, ((System.Array)typeof(MyZip).GetField(field).GetValue(zip)).Clone());
+		string[] heroes = { "hark", "frank", "miho", "drain" };
+		for (int i = 0; i < heroes.Length; i++)
+		{
+			zip.root_char[i] = PrefabChild(chars, heroes[i]);
+			if (zip.root_char[i] != null) continue;
+			// A hero's row grows its labels; its button has the sprite and collider the code sets.
+			zip.root_char[i] = Blank(heroes[i]);
+			zip.root_char[i].transform.SetParent(chars.transform, false);
+			Button(zip.root_char[i], "btn", prefab, "SelectChar").gameObject.AddComponent<UISprite>().gameObject.AddComponent<BoxCollider>();
+		}
+		for (int i = 0; i < 2; i++) RealButton(RealPart(prefab, "pet" + i), "btn_pet", prefab, "ChangePet");
+		// The tabs share one parent, where ChangePet finds "menu_all"; the roots are in the order of MyZip's PET_* values.
+		GameObject tabs = RealPart(back, "inven_menu");
+		Put(zip, "inven_menu", tabs);
+		GameObject pets = RealPart(back, "inven_pet");
+		Put(zip, "inven_pet", pets);
+		string[] elements = { "all", "air", "earth", "water", "fire" };
+		for (int i = 0; i < elements.Length; i++)
+		{
+			zip.petmenuout[i] = RealButton(tabs, "menu_" + elements[i], prefab, "ClickPetMenu").gameObject;
+			if (zip.petmenuout[i].GetComponent<UISprite>() == null) zip.petmenuout[i].AddComponent<UISprite>();
+			zip.root_pet[i] = RealPart(pets, "root_" + elements[i]);
+		}
+	}
+
+	/// <summary>The state board's village icon and its panel: the root its left rows fill (the stages,
+	/// today's daily dungeons, the AI battle: each row's "btn_play"), the right rows of the buildings
+	/// and the pig race ("btn_myzip" opens the house ...), and its close button.</summary>
+	static void StateBoard(MenuManager menu)
+	{
+		Button(null, "btn_stateboard", menu.gameObject, "OpenStateBoard");
+		GameObject board = Resources.Load("UI_MENU/STATEBOARD") as GameObject;
+		Put(board.GetComponent<StateBoard>(), "root_left", RealPart(board, "root_left"));
+		foreach (string row in new[] { "pigrace", "myzip", "barracks", "lab", "scroll", "rune" }) RealButton(RealPart(board, row), "btn_" + row, board, "ClickRight");
+		RealButton(board, "btn_close", board, "Close");
+	}
+
+	/// <summary>The prefab's child of that name, made when the village is first built: a prefab outlives
+	/// the scenes, which build it again each time the village loads.</summary>
+	static GameObject RealPart(GameObject parent, string name, params System.Type[] scripts)
+	{
+		return PrefabChild(parent, name) ?? Child(parent, name, scripts);
+	}
+
+	static GameObject PrefabChild(GameObject parent, string name)
+	{
+		foreach (Transform child in parent.transform)
+			if (child.name == name) return child.gameObject;
+		return null;
+	}
+
+	static UIButtonMessage RealButton(GameObject parent, string name, GameObject target, string function)
+	{
+		GameObject part = RealPart(parent, name);
+		UIButtonMessage button = part.GetComponent<UIButtonMessage>() ?? part.AddComponent<UIButtonMessage>();
+		button.target = target;
+		button.functionName = function;
+		return button;
+	}
+}

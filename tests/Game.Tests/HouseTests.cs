@@ -1,0 +1,151 @@
+using System.Linq;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The village's house jobs through the game's own scripts as the start joins them: the tutorial
+/// panel hidden after the tutorial, the notice, the gold cart, the house's heroes and pets, the state
+/// board and the animals.
+/// </summary>
+public class HouseTests
+{
+	/// <summary>A touch on the active object CHILD under the active object PARENT, as the start's `click PARENT/CHILD`.</summary>
+	static void Click(string parent, string child)
+	{
+		Assert.True(Has(parent, child), child + " is not active under " + parent);
+		Player.Click(Player.FindActive(parent).GetComponentsInChildren<Transform>().First(t => t.name == child).gameObject);
+	}
+
+	static bool Has(string parent, string child)
+	{
+		GameObject root = Player.FindActive(parent);
+		return root != null && root.GetComponentsInChildren<Transform>().Any(t => t.name == child);
+	}
+
+	static string PopupText() { return Player.FindActive("label_window")?.GetComponent<UILabel>().text; }
+
+	[Fact]
+	public void TheNoticeOpensAndTheGoldCartSellsForItsPrice()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Past the tutorial its panel is hidden, so the notice opens and purchases are not the tutorial's free ones.
+			Assert.Null(Player.FindActive("panel_tuto"));
+			Click("NOTICE(Clone)", "btn_close");
+			Player.Frames(2);
+			Assert.Null(Player.FindActive("NOTICE(Clone)"));
+
+			// The cart came with the account's first load; its offers come from the server.
+			GameRun.Click("obj_goldcart");
+			GameRun.RunUntil(() => Has("GOLDCART(Clone)", "3"), "the cart's offers");
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			int pieces = SaveLoadManager.Instance.GetItemInven("0");
+			// Offer 1: two hero pieces at 1000 gold each.
+			Click("GOLDCART(Clone)", "1");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("gold") != 5000, "the purchase");
+			// The bought offer is on the server's bought list, and its slot takes no more touches.
+			GameRun.RunUntil(() => { lock (run.Store) return user.CartBought.Contains(1); }, "the cart's bought list");
+			Assert.Equal(string.Empty, Player.FindActive("GOLDCART(Clone)").GetComponentsInChildren<UIButtonMessage>().First(b => b.name == "1").functionName);
+			Assert.Equal(3000, SaveLoadManager.Instance.GetProperty("gold"));
+			Assert.Equal("3,000", Player.FindActive("label_gold").GetComponent<UILabel>().text);
+			lock (run.Store) Assert.Equal(3000, user.I("gold"));
+			Assert.Equal(pieces + 2, SaveLoadManager.Instance.GetItemInven("0"));
+			lock (run.Store) Assert.Equal(pieces + 2, user.Item("0"));
+
+			// Offer 3 costs five dark souls, which a new player lacks.
+			// (The cart takes touches again once its purchase has ended.)
+			GameRun.RunUntil(() => { Click("GOLDCART(Clone)", "3"); return Player.FindActive("popup_window") != null; }, "the confirm popup");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => PopupText() == "Not enough dark souls.", "the dark souls refused");
+			lock (run.Store) Assert.Equal(3000, user.I("gold"));
+		}
+	}
+
+	[Fact]
+	public void TheHouseChangesTheHeroForTheBattleAndEquipsAPet()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A second hero and a pet, as the lab would have given them in time.
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			string pet;
+			lock (run.Store)
+			{
+				user.Set("frank", 1);
+				pet = run.Store.NextId();
+				user.Pets.Add(new Pet { Code = pet, Type = "water", Grade = "lowest", Level = 1 });
+			}
+			run.ReloadVillageAtLevel(1, "label_gold");
+
+			// The house's menu, its icon to the house, the heroes, Frank.
+			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
+			Click(house, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			Click("MYZIP(Clone)", "btn_changechar");
+			Click("frank", "btn");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSelectChar() == "frank", "the hero changed");
+			lock (run.Store) Assert.Equal("frank", user.S("selectchar"));
+			GameRun.RunUntil(() => Player.FindActive("label_charname")?.GetComponent<UILabel>().text == "Frank", "the hero's name");
+
+			// The first pet slot, then the pet's row in its tab.
+			Click("pet0", "btn_pet");
+			Click(pet, "btn");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetEquipPet(0) == pet, "the pet equipped");
+			lock (run.Store) Assert.Equal(pet, user.S("equippet0"));
+			Assert.All(Player.FindActive("MYZIP(Clone)").GetComponentsInChildren<Transform>(true).Where(t => t.name == pet), row => Assert.True(row.Find("icon_check").gameObject.activeSelf));
+
+			// The battle brings Frank.
+			Player.Click(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>().First(t => t.name == "1").gameObject);
+			GameRun.RunUntil(() => Has("stagelinebox", "1"), "the stage line");
+			Click("stagelinebox", "1");
+			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+			GameRun.Click("btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "Game" && (BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero)) != null, "the battle's hero");
+			Assert.Equal("frank", typeof(BaseHero).GetField("heroName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue((BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero))));
+		}
+	}
+
+	[Fact]
+	public void TheStateBoardShowsTheArmyAndTheStagesAndOpensTheHouse()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.Click("btn_stateboard");
+			GameRun.RunUntil(() => Has("STATEBOARD(Clone)", "ai"), "the board's rows");
+			StateBoard board = Player.FindActive("STATEBOARD(Clone)").GetComponent<StateBoard>();
+			// The starting army (4, 3 and 2 soldiers of supply 1, 2 and 3) in the supply of 20.
+			Assert.Equal("Army : 16 / 20", board.label_barracks.text);
+			Assert.Equal("1 - 1", board.root_left.transform.Find("stage/label_time").GetComponent<UILabel>().text);
+			GameRun.Click("btn_myzip");
+			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			Assert.False(board.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void ACaughtPigsFoodShowsOnceTheWorkerHasTakenIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			NPC_Character pig = Player.FindActive("NPCManager").GetComponentsInChildren<NPC_Character>().First(n => n.GetAnimalName() == "pig");
+			Player.Click(pig.gameObject);
+			GameRun.Click("buildInfoIcon1");
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			GameRun.RunUntil(() => SaveLoadManager.Instance.killList.Count == 1, "the pig caught");
+			// The server gave the food; the top bar holds it back while the worker takes the pig.
+			lock (run.Store) Assert.Equal(5100, user.I("food"));
+			UILabel food = Player.FindActive("label_food").GetComponent<UILabel>();
+			Assert.Equal("5,000", food.text);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.killList.Count == 0, "the pig taken");
+			Player.Frames(2);
+			Assert.Equal("5,100", food.text);
+		}
+	}
+}
