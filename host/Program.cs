@@ -7,10 +7,17 @@
 //   input NAME TEXT   sets the UIInput of that object to TEXT and submits it
 //   show NAME         the object's active state and the texts of the UILabels under it
 //   scene             the loaded scene
+//   touch X Y [NAME]  a tap at the screen point X Y (pixels from the bottom left) over two frames: the
+//                     finger goes down, then lifts; NAME, the object under it (there are no colliders
+//                     to find it by), gets the press and the click
+//   drag X1 Y1 X2 Y2 [NAME]  the finger goes down at X1 Y1, moves to X2 Y2 over ten frames, rests a
+//                     frame and lifts; NAME, the object it went down on, gets the press and the release
+//   back              the back key, for one frame
 //   quit
 // Each scene that loads is printed as "scene: NAME".
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using GameServerStandIn;
@@ -87,8 +94,29 @@ static class Program
 		case "scene":
 			Console.WriteLine("scene: " + Player.SceneName);
 			break;
+		case "touch":
+		case "drag":
+			string[] args = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			int count = words[0] == "touch" ? 2 : 4;
+			float[] at = new float[count];
+			for (int i = 0; i < count; i++)
+				if (i + 1 >= args.Length || !float.TryParse(args[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out at[i]))
+				{
+					Console.WriteLine(words[0] == "touch" ? "touch X Y [NAME]" : "drag X1 Y1 X2 Y2 [NAME]");
+					return;
+				}
+			GameObject on = args.Length > count + 1 ? Find(args[count + 1]) : null;
+			if (args.Length > count + 1 && on == null) return;
+			if (count == 2) Player.Touch(new Vector2(at[0], at[1]), on);
+			else Player.Drag(new Vector2(at[0], at[1]), new Vector2(at[2], at[3]), on);
+			PrintScene();
+			break;
+		case "back":
+			Player.Back();
+			PrintScene();
+			break;
 		default:
-			Console.WriteLine("commands: frames N, click NAME, input NAME TEXT, show NAME, scene, quit");
+			Console.WriteLine("commands: frames N, click NAME, input NAME TEXT, show NAME, scene, touch X Y [NAME], drag X1 Y1 X2 Y2 [NAME], back, quit");
 			break;
 		}
 	}

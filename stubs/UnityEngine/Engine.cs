@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: time, input, screen, application, log and device services, headless.
-// Time advances a fixed 1/30 s times timeScale a frame; there are no touches, keys or mouse presses.
+// Time advances a fixed 1/30 s times timeScale a frame; the one finger (which is also the mouse's left
+// button) and the back key are what the player (Player.Touch, Drag, Back) feeds them.
 using System;
 using System.IO;
 
@@ -42,6 +43,13 @@ namespace UnityEngine
 
 	public struct Touch
 	{
+		internal Touch(Vector2 position, Vector2 deltaPosition, TouchPhase phase)
+		{
+			fingerId = 0;
+			this.position = position;
+			this.deltaPosition = deltaPosition;
+			this.phase = phase;
+		}
 		public int fingerId { get; }
 		public Vector2 position { get; }
 		public Vector2 deltaPosition { get; }
@@ -50,16 +58,42 @@ namespace UnityEngine
 
 	public enum KeyCode { None = 0, Escape = 27, Alpha1 = 49, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, C = 99, D = 100, F = 102, I = 105, J = 106, F9 = 290 }
 
-	/// <summary>No touches, keys or mouse presses: the host clicks through Player.Click.</summary>
+	/// <summary>One finger, which is also the mouse's left button, and the back key, as the player sets
+	/// them for the frame: pressed in the frame it goes down (Began), held while it moves (Moved) or
+	/// stays (Stationary), and still counted in the frame it lifts (Ended).</summary>
 	public static class Input
 	{
-		public static int touchCount { get { return 0; } }
-		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		internal static bool held, down, up, back;
+		internal static Vector2 position, delta;
+
+		public static int touchCount { get { return held || up ? 1 : 0; } }
+		public static Touch GetTouch(int index)
+		{
+			if (index != 0 || touchCount == 0) throw new ArgumentException("Index out of bounds.");
+			TouchPhase phase = down ? TouchPhase.Began : up ? TouchPhase.Ended : delta.x != 0f || delta.y != 0f ? TouchPhase.Moved : TouchPhase.Stationary;
+			return new Touch(position, delta, phase);
+		}
+		public static Vector3 mousePosition { get { return position; } }
+		public static bool GetMouseButton(int button) { return button == 0 && held; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
+		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Escape && back; }
+
+		/// <summary>The finger for the next frame: at a point, held or not; whether it went down, lifted
+		/// or moved follows from where it was.</summary>
+		internal static void Set(Vector2 at, bool press)
+		{
+			down = press && !held;
+			up = !press && held;
+			delta = held && press ? at - position : Vector2.zero;
+			held = press;
+			position = at;
+		}
+
+		/// <summary>After a frame: what lasts one frame is over; a held finger stays where it is.</summary>
+		internal static void EndFrame() { down = up = back = false; delta = Vector2.zero; }
+
+		internal static void Reset() { EndFrame(); held = false; position = Vector2.zero; }
 	}
 
 	public static class Screen

@@ -67,6 +67,7 @@ namespace UnityEngine
 			}
 			objects.RemoveAll(g => g.destroyed);
 			behaviours.RemoveAll(b => b.destroyed);
+			Input.EndFrame();
 		}
 
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
@@ -93,6 +94,7 @@ namespace UnityEngine
 			Random.Reset();
 			PlayerPrefs.Reset();
 			Resources.Reset();
+			Input.Reset();
 		}
 
 		/// <summary>Sends OnApplicationQuit to the scripts and saves PlayerPrefs.</summary>
@@ -121,6 +123,47 @@ namespace UnityEngine
 		public static void Click(GameObject go)
 		{
 			if (go != null && go.activeInHierarchy) go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// ---- the finger and the back key (screen points in pixels from the bottom left)
+
+		/// <summary>A tap at a point, over two frames: the finger goes down, then lifts. With an object
+		/// under it (there are no colliders to find one), that object gets the press ("OnPress" true as the
+		/// finger goes down) and the click as it lifts.</summary>
+		public static void Touch(Vector2 at, GameObject on)
+		{
+			Input.Set(at, true);
+			if (on != null) on.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Frame();
+			Input.Set(at, false);
+			Click(on);
+			Frame();
+		}
+
+		/// <summary>A drag from one point to another: the finger goes down, moves there over steps frames,
+		/// rests a frame and lifts. The object under it gets the press and, as it lifts, the release
+		/// ("OnPress" false); no click.</summary>
+		public static void Drag(Vector2 from, Vector2 to, GameObject on, int steps = 10)
+		{
+			Input.Set(from, true);
+			if (on != null) on.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Frame();
+			for (int i = 1; i <= steps; i++)
+			{
+				Input.Set(from + (to - from) * ((float)i / steps), true);
+				Frame();
+			}
+			Frame();
+			Input.Set(to, false);
+			if (on != null) on.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			Frame();
+		}
+
+		/// <summary>The back key, down for one frame.</summary>
+		public static void Back()
+		{
+			Input.back = true;
+			Frame();
 		}
 
 		// ---- scenes

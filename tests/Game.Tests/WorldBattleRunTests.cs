@@ -28,15 +28,22 @@ public class WorldBattleRunTests
 			string target = CommonValue.Instance.worldbattle_id;
 			Assert.NotEmpty(mng.buildMng.realBuildingList);
 
-			// The map dragged so that the touch falls on a free cell ("row_col", drawn at col*34, -row*28).
-			string[] cell = mng.battleGridList[mng.battleGridList.Count / 2].Split('_');
+			// The map dragged towards the village; the free cell ("row_col", drawn at col*34, -row*28)
+			// nearest the screen's middle, touched where it shows.
+			Player.Drag(new Vector2(1000, 60), new Vector2(440, 660), null);
+			Player.Frames(30);
 			Camera camera = mng.worldcamera;
-			Vector3 touch = camera.ScreenToWorldPoint(Input.mousePosition) - camera.transform.position;
-			camera.GetComponent<WorldBattle_WorldDragCamera>().SetPos(new Vector2(int.Parse(cell[1]) * 34 + 17 - touch.x, -int.Parse(cell[0]) * 28 - 14 - touch.y));
+			Vector3 origin = camera.ScreenToWorldPoint(Vector3.zero), unit = camera.ScreenToWorldPoint(Vector3.one) - origin;
+			Vector2 point = mng.battleGridList.Select(c => c.Split('_').Select(int.Parse).ToArray())
+				.Select(c => mng.npcMng.transform.position + new Vector3(c[1] * 34 + 17, -c[0] * 28 - 14, 0f))
+				.Select(w => new Vector2((w.x - origin.x) / unit.x, (w.y - origin.y) / unit.y))
+				.OrderBy(p => Mathf.Abs(p.x - 640) + Mathf.Abs(p.y - 360)).First();
+			Assert.InRange(point.x, 0f, 1280f);
+			Assert.InRange(point.y, 0f, 720f);
 			int before = mng.amountSolidier[0];
 			GameRun.Click("card_0");
-			GameRun.Click("btn_map");
-			GameRun.Click("btn_map");
+			Player.Touch(point, Player.FindActive("btn_map"));
+			Player.Touch(point, Player.FindActive("btn_map"));
 			Assert.Equal(2, mng.npcMng.solidierList.Count);
 			Assert.Equal(before - 2, mng.amountSolidier[0]);
 
