@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: colliders and physics queries. There is no physics here: rays hit nothing
-// and no trigger message is sent.
+// Stand-in for the Unity engine: colliders and physics queries. There is no physics here and no trigger
+// message is sent: a ray hits only the collider of the object the player's finger is on (Player.Touch and
+// Drag name it, from the press until the finger lifts), whatever ray is cast; else nothing.
 namespace UnityEngine
 {
 	public struct Ray
@@ -10,17 +11,32 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
+		internal RaycastHit(Collider collider) { this.collider = collider; }
 		public Collider collider { get; }
 	}
 
 	public static class Physics
 	{
-		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }
+		/// <summary>The object under the finger, while it is down.</summary>
+		internal static GameObject touched;
+
+		static Collider Under(int layerMask)
+		{
+			Collider c = touched != null && touched.activeInHierarchy ? touched.GetComponent<Collider>() : null;
+			return c != null && c.enabled && (layerMask & (1 << touched.layer)) != 0 ? c : null;
+		}
+
+		public static RaycastHit[] RaycastAll(Ray ray)
+		{
+			Collider c = Under(~0);
+			return c == null ? new RaycastHit[0] : new[] { new RaycastHit(c) };
+		}
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return Under(layerMask) != null; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
-			hitInfo = default(RaycastHit);
-			return false;
+			Collider c = Under(layerMask);
+			hitInfo = new RaycastHit(c);
+			return c != null;
 		}
 	}
 

@@ -95,6 +95,7 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			Resources.Reset();
 			Input.Reset();
+			Physics.touched = null;
 		}
 
 		/// <summary>Sends OnApplicationQuit to the scripts and saves PlayerPrefs.</summary>
@@ -128,23 +129,26 @@ namespace UnityEngine
 		// ---- the finger and the back key (screen points in pixels from the bottom left)
 
 		/// <summary>A tap at a point, over two frames: the finger goes down, then lifts. With an object
-		/// under it (there are no colliders to find one), that object gets the press ("OnPress" true as the
-		/// finger goes down) and the click as it lifts.</summary>
+		/// under it (there are no colliders to find one by), that object gets the press ("OnPress" true as
+		/// the finger goes down) and the click as it lifts, and rays cast meanwhile hit its collider.</summary>
 		public static void Touch(Vector2 at, GameObject on)
 		{
+			Physics.touched = on;
 			Input.Set(at, true);
 			if (on != null) on.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			Frame();
 			Input.Set(at, false);
 			Click(on);
 			Frame();
+			Physics.touched = null;
 		}
 
 		/// <summary>A drag from one point to another: the finger goes down, moves there over steps frames,
 		/// rests a frame and lifts. The object under it gets the press and, as it lifts, the release
-		/// ("OnPress" false); no click.</summary>
+		/// ("OnPress" false); no click. Rays cast meanwhile hit its collider.</summary>
 		public static void Drag(Vector2 from, Vector2 to, GameObject on, int steps = 10)
 		{
+			Physics.touched = on;
 			Input.Set(from, true);
 			if (on != null) on.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			Frame();
@@ -157,6 +161,7 @@ namespace UnityEngine
 			Input.Set(to, false);
 			if (on != null) on.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			Frame();
+			Physics.touched = null;
 		}
 
 		/// <summary>The back key, down for one frame.</summary>
