@@ -29,6 +29,19 @@ static partial class Scenes
 		create.tile.GetComponent<tk2dUIItem>().SendMessageOnDownMethodName = "Down";
 		Set(create, "btn_o", Button(create.gameObject, "btn_o", create.gameObject, "Create").gameObject);
 		Set(create, "btn_x", Button(create.gameObject, "btn_x", create.gameObject, "Close").gameObject);
+		Move();
+	}
+
+	/// <summary>A building's tile: a finger going down on a selected building lifts it to be dragged, and
+	/// lifting the finger drops it there.</summary>
+	static void Move()
+	{
+		foreach (string tile in new[] { "tile_normal", "tile_storage", "tile_statue" })
+		{
+			tk2dUIItem item = (Resources.Load("UI/" + tile) as GameObject).GetComponent<Building>().tile.GetComponent<tk2dUIItem>();
+			item.SendMessageOnDownMethodName = "MouseDown";
+			item.SendMessageOnUpMethodName = "MouseUp";
+		}
 	}
 
 	/// <summary>A button of a UI_MENU prefab: a click sends function to the prefab's script.</summary>

@@ -76,4 +76,43 @@ public class BuildTests
 			lock (store) Assert.Equal(100, user.I("gold"));
 		}
 	}
+
+	[Fact]
+	public void ABuildingDraggedToRoomMovesThereAndOntoAnotherSnapsBack()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			Store store = run.Store;
+			GameServerStandIn.Building mine, other;
+			lock (store)
+			{
+				User user = store.State.Users[DataBase.Instance.uid];
+				mine = user.Buildings.First(b => b.Type == "goldmine");
+				other = user.Buildings.First(b => b.Type == "foodmine");
+			}
+			Transform onMap = Player.FindActive(mine.Index).transform;
+			GameObject tile = onMap.Find("tile").gameObject;
+			int row = mine.Row, col = mine.Col, size = DataBase.Instance.buildinfoList["goldmine"].tiletype;
+
+			// Selected, its own cells free; dragged onto the food mine it goes back and nothing is sent.
+			Player.Click(tile);
+			Player.Frames(2);
+			Player.Drag(new Vector2(640, 360), new Vector2(640 + (other.Col - col) * 34 + 17, 360 - (other.Row - row) * 28 - 14), tile);
+			Player.Frames(30);
+			Assert.Equal(new Vector3(col * 34, -row * 28, 0), onMap.localPosition);
+			lock (store) Assert.Equal((row, col), (mine.Row, mine.Col));
+
+			int[,] map = SaveLoadManager.Instance.menuMng.worldmap.map;
+			var free = from r in Enumerable.Range(22, 51 - size) from c in Enumerable.Range(19, 42 - size)
+				where (r, c) != (row, col) && Enumerable.Range(0, size * size).All(k => map[r + k / size - 22, c + k % size - 19] == 0)
+				orderby Math.Abs(r - row) + Math.Abs(c - col) select (r, c);
+			(int r, int c) to = free.First();
+			Player.Click(tile);
+			Player.Frames(2);
+			Player.Drag(new Vector2(640, 360), new Vector2(640 + (to.c - col) * 34 + 17, 360 - (to.r - row) * 28 - 14), tile);
+			GameRun.RunUntil(() => { lock (store) return mine.Row == to.r && mine.Col == to.c; }, "the move on the server");
+			Assert.Equal(new Vector3(to.c * 34, -to.r * 28, 0), onMap.localPosition);
+		}
+	}
 }
