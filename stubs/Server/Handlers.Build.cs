@@ -54,24 +54,38 @@ namespace GameServerStandIn
 			Building b = u.B(r["code"]);
 			if(b == null) return "error";
 			if(b.Type == "myzip") return "myzip";
-			int myzip = u.Buildings.Where(x => x.Type == "myzip").Select(x => x.Level).DefaultIfEmpty(1).Max();
-			var rows = tables.Rows("treedelete");
-			if(rows.Count > 0 && u.I("deletetree") >= rows.Count(x => Tables.Int(x, "myziplevel", 0) <= myzip)) return "count";
+			if(RemovalsUsed(u)) return "count";
 			if(!Pay(u, "gold", Tables.Int(tables.Row("treedelete", (u.I("deletetree") + 1).ToString()), "price", 0))) return "money";
 			b.BuildTime = Store.Now;
 			u.Add("deletetree", 1);
 			return u.S("gold") + "|" + Store.Now + "|" + u.S("deletetree");
 		}
 
-		/// <summary>Finishes a clearing (cash pays for the time left) and gives its reward:
-		/// "kind|amount|cash|gold|food|now|removal count".</summary>
+		bool RemovalsUsed(User u)
+		{
+			int myzip = u.Buildings.Where(x => x.Type == "myzip").Select(x => x.Level).DefaultIfEmpty(1).Max();
+			var rows = tables.Rows("treedelete");
+			return rows.Count > 0 && u.I("deletetree") >= rows.Count(x => Tables.Int(x, "myziplevel", 0) <= myzip);
+		}
+
+		/// <summary>Finishes a clearing and gives its reward: "kind|amount|cash|gold|food|now|removal count".
+		/// Cash pays for the time left; one not started (cleared at once) also pays the gold the request
+		/// names and counts as a removal.</summary>
 		string DeleteFinishBuilding(Req r)
 		{
 			User u = Me(r);
 			Building b = u.B(r["code"]);
-			if(b == null || b.BuildTime == string.Empty) return "nobuild";
+			if(b == null) return "nobuild";
 			if(b.Type == "myzip") return "myzip";
+			bool started = b.BuildTime != string.Empty;
+			if(!started && RemovalsUsed(u)) return "count";
+			if(!started && (r.Int("gold") < 0 || u.I("gold") < r.Int("gold"))) return "gold";
 			if(!Pay(u, "cash", r.Int("cash"))) return "cash";
+			if(!started)
+			{
+				Pay(u, "gold", r.Int("gold"));
+				u.Add("deletetree", 1);
+			}
 			u.Buildings.Remove(b);
 			int reward = Rules.TreedeleteGold;
 			u.Add("gold", reward);

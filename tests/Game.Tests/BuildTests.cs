@@ -11,17 +11,32 @@ using Xunit;
 /// </summary>
 public class BuildTests
 {
-	/// <summary>The preview dragged by a finger on its tile to the nearest free place for a footprint of
-	/// size cells, as a person moves it where the map shows room.</summary>
-	static void DragToFreePlace(CreateBuilding preview, int size)
+	/// <summary>From the start to the village; the player on the server.</summary>
+	static User Village(GameRun run)
+	{
+		run.BootToVillage();
+		lock (run.Store) return run.Store.State.Users[DataBase.Instance.uid];
+	}
+
+	static GameServerStandIn.Building First(GameRun run, User user, string type)
+	{
+		lock (run.Store) return user.Buildings.First(b => b.Type == type);
+	}
+
+	/// <summary>The free place for a footprint of size cells (other than where it stands) nearest to
+	/// row, col, as a person sees room on the map.</summary>
+	static (int r, int c) FreePlace(int row, int col, int size)
 	{
 		int[,] map = SaveLoadManager.Instance.menuMng.worldmap.map;
-		int row0 = -(int)preview.transform.localPosition.y / 28, col0 = (int)preview.transform.localPosition.x / 34;
-		var free = from r in Enumerable.Range(22, 51 - size) from c in Enumerable.Range(19, 42 - size)
-			where Enumerable.Range(0, size * size).All(k => map[r + k / size - 22, c + k % size - 19] == 0)
-			orderby Math.Abs(r - row0) + Math.Abs(c - col0) select new { r, c };
-		var to = free.First();
-		Player.Drag(new Vector2(640, 360), new Vector2(640 + (to.c - col0) * 34 + 17, 360 - (to.r - row0) * 28 - 14), preview.tile.gameObject);
+		return (from r in Enumerable.Range(22, 51 - size) from c in Enumerable.Range(19, 42 - size)
+			where (r, c) != (row, col) && Enumerable.Range(0, size * size).All(k => map[r + k / size - 22, c + k % size - 19] == 0)
+			orderby Math.Abs(r - row) + Math.Abs(c - col) select (r, c)).First();
+	}
+
+	/// <summary>A finger that goes down on the object and drags it from cell row, col to cell to.</summary>
+	static void DragCells(GameObject on, int row, int col, (int r, int c) to)
+	{
+		Player.Drag(new Vector2(640, 360), new Vector2(640 + (to.c - col) * 34 + 17, 360 - (to.r - row) * 28 - 14), on);
 	}
 
 	[Fact]
@@ -29,10 +44,8 @@ public class BuildTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
+			User user = Village(run);
 			Store store = run.Store;
-			User user;
-			lock (store) user = store.State.Users[DataBase.Instance.uid];
 			CreateBuilding preview = SaveLoadManager.Instance.menuMng.tempBuilding;
 			int gold = SaveLoadManager.Instance.GetProperty("gold");
 
@@ -42,7 +55,8 @@ public class BuildTests
 				if (name == "arrowtower") GameRun.Click("menu_tower");
 				GameRun.Click(name);
 				Assert.True(preview.gameObject.activeInHierarchy);
-				DragToFreePlace(preview, DataBase.Instance.buildinfoList[name].tiletype);
+				int row = -(int)preview.transform.localPosition.y / 28, col = (int)preview.transform.localPosition.x / 34;
+				DragCells(preview.tile.gameObject, row, col, FreePlace(row, col, DataBase.Instance.buildinfoList[name].tiletype));
 				GameRun.Click("btn_o");
 				int cost = DataBase.Instance.buildStatList[name + "_1"].price_gold;
 				GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("gold") == gold - cost, "the gold paid for " + name);
@@ -82,37 +96,60 @@ public class BuildTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
+			User user = Village(run);
 			Store store = run.Store;
-			GameServerStandIn.Building mine, other;
-			lock (store)
-			{
-				User user = store.State.Users[DataBase.Instance.uid];
-				mine = user.Buildings.First(b => b.Type == "goldmine");
-				other = user.Buildings.First(b => b.Type == "foodmine");
-			}
+			GameServerStandIn.Building mine = First(run, user, "goldmine"), other = First(run, user, "foodmine");
 			Transform onMap = Player.FindActive(mine.Index).transform;
 			GameObject tile = onMap.Find("tile").gameObject;
-			int row = mine.Row, col = mine.Col, size = DataBase.Instance.buildinfoList["goldmine"].tiletype;
+			int row = mine.Row, col = mine.Col;
 
 			// Selected, its own cells free; dragged onto the food mine it goes back and nothing is sent.
 			Player.Click(tile);
 			Player.Frames(2);
-			Player.Drag(new Vector2(640, 360), new Vector2(640 + (other.Col - col) * 34 + 17, 360 - (other.Row - row) * 28 - 14), tile);
+			DragCells(tile, row, col, (other.Row, other.Col));
 			Player.Frames(30);
 			Assert.Equal(new Vector3(col * 34, -row * 28, 0), onMap.localPosition);
 			lock (store) Assert.Equal((row, col), (mine.Row, mine.Col));
 
-			int[,] map = SaveLoadManager.Instance.menuMng.worldmap.map;
-			var free = from r in Enumerable.Range(22, 51 - size) from c in Enumerable.Range(19, 42 - size)
-				where (r, c) != (row, col) && Enumerable.Range(0, size * size).All(k => map[r + k / size - 22, c + k % size - 19] == 0)
-				orderby Math.Abs(r - row) + Math.Abs(c - col) select (r, c);
-			(int r, int c) to = free.First();
+			(int r, int c) to = FreePlace(row, col, DataBase.Instance.buildinfoList["goldmine"].tiletype);
 			Player.Click(tile);
 			Player.Frames(2);
-			Player.Drag(new Vector2(640, 360), new Vector2(640 + (to.c - col) * 34 + 17, 360 - (to.r - row) * 28 - 14), tile);
+			DragCells(tile, row, col, to);
 			GameRun.RunUntil(() => { lock (store) return mine.Row == to.r && mine.Col == to.c; }, "the move on the server");
 			Assert.Equal(new Vector3(to.c * 34, -to.r * 28, 0), onMap.localPosition);
+		}
+	}
+
+	[Fact]
+	public void AStoneClearedAtOnceAndATreeOverTimeArePaidForAndGiveTheirReward()
+	{
+		using (GameRun run = new GameRun())
+		{
+			User user = Village(run);
+			int gold = SaveLoadManager.Instance.GetProperty("gold"), cash = SaveLoadManager.Instance.GetProperty("cash");
+			GameServerStandIn.Building stone = First(run, user, "stone"), tree = First(run, user, "tree");
+			Store store = run.Store;
+
+			// The stone at once: the first removal's gold and the cash for its time.
+			int nowCash = SaveLoadManager.Instance.menuMng.GetNowCompleteCash(DataBase.Instance.treeDeleteList[1].time);
+			Player.Click(Player.FindActive(stone.Index).transform.Find("tile").gameObject);
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_now");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSaveData("deletetree").ToString() == "1", "the stone removed");
+			gold += -DataBase.Instance.treeDeleteList[1].price + 100;
+			cash -= nowCash;
+			lock (store) Assert.Equal((gold, cash, 1), (user.I("gold"), user.I("cash"), user.I("deletetree")));
+			Assert.Equal((gold, cash), (SaveLoadManager.Instance.GetProperty("gold"), SaveLoadManager.Instance.GetProperty("cash")));
+
+			// The tree over time.
+			Player.Click(Player.FindActive(tree.Index).transform.Find("tile").gameObject);
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => { lock (store) return user.I("deletetree") == 2; }, "the tree's removal started");
+			GameRun.RunUntil(() => Player.FindActive(tree.Index) == null, "the tree removed");
+			gold += -DataBase.Instance.treeDeleteList[2].price + 100;
+			lock (store) Assert.Equal((gold, cash, 2), (user.I("gold"), user.I("cash"), user.I("deletetree")));
+			Assert.Null(Player.FindActive(tree.Index));
 		}
 	}
 }
