@@ -156,14 +156,15 @@ namespace GameServerStandIn
 			return u.S(kind) + "|" + gained + "|" + Store.Now + "|" + Rules.AnimalRespawn;
 		}
 
-		/// <summary>movelist: "type_index_row_col|" for each building placed again.</summary>
+		/// <summary>movelist: "index_row_col|" for each building placed again (Rematch names each placed
+		/// building after its index).</summary>
 		string RematchBuilding(Req r)
 		{
 			User u = Me(r);
 			foreach(string item in r["movelist"].Split('|', StringSplitOptions.RemoveEmptyEntries))
 			{
 				string[] f = item.Split('_');
-				if(f.Length < 4) return "error";
+				if(f.Length < 3) return "error";
 				Building b = u.B(f[f.Length - 3]);
 				if(b == null) return "error";
 				b.Row = int.Parse(f[f.Length - 2]);

@@ -25,9 +25,10 @@ public class BuildTests
 
 	/// <summary>The free place for a footprint of size cells (other than where it stands) nearest to
 	/// row, col, as a person sees room on the map.</summary>
-	static (int r, int c) FreePlace(int row, int col, int size)
+	static (int r, int c) FreePlace(int row, int col, int size) { return FreePlace(SaveLoadManager.Instance.menuMng.worldmap.map, row, col, size); }
+
+	static (int r, int c) FreePlace(int[,] map, int row, int col, int size)
 	{
-		int[,] map = SaveLoadManager.Instance.menuMng.worldmap.map;
 		return (from r in Enumerable.Range(22, 51 - size) from c in Enumerable.Range(19, 42 - size)
 			where (r, c) != (row, col) && Enumerable.Range(0, size * size).All(k => map[r + k / size - 22, c + k % size - 19] == 0)
 			orderby Math.Abs(r - row) + Math.Abs(c - col) select (r, c)).First();
@@ -150,6 +151,47 @@ public class BuildTests
 			gold += -DataBase.Instance.treeDeleteList[2].price + 100;
 			lock (store) Assert.Equal((gold, cash, 2), (user.I("gold"), user.I("cash"), user.I("deletetree")));
 			Assert.Null(Player.FindActive(tree.Index));
+		}
+	}
+
+	[Fact]
+	public void ARematchedLayoutStandsOnBothSides()
+	{
+		using (GameRun run = new GameRun())
+		{
+			User user = Village(run);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng.mainUimng.isAllLoad, "the main icons' missions");
+			GameRun.Click("mainicon_rematch");
+			Rematch rematch = SaveLoadManager.Instance.menuMng.mng_rematch;
+			RematchCreateBuilding preview = rematch.rematchBuildingObj.GetComponent<RematchCreateBuilding>();
+			Assert.Equal(8, rematch.listBuilding.Count);
+			string before;
+			lock (run.Store) before = string.Join("|", user.Buildings.Select(b => b.Row + "_" + b.Col));
+
+			// Each row placed anew where the rematch map has room near the middle; OK is refused until all are.
+			while (rematch.listBuilding.Count > 0)
+			{
+				if (rematch.listBuilding.Count == 1)
+				{
+					GameRun.Click("btn_rematchok");
+					Assert.Equal(Language.Instance.GetText(488), SaveLoadManager.Instance.menuMng.label_window.text);
+				}
+				GameObject row = rematch.listBuilding[0];
+				Player.Click(row);
+				int r0 = -(int)preview.transform.localPosition.y / 28, c0 = (int)preview.transform.localPosition.x / 34;
+				DragCells(preview.tile.gameObject, r0, c0, FreePlace(SaveLoadManager.Instance.menuMng.worldmap.rematchmap, r0, c0, DataBase.Instance.buildinfoList[row.name.Split('_')[0]].tiletype));
+				Player.Click(preview.btn_o);
+				Player.Frames(2);
+			}
+			GameRun.Click("btn_rematchok");
+			GameRun.RunUntil(() => !SaveLoadManager.Instance.menuMng.isRematching, "the layout sent");
+			lock (run.Store)
+				foreach (GameServerStandIn.Building b in user.Buildings.Where(b => b.Type != "tree" && b.Type != "stone"))
+				{
+					Assert.Equal(new Vector3(b.Col * 34, -b.Row * 28, 0), Player.FindActive(b.Index).transform.localPosition);
+					Assert.Equal((b.Row, b.Col), (SaveLoadManager.Instance.buildingList[b.Type + "_" + b.Index].row, SaveLoadManager.Instance.buildingList[b.Type + "_" + b.Index].col));
+				}
+			lock (run.Store) Assert.NotEqual(before, string.Join("|", user.Buildings.Select(b => b.Row + "_" + b.Col)));
 		}
 	}
 }
