@@ -1,5 +1,5 @@
 // The start's scene table, the village's building part: the build list (UI_MENU/BUILD), the preview of a
-// building being placed, a building's drag, the rematch panel.
+// building being placed, a building's drag, the rematch panel, the decorations' bonuses.
 using UnityEngine;
 
 static partial class Scenes
@@ -25,6 +25,11 @@ static partial class Scenes
 		Preview(menu, menu.tempBuilding);
 		Move();
 		Rematch(menu);
+		// The decorations' bonuses (UI_MENU/POPUP_DECOALL): a row a bonus under its list, and its close button.
+		GameObject decos = Resources.Load("UI_MENU/POPUP_DECOALL") as GameObject;
+		decos.GetComponent<AllDecoInfo>().listroot = decos.transform.Find("listroot").gameObject;
+		decos.GetComponent<AllDecoInfo>().listroot.GetComponent<UIScrollView>();
+		Prefab(decos, "btn_decoallclose", "Close");
 	}
 
 	/// <summary>A building being placed (CreateBuilding, RematchCreateBuilding): its tile, which a

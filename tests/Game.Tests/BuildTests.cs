@@ -194,4 +194,44 @@ public class BuildTests
 			lock (run.Store) Assert.NotEqual(before, string.Join("|", user.Buildings.Select(b => b.Row + "_" + b.Col)));
 		}
 	}
+
+	[Fact]
+	public void APlacedDecorationsMenuShowsItsBonusAndItIsStoredAndPlacedAgain()
+	{
+		using (GameRun run = new GameRun())
+		{
+			User user = Village(run);
+			// A flower bed bought in the shop's decoration tab (SHOP/buyDeco.php keeps it stored, not placed).
+			GameServerStandIn.Building deco;
+			lock (run.Store) user.Buildings.Add(deco = new GameServerStandIn.Building { Index = run.Store.NextId(), Type = "deco1", Level = 1, Other1 = "0" });
+			run.ReloadVillageAtLevel(SaveLoadManager.Instance.GetPlayerLevel(), "mainicon_build");
+			CreateBuilding preview = SaveLoadManager.Instance.menuMng.tempBuilding;
+
+			for (int time = 0; time < 2; time++)
+			{
+				// Placed from the build list's decoration tab (BUILD/decobuild_enable.php).
+				GameRun.Click("mainicon_build");
+				GameRun.Click("menu_deco");
+				GameRun.Click("deco1");
+				int row = -(int)preview.transform.localPosition.y / 28, col = (int)preview.transform.localPosition.x / 34;
+				(int r, int c) to = FreePlace(row, col, 1);
+				DragCells(preview.tile.gameObject, row, col, to);
+				GameRun.Click("btn_o");
+				GameRun.RunUntil(() => { lock (run.Store) return deco.Other1 == "1"; }, "the flower bed placed");
+				GameRun.RunUntil(() => Player.FindActive(deco.Index) != null, "the flower bed on the map");
+				lock (run.Store) Assert.Equal(to, (deco.Row, deco.Col));
+				if (time == 1) break;
+
+				// Its menu: the bonuses of all decorations, then stored (BUILD/decobuild_disable.php).
+				Player.Click(Player.FindActive(deco.Index).transform.Find("tile").gameObject);
+				GameRun.Click("buildInfoIcon1");
+				Assert.Equal("Soldier HP 5%", Player.FindActive("listroot").transform.GetChild(0).Find("label_info").GetComponent<UILabel>().text);
+				GameRun.Click("btn_decoallclose");
+				Player.Click(Player.FindActive(deco.Index).transform.Find("tile").gameObject);
+				GameRun.Click("buildInfoIcon2");
+				GameRun.RunUntil(() => Player.FindActive(deco.Index) == null, "the flower bed off the map");
+				lock (run.Store) Assert.Equal("0", deco.Other1);
+			}
+		}
+	}
 }
