@@ -10,6 +10,9 @@ static partial class Scenes
 	static void Village(MenuManager menu)
 	{
 		Set(menu, "mainicon_build", Button(null, "mainicon_build", menu.gameObject, "OpenBuilding").gameObject);
+		// The message popup stands hidden until a message opens it (the back key closes it first).
+		Set(menu, "popup_window", Root("popup_window"));
+		menu.popup_window.SetActive(false);
 		GameObject list = Resources.Load("UI_MENU/BUILD") as GameObject;
 		Build build = list.GetComponent<Build>();
 		string[] tabs = { "menu_tower", "menu_storage", "menu_support", "menu_deco" };
