@@ -49,6 +49,8 @@ public class BuildTests
 			Store store = run.Store;
 			CreateBuilding preview = SaveLoadManager.Instance.menuMng.tempBuilding;
 			int gold = SaveLoadManager.Instance.GetProperty("gold");
+			int had;
+			lock (store) had = user.Buildings.Count;
 
 			foreach (string name in new[] { "goldstorage", "arrowtower" })
 			{
@@ -66,10 +68,22 @@ public class BuildTests
 				Assert.False(preview.gameObject.activeInHierarchy);
 			}
 
-			// A minute later each stands finished, on the server and on the map.
-			GameRun.RunUntil(() => { lock (store) return user.Buildings.Count(b => (b.Type == "goldstorage" || b.Type == "arrowtower") && b.Level == 1 && SaveLoadManager.Instance.GetBuildingLevel(b.Type, b.Index) == 1) == 2; }, "the two buildings finished");
+			// The arrow tower finished at once for cash (OpenNowUpgrade, BUILD/LevelUpFinishWorldBuilding.php).
+			GameServerStandIn.Building tower = First(run, user, "arrowtower");
+			int cash = SaveLoadManager.Instance.GetProperty("cash");
+			Player.Click(Player.FindActive(tower.Index).transform.Find("tile").gameObject);
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_now");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetBuildingLevel("arrowtower", tower.Index) == 1, "the tower finished at once");
+			lock (store) Assert.Equal((1, SaveLoadManager.Instance.GetProperty("cash")), (tower.Level, user.I("cash")));
+			Assert.True(SaveLoadManager.Instance.GetProperty("cash") < cash);
 			GameServerStandIn.Building[] built;
-			lock (store) built = user.Buildings.Where(b => b.Type == "goldstorage" || b.Type == "arrowtower").ToArray();
+			lock (store) built = user.Buildings.Skip(had).ToArray();
+			Assert.Equal(new[] { "goldstorage", "arrowtower" }, built.Select(b => b.Type));
+			lock (store) Assert.Equal(0, built[0].Level);
+
+			// A minute later the storage stands finished too, on the server and on the map.
+			GameRun.RunUntil(() => { lock (store) return built.All(b => b.Level == 1 && SaveLoadManager.Instance.GetBuildingLevel(b.Type, b.Index) == 1); }, "the two buildings finished");
 			foreach (GameServerStandIn.Building b in built)
 			{
 				GameObject onMap = Player.FindActive(b.Index);
