@@ -248,4 +248,21 @@ public class BuildTests
 			}
 		}
 	}
+
+	[Fact]
+	public void TheBackKeyInAFriendsVillageAsksWhetherToLeaveTheGame()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.Click("mainicon_friend");
+			GameRun.RunUntil(() => Player.FindActive("501") != null, "the friends list");
+			GameRun.Click("501");
+			GameRun.RunUntil(() => Player.SceneName == "FriendMap" && Player.FindActive("btn_home") != null, "the friend's village");
+			Assert.Null(Player.FindActive("popup_exit"));
+			Player.Back();
+			GameRun.Click("btn_exitno");
+			Assert.Null(Player.FindActive("popup_exit"));
+		}
+	}
 }
