@@ -30,7 +30,7 @@ static partial class Scenes
 		Rematch(menu);
 		// The decorations' bonuses (UI_MENU/POPUP_DECOALL): a row a bonus under its list, and its close button.
 		GameObject decos = Resources.Load("UI_MENU/POPUP_DECOALL") as GameObject;
-		decos.GetComponent<AllDecoInfo>().listroot = decos.transform.Find("listroot").gameObject;
+		decos.GetComponent<AllDecoInfo>().listroot = decos.transform.Find("decolist").gameObject;
 		decos.GetComponent<AllDecoInfo>().listroot.GetComponent<UIScrollView>();
 		Prefab(decos, "btn_decoallclose", "Close");
 	}

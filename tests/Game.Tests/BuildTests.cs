@@ -239,7 +239,7 @@ public class BuildTests
 				// Its menu: the bonuses of all decorations, then stored (BUILD/decobuild_disable.php).
 				Player.Click(Player.FindActive(deco.Index).transform.Find("tile").gameObject);
 				GameRun.Click("buildInfoIcon1");
-				Assert.Equal("Soldier HP 5%", Player.FindActive("listroot").transform.GetChild(0).Find("label_info").GetComponent<UILabel>().text);
+				Assert.Equal("Soldier HP 5%", Player.FindActive("decolist").transform.GetChild(0).Find("label_info").GetComponent<UILabel>().text);
 				GameRun.Click("btn_decoallclose");
 				Player.Click(Player.FindActive(deco.Index).transform.Find("tile").gameObject);
 				GameRun.Click("buildInfoIcon2");
