@@ -67,6 +67,7 @@ namespace UnityEngine
 			}
 			objects.RemoveAll(g => g.destroyed);
 			behaviours.RemoveAll(b => b.destroyed);
+			Input.EndFrame();
 		}
 
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
@@ -93,6 +94,8 @@ namespace UnityEngine
 			Random.Reset();
 			PlayerPrefs.Reset();
 			Resources.Reset();
+			Input.Reset();
+			Physics.touched = null;
 		}
 
 		/// <summary>Sends OnApplicationQuit to the scripts and saves PlayerPrefs.</summary>
@@ -121,6 +124,51 @@ namespace UnityEngine
 		public static void Click(GameObject go)
 		{
 			if (go != null && go.activeInHierarchy) go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		}
+
+		// ---- the finger and the back key (screen points in pixels from the bottom left)
+
+		/// <summary>A tap at a point, over two frames: the finger goes down, then lifts. With an object
+		/// under it (there are no colliders to find one by), that object gets the press ("OnPress" true as
+		/// the finger goes down) and the click as it lifts, and rays cast meanwhile hit its collider.</summary>
+		public static void Touch(Vector2 at, GameObject on)
+		{
+			Physics.touched = on;
+			Input.Set(at, true);
+			if (on != null) on.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Frame();
+			Input.Set(at, false);
+			Click(on);
+			Frame();
+			Physics.touched = null;
+		}
+
+		/// <summary>A drag from one point to another: the finger goes down, moves there over steps frames,
+		/// rests a frame and lifts. The object under it gets the press and, as it lifts, the release
+		/// ("OnPress" false); no click. Rays cast meanwhile hit its collider.</summary>
+		public static void Drag(Vector2 from, Vector2 to, GameObject on, int steps = 10)
+		{
+			Physics.touched = on;
+			Input.Set(from, true);
+			if (on != null) on.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			Frame();
+			for (int i = 1; i <= steps; i++)
+			{
+				Input.Set(from + (to - from) * ((float)i / steps), true);
+				Frame();
+			}
+			Frame();
+			Input.Set(to, false);
+			if (on != null) on.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			Frame();
+			Physics.touched = null;
+		}
+
+		/// <summary>The back key, down for one frame.</summary>
+		public static void Back()
+		{
+			Input.back = true;
+			Frame();
 		}
 
 		// ---- scenes
