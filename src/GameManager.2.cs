@@ -134,9 +134,9 @@ public partial class GameManager : MonoBehaviour {
             }
             else
             {
-                // The thresholds are cumulative. With all three tiers present, maxres 100 gives
-                // resper 50, 85 and 100, so the odds are 50%, 35% and 15%.
-                resper[0] = (int)((maxres * 0.5f));
+                // The thresholds are cumulative over the tiers that hold an item, each by the
+                // weight it added to maxres: with all three present, 50, 85 and past 100.
+                resper[0] = 50;
             }
             if (resultItem[1] == "x")
             {
@@ -144,9 +144,7 @@ public partial class GameManager : MonoBehaviour {
             }
             else
             {
-                // If tier 0 is "x" but tier 1 is not, maxres is 35+15=50. That gives resper {0,
-                // 17, 24}, and any pernum from 24 to 49 yields no drop.
-                resper[1] = (int)((maxres * 0.35f) + resper[0]);
+                resper[1] = 35 + resper[0];
             }
             if (resultItem[2] == "x")
             {
@@ -154,7 +152,7 @@ public partial class GameManager : MonoBehaviour {
             }
             else
             {
-                resper[2] = (int)((maxres * 0.15f) + resper[0] + resper[1]);
+                resper[2] = 15 + resper[0] + resper[1];
             }
             // Whatever tier wins, its item always goes into slot 0; slots 1 and 2 of oneResultItem
             // stay "x" from the reset above.
@@ -274,7 +272,7 @@ public partial class GameManager : MonoBehaviour {
             }
             else
             {
-                resper[0] = (int)((maxres * 0.5f));
+                resper[0] = 50;
             }
             if (resultItem[1] == "x")
             {
@@ -282,7 +280,7 @@ public partial class GameManager : MonoBehaviour {
             }
             else
             {
-                resper[1] = (int)((maxres * 0.35f) + resper[0]);
+                resper[1] = 35 + resper[0];
             }
             if (resultItem[2] == "x")
             {
@@ -290,7 +288,7 @@ public partial class GameManager : MonoBehaviour {
             }
             else
             {
-                resper[2] = (int)((maxres * 0.15f) + resper[0] + resper[1]);
+                resper[2] = 15 + resper[0] + resper[1];
             }
             if (pernum < resper[0])
             {

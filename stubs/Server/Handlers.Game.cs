@@ -170,15 +170,16 @@ namespace GameServerStandIn
 			return u.S(key);
 		}
 
-		/// <summary>A sweep of a cleared stage, sotangcount times, for sweep tickets and clover.</summary>
+		/// <summary>A sweep of a cleared stage, sotangcount times, for a sweep ticket and the clover each;
+		/// allsotang is the tickets its rewards give back.</summary>
 		string SotangResult(Req r)
 		{
 			User u = Me(r);
 			store.Refill(u);
 			int times = Math.Max(1, r.Int("sotangcount"));
-			if(u.I("sotang") < r.Int("allsotang")) return "notsotang";
+			if(u.I("sotang") < times) return "notsotang";
 			if(!Pay(u, "clover", Seed("stage", 0, r.Int("stage")) * times)) return "noclover";
-			u.Add("sotang", -r.Int("allsotang"));
+			u.Add("sotang", r.Int("allsotang") - times);
 			u.Add("gold", r.Int("allgold"));
 			u.Add("food", r.Int("allfood"));
 			u.Add("darksoul", r.Int("alldarksoul"));

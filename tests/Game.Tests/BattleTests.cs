@@ -11,7 +11,7 @@ using Xunit;
 public class BattleTests
 {
 	/// <summary>The active object of that name under the active object parent (stage tiles and boxes share their names).</summary>
-	static GameObject Child(string parent, string name)
+	internal static GameObject Child(string parent, string name)
 	{
 		GameObject root = Player.FindActive(parent);
 		Assert.True(root != null, parent + " is not active in scene " + Player.SceneName);

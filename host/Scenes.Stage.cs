@@ -1,0 +1,24 @@
+// The start's scene table, the stage battles' part: the stage panel's sweep button and the sweep panel
+// (UI_MENU/SOTANG) it opens.
+using UnityEngine;
+
+static partial class Scenes
+{
+	/// <summary>The stage panel's sweep button ("btn_sotang"), and the sweep panel: its three buttons
+	/// ("btn_count_0..2": 1, 3 and 10 sweeps, the sprites it greys) and the lists it fills with the
+	/// stage's rewards.</summary>
+	static void Stage(StageInfo stage)
+	{
+		Set(stage, "btnobj_sotang", Button(stage.root_info, "btn_sotang", stage.gameObject, "GameStart_Sotang").gameObject);
+		GameObject sweep = Resources.Load("UI_MENU/SOTANG") as GameObject;
+		Sotang sotang = sweep.GetComponent<Sotang>();
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject count = Button(sweep, "btn_count_" + i, sweep, "StartSotang").gameObject;
+			count.AddComponent<BoxCollider>();
+			Set(sotang, "btn_count" + (i + 1), count.AddComponent<UISprite>());
+		}
+		foreach (string list in new[] { "root_itemlist", "root_resultlist" })
+			Set(sotang, list, Child(sweep, list, typeof(UIScrollView)).transform);
+	}
+}
