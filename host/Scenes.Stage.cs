@@ -1,5 +1,5 @@
 // The start's scene table, the stage battles' part: the stage panel's sweep button and the sweep panel
-// (UI_MENU/SOTANG) it opens.
+// (UI_MENU/SOTANG) it opens; the main story's scene.
 using UnityEngine;
 
 static partial class Scenes
@@ -20,5 +20,19 @@ static partial class Scenes
 		}
 		foreach (string list in new[] { "root_itemlist", "root_resultlist" })
 			Set(sotang, list, Child(sweep, list, typeof(UIScrollView)).transform);
+	}
+
+	/// <summary>The story of a stage: "btn_nextclick" shows the next line, the choices "select_0..2"
+	/// take their branch, "btn_skip" goes to the story's end.</summary>
+	static void MainStory()
+	{
+		GameObject story = Root("MainStoryManager", typeof(MainStoryManager));
+		MainStoryManager manager = story.GetComponent<MainStoryManager>();
+		Set(manager, "btn_nextclick", Button(story, "btn_nextclick", story, "ClickNext").gameObject);
+		GameObject[] select = new GameObject[3];
+		for (int i = 0; i < 3; i++) select[i] = Button(story, "select_" + i, story, "ClickSelect").gameObject;
+		Set(manager, "selectBtnObj", select);
+		Elements(manager, "selectBtnLabel", 3);
+		Button(story, "btn_skip", story, "CloseStory");
 	}
 }

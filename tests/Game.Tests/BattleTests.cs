@@ -31,6 +31,9 @@ public class BattleTests
 			Player.Click(Child("stagelinebox", "1"));
 			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
 			GameRun.Click("btn_start");
+			// Stage 1 opens with its story, skipped to its end.
+			GameRun.RunUntil(() => Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the story");
+			GameRun.Click("btn_skip");
 			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
 			GameManager game = GameManager.Instance;
 			GameRun.RunUntil(() => !game.readying, "the countdown");

@@ -110,4 +110,27 @@ public class StageTests
 			}
 		}
 	}
+
+	[Fact]
+	public void StageWithAStory_ShowsItsLinesByClicks_ThenItsBattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Stage 1 opens with its story: its lines go on by clicks, then its battle starts.
+			OpenStage("1", "btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the story's first line");
+			MainStoryManager story = (MainStoryManager)UnityEngine.Object.FindObjectOfType(typeof(MainStoryManager));
+			Assert.Equal("The goblins are marching on our village!", story.label_talk.text);
+			GameRun.Click("btn_nextclick");
+			GameRun.RunUntil(() => story.label_talk.text == "This forest belongs to the goblins now!" && Player.FindActive("btn_nextclick") != null, "the goblin's line");
+			Assert.Equal("Goblin Warrior", story.label_name_right.text);
+			GameRun.Click("btn_nextclick");
+			GameRun.RunUntil(() => Player.FindActive("btn_nextclick") != null, "the last line");
+			GameRun.Click("btn_nextclick");
+			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
+			Assert.Equal(1, SaveLoadManager.Instance.GetNowStage());
+			GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
+		}
+	}
 }
