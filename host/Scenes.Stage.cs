@@ -1,14 +1,17 @@
 // The start's scene table, the stage battles' part: the stage panel's sweep button and the sweep panel
 // (UI_MENU/SOTANG) it opens; the main story's scene.
+using System;
 using UnityEngine;
 
 static partial class Scenes
 {
-	/// <summary>The stage panel's sweep button ("btn_sotang"), and the sweep panel: its three buttons
+	/// <summary>The stage panel's start and sweep buttons ("btn_sotang"), and the sweep panel: its three buttons
 	/// ("btn_count_0..2": 1, 3 and 10 sweeps, the sprites it greys) and the lists it fills with the
 	/// stage's rewards.</summary>
 	static void Stage(StageInfo stage)
 	{
+		// The start button is the one the panel hides while it asks for a boss stage's tries.
+		Set(stage, "btnobj_start", stage.root_info.transform.Find("btn_start").gameObject);
 		Set(stage, "btnobj_sotang", Button(stage.root_info, "btn_sotang", stage.gameObject, "GameStart_Sotang").gameObject);
 		GameObject sweep = Resources.Load("UI_MENU/SOTANG") as GameObject;
 		Sotang sotang = sweep.GetComponent<Sotang>();
@@ -34,5 +37,24 @@ static partial class Scenes
 		Set(manager, "selectBtnObj", select);
 		Elements(manager, "selectBtnLabel", 3);
 		Button(story, "btn_skip", story, "CloseStory");
+	}
+
+	/// <summary>The battle's bullet pools: ten of each kind under its root, each hiding itself in its
+	/// Start until a unit fires it, with its tween and the sprite, under and boom sprites it plays.</summary>
+	static void Bullets(BulletManager bullets)
+	{
+		foreach (string kind in new[] { "straight", "boom", "circle", "object", "meteo", "totem" })
+		{
+			GameObject root = Child(bullets.gameObject, "root_" + kind);
+			Set(bullets, "root_" + kind, root.transform);
+			Type script = typeof(Bullet_Base).Assembly.GetType("Bullet_" + (kind == "boom" ? "Bomb" : char.ToUpper(kind[0]) + kind.Substring(1)));
+			for (int i = 0; i < 10; i++)
+			{
+				GameObject bullet = Child(root, kind + i, typeof(BoxCollider), typeof(TweenPosition), script);
+				foreach (string part in new[] { "sprite", "under", "boom" }) Child(bullet, part, typeof(tk2dSprite));
+				// A totem's ground hit.
+				if (kind == "totem") Child(bullet, "undercol", typeof(MeshCollider));
+			}
+		}
 	}
 }

@@ -25,8 +25,8 @@ public class StageTests
 		Player.Click(BattleTests.Child("bosstileboxRoot", "1"));
 		GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null, "the stage line");
 		Player.Click(BattleTests.Child("stagelinebox", box));
-		GameRun.RunUntil(() => Player.FindActive(button) != null, "the stage panel");
-		GameRun.Click(button);
+		GameRun.RunUntil(() => Player.FindActive("panel_stageinfo") != null && Array.Exists(Player.FindActive("panel_stageinfo").GetComponentsInChildren<Transform>(), t => t.name == button), "the stage panel");
+		Player.Click(BattleTests.Child("panel_stageinfo", button));
 	}
 
 	static void StartStage(string box)
@@ -131,6 +131,27 @@ public class StageTests
 			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
 			Assert.Equal(1, SaveLoadManager.Instance.GetNowStage());
 			GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
+		}
+	}
+
+	[Fact]
+	public void BossStage_PlaysToItsResult()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Stage 60, the theme's boss, is box 20 of the stage line's third page.
+			ReachStage(run, 60);
+			OpenStage("20", "btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
+			GameManager game = GameManager.Instance;
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			GameRun.Click("card_1");
+			GameRun.Click("arrow_1");
+			GameRun.RunUntil(() => game.bossMonster != null && game.bossMonster.gameObject.activeSelf, "the boss");
+			GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
+			Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
+			WinToVillage();
 		}
 	}
 }
