@@ -155,12 +155,12 @@ namespace UnityEngine
 			pendingLoads.Clear();
 		}
 
-		/// <summary>Kept by DontDestroyOnLoad, or a placeholder for a field of a kept script.</summary>
+		/// <summary>Kept by DontDestroyOnLoad, or a placeholder for a field of a kept script or of a prefab's.</summary>
 		static bool Kept(GameObject g)
 		{
 			if (g.keep) return true;
 			GameObject owner = g.fieldOwner;
-			return owner != null && !owner.destroyed && Kept(owner.transform.root.gameObject);
+			return owner != null && !owner.destroyed && (owner.transform.root.gameObject.isAsset || Kept(owner.transform.root.gameObject));
 		}
 
 		/// <summary>The operation is done once the scene is loaded at the end of the frame; null for an unknown scene.</summary>

@@ -22,11 +22,17 @@ public class StageTests
 	/// stage panel's button.</summary>
 	static void OpenStage(string box, string button)
 	{
+		// After a theme's boss falls, the next theme's tile opens first.
+		GameRun.RunUntil(() => Player.FindActive("bosstileboxRoot") != null && Array.Exists(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>(), t => t.name == "1"), "theme 1's tile");
 		Player.Click(BattleTests.Child("bosstileboxRoot", "1"));
-		GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null, "the stage line");
+		GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null && Array.Exists(Player.FindActive("stagelinebox").GetComponentsInChildren<Transform>(), t => t.name == box), "the stage line");
 		Player.Click(BattleTests.Child("stagelinebox", box));
 		GameRun.RunUntil(() => Player.FindActive("panel_stageinfo") != null && Array.Exists(Player.FindActive("panel_stageinfo").GetComponentsInChildren<Transform>(), t => t.name == button), "the stage panel");
 		Player.Click(BattleTests.Child("panel_stageinfo", button));
+		// A full storage asks first whether to go on all the same (text 349): yes.
+		Player.Frames(2);
+		if (Player.FindActive("popup_window_btn_blue") != null && SaveLoadManager.Instance.menuMng.label_window.text.StartsWith(Language.Instance.GetText(349)))
+			GameRun.Click("popup_window_btn_blue");
 	}
 
 	static void StartStage(string box)
@@ -135,23 +141,47 @@ public class StageTests
 	}
 
 	[Fact]
-	public void BossStage_PlaysToItsResult()
+	public void BossStage_PlaysToItsResult_ItsTriesRunOut_AndMoreAreBoughtForCash()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			// Stage 60, the theme's boss, is box 20 of the stage line's third page.
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			// Stage 60, the theme's boss, is box 20 of the stage line's third page; each start takes
+			// one of its three tries.
 			ReachStage(run, 60);
+			for (int tries = 2; tries >= 0; tries--)
+			{
+				StartStage("20");
+				GameManager game = GameManager.Instance;
+				GameRun.RunUntil(() => !game.readying, "the countdown");
+				GameRun.Click("card_1");
+				GameRun.Click("arrow_1");
+				GameRun.RunUntil(() => game.bossMonster != null && game.bossMonster.gameObject.activeSelf, "the boss");
+				GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
+				Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
+				WinToVillage();
+				lock (run.Store) Assert.Equal(tries, user.I("boss_1_count"));
+			}
+
+			// No tries left: the start offers more for cash. With too little cash the server refuses.
+			lock (run.Store) user.Set("cash", 5);
 			OpenStage("20", "btn_start");
-			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
-			GameManager game = GameManager.Instance;
-			GameRun.RunUntil(() => !game.readying, "the countdown");
-			GameRun.Click("card_1");
-			GameRun.Click("arrow_1");
-			GameRun.RunUntil(() => game.bossMonster != null && game.bossMonster.gameObject.activeSelf, "the boss");
-			GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
-			Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
-			WinToVillage();
+			GameRun.RunUntil(() => Player.FindActive("popup_window_btn_blue") != null, "the offer");
+			Assert.Equal(Language.Instance.GetText(336), SaveLoadManager.Instance.menuMng.label_window.text);
+			GameRun.Click("popup_window_btn_blue");
+			Player.Frames(30);
+			Assert.Equal("0", SaveLoadManager.Instance.GetSaveData("boss_1_count"));
+			lock (run.Store) { Assert.Equal(0, user.I("boss_1_count")); Assert.Equal(5, user.I("cash")); }
+
+			// With enough, the price (ingame_joinprice) buys the tries back on both sides.
+			lock (run.Store) user.Set("cash", 100);
+			OpenStage("20", "btn_start");
+			GameRun.RunUntil(() => Player.FindActive("popup_window_btn_blue") != null, "the offer");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSaveData("boss_1_count") == "3", "the tries bought");
+			Assert.Equal(90, SaveLoadManager.Instance.GetProperty("cash"));
+			lock (run.Store) { Assert.Equal(3, user.I("boss_1_count")); Assert.Equal(90, user.I("cash")); }
 		}
 	}
 }
