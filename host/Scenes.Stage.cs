@@ -25,8 +25,8 @@ static partial class Scenes
 			Set(sotang, list, Child(sweep, list, typeof(UIScrollView)).transform);
 	}
 
-	/// <summary>The story of a stage: "btn_nextclick" shows the next line, the choices "select_0..2"
-	/// take their branch, "btn_skip" goes to the story's end.</summary>
+	/// <summary>The story of a stage: its line and speakers' names, "btn_nextclick" shows the next
+	/// line, the choices "select_0..2" take their branch, "btn_skip" goes to the story's end.</summary>
 	static void MainStory()
 	{
 		GameObject story = Root("MainStoryManager", typeof(MainStoryManager));
@@ -36,6 +36,9 @@ static partial class Scenes
 		for (int i = 0; i < 3; i++) select[i] = Button(story, "select_" + i, story, "ClickSelect").gameObject;
 		Set(manager, "selectBtnObj", select);
 		Elements(manager, "selectBtnLabel", 3);
+		// The line and the speakers' names, shown under the manager.
+		foreach (string label in new[] { "label_talk", "label_name_left", "label_name_right" })
+			Set(manager, label, Child(story, label, typeof(UILabel)).GetComponent<UILabel>());
 		Button(story, "btn_skip", story, "CloseStory");
 	}
 
