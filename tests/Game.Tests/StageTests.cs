@@ -4,14 +4,14 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Stage battles of theme 1 past its first stages, through the game's own scripts as the start
-/// (host/) joins them: a stage's box on its page of the stage line, the battle with its dropped stones
-/// picked up, the reward boxes and the result back in the village.
+/// Stage battles of theme 1, through the game's own scripts as the start (host/) joins them: a stage's
+/// box on its page of the stage line, the battle with its dropped stones picked up, the reward boxes and
+/// the result back in the village; the boss stage and its tries, the sweep, the main story.
 /// </summary>
 public class StageTests
 {
 	/// <summary>The player has cleared the stages before this one (on the server and in PlayerPrefs, as the
-	/// village loads it).</summary>
+	/// village loads it): what 59 battles would bring, for the boss stage.</summary>
 	static void ReachStage(GameRun run, int stage)
 	{
 		lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("maxstage", stage);
@@ -38,7 +38,37 @@ public class StageTests
 	static void StartStage(string box)
 	{
 		OpenStage(box, "btn_start");
+		// Stage 1's story, the first time: skipped to its end.
+		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying
+			|| Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the battle");
+		if (Player.SceneName == "MainStory") GameRun.Click("btn_skip");
 		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
+	}
+
+	/// <summary>Whether the last battle's boss came on the field.</summary>
+	static bool bossFought;
+
+	/// <summary>The stage's battle from its box: a soldier down lane 1, each dropped stone touched as it
+	/// shows, the win and its result back to the village. The stones picked up.</summary>
+	static int Fight(string box)
+	{
+		bossFought = false;
+		StartStage(box);
+		GameManager game = GameManager.Instance;
+		GameRun.RunUntil(() => !game.readying, "the countdown");
+		GameRun.Click("card_1");
+		GameRun.Click("arrow_1");
+		int picked = 0;
+		GameRun.RunUntil(() =>
+		{
+			GameObject stone = Array.Find(game.StoneRoot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("stone"))?.gameObject;
+			if (stone != null) { Player.Click(stone); picked++; }
+			bossFought |= game.bossMonster != null && game.bossMonster.gameObject.activeSelf;
+			return game.GetGameFinish();
+		}, "the end of the battle");
+		Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
+		WinToVillage();
+		return picked;
 	}
 
 	/// <summary>A won battle's reward box, the result, back to the village.</summary>
@@ -53,32 +83,19 @@ public class StageTests
 	}
 
 	[Fact]
-	public void StageFour_FromItsBox_FightsWithStonesPickedUpToItsResult()
+	public void StagesOneToFour_PlayedFromTheirBoxes_OpenEachNext_WithStonesPickedUp()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			ReachStage(run, 4);
-			StartStage("4");
-			GameManager game = GameManager.Instance;
-			Assert.Equal(4, SaveLoadManager.Instance.GetNowStage());
-			GameRun.RunUntil(() => !game.readying, "the countdown");
-			GameRun.Click("card_1");
-			GameRun.Click("arrow_1");
-
-			// Each stone a monster drops is touched as it shows; the gold ones count at once.
 			int picked = 0;
-			GameRun.RunUntil(() =>
+			for (int stage = 1; stage <= 4; stage++)
 			{
-				GameObject stone = Array.Find(game.StoneRoot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("stone"))?.gameObject;
-				if (stone != null) { Player.Click(stone); picked++; }
-				return game.GetGameFinish();
-			}, "the end of the battle");
+				picked += Fight(stage.ToString());
+				Assert.Equal(stage + 1, SaveLoadManager.Instance.GetMaxStage());
+				lock (run.Store) Assert.Equal(stage + 1, run.Store.State.Users[DataBase.Instance.uid].I("maxstage"));
+			}
 			Assert.True(picked > 0, "no stone was dropped");
-			Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
-			WinToVillage();
-			Assert.Equal(5, SaveLoadManager.Instance.GetMaxStage());
-			lock (run.Store) Assert.Equal(5, run.Store.State.Users[DataBase.Instance.uid].I("maxstage"));
 		}
 	}
 
@@ -88,7 +105,7 @@ public class StageTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			ReachStage(run, 2);
+			Fight("1");
 			// Ten sweep tickets on the server (as the shop would sell them), then the village again.
 			lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("sotang", 10);
 			SceneManager.Instance.LoadScene("Title");
@@ -152,15 +169,8 @@ public class StageTests
 			ReachStage(run, 60);
 			for (int tries = 2; tries >= 0; tries--)
 			{
-				StartStage("20");
-				GameManager game = GameManager.Instance;
-				GameRun.RunUntil(() => !game.readying, "the countdown");
-				GameRun.Click("card_1");
-				GameRun.Click("arrow_1");
-				GameRun.RunUntil(() => game.bossMonster != null && game.bossMonster.gameObject.activeSelf, "the boss");
-				GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
-				Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
-				WinToVillage();
+				Fight("20");
+				Assert.True(bossFought, "no boss came");
 				lock (run.Store) Assert.Equal(tries, user.I("boss_1_count"));
 			}
 
