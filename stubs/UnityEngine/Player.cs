@@ -211,7 +211,7 @@ namespace UnityEngine
 		{
 			if (g.keep || g.isAsset) return true;
 			GameObject owner = g.fieldOwner;
-			return owner != null && !owner.destroyed && Kept(owner.transform.root.gameObject);
+			return owner != null && !owner.destroyed && (owner.transform.root.gameObject.isAsset || Kept(owner.transform.root.gameObject));
 		}
 
 		/// <summary>The operation is done once the scene is loaded at the end of the frame; null for an unknown scene.</summary>

@@ -11,7 +11,7 @@ using Xunit;
 public class BattleTests
 {
 	/// <summary>The active object of that name under the active object parent (stage tiles and boxes share their names).</summary>
-	static GameObject Child(string parent, string name)
+	internal static GameObject Child(string parent, string name)
 	{
 		GameObject root = Player.FindActive(parent);
 		Assert.True(root != null, parent + " is not active in scene " + Player.SceneName);
@@ -31,6 +31,9 @@ public class BattleTests
 			Player.Click(Child("stagelinebox", "1"));
 			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
 			GameRun.Click("btn_start");
+			// Stage 1 opens with its story, skipped to its end.
+			GameRun.RunUntil(() => Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the story");
+			GameRun.Click("btn_skip");
 			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
 			GameManager game = GameManager.Instance;
 			GameRun.RunUntil(() => !game.readying, "the countdown");

@@ -105,6 +105,9 @@ public class HouseTests
 			Click("stagelinebox", "1");
 			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
 			GameRun.Click("btn_start");
+			// Stage 1 opens with its story, skipped to its end.
+			GameRun.RunUntil(() => Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the story");
+			GameRun.Click("btn_skip");
 			GameRun.RunUntil(() => Player.SceneName == "Game" && (BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero)) != null, "the battle's hero");
 			Assert.Equal("frank", typeof(BaseHero).GetField("heroName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue((BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero))));
 		}

@@ -1,0 +1,197 @@
+using System;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Stage battles of theme 1, through the game's own scripts as the start (host/) joins them: a stage's
+/// box on its page of the stage line, the battle with its dropped stones picked up, the reward boxes and
+/// the result back in the village; the boss stage and its tries, the sweep, the main story.
+/// </summary>
+public class StageTests
+{
+	/// <summary>The player has cleared the stages before this one (on the server and in PlayerPrefs, as the
+	/// village loads it): what 59 battles would bring, for the boss stage.</summary>
+	static void ReachStage(GameRun run, int stage)
+	{
+		lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("maxstage", stage);
+		PlayerPrefs.SetInt("maxstage", stage);
+	}
+
+	/// <summary>From the village: theme 1's tile, the box on the page the stage line opens at, then the
+	/// stage panel's button.</summary>
+	static void OpenStage(string box, string button)
+	{
+		// After a theme's boss falls, the next theme's tile opens first.
+		GameRun.RunUntil(() => Player.FindActive("bosstileboxRoot") != null && Array.Exists(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>(), t => t.name == "1"), "theme 1's tile");
+		Player.Click(BattleTests.Child("bosstileboxRoot", "1"));
+		GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null && Array.Exists(Player.FindActive("stagelinebox").GetComponentsInChildren<Transform>(), t => t.name == box), "the stage line");
+		Player.Click(BattleTests.Child("stagelinebox", box));
+		GameRun.RunUntil(() => Player.FindActive("panel_stageinfo") != null && Array.Exists(Player.FindActive("panel_stageinfo").GetComponentsInChildren<Transform>(), t => t.name == button), "the stage panel");
+		Player.Click(BattleTests.Child("panel_stageinfo", button));
+		// A full storage asks first whether to go on all the same (text 349): yes.
+		Player.Frames(2);
+		if (Player.FindActive("popup_window_btn_blue") != null && SaveLoadManager.Instance.menuMng.label_window.text.StartsWith(Language.Instance.GetText(349)))
+			GameRun.Click("popup_window_btn_blue");
+	}
+
+	static void StartStage(string box)
+	{
+		OpenStage(box, "btn_start");
+		// Stage 1's story, the first time: skipped to its end.
+		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying
+			|| Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the battle");
+		if (Player.SceneName == "MainStory") GameRun.Click("btn_skip");
+		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
+	}
+
+	/// <summary>Whether the last battle's boss came on the field.</summary>
+	static bool bossFought;
+
+	/// <summary>The stage's battle from its box: a soldier down lane 1, each dropped stone touched as it
+	/// shows, the win and its result back to the village. The stones picked up.</summary>
+	static int Fight(string box)
+	{
+		bossFought = false;
+		StartStage(box);
+		GameManager game = GameManager.Instance;
+		GameRun.RunUntil(() => !game.readying, "the countdown");
+		GameRun.Click("card_1");
+		GameRun.Click("arrow_1");
+		int picked = 0;
+		GameRun.RunUntil(() =>
+		{
+			GameObject stone = Array.Find(game.StoneRoot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("stone"))?.gameObject;
+			if (stone != null) { Player.Click(stone); picked++; }
+			bossFought |= game.bossMonster != null && game.bossMonster.gameObject.activeSelf;
+			return game.GetGameFinish();
+		}, "the end of the battle");
+		Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
+		WinToVillage();
+		return picked;
+	}
+
+	/// <summary>A won battle's reward box, the result, back to the village.</summary>
+	static void WinToVillage()
+	{
+		GameRun.Click("real_item1");
+		GameRun.RunUntil(() => Array.Exists(Player.FindActive("ItemSelect").GetComponentsInChildren<Transform>(), t => t.name == "btn_next"), "the next button");
+		Player.Click(BattleTests.Child("ItemSelect", "btn_next"));
+		GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+		GameRun.Click("btn_start");
+		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
+	}
+
+	[Fact]
+	public void StagesOneToFour_PlayedFromTheirBoxes_OpenEachNext_WithStonesPickedUp()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			int picked = 0;
+			for (int stage = 1; stage <= 4; stage++)
+			{
+				picked += Fight(stage.ToString());
+				Assert.Equal(stage + 1, SaveLoadManager.Instance.GetMaxStage());
+				lock (run.Store) Assert.Equal(stage + 1, run.Store.State.Users[DataBase.Instance.uid].I("maxstage"));
+			}
+			Assert.True(picked > 0, "no stone was dropped");
+		}
+	}
+
+	[Fact]
+	public void ClearedStage_SweptOnceThenThreeTimes_CountsTicketsAndRewardsOnBothSides()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			Fight("1");
+			// Ten sweep tickets on the server (as the shop would sell them), then the village again.
+			lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("sotang", 10);
+			SceneManager.Instance.LoadScene("Title");
+			GameRun.RunUntil(() => Player.SceneName == "Title", "the title");
+			GameRun.Click("btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village");
+			Player.Frames(2);
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+
+			OpenStage("1", "btn_sotang");
+			foreach (int times in new[] { 1, 3 })
+			{
+				int tickets = SaveLoadManager.Instance.GetProperty("sotang"), gold = SaveLoadManager.Instance.GetProperty("gold");
+				GameRun.Click("btn_count_" + (times == 1 ? 0 : 1));
+				GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("sotang") == tickets - times, "the sweep's result");
+				// The stage's fixed gold each time, and the rewards listed in the panel's result.
+				Assert.True(SaveLoadManager.Instance.GetProperty("gold") >= gold + 100 * times);
+				Assert.True(((Sotang)UnityEngine.Object.FindObjectOfType(typeof(Sotang))).root_resultlist.Find("gold") != null);
+				lock (run.Store)
+				{
+					Assert.Equal(tickets - times, user.I("sotang"));
+					Assert.Equal(SaveLoadManager.Instance.GetProperty("gold"), user.I("gold"));
+				}
+				Player.Frames(150);
+			}
+		}
+	}
+
+	[Fact]
+	public void StageWithAStory_ShowsItsLinesByClicks_ThenItsBattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Stage 1 opens with its story: its lines go on by clicks, then its battle starts.
+			OpenStage("1", "btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the story's first line");
+			MainStoryManager story = (MainStoryManager)UnityEngine.Object.FindObjectOfType(typeof(MainStoryManager));
+			Assert.Equal("The goblins are marching on our village!", story.label_talk.text);
+			GameRun.Click("btn_nextclick");
+			GameRun.RunUntil(() => story.label_talk.text == "This forest belongs to the goblins now!" && Player.FindActive("btn_nextclick") != null, "the goblin's line");
+			Assert.Equal("Goblin Warrior", story.label_name_right.text);
+			GameRun.Click("btn_nextclick");
+			GameRun.RunUntil(() => Player.FindActive("btn_nextclick") != null, "the last line");
+			GameRun.Click("btn_nextclick");
+			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
+			Assert.Equal(1, SaveLoadManager.Instance.GetNowStage());
+			GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
+		}
+	}
+
+	[Fact]
+	public void BossStage_PlaysToItsResult_ItsTriesRunOut_AndMoreAreBoughtForCash()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			// Stage 60, the theme's boss, is box 20 of the stage line's third page; each start takes
+			// one of its three tries.
+			ReachStage(run, 60);
+			for (int tries = 2; tries >= 0; tries--)
+			{
+				Fight("20");
+				Assert.True(bossFought, "no boss came");
+				lock (run.Store) Assert.Equal(tries, user.I("boss_1_count"));
+			}
+
+			// No tries left: the start offers more for cash. With too little cash the server refuses.
+			lock (run.Store) user.Set("cash", 5);
+			OpenStage("20", "btn_start");
+			GameRun.RunUntil(() => Player.FindActive("popup_window_btn_blue") != null, "the offer");
+			Assert.Equal(Language.Instance.GetText(336), SaveLoadManager.Instance.menuMng.label_window.text);
+			GameRun.Click("popup_window_btn_blue");
+			Player.Frames(30);
+			Assert.Equal("0", SaveLoadManager.Instance.GetSaveData("boss_1_count"));
+			lock (run.Store) { Assert.Equal(0, user.I("boss_1_count")); Assert.Equal(5, user.I("cash")); }
+
+			// With enough, the price (ingame_joinprice) buys the tries back on both sides.
+			lock (run.Store) user.Set("cash", 100);
+			OpenStage("20", "btn_start");
+			GameRun.RunUntil(() => Player.FindActive("popup_window_btn_blue") != null, "the offer");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSaveData("boss_1_count") == "3", "the tries bought");
+			Assert.Equal(90, SaveLoadManager.Instance.GetProperty("cash"));
+			lock (run.Store) { Assert.Equal(3, user.I("boss_1_count")); Assert.Equal(90, user.I("cash")); }
+		}
+	}
+}
