@@ -30,6 +30,22 @@ public partial class GameManager : MonoBehaviour
 		heroScript = heroObj.GetComponent<BaseHero>();
 		heroScript.Init();
 
+		// In an AI battle the opponent's hero stands at its own touch point, and the opponent's
+		// soldiers (their counts and levels from AiBattle) come out by themselves.
+		if (DataBase.Instance.selectstage == "aibattle") {
+			aiheroObj = Instantiate(Resources.Load("Char/char_" + CommonValue.Instance.game_aichar) as GameObject) as GameObject;
+			aiheroObj.transform.parent = GameObject.Find("_AICHAR_").transform;
+			aiheroObj.tag = "AIPlayer";
+			aiheroScript = aiheroObj.GetComponent<BaseHero>();
+			aiheroScript.Init(true);
+			for (int i = 0; i < 8; i++) {
+				aisol_count[i] = CommonValue.Instance.game_aisolidier[i];
+				aisol_maxcooltime[i] = DataBase.Instance.solidierStatList[Constants.NAMELIST_SOLIDIER[i] + "_" + Mathf.Max(1, CommonValue.Instance.game_aisolidierlevel[i])].cooltime;
+				aisol_coollife[i] = true;
+			}
+			aiauto = true;
+		}
+
 		// Card N ("card_N") holds the player's soldiers of type N; an empty card sinks away.
 		for (int i = 0; i < 8; i++) {
 			Transform card = cardObj[i].transform;

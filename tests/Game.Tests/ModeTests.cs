@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The village's other battle modes, through the game's own scripts as the start joins them: the daily
-/// stages, the infinity dungeon.
+/// stages, the infinity dungeon, the AI battle.
 /// </summary>
 public class ModeTests
 {
@@ -82,6 +82,53 @@ public class ModeTests
 				Assert.Equal(coins - 5, run.Store.State.Users[DataBase.Instance.uid].I("infinitycoin"));
 				Assert.Equal(1, run.Store.State.Users[DataBase.Instance.uid].I("sotang"));
 			}
+		}
+	}
+
+	[Fact]
+	public void AiBattle_AgainstAListedOpponent_IsWonOrLost_Recorded_AndASkullIsSpent()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(20, "btn_ai");
+			GameRun.Click("btn_ai");
+			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && Under("root_list_user", "btn_battle") != null, "the opponents");
+			Transform row = Player.FindActive("root_list_user").transform.GetChild(0);
+			string opponent = row.name;
+			Player.Click(row.gameObject);
+			Player.Click(row.Find("btn_battle").gameObject);
+			GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the boosters");
+			GameRun.Click("btn_gamestart");
+			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && !GameManager.Instance.readying, "the battle");
+			// The opponent's army comes out and fights: the battle ends in a win or a loss, not a draw on the timer.
+			GameRun.RunUntil(() => GameManager.Instance.solidierMng != null && GameManager.Instance.solidierMng.aialiveSolidierList.Count > 0, "the opponent's soldiers");
+			GameRun.RunUntil(() => GameManager.Instance.GetGameFinish(), "the end of the battle");
+			int win = GameManager.Instance.GetWin();
+			Assert.NotEqual(GameManager.RESULT_DRAW, win);
+			lock (run.Store)
+			{
+				var me = run.Store.State.Users[DataBase.Instance.uid];
+				Assert.Equal(4, me.I("ai_count"));
+				Assert.Equal(win == GameManager.RESULT_WIN ? 1030 : 980, me.I("ai_battlescore"));
+				Assert.Contains(run.Store.State.AiBattles, b => b.Attacker == me.Uid && b.Defender == opponent);
+			}
+			// The result shows the score and the rank; back in the village the panel opens again.
+			GameRun.RunUntil(() => Player.FindActive("value_aiscore") != null && Player.FindActive("value_aiscore").GetComponent<UILabel>().text != string.Empty, "the score");
+			Assert.StartsWith(win == GameManager.RESULT_WIN ? "1030" : "980", Player.FindActive("value_aiscore").GetComponent<UILabel>().text);
+			Assert.Contains("->", Player.FindActive("value_airank").GetComponent<UILabel>().text);
+			Player.Click(Under("resultObj", "btn_start"));
+			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("root_list_user") != null && Under("root_list_user", "btn_battle") != null, "the panel again");
+
+			// With no skull left the battle is refused.
+			lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("ai_count", 0);
+			run.ReloadVillageAtLevel(20, "btn_ai");
+			GameRun.Click("btn_ai");
+			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && Under("root_list_user", "btn_battle") != null, "the opponents");
+			Player.Click(Under("root_list_user", "btn_battle"));
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng.label_window.text != string.Empty, "the refusal");
+			Assert.Equal("Not enough skulls.", SaveLoadManager.Instance.menuMng.label_window.text);
+			Assert.Null(Player.FindActive("popup_booster"));
 		}
 	}
 }
