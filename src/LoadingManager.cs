@@ -824,10 +824,7 @@ public class LoadingManager : MonoBehaviour
 
 						if (arr[1] == "0")
 						{
-							// This load reads textBundle even when isTool is true. In the tool,
-							// textBundle is never loaded, so mode 0 lines depend on a bundle left
-							// over from earlier.
-							t = textBundle.LoadAsset(arr[0], typeof(TextAsset)) as TextAsset;
+							t = GetStringTextAsset(textBundle, arr[0]);
 						}
 						else if (arr[1] == "1")
 						{

@@ -131,4 +131,46 @@ public class ModeTests
 			Assert.Null(Player.FindActive("popup_booster"));
 		}
 	}
+
+	/// <summary>The tool build (GAME_TOOL=1): the title goes to the stage tool, whose test battle starts
+	/// with the soldiers' levels and counts typed into its inputs.</summary>
+	[Fact]
+	public void StageTool_StartsItsTestBattle_WithTheTypedLevels()
+	{
+		Environment.SetEnvironmentVariable("GAME_TOOL", "1");
+		try
+		{
+			using (GameRun run = new GameRun())
+			{
+				GameRun.RunUntil(() => Player.FindActive("btn_promiss") != null, "the terms panel");
+				GameRun.Click("btn_promiss1");
+				GameRun.Click("btn_promiss2");
+				GameRun.Click("btn_promiss");
+				GameRun.RunUntil(() => Player.FindActive("popupBtn") != null, "the download prompt");
+				GameRun.Click("popupBtn");
+				GameRun.RunUntil(() => Player.SceneName == "Title", "the title");
+				GameRun.Click("btn_start");
+				GameRun.RunUntil(() => Player.SceneName == "ToolGame" && Player.FindActive("btn_teststart") != null, "the stage tool");
+				Player.Frames(2);
+				Type("card_1/lv", "3");
+				Type("card_1/count", "2");
+				Type("input_stage", "1");
+				GameRun.Click("btn_teststart");
+				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the test battle");
+				Assert.Equal(3, SaveLoadManager.Instance.GetSolidierLevel("goblinwarrior"));
+				Assert.Equal(2, GameManager.Instance.amountSolidier[1]);
+				GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
+			}
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_TOOL", null); }
+	}
+
+	/// <summary>What the start's `input NAME TEXT` does.</summary>
+	static void Type(string path, string text)
+	{
+		string[] names = path.Split('/');
+		UIInput input = (names.Length > 1 ? Under(names[0], names[1]) : Player.FindActive(names[0])).GetComponent<UIInput>();
+		input.value = text;
+		input.Submit();
+	}
 }

@@ -1,0 +1,36 @@
+// The start's scene table, its part for the stage tool: the tool build's setting, and what the ToolGame
+// scene held that ToolGameManager needs.
+using System;
+using UnityEngine;
+
+static partial class Scenes
+{
+	/// <summary>The tool build: GAME_TOOL=1 in the environment, as a tool build of the player set it.</summary>
+	static void ToolBuild(SceneManager scene)
+	{
+		scene.isTool = Environment.GetEnvironmentVariable("GAME_TOOL") == "1";
+	}
+
+	/// <summary>The tool's camera, its inputs (the soldier cards' level and count inputs are the ones under
+	/// the first card panel, "card_N/lv" and "card_N/count"; the pets' and the hero's levels are the "lv"
+	/// under their panels) and the button that starts the test battle of the stage typed.</summary>
+	static void ToolGameParts(ToolGameManager tool)
+	{
+		Root("Camera", typeof(Camera)).tag = "MainCamera";
+		Elements(tool, "Card", 11);
+		Elements(tool, "_open", 6);
+		tool.solidierCard_level = new UIInput[8];
+		tool.solidierCard_count = new UIInput[8];
+		for (int i = 0; i < 8; i++)
+		{
+			Transform card = tool.Card[0].transform.Find("card_" + i);
+			tool.solidierCard_level[i] = card.Find("lv").GetComponent<UIInput>();
+			tool.solidierCard_count[i] = card.Find("count").GetComponent<UIInput>();
+		}
+		tool.pet0LevelInput = tool._open[0].transform.Find("lv").GetComponent<UIInput>();
+		tool.pet1LevelInput = tool._open[1].transform.Find("lv").GetComponent<UIInput>();
+		tool.charLevelInput = tool._open[2].transform.Find("lv").GetComponent<UIInput>();
+		Set(tool, "_Stage_imput", Child(tool.gameObject, "input_stage", typeof(UIInput)).GetComponent<UIInput>());
+		Button(tool.gameObject, "btn_teststart", tool.gameObject, "Test_Start");
+	}
+}
