@@ -1,10 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The start of a battle: what Awake leaves to the scene's first frame. The atlases, the hero,
-/// the soldier cards with the player's soldiers, the scroll slots and the saved auto and speed
-/// choices are set up, the screens that open later are hidden, the gates, the background and the
-/// auto summon start, and the countdown (Update, ReadyStart) begins.
+/// The start of a battle: what Awake leaves to the scene's first frame. The atlases, the hero (in
+/// an AI battle also the opponent's hero and army), the soldier cards with the player's soldiers,
+/// the scroll slots and the saved auto and speed choices are set up, the screens that open later
+/// are hidden, the gates, the background and the auto summon start, and the countdown (Update,
+/// ReadyStart) begins.
 /// </summary>
 public partial class GameManager : MonoBehaviour
 {
