@@ -1,10 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The start of a battle: what Awake leaves to the scene's first frame. The atlases, the hero,
-/// the soldier cards with the player's soldiers, the scroll slots and the saved auto and speed
-/// choices are set up, the screens that open later are hidden, the gates, the background and the
-/// auto summon start, and the countdown (Update, ReadyStart) begins.
+/// The start of a battle: what Awake leaves to the scene's first frame. The atlases, the hero (in
+/// an AI battle also the opponent's hero and army), the soldier cards with the player's soldiers,
+/// the scroll slots and the saved auto and speed choices are set up, the screens that open later
+/// are hidden, the gates, the background and the auto summon start, and the countdown (Update,
+/// ReadyStart) begins.
 /// </summary>
 public partial class GameManager : MonoBehaviour
 {
@@ -29,6 +30,22 @@ public partial class GameManager : MonoBehaviour
 		heroTrans = heroObj.transform;
 		heroScript = heroObj.GetComponent<BaseHero>();
 		heroScript.Init();
+
+		// In an AI battle the opponent's hero stands at its own touch point, and the opponent's
+		// soldiers (their counts and levels from AiBattle) come out by themselves.
+		if (DataBase.Instance.selectstage == "aibattle") {
+			aiheroObj = Instantiate(Resources.Load("Char/char_" + CommonValue.Instance.game_aichar) as GameObject) as GameObject;
+			aiheroObj.transform.parent = GameObject.Find("_AICHAR_").transform;
+			aiheroObj.tag = "AIPlayer";
+			aiheroScript = aiheroObj.GetComponent<BaseHero>();
+			aiheroScript.Init(true);
+			for (int i = 0; i < 8; i++) {
+				aisol_count[i] = CommonValue.Instance.game_aisolidier[i];
+				aisol_maxcooltime[i] = DataBase.Instance.solidierStatList[Constants.NAMELIST_SOLIDIER[i] + "_" + Mathf.Max(1, CommonValue.Instance.game_aisolidierlevel[i])].cooltime;
+				aisol_coollife[i] = true;
+			}
+			aiauto = true;
+		}
 
 		// Card N ("card_N") holds the player's soldiers of type N; an empty card sinks away.
 		for (int i = 0; i < 8; i++) {
