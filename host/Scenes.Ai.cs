@@ -16,7 +16,7 @@ static partial class Scenes
 		{
 			GameObject tab = Part(ai, tabs[i]);
 			ai.out_menu[i] = tab.GetComponent<UISprite>();
-			Sends(tab, ai, "ChangeMenu");
+			Sends(tab, ai.gameObject, "ChangeMenu");
 			ai.rootback[i] = Part(ai, "rootback_" + i);
 		}
 		Real(ai, "root_list_user", typeof(UIScrollView));
@@ -24,14 +24,14 @@ static partial class Scenes
 		Real(ai, "root_list_battle", typeof(UIScrollView));
 		// An opponent's row: a tap shows the army, its btn_battle opens the boosters.
 		GameObject row = Resources.Load("UI/aibattle_userlist") as GameObject;
-		Sends(row, ai, "ClickFriend");
-		Sends(row.transform.Find("btn_battle").gameObject, ai, "StartAI");
+		Sends(row, ai.gameObject, "ClickFriend");
+		Sends(row.transform.Find("btn_battle").gameObject, ai.gameObject, "StartAI");
 		// The boosters: a part of the panel, copied with it; a tick each (found by its parent's name), then the start.
 		Object.Destroy(ai.popup_booster);
 		ai.popup_booster = Part(ai, "popup_booster");
 		foreach (string booster in new[] { "booster_attack", "booster_shield" })
-			Sends(ai.popup_booster.transform.Find(booster).Find("btn_check").gameObject, ai, "BoosterClick");
-		Sends(ai.popup_booster.transform.Find("btn_gamestart").gameObject, ai, "BoosterGameStart");
+			Sends(ai.popup_booster.transform.Find(booster).Find("btn_check").gameObject, ai.gameObject, "BoosterClick");
+		Sends(ai.popup_booster.transform.Find("btn_gamestart").gameObject, ai.gameObject, "BoosterGameStart");
 	}
 
 	/// <summary>What the battle scene held for the AI battle: the icon of the opponent's hero on its gauge, and

@@ -114,9 +114,6 @@ static partial class Scenes
 	/// <summary>A button of a prefab: a click sends function (with the button's object) to target.</summary>
 	static GameObject PrefabButton(GameObject prefab, string name, GameObject target, string function)
 	{
-		UIButtonMessage button = PrefabPart(prefab, name, typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
-		button.target = target;
-		button.functionName = function;
-		return button.gameObject;
+		return Sends(PrefabPart(prefab, name), target, function).gameObject;
 	}
 }

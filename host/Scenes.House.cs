@@ -103,10 +103,6 @@ static partial class Scenes
 
 	static UIButtonMessage RealButton(GameObject parent, string name, GameObject target, string function)
 	{
-		GameObject part = RealPart(parent, name);
-		UIButtonMessage button = part.GetComponent<UIButtonMessage>() ?? part.AddComponent<UIButtonMessage>();
-		button.target = target;
-		button.functionName = function;
-		return button;
+		return Sends(RealPart(parent, name), target, function);
 	}
 }

@@ -2,7 +2,6 @@
 // the daily stages and the infinity dungeon, and what the UI_MENU prefabs DAILYSTAGE and INFINITY held
 // that their scripts need.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 static partial class Scenes
@@ -21,23 +20,14 @@ static partial class Scenes
 	/// in place of the blank placeholder that grows every child asked for.</summary>
 	static GameObject Real(Component script, string field, params System.Type[] scripts)
 	{
-		FieldInfo f = script.GetType().GetField(field);
-		if (f.GetValue(script) is Object old) Object.Destroy(old is Component part ? part.gameObject : old);
 		GameObject go = Child(script.gameObject, field, scripts);
-		f.SetValue(script, f.FieldType == typeof(GameObject) ? go : (object)go.GetComponent(f.FieldType));
+		System.Type type = script.GetType().GetField(field).FieldType;
+		Put(script, field, type == typeof(GameObject) ? go : (object)go.GetComponent(type));
 		return go;
 	}
 
 	/// <summary>A child of a prefab that the prefab held: grown once, then the same.</summary>
 	static GameObject Part(Component prefab, string name) { return prefab.transform.Find(name).gameObject; }
-
-	static UIButtonMessage Sends(GameObject button, Component target, string function)
-	{
-		UIButtonMessage message = button.GetComponent<UIButtonMessage>();
-		message.target = target.gameObject;
-		message.functionName = function;
-		return message;
-	}
 
 	static void Modes(MenuManager menu)
 	{
@@ -62,12 +52,12 @@ static partial class Scenes
 				GameObject tab = Part(daily, "menu_" + i + "_" + days[i]);
 				daily.inmenu[i] = tab.GetComponent<UISprite>();
 				daily.outmenu[i] = tab.transform.Find("out").GetComponent<UISprite>();
-				Sends(tab, daily, "ChangeMenu");
+				Sends(tab, daily.gameObject, "ChangeMenu");
 			}
 			Real(daily, "root_left", typeof(UIScrollView));
 			Real(daily, "root_right", typeof(UIScrollView));
-			Sends(Resources.Load<GameObject>("UI/daily_left"), daily, "RightChange");
-			Sends(Resources.Load<GameObject>("UI/daily_right").transform.Find("btn_start").gameObject, daily, "GameStart");
+			Sends(Resources.Load<GameObject>("UI/daily_left"), daily.gameObject, "RightChange");
+			Sends(Resources.Load<GameObject>("UI/daily_right").transform.Find("btn_start").gameObject, daily.gameObject, "GameStart");
 		}
 
 		// The infinity dungeon: ten floor icons named by their slot, the pages, the tabs, the shop's row root.
@@ -78,12 +68,12 @@ static partial class Scenes
 			{
 				GameObject floor = Part(infinity, (i + 1).ToString());
 				infinity.stagelist_icon[i] = floor.GetComponent<UISprite>();
-				Sends(floor, infinity, "ClickStage");
+				Sends(floor, infinity.gameObject, "ClickStage");
 			}
-			infinity.btn_left = Sends(Part(infinity, "btn_left"), infinity, "PageLeft").gameObject;
-			infinity.btn_right = Sends(Part(infinity, "btn_right"), infinity, "PageRight").gameObject;
-			Sends(Part(infinity, "menu_stage"), infinity, "ChangeMenu");
-			Sends(Part(infinity, "menu_shop"), infinity, "ChangeMenu");
+			infinity.btn_left = Sends(Part(infinity, "btn_left"), infinity.gameObject, "PageLeft").gameObject;
+			infinity.btn_right = Sends(Part(infinity, "btn_right"), infinity.gameObject, "PageRight").gameObject;
+			Sends(Part(infinity, "menu_stage"), infinity.gameObject, "ChangeMenu");
+			Sends(Part(infinity, "menu_shop"), infinity.gameObject, "ChangeMenu");
 			Real(infinity, "scroll_shop", typeof(UIScrollView));
 		}
 	}

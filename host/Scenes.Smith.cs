@@ -30,14 +30,6 @@ static partial class Scenes
 		PrefabButton(place, "btn_runedelete", "ClickDelete");
 	}
 
-	/// <summary>A button that the prefab held at that path: a click sends function to the prefab's script.</summary>
-	static GameObject PrefabButton(GameObject prefab, string path, string function)
-	{
-		UIButtonMessage button = prefab.transform.Find(path).GetComponent<UIButtonMessage>();
-		button.target = prefab;
-		button.functionName = function;
-		return button.gameObject;
-	}
 
 	/// <summary>The book's panel: its pet and rune tabs ("menu_pet", "menu_rune") over their panels; the
 	/// pet book's four element tabs ("menu_air" ...) over a panel each ("panel_AIR" ...), whose pets'
@@ -93,16 +85,4 @@ static partial class Scenes
 		(Resources.Load("UI/smith_createlist") as GameObject).transform.Find("close").GetComponent<UIButtonMessage>().functionName = "DeleteWaitList";
 	}
 
-	/// <summary>Sets a field of a script on a prefab to what the prefab held there, dropping the blank
-	/// object that stood in it (a blank for a prefab's field stands at the scene's root, found by its name).</summary>
-	static void Put(Component script, string field, object value)
-	{
-		object blank = script.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(script);
-		foreach (object o in blank is System.Array array ? (System.Collections.IEnumerable)array : new[] { blank })
-		{
-			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-			if (go != null && go.transform.root != script.transform.root) Object.Destroy(go);
-		}
-		Set(script, field, value);
-	}
 }

@@ -21,9 +21,9 @@ static partial class Scenes
 			Transform scroll = list.transform.Find("scroll_" + tabs[i]);
 			scroll.GetComponent<UIScrollView>();
 			build.root[i] = scroll.Find("root").gameObject;
-			build.outsprite[i] = Prefab(list, tabs[i], "Change").gameObject;
+			build.outsprite[i] = PrefabButton(list, tabs[i], "Change");
 		}
-		Prefab(list, "btn_close", "Close");
+		PrefabButton(list, "btn_close", "Close");
 
 		Preview(menu, menu.tempBuilding);
 		Move();
@@ -32,7 +32,7 @@ static partial class Scenes
 		GameObject decos = Resources.Load("UI_MENU/POPUP_DECOALL") as GameObject;
 		decos.GetComponent<AllDecoInfo>().listroot = decos.transform.Find("decolist").gameObject;
 		decos.GetComponent<AllDecoInfo>().listroot.GetComponent<UIScrollView>();
-		Prefab(decos, "btn_decoallclose", "Close");
+		PrefabButton(decos, "btn_decoallclose", "Close");
 	}
 
 	/// <summary>A building being placed (CreateBuilding, RematchCreateBuilding): its tile, which a
@@ -86,12 +86,4 @@ static partial class Scenes
 		}
 	}
 
-	/// <summary>A button of a UI_MENU prefab: a click sends function to the prefab's script.</summary>
-	static UIButtonMessage Prefab(GameObject prefab, string name, string function)
-	{
-		UIButtonMessage button = prefab.transform.Find(name).GetComponent<UIButtonMessage>();
-		button.target = prefab;
-		button.functionName = function;
-		return button;
-	}
 }
