@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -12,26 +10,14 @@ using Xunit;
 /// </summary>
 public class ArmyTests
 {
-	/// <summary>The active object of that name under the active object parent.</summary>
-	static GameObject Child(string parent, string name) { return Player.FindActive(parent).GetComponentsInChildren<Transform>().First(t => t.name == name).gameObject; }
-
 	/// <summary>A tap on the village's building of that type, then on its menu's icon.</summary>
 	static void OpenBuilding(string type, string icon)
 	{
 		string index = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith(type + "_")).Split('_')[1];
-		Player.Click(Child(index, "tile"));
+		GameRun.Click(index, "tile");
 		GameRun.Click(icon);
 	}
 
-	static User Me(GameRun run) { return run.Store.State.Users[DataBase.Instance.uid]; }
-
-	static string Post(GameRun run, string path, params string[] fields)
-	{
-		Dictionary<string, string> form = new Dictionary<string, string> { { "uid", DataBase.Instance.uid } };
-		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-		using (HttpClient http = new HttpClient())
-			return http.PostAsync(run.Server.Url + "/SCRIPTS/" + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-	}
 
 	/// <summary>The village with a lab of level 2, then its panel open. The lab is built and raised on the
 	/// server through the build requests a player's build list and upgrade send, its times passed (the
@@ -39,11 +25,11 @@ public class ArmyTests
 	static void OpenLevelTwoLab(GameRun run, Action<User> give = null)
 	{
 		run.BootToVillage();
-		string lab = Post(run, "BUILD/CreateWorldBuilding.php", "name", "lab", "row", "50", "col", "56").Split('|')[1];
-		Post(run, "BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
-		Post(run, "BUILD/LevelUpBuilding.php", "code", lab);
-		Post(run, "BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
-		if (give != null) lock (run.Store) give(Me(run));
+		string lab = run.Post("BUILD/CreateWorldBuilding.php", "name", "lab", "row", "50", "col", "56").Split('|')[1];
+		run.Post("BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
+		run.Post("BUILD/LevelUpBuilding.php", "code", lab);
+		run.Post("BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
+		if (give != null) lock (run.Store) give(run.Me);
 		SceneManager.Instance.LoadScene("Menu");
 		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive(lab) != null, "the village with its lab");
 		OpenBuilding("lab", "buildInfoIcon2");
@@ -60,16 +46,16 @@ public class ArmyTests
 			run.BootToVillage();
 			OpenBuilding("itemstorage", "buildInfoIcon0");
 			GameRun.RunUntil(() => Player.FindActive("root_up_storage") != null, "the item storage");
-			UILabel count = Child("root_up_storage", "100").transform.Find("Label").GetComponent<UILabel>();
+			UILabel count = GameRun.Under("root_up_storage", "100").transform.Find("Label").GetComponent<UILabel>();
 			Assert.Equal("x 10", count.text);
 			Assert.Equal(6, Player.FindActive("root_up_storage").transform.childCount);
 
 			// Item 100: three steps up in the counting popup, then the blue button throws them away.
-			Player.Click(Child("root_up_storage", "100"));
-			for (int i = 0; i < 3; i++) Player.Click(Child("popup_window_selectmoney", "right"));
+			GameRun.Click("root_up_storage", "100");
+			for (int i = 0; i < 3; i++) GameRun.Click("popup_window_selectmoney", "right");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => count.text == "x 7", "the item's new count");
-			lock (run.Store) Assert.Equal(7, Me(run).Item("100"));
+			lock (run.Store) Assert.Equal(7, run.Me.Item("100"));
 		}
 	}
 
@@ -86,13 +72,13 @@ public class ArmyTests
 			int food = SaveLoadManager.Instance.GetProperty("food"), cash = SaveLoadManager.Instance.GetProperty("cash");
 
 			// Two shield elementals (50 food and 1 supply each) go in the queue, on both sides.
-			Player.Click(Child("root_sol", "shieldelemental"));
-			Player.Click(Child("root_sol", "shieldelemental"));
+			GameRun.Click("root_sol", "shieldelemental");
+			GameRun.Click("root_sol", "shieldelemental");
 			Assert.Equal(food - 100, SaveLoadManager.Instance.GetProperty("food"));
 			Assert.Equal("Army 18 / 20", army.text);
-			Assert.Equal("x 2", Child("root_up", "shieldelemental").transform.Find("label_createcount").GetComponent<UILabel>().text);
-			GameRun.RunUntil(() => { lock (run.Store) return Me(run).Makes.Sum(m => m.Count) == 2; }, "the queue on the server");
-			lock (run.Store) Assert.Equal(food - 100, Me(run).I("food"));
+			Assert.Equal("x 2", GameRun.Under("root_up", "shieldelemental").transform.Find("label_createcount").GetComponent<UILabel>().text);
+			GameRun.RunUntil(() => { lock (run.Store) return run.Me.Makes.Sum(m => m.Count) == 2; }, "the queue on the server");
+			lock (run.Store) Assert.Equal(food - 100, run.Me.I("food"));
 
 			// The first is made when its 10 seconds are over; the second is finished at once for cash.
 			GameRun.RunUntil(() => count.text == "x 5", "the first soldier made");
@@ -100,20 +86,20 @@ public class ArmyTests
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => count.text == "x 6", "the queue finished at once");
 			Assert.True(SaveLoadManager.Instance.GetProperty("cash") < cash);
-			lock (run.Store) Assert.Equal((6, SaveLoadManager.Instance.GetProperty("cash"), 0), (Me(run).Soldiers["shieldelemental"].Count, Me(run).I("cash"), Me(run).Makes.Count));
+			lock (run.Store) Assert.Equal((6, SaveLoadManager.Instance.GetProperty("cash"), 0), (run.Me.Soldiers["shieldelemental"].Count, run.Me.I("cash"), run.Me.Makes.Count));
 
 			// A skeleton archer (3 supply) would pass the tent's 20.
-			Player.Click(Child("root_sol", "skeletonarcher"));
+			GameRun.Click("root_sol", "skeletonarcher");
 			Assert.Equal("Not enough army supply.", Player.FindActive("label_window").GetComponent<UILabel>().text);
 
 			// Two shield elementals discharged.
 			GameRun.Click("btn_discharge_0");
-			Player.Click(Child("popup_discharge", "right"));
-			Player.Click(Child("popup_discharge", "right"));
-			Player.Click(Child("popup_discharge", "btn_ok"));
+			GameRun.Click("popup_discharge", "right");
+			GameRun.Click("popup_discharge", "right");
+			GameRun.Click("popup_discharge", "btn_ok");
 			GameRun.RunUntil(() => count.text == "x 4", "the discharge");
 			Assert.Equal("Army 16 / 20", army.text);
-			lock (run.Store) Assert.Equal(4, Me(run).Soldiers["shieldelemental"].Count);
+			lock (run.Store) Assert.Equal(4, run.Me.Soldiers["shieldelemental"].Count);
 		}
 	}
 
@@ -126,34 +112,34 @@ public class ArmyTests
 			int food = SaveLoadManager.Instance.GetProperty("food"), cash = SaveLoadManager.Instance.GetProperty("cash");
 
 			// Frank has none of his 5 pieces.
-			Player.Click(Child("root_char", "frank"));
-			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.Click("root_char", "frank");
+			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
 			Assert.Equal("Not enough items.", Popup());
 
 			// Hark's level 2 takes 2000 food and his 10 pieces, then the lab's 120 seconds.
-			Player.Click(Child("root_char", "hark"));
-			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.Click("root_char", "hark");
+			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "char", "the hero in the lab");
 			Assert.Equal(food - 2000, SaveLoadManager.Instance.GetProperty("food"));
-			lock (run.Store) Assert.Equal((food - 2000, 0, "hark"), (Me(run).I("food"), Me(run).Item("0"), Me(run).S("lab_name")));
+			lock (run.Store) Assert.Equal((food - 2000, 0, "hark"), (run.Me.I("food"), run.Me.Item("0"), run.Me.S("lab_name")));
 			DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(121);
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetCharLevel("hark") == 2, "the hero's level 2");
-			lock (run.Store) Assert.Equal((2, ""), (Me(run).I("hark"), Me(run).S("lab_name")));
+			lock (run.Store) Assert.Equal((2, ""), (run.Me.I("hark"), run.Me.S("lab_name")));
 
 			// The shield elemental's level 2 (1600 food, 6 of item 100) goes in the lab, then is finished at once for cash.
 			GameRun.Click("menu_solidier");
-			Player.Click(Child("root_solidier", "shieldelemental"));
-			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.Click("root_solidier", "shieldelemental");
+			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "solidier", "the soldier in the lab");
-			Player.Click(Child("root_solidier", "shieldelemental"));
-			Player.Click(Child("panel_viewWindow", "btn_upgrade_now"));
+			GameRun.Click("root_solidier", "shieldelemental");
+			GameRun.Click("panel_viewWindow", "btn_upgrade_now");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSolidierLevel("shieldelemental") == 2, "the soldier's level 2");
 			Assert.True(SaveLoadManager.Instance.GetProperty("cash") < cash);
-			lock (run.Store) Assert.Equal((2, food - 3600, 4, SaveLoadManager.Instance.GetProperty("cash"), ""), (Me(run).Soldiers["shieldelemental"].Level, Me(run).I("food"), Me(run).Item("100"), Me(run).I("cash"), Me(run).S("lab_kind")));
+			lock (run.Store) Assert.Equal((2, food - 3600, 4, SaveLoadManager.Instance.GetProperty("cash"), ""), (run.Me.Soldiers["shieldelemental"].Level, run.Me.I("food"), run.Me.Item("100"), run.Me.I("cash"), run.Me.S("lab_kind")));
 
 			// The goblin warrior's 1600 food is more than the 1400 left.
-			Player.Click(Child("root_solidier", "goblinwarrior"));
-			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.Click("root_solidier", "goblinwarrior");
+			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
 			Assert.Equal("Not enough food.", Popup());
 		}
 	}
@@ -168,31 +154,31 @@ public class ArmyTests
 			int food = SaveLoadManager.Instance.GetProperty("food");
 
 			// A new pet for 500 food: its slot stands in every element's tab.
-			Player.Click(Child("LAB(Clone)", "menu_pet"));
-			Player.Click(Child("root_pet0", "lab_pet(Clone)"));
+			GameRun.Click("LAB(Clone)", "menu_pet");
+			GameRun.Click("root_pet0", "lab_pet(Clone)");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.petInven.Count == 1, "the new pet");
 			string pet = SaveLoadManager.Instance.petInven.Keys.Single();
-			lock (run.Store) Assert.Equal((food - 500, "jjuguri", 1), (Me(run).I("food"), Me(run).Pets.Single().Type, Me(run).Pets.Single().Level));
+			lock (run.Store) Assert.Equal((food - 500, "jjuguri", 1), (run.Me.I("food"), run.Me.Pets.Single().Type, run.Me.Pets.Single().Level));
 
 			// Its level 2 (1000 food, 4 of item 300) in the lab's 120 seconds.
-			Player.Click(Child("root_pet0", pet));
-			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.Click("root_pet0", pet);
+			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "pet", "the pet in the lab");
 			DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(121);
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetPetLevel(pet) == 2, "the pet's level 2");
 
 			// At its top level it evolves into the air pet (500 food, 2 of item 304), which then takes the lab's 60 seconds.
-			Player.Click(Child("root_pet0", pet));
-			Player.Click(Child("panel_evelo", "back_img0"));
-			Player.Click(Child("panel_viewWindow", "btn_upgrade_blue"));
+			GameRun.Click("root_pet0", pet);
+			GameRun.Click("panel_evelo", "back_img0");
+			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetPetType(pet) == "air", "the evolution");
 			DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(61);
 			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "" && SaveLoadManager.Instance.GetPetLevel(pet) == 1, "the air pet's level 1");
 			Assert.Equal(food - 2000, SaveLoadManager.Instance.GetProperty("food"));
 			lock (run.Store)
 			{
-				Pet p = Me(run).Pets.Single();
-				Assert.Equal(("air", "lowest", 1, food - 2000, 0, 6), (p.Type, p.Grade, p.Level, Me(run).I("food"), Me(run).Item("304"), Me(run).Item("300")));
+				Pet p = run.Me.Pets.Single();
+				Assert.Equal(("air", "lowest", 1, food - 2000, 0, 6), (p.Type, p.Grade, p.Level, run.Me.I("food"), run.Me.Item("304"), run.Me.Item("300")));
 			}
 		}
 	}

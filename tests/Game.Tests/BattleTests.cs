@@ -10,14 +10,6 @@ using Xunit;
 /// </summary>
 public class BattleTests
 {
-	/// <summary>The active object of that name under the active object parent (stage tiles and boxes share their names).</summary>
-	internal static GameObject Child(string parent, string name)
-	{
-		GameObject root = Player.FindActive(parent);
-		Assert.True(root != null, parent + " is not active in scene " + Player.SceneName);
-		return Array.Find(root.GetComponentsInChildren<Transform>(), t => t.name == name).gameObject;
-	}
-
 	[Fact]
 	public void StageOne_FromTheVillage_FightsToAResultAndReturns()
 	{
@@ -26,9 +18,9 @@ public class BattleTests
 			run.BootToVillage();
 
 			// The tile of the first theme, the box of its stage 1, then the panel's start.
-			Player.Click(Child("bosstileboxRoot", "1"));
+			GameRun.Click("bosstileboxRoot", "1");
 			GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null, "the stage line");
-			Player.Click(Child("stagelinebox", "1"));
+			GameRun.Click("stagelinebox", "1");
 			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
 			GameRun.Click("btn_start");
 			// Stage 1 opens with its story, skipped to its end.
@@ -52,7 +44,7 @@ public class BattleTests
 			// where stage 2 is open.
 			GameRun.Click("real_item1");
 			GameRun.RunUntil(() => Array.Exists(Player.FindActive("ItemSelect").GetComponentsInChildren<Transform>(), t => t.name == "btn_next"), "the next button");
-			Player.Click(Child("ItemSelect", "btn_next"));
+			GameRun.Click("ItemSelect", "btn_next");
 			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
 			GameRun.Click("btn_start");
 			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using GameServerStandIn;
@@ -54,6 +56,37 @@ sealed class GameRun : IDisposable
 		GameObject button = Player.FindActive(name);
 		Assert.True(button != null, name + " is not active in scene " + Player.SceneName);
 		Player.Click(button);
+	}
+
+	/// <summary>The first active object of that name under the active object parent; null where either is not.</summary>
+	public static GameObject Under(string parent, string name)
+	{
+		GameObject root = Player.FindActive(parent);
+		return root == null ? null : Array.Find(root.GetComponentsInChildren<Transform>(), t => t.name == name)?.gameObject;
+	}
+
+	/// <summary>As the start's "click parent/name": a touch on the active object name under the active object parent.</summary>
+	public static void Click(string parent, string name)
+	{
+		GameObject button = Under(parent, name);
+		Assert.True(button != null, name + " is not active under " + parent + " in scene " + Player.SceneName);
+		Player.Click(button);
+	}
+
+	/// <summary>The text of the active label of that name.</summary>
+	public static string Text(string name) { return Player.FindActive(name).GetComponent<UILabel>().text; }
+
+	/// <summary>The player on the server.</summary>
+	public User Me { get { lock (Store) return Store.State.Users[DataBase.Instance.uid]; } }
+
+	/// <summary>A request to the server stand-in as a panel sends it, for the player: what a step that
+	/// another panel takes would send.</summary>
+	public string Post(string path, params string[] fields)
+	{
+		Dictionary<string, string> form = new Dictionary<string, string> { { "uid", DataBase.Instance.uid } };
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		using (HttpClient http = new HttpClient())
+			return http.PostAsync(Server.Url + "/SCRIPTS/" + path, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
 	}
 
 	/// <summary>From the splash to the village: the terms accepted, the download taken, the title touched.</summary>

@@ -10,18 +10,6 @@ using Xunit;
 /// </summary>
 public class HouseTests
 {
-	/// <summary>A touch on the active object CHILD under the active object PARENT, as the start's `click PARENT/CHILD`.</summary>
-	static void Click(string parent, string child)
-	{
-		Assert.True(Has(parent, child), child + " is not active under " + parent);
-		Player.Click(Player.FindActive(parent).GetComponentsInChildren<Transform>().First(t => t.name == child).gameObject);
-	}
-
-	static bool Has(string parent, string child)
-	{
-		GameObject root = Player.FindActive(parent);
-		return root != null && root.GetComponentsInChildren<Transform>().Any(t => t.name == child);
-	}
 
 	static string PopupText() { return Player.FindActive("label_window")?.GetComponent<UILabel>().text; }
 
@@ -33,17 +21,17 @@ public class HouseTests
 			run.BootToVillage();
 			// Past the tutorial its panel is hidden, so the notice opens and purchases are not the tutorial's free ones.
 			Assert.Null(Player.FindActive("panel_tuto"));
-			Click("NOTICE(Clone)", "btn_close");
+			GameRun.Click("NOTICE(Clone)", "btn_close");
 			Player.Frames(2);
 			Assert.Null(Player.FindActive("NOTICE(Clone)"));
 
 			// The cart came with the account's first load; its offers come from the server.
 			GameRun.Click("obj_goldcart");
-			GameRun.RunUntil(() => Has("GOLDCART(Clone)", "3"), "the cart's offers");
+			GameRun.RunUntil(() => GameRun.Under("GOLDCART(Clone)", "3") != null, "the cart's offers");
 			User user = run.Store.State.Users[DataBase.Instance.uid];
 			int pieces = SaveLoadManager.Instance.GetItemInven("0");
 			// Offer 1: two hero pieces at 1000 gold each.
-			Click("GOLDCART(Clone)", "1");
+			GameRun.Click("GOLDCART(Clone)", "1");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("gold") != 5000, "the purchase");
 			// The bought offer is on the server's bought list, and its slot takes no more touches.
@@ -57,7 +45,7 @@ public class HouseTests
 
 			// Offer 3 costs five dark souls, which a new player lacks.
 			// (The cart takes touches again once its purchase has ended.)
-			GameRun.RunUntil(() => { Click("GOLDCART(Clone)", "3"); return Player.FindActive("popup_window") != null; }, "the confirm popup");
+			GameRun.RunUntil(() => { GameRun.Click("GOLDCART(Clone)", "3"); return Player.FindActive("popup_window") != null; }, "the confirm popup");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => PopupText() == "Not enough dark souls.", "the dark souls refused");
 			lock (run.Store) Assert.Equal(3000, user.I("gold"));
@@ -83,26 +71,26 @@ public class HouseTests
 
 			// The house's menu, its icon to the house, the heroes, Frank.
 			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
-			Click(house, "tile");
+			GameRun.Click(house, "tile");
 			GameRun.Click("buildInfoIcon2");
 			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
-			Click("MYZIP(Clone)", "btn_changechar");
-			Click("frank", "btn");
+			GameRun.Click("MYZIP(Clone)", "btn_changechar");
+			GameRun.Click("frank", "btn");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSelectChar() == "frank", "the hero changed");
 			lock (run.Store) Assert.Equal("frank", user.S("selectchar"));
 			GameRun.RunUntil(() => Player.FindActive("label_charname")?.GetComponent<UILabel>().text == "Frank", "the hero's name");
 
 			// The first pet slot, then the pet's row in its tab.
-			Click("pet0", "btn_pet");
-			Click(pet, "btn");
+			GameRun.Click("pet0", "btn_pet");
+			GameRun.Click(pet, "btn");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetEquipPet(0) == pet, "the pet equipped");
 			lock (run.Store) Assert.Equal(pet, user.S("equippet0"));
 			Assert.All(Player.FindActive("MYZIP(Clone)").GetComponentsInChildren<Transform>(true).Where(t => t.name == pet), row => Assert.True(row.Find("icon_check").gameObject.activeSelf));
 
 			// The battle brings Frank.
 			Player.Click(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>().First(t => t.name == "1").gameObject);
-			GameRun.RunUntil(() => Has("stagelinebox", "1"), "the stage line");
-			Click("stagelinebox", "1");
+			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "1") != null, "the stage line");
+			GameRun.Click("stagelinebox", "1");
 			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
 			GameRun.Click("btn_start");
 			// Stage 1 opens with its story, skipped to its end.
@@ -120,7 +108,7 @@ public class HouseTests
 		{
 			run.BootToVillage();
 			GameRun.Click("btn_stateboard");
-			GameRun.RunUntil(() => Has("STATEBOARD(Clone)", "ai"), "the board's rows");
+			GameRun.RunUntil(() => GameRun.Under("STATEBOARD(Clone)", "ai") != null, "the board's rows");
 			StateBoard board = Player.FindActive("STATEBOARD(Clone)").GetComponent<StateBoard>();
 			// The starting army (4, 3 and 2 soldiers of supply 1, 2 and 3) in the supply of 20.
 			Assert.Equal("Army : 16 / 20", board.label_barracks.text);

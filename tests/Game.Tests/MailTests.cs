@@ -9,7 +9,6 @@ using Xunit;
 /// </summary>
 public class MailTests
 {
-	static User Me(GameRun run) { return run.Store.State.Users[DataBase.Instance.uid]; }
 
 	static string Label(string parent, string name)
 	{
@@ -26,10 +25,10 @@ public class MailTests
 			string gold, food, cash, more;
 			lock (run.Store)
 			{
-				gold = run.Store.AddMail(Me(run), "#gmpresent1#", "gold", 200).Id;
-				food = run.Store.AddMail(Me(run), "#gmpresent1#", "food", 100).Id;
-				cash = run.Store.AddMail(Me(run), "#gmpresent1#", "cash", 10).Id;
-				more = run.Store.AddMail(Me(run), "#gmpresent1#", "gold", 14).Id;
+				gold = run.Store.AddMail(run.Me, "#gmpresent1#", "gold", 200).Id;
+				food = run.Store.AddMail(run.Me, "#gmpresent1#", "food", 100).Id;
+				cash = run.Store.AddMail(run.Me, "#gmpresent1#", "cash", 10).Id;
+				more = run.Store.AddMail(run.Me, "#gmpresent1#", "gold", 14).Id;
 			}
 
 			GameRun.Click("mainicon_mail");
@@ -40,7 +39,7 @@ public class MailTests
 			// Nothing selected: taking does nothing.
 			GameRun.Click("btn_bringgift");
 			Player.Frames(10);
-			lock (run.Store) Assert.Equal(4, Me(run).Mails.Count);
+			lock (run.Store) Assert.Equal(4, run.Me.Mails.Count);
 
 			// One taken: its icon tells the gift, its check selects it, the take button brings it.
 			Player.Click(Player.FindActive(gold).transform.Find("icon").gameObject);
@@ -50,20 +49,20 @@ public class MailTests
 			GameRun.Click("btn_bringgift");
 			GameRun.RunUntil(() => Player.FindActive(gold) == null, "the mail taken");
 			Assert.Equal("5,200", SaveLoadManager.Instance.menuMng.label_gold.text);
-			lock (run.Store) Assert.Equal(5200, Me(run).I("gold"));
+			lock (run.Store) Assert.Equal(5200, run.Me.I("gold"));
 
 			// One deleted, after its confirm.
 			Player.Click(Player.FindActive(food).transform.Find("btn_delete").gameObject);
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => Player.FindActive(food) == null, "the mail deleted");
-			lock (run.Store) Assert.DoesNotContain(Me(run).Mails, m => m.Id == food);
+			lock (run.Store) Assert.DoesNotContain(run.Me.Mails, m => m.Id == food);
 
 			// All the rest taken at once.
 			GameRun.Click("btn_selectall");
 			GameRun.Click("btn_bringgift");
 			GameRun.RunUntil(() => Player.FindActive(cash) == null && Player.FindActive(more) == null, "all taken");
 			Assert.Equal("5,214", SaveLoadManager.Instance.menuMng.label_gold.text);
-			lock (run.Store) { Assert.Empty(Me(run).Mails); Assert.Equal(110, Me(run).I("cash")); Assert.Equal(5000, Me(run).I("food")); }
+			lock (run.Store) { Assert.Empty(run.Me.Mails); Assert.Equal(110, run.Me.I("cash")); Assert.Equal(5000, run.Me.I("food")); }
 		}
 	}
 
@@ -74,7 +73,7 @@ public class MailTests
 		{
 			run.BootToVillage();
 			// Six days attended, the last one yesterday: today's login is the seventh.
-			lock (run.Store) { Me(run).Set("attendcount", 6); Me(run).Set("lastlogin", System.DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd")); }
+			lock (run.Store) { run.Me.Set("attendcount", 6); run.Me.Set("lastlogin", System.DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd")); }
 			run.ReloadVillageAtLevel(1, "mainicon_attend");
 			MenuManager menu = SaveLoadManager.Instance.menuMng;
 
@@ -88,7 +87,7 @@ public class MailTests
 			GameRun.RunUntil(() => menu.label_window.text == Language.Instance.GetText(120), "not yet");
 			GameRun.Click("week1");
 			GameRun.RunUntil(() => Label("week1", "label_text") == Language.Instance.GetText(104), "the week's present");
-			lock (run.Store) { Assert.Equal(2, Me(run).I("attend_week1")); Assert.Contains(Me(run).Mails, m => m.Tag == "#attend#" && m.Kind == "cash"); }
+			lock (run.Store) { Assert.Equal(2, run.Me.I("attend_week1")); Assert.Contains(run.Me.Mails, m => m.Tag == "#attend#" && m.Kind == "cash"); }
 			Assert.Equal("1", menu.label_mailcount.text);
 			GameRun.Click("week1");
 			GameRun.RunUntil(() => menu.label_window.text == Language.Instance.GetText(304), "already");
@@ -118,16 +117,10 @@ public class MailTests
 		}
 	}
 
-	/// <summary>A touch on the active object name under the active object parent.</summary>
-	static void ClickUnder(string parent, string name)
-	{
-		Player.Click(System.Array.Find(Player.FindActive(parent).GetComponentsInChildren<Transform>(), t => t.name == name).gameObject);
-	}
-
 	/// <summary>An unfinished mission's popup: its claim button is off and sends nothing.</summary>
 	static void Refused(MainUI ui, string panel, string row, System.Func<int> claimed)
 	{
-		ClickUnder(panel, row);
+		GameRun.Click(panel, row);
 		Assert.False(ui.btn_bring.GetComponent<BoxCollider>().enabled);
 		GameRun.Click("btn_bring");
 		Player.Frames(10);
@@ -144,25 +137,25 @@ public class MailTests
 			MainUI ui = SaveLoadManager.Instance.menuMng.mainUimng;
 			// The day's mission of an upgrade: the gold mine's upgrade paid.
 			string mine = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("goldmine_")).Split('_')[1];
-			ClickUnder(mine, "tile");
+			GameRun.Click(mine, "tile");
 			GameRun.Click("buildInfoIcon2");
 			GameRun.Click("btn_upgrade_blue");
-			GameRun.RunUntil(() => { lock (run.Store) return Me(run).DailyMissions.TryGetValue("dm_build", out int[] m) && m[0] == 1; }, "the upgrade");
+			GameRun.RunUntil(() => { lock (run.Store) return run.Me.DailyMissions.TryGetValue("dm_build", out int[] m) && m[0] == 1; }, "the upgrade");
 
 			GameRun.Click("menu_dailymission");
 			GameRun.RunUntil(() => Label("dm_build", "label_value") == "Buildings upgraded: 1 / 1", "the day's missions");
-			Refused(ui, "panel_dailymission", "dm_stage", () => { lock (run.Store) return Me(run).DailyMissions["dm_stage"][1]; });
+			Refused(ui, "panel_dailymission", "dm_stage", () => { lock (run.Store) return run.Me.DailyMissions["dm_stage"][1]; });
 			// Finished: claimed, its reward by mail.
-			ClickUnder("panel_dailymission", "dm_build");
+			GameRun.Click("panel_dailymission", "dm_build");
 			Assert.True(ui.btn_bring.GetComponent<BoxCollider>().enabled);
 			GameRun.Click("btn_bring");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.dailymissionInven["dm_build"].success == 1 && Player.FindActive("popup_mission") == null, "the claim");
-			lock (run.Store) Assert.Contains(Me(run).Mails, m => m.Tag == "#dailymission#" && m.Count == 300);
+			lock (run.Store) Assert.Contains(run.Me.Mails, m => m.Tag == "#dailymission#" && m.Count == 300);
 
 			// The support missions, none hunted yet.
 			GameRun.Click("menu_supportmission");
 			GameRun.RunUntil(() => Label("panel_supportmission", "label_value") == "Defeat Goblin warrior: 0 / 1", "the support missions");
-			Refused(ui, "panel_supportmission", "0", () => { lock (run.Store) return Me(run).SupportMissions["0"][1]; });
+			Refused(ui, "panel_supportmission", "0", () => { lock (run.Store) return run.Me.SupportMissions["0"][1]; });
 		}
 	}
 }

@@ -8,18 +8,11 @@ using Xunit;
 /// </summary>
 public class ModeTests
 {
-	static GameObject Under(string parent, string name)
-	{
-		GameObject root = Player.FindActive(parent);
-		Assert.True(root != null, parent + " is not active in scene " + Player.SceneName);
-		return Array.Find(root.GetComponentsInChildren<Transform>(), t => t.name == name)?.gameObject;
-	}
-
 	/// <summary>From the stage panel's start to the battle's result.</summary>
 	static void PlayToTheResult()
 	{
 		GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
-		Player.Click(Under("root_info", "btn_start"));
+		GameRun.Click("root_info", "btn_start");
 		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && !GameManager.Instance.readying, "the battle");
 		GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
 		GameRun.RunUntil(() => GameManager.Instance.GetGameFinish(), "the end of the battle");
@@ -32,11 +25,11 @@ public class ModeTests
 		if (Player.FindActive("ItemSelect") != null)
 		{
 			GameRun.Click("real_item1");
-			GameRun.RunUntil(() => Under("ItemSelect", "btn_next") != null, "the next button");
-			Player.Click(Under("ItemSelect", "btn_next"));
+			GameRun.RunUntil(() => GameRun.Under("ItemSelect", "btn_next") != null, "the next button");
+			GameRun.Click("ItemSelect", "btn_next");
 			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
 		}
-		Player.Click(Under("resultObj", "btn_start"));
+		GameRun.Click("resultObj", "btn_start");
 		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 	}
 
@@ -48,8 +41,8 @@ public class ModeTests
 			run.BootToVillage();
 			run.ReloadVillageAtLevel(10, "btn_daily");
 			GameRun.Click("btn_daily");
-			GameRun.RunUntil(() => Player.FindActive("root_right") != null && Under("root_right", "btn_start") != null, "today's stages");
-			Player.Click(Under("root_right", "btn_start"));
+			GameRun.RunUntil(() => Player.FindActive("root_right") != null && GameRun.Under("root_right", "btn_start") != null, "today's stages");
+			GameRun.Click("root_right", "btn_start");
 			PlayToTheResult();
 			BackToTheVillage();
 			// The stage's seed (2 in its row) in gold skulls, on both sides.
@@ -60,8 +53,8 @@ public class ModeTests
 			lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("daily_count", 0);
 			run.ReloadVillageAtLevel(10, "btn_daily");
 			GameRun.Click("btn_daily");
-			GameRun.RunUntil(() => Player.FindActive("root_right") != null && Under("root_right", "btn_start") != null, "today's stages");
-			Player.Click(Under("root_right", "btn_start"));
+			GameRun.RunUntil(() => Player.FindActive("root_right") != null && GameRun.Under("root_right", "btn_start") != null, "today's stages");
+			GameRun.Click("root_right", "btn_start");
 			Assert.Equal("Not enough gold skulls.", SaveLoadManager.Instance.menuMng.label_window.text);
 			Assert.Null(Player.FindActive("root_info"));
 		}
@@ -75,8 +68,8 @@ public class ModeTests
 			run.BootToVillage();
 			run.ReloadVillageAtLevel(300, "btn_infinity");
 			GameRun.Click("btn_infinity");
-			GameRun.RunUntil(() => Player.FindActive("INFINITY(Clone)") != null && Under("INFINITY(Clone)", "1") != null, "the floors");
-			Player.Click(Under("INFINITY(Clone)", "1"));
+			GameRun.RunUntil(() => Player.FindActive("INFINITY(Clone)") != null && GameRun.Under("INFINITY(Clone)", "1") != null, "the floors");
+			GameRun.Click("INFINITY(Clone)", "1");
 			PlayToTheResult();
 			Assert.Equal(GameManager.RESULT_WIN, GameManager.Instance.GetWin());
 			lock (run.Store) Assert.Equal(2, run.Store.State.Users[DataBase.Instance.uid].I("infinitystage"));
@@ -86,8 +79,8 @@ public class ModeTests
 			int coins = SaveLoadManager.Instance.GetProperty("infinitycoin");
 			Assert.True(coins >= 5, "coins won: " + coins);
 			GameRun.Click("btn_infinity");
-			GameRun.RunUntil(() => Player.FindActive("INFINITY(Clone)") != null && Under("INFINITY(Clone)", "sotang") != null, "the dungeon's shop");
-			Player.Click(Under("INFINITY(Clone)", "menu_shop"));
+			GameRun.RunUntil(() => Player.FindActive("INFINITY(Clone)") != null && GameRun.Under("INFINITY(Clone)", "sotang") != null, "the dungeon's shop");
+			GameRun.Click("INFINITY(Clone)", "menu_shop");
 			GameRun.Click("sotang");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("infinitycoin") == coins - 5, "the coins paid");
@@ -107,7 +100,7 @@ public class ModeTests
 			run.BootToVillage();
 			run.ReloadVillageAtLevel(20, "btn_ai");
 			GameRun.Click("btn_ai");
-			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && Under("root_list_user", "btn_battle") != null, "the opponents");
+			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the opponents");
 			Transform row = Player.FindActive("root_list_user").transform.GetChild(0);
 			string opponent = row.name;
 			Player.Click(row.gameObject);
@@ -131,15 +124,15 @@ public class ModeTests
 			GameRun.RunUntil(() => Player.FindActive("value_aiscore") != null && Player.FindActive("value_aiscore").GetComponent<UILabel>().text != string.Empty, "the score");
 			Assert.StartsWith(win == GameManager.RESULT_WIN ? "1030" : "980", Player.FindActive("value_aiscore").GetComponent<UILabel>().text);
 			Assert.Contains("->", Player.FindActive("value_airank").GetComponent<UILabel>().text);
-			Player.Click(Under("resultObj", "btn_start"));
-			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("root_list_user") != null && Under("root_list_user", "btn_battle") != null, "the panel again");
+			GameRun.Click("resultObj", "btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the panel again");
 
 			// With no skull left the battle is refused.
 			lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("ai_count", 0);
 			run.ReloadVillageAtLevel(20, "btn_ai");
 			GameRun.Click("btn_ai");
-			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && Under("root_list_user", "btn_battle") != null, "the opponents");
-			Player.Click(Under("root_list_user", "btn_battle"));
+			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the opponents");
+			GameRun.Click("root_list_user", "btn_battle");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng.label_window.text != string.Empty, "the refusal");
 			Assert.Equal("Not enough skulls.", SaveLoadManager.Instance.menuMng.label_window.text);
 			Assert.Null(Player.FindActive("popup_booster"));
@@ -183,7 +176,7 @@ public class ModeTests
 	static void Type(string path, string text)
 	{
 		string[] names = path.Split('/');
-		UIInput input = (names.Length > 1 ? Under(names[0], names[1]) : Player.FindActive(names[0])).GetComponent<UIInput>();
+		UIInput input = (names.Length > 1 ? GameRun.Under(names[0], names[1]) : Player.FindActive(names[0])).GetComponent<UIInput>();
 		input.value = text;
 		input.Submit();
 	}

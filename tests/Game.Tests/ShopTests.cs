@@ -14,16 +14,6 @@ using Xunit;
 /// </summary>
 public class ShopTests
 {
-	static User Me(GameRun run)
-	{
-		lock (run.Store) return run.Store.State.Users[DataBase.Instance.uid];
-	}
-
-	static string Text(string name)
-	{
-		return Player.FindActive(name).GetComponent<UILabel>().text;
-	}
-
 	/// <summary>An item of the open tab bought through its confirm popup, until the cash left shows.</summary>
 	static void Buy(string item, int cashLeft)
 	{
@@ -39,14 +29,14 @@ public class ShopTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			User me = Me(run);
+			User me = run.Me;
 			GameRun.Click("mainicon_shop");
 			GameRun.Click("menu_gold");
 			// A tenth of the storages (8000) for 8 cash each: 100 cash, 5000 gold and food at the start.
 			Buy("gold10", 92);
 			Buy("food10", 84);
 			lock (run.Store) Assert.Equal(new[] { 5800, 5800, 84 }, new[] { me.I("gold"), me.I("food"), me.I("cash") });
-			Assert.Equal(new[] { "5,800", "5,800", "84" }, new[] { Text("label_gold"), Text("label_food"), Text("label_cash") });
+			Assert.Equal(new[] { "5,800", "5,800", "84" }, new[] { GameRun.Text("label_gold"), GameRun.Text("label_food"), GameRun.Text("label_cash") });
 
 			GameRun.Click("menu_potion");
 			Buy("clover20", 64);
@@ -59,7 +49,7 @@ public class ShopTests
 			GameRun.Click("gold100");
 			GameRun.Click("popup_window_btn_blue");
 			Player.Frames(30);
-			Assert.Equal("Not enough cash.", Text("label_window"));
+			Assert.Equal("Not enough cash.", GameRun.Text("label_window"));
 			lock (run.Store) Assert.Equal(new[] { 5800, 54 }, new[] { me.I("gold"), me.I("cash") });
 
 			// The popup's blue button leads to cash for money: the platform's wallet holds none, nothing is granted.
@@ -84,7 +74,7 @@ public class ShopTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			User me = Me(run);
+			User me = run.Me;
 			GameRun.Click("mainicon_shop");
 			GameRun.Click("menu_potion");
 			Buy("battleshield_1", 90);
@@ -93,7 +83,7 @@ public class ShopTests
 			Assert.InRange(Store.P(shield.End) - DateTime.Now, TimeSpan.FromHours(23.9), TimeSpan.FromHours(24));
 			// A day left (the game's clock, a second either way).
 			Assert.Equal(shield.End, SaveLoadManager.Instance.potionList["battleshield"].endtime);
-			Assert.Matches("^( 23h 59m|1d)$", Text("label_worldattacktime"));
+			Assert.Matches("^( 23h 59m|1d)$", GameRun.Text("label_worldattacktime"));
 
 			// Another player's searches pass the shielded player by, and find him once it is over.
 			Func<bool> found = () => Enumerable.Range(0, 150).Any(i => Search(run) == me.Uid);
@@ -116,7 +106,7 @@ public class ShopTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			User me = Me(run);
+			User me = run.Me;
 			int items;
 			lock (run.Store) items = me.Items.Values.Sum();
 			GameRun.Click("mainicon_shop");
@@ -133,7 +123,7 @@ public class ShopTests
 
 			GameRun.Click("btn_startgacha");
 			Player.Frames(30);
-			Assert.Equal("Not enough cash.", Text("label_window"));
+			Assert.Equal("Not enough cash.", GameRun.Text("label_window"));
 			Assert.Null(Player.FindActive("btn_closeGacha"));
 		}
 	}
@@ -146,11 +136,11 @@ public class ShopTests
 			run.BootToVillage();
 			// A theater built (from the build list) beside the house.
 			GameServerStandIn.Building theater = new GameServerStandIn.Building { Type = "movie", Row = 45, Col = 52, Level = 1 };
-			lock (run.Store) { theater.Index = run.Store.NextId(); Me(run).Buildings.Add(theater); }
+			lock (run.Store) { theater.Index = run.Store.NextId(); run.Me.Buildings.Add(theater); }
 			run.ReloadVillageAtLevel(1, theater.Index);
 			Player.Click(Player.FindActive(theater.Index).transform.Find("tile").gameObject);
 			GameRun.Click("buildInfoIcon1");
-			GameRun.RunUntil(() => Text("label_time_movie").Length > 0 && Player.FindActive("btn_movie").GetComponent<BoxCollider>().enabled, "the ads ready");
+			GameRun.RunUntil(() => GameRun.Text("label_time_movie").Length > 0 && Player.FindActive("btn_movie").GetComponent<BoxCollider>().enabled, "the ads ready");
 			string[] ads = { "movie", "popup", "movie3" };
 			for (int i = 0; i < ads.Length; i++)
 			{
@@ -158,9 +148,9 @@ public class ShopTests
 				GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("cash") == 105 + 5 * i, ads[i] + "'s cash");
 			}
 			Player.Frames(31);
-			lock (run.Store) Assert.Equal(new[] { 115, 3 }, new[] { Me(run).I("cash"), Me(run).I("adviewcount") });
-			Assert.Equal("115", Text("label_cash"));
-			Assert.Equal(new[] { "00:59", "00:29", "00:59" }, ads.Select(ad => Text("label_time_" + ad).Substring(0, 5)).ToArray());
+			lock (run.Store) Assert.Equal(new[] { 115, 3 }, new[] { run.Me.I("cash"), run.Me.I("adviewcount") });
+			Assert.Equal("115", GameRun.Text("label_cash"));
+			Assert.Equal(new[] { "00:59", "00:29", "00:59" }, ads.Select(ad => GameRun.Text("label_time_" + ad).Substring(0, 5)).ToArray());
 			Assert.All(ads, ad => Assert.False(Player.FindActive("btn_" + ad).GetComponent<BoxCollider>().enabled));
 		}
 	}
@@ -171,7 +161,7 @@ public class ShopTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			User me = Me(run);
+			User me = run.Me;
 			// Red socks, which battles bring.
 			lock (run.Store) me.Set("redsocks", 12);
 			run.ReloadVillageAtLevel(1, "mainicon_seasonshop");
@@ -181,12 +171,12 @@ public class ShopTests
 			GameRun.Click("sotang");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => Labels("sotang")[2] == "9 left", "the sweep ticket's purchase");
-			Assert.Equal("7", Text("label_redsocks"));
+			Assert.Equal("7", GameRun.Text("label_redsocks"));
 			lock (run.Store) Assert.Equal(new[] { 7, 1, 1 }, new[] { me.I("redsocks"), me.I("sotang"), me.ShopBought["season:sotang"] });
 
 			GameRun.Click("socketsuccess");
 			GameRun.Click("popup_window_btn_blue");
-			GameRun.RunUntil(() => Text("label_window") == "Not enough red socks.", "the refusal");
+			GameRun.RunUntil(() => GameRun.Text("label_window") == "Not enough red socks.", "the refusal");
 			Assert.Equal("5 left", Labels("socketsuccess")[2]);
 			lock (run.Store) Assert.Equal(new[] { 7, 0 }, new[] { me.I("redsocks"), me.I("socketsuccess") });
 		}
@@ -198,7 +188,7 @@ public class ShopTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			User me = Me(run);
+			User me = run.Me;
 			// The shop's package tab: the star pack's contents; bought, it ends unpaid.
 			GameRun.Click("mainicon_package");
 			GameRun.Click("star");
@@ -209,7 +199,7 @@ public class ShopTests
 			// The star pack's sale, with its time left; bought there, it ends unpaid too.
 			GameRun.Click("obj_banjjack");
 			Assert.Equal(3, Player.FindActive("root_banjjack").transform.childCount);
-			Assert.Matches("^Time left (167:59:..|168:00:00)$", Text("label_banjjack_left"));
+			Assert.Matches("^Time left (167:59:..|168:00:00)$", GameRun.Text("label_banjjack_left"));
 			GameRun.Click("btn_banjjack_buy");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.Click("btn_banjjack_close");
@@ -217,13 +207,13 @@ public class ShopTests
 			lock (run.Store) Assert.Equal(new[] { string.Empty, "100", "0" }, new[] { me.S("mypacklist"), me.S("cash"), me.Mails.Count.ToString() });
 			// The character packs; the monthly and level-up packs to a player who has none.
 			GameRun.Click("mainicon_packchar");
-			Assert.Equal("Hark\npack", Text("label_hark"));
+			Assert.Equal("Hark\npack", GameRun.Text("label_hark"));
 			GameRun.Click("btn_packchar_close");
 			foreach (string pack in new[] { "mainicon_packmonth", "mainicon_packlevelup" })
 			{
 				GameRun.Click(pack);
 				GameRun.RunUntil(() => Player.FindActive("popup_window") != null, pack + "'s answer");
-				Assert.Equal("You have no monthly package.", Text("label_window"));
+				Assert.Equal("You have no monthly package.", GameRun.Text("label_window"));
 				GameRun.Click("popup_window_btn_blue");
 				Assert.NotNull(Player.FindActive("levelup"));
 				GameRun.Click("btn_all_close");

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Net.Http;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -10,22 +8,13 @@ using Xunit;
 /// </summary>
 public class SmithTests
 {
-	/// <summary>What the game would send to the server stand-in for a step that another panel takes.</summary>
-	static string Post(GameRun run, string script, params string[] fields)
-	{
-		Dictionary<string, string> form = new Dictionary<string, string> { { "uid", DataBase.Instance.uid } };
-		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-		using (HttpClient http = new HttpClient())
-			return http.PostAsync(run.Server.Url + "/SCRIPTS/" + script, new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result;
-	}
-
 	/// <summary>From the start to the village, where the player builds a building of that kind
 	/// (BUILD/CreateWorldBuilding.php, as the build list sends it) and its build time passes: its
 	/// index, once the village has it at level 1.</summary>
 	static string BootAndBuild(GameRun run, string kind)
 	{
 		run.BootToVillage();
-		string index = Post(run, "BUILD/CreateWorldBuilding.php", "name", kind, "row", "30", "col", "38").Split('|')[1];
+		string index = run.Post("BUILD/CreateWorldBuilding.php", "name", kind, "row", "30", "col", "38").Split('|')[1];
 		Reload(run, kind, index, 1);
 		return index;
 	}
@@ -40,16 +29,6 @@ public class SmithTests
 		GameRun.RunUntil(() => SaveLoadManager.Instance.GetBuildingLevel(kind, index) == level, "the " + kind + " at level " + level);
 	}
 
-	/// <summary>As the start's "click parent/child": a touch on the first active object of that name under the active object parent.</summary>
-	static void Tap(string parent, string child)
-	{
-		GameObject go = Player.FindActive(parent);
-		Assert.True(go != null, parent + " is not active");
-		Transform found = System.Array.Find(go.GetComponentsInChildren<Transform>(), t => t.name == child);
-		Assert.True(found != null, child + " is not active under " + parent);
-		Player.Click(found.gameObject);
-	}
-
 	/// <summary>The rune book's list of that soldier's sets, picked from its soldiers' list.</summary>
 	static void RuneSet(string soldier)
 	{
@@ -58,7 +37,6 @@ public class SmithTests
 		Player.Frames(2);
 	}
 
-	static string Text(string name) { return Player.FindActive(name).GetComponent<UILabel>().text; }
 
 	[Fact]
 	public void BlacksmithMakesScrollsFinishesTakesOffAndLevelsThem()
@@ -68,7 +46,7 @@ public class SmithTests
 			string smith = BootAndBuild(run, "blacksmith");
 			User me = run.Store.State.Users[DataBase.Instance.uid];
 			// A level 2 scroll needs a level 2 blacksmith: the building's upgrade from its menu.
-			Tap(smith, "tile");
+			GameRun.Click(smith, "tile");
 			GameRun.Click("buildInfoIcon1");
 			GameRun.Click("btn_upgrade_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.buildingUpgradeList.ContainsKey("blacksmith_" + smith), "the upgrade started");
@@ -76,7 +54,7 @@ public class SmithTests
 			int gold = SaveLoadManager.Instance.GetProperty("gold");
 
 			// Two heal scrolls queued, 300 gold and two of item 200 each.
-			Tap(smith, "tile");
+			GameRun.Click(smith, "tile");
 			GameRun.Click("buildInfoIcon2");
 			GameRun.Click("heal");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the first scroll queued");
@@ -90,19 +68,19 @@ public class SmithTests
 			lock (run.Store) me.MakeStart[smith] = Store.T(System.DateTime.Now.AddSeconds(-31));
 			SaveLoadManager.Instance.makeStartTimeList[smith] = DataBase.Instance.serverTime.AddSeconds(-31).ToString();
 			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollInven.Count == 1, "the first scroll made");
-			Assert.Equal("Scrolls 1 / 4", Text("label_make_allcount"));
+			Assert.Equal("Scrolls 1 / 4", GameRun.Text("label_make_allcount"));
 
 			// The rest at once for cash.
 			GameRun.Click("btn_make_complete");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollInven.Count == 2, "the rest made for cash");
 			lock (run.Store) Assert.Equal(new[] { 2, 0, 99 }, new[] { me.Scrolls.Count, me.Makes.Count, me.I("cash") });
-			Assert.Equal("Scrolls 2 / 4", Text("label_make_allcount"));
+			Assert.Equal("Scrolls 2 / 4", GameRun.Text("label_make_allcount"));
 
 			// One more queued, then taken off the queue by its row's close: its items come back.
 			GameRun.Click("heal");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the third scroll queued");
-			Tap("root_makeup", "close");
+			GameRun.Click("root_makeup", "close");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 0, "the scroll taken off");
 			lock (run.Store) Assert.Equal(new[] { 0, 6 }, new[] { me.Makes.Count, me.Item("200") });
 
@@ -126,9 +104,9 @@ public class SmithTests
 		{
 			run.BootToVillage();
 			// A pet bought and raised to its top level in the lab (LAB/addPet, levelUpPet, FinishLab).
-			string pet = Post(run, "LAB/addPet.php").Split('|')[2];
-			Post(run, "LAB/levelUpPet.php", "code", pet, "food", "1000");
-			Post(run, "LAB/FinishLab.php");
+			string pet = run.Post("LAB/addPet.php").Split('|')[2];
+			run.Post("LAB/levelUpPet.php", "code", pet, "food", "1000");
+			run.Post("LAB/FinishLab.php");
 			SceneManager.Instance.LoadScene("Menu");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_book") != null, "the village again");
 
@@ -149,7 +127,7 @@ public class SmithTests
 			RuneSet("goblinwarrior");
 			Transform set = Player.FindActive("rune_goblinwarrior").transform.Find("attack/Grid/1");
 			Assert.Equal(new[] { "The goblin warrior's blows", "book_slot_on", "book_slot_on" }, new[] { set.Find("label").GetComponent<UILabel>().text, set.Find("rune_0/slot").GetComponent<UISprite>().spriteName, set.Find("rune_1/slot").GetComponent<UISprite>().spriteName });
-			Tap("rune_goblinwarrior", "gift_on");
+			GameRun.Click("rune_goblinwarrior", "gift_on");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("cash") == 130, "the set's cash");
 			lock (run.Store) Assert.Equal(130, me.I("cash"));
 			Assert.False(set.Find("gift").gameObject.activeSelf);
@@ -164,11 +142,11 @@ public class SmithTests
 			jjuguri = Player.FindActive("panel_AIR").transform.Find("pet_jjugurijjuguri");
 			GameRun.RunUntil(() => jjuguri.Find("slot").GetComponent<UISprite>().spriteName == "book_slot_on", "the pet book again");
 			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
-			Assert.Equal("error", Post(run, "MYZIP/bringPetBook.php", "pettype", "jjuguri", "petgrade", "jjuguri"));
+			Assert.Equal("error", run.Post("MYZIP/bringPetBook.php", "pettype", "jjuguri", "petgrade", "jjuguri"));
 			GameRun.Click("menu_rune");
 			RuneSet("goblinwarrior");
 			Assert.False(Player.FindActive("rune_goblinwarrior").transform.Find("attack/Grid/1/gift").gameObject.activeSelf);
-			Assert.Equal("error", Post(run, "MYZIP/bringRuneBook.php", "setname", "1", "gift_count", "20"));
+			Assert.Equal("error", run.Post("MYZIP/bringRuneBook.php", "setname", "1", "gift_count", "20"));
 		}
 	}
 
@@ -179,21 +157,21 @@ public class SmithTests
 		{
 			string place = BootAndBuild(run, "blackplace");
 			User me = run.Store.State.Users[DataBase.Instance.uid];
-			Tap(place, "tile");
+			GameRun.Click(place, "tile");
 			GameRun.Click("buildInfoIcon2");
 			SaveLoadManager._tagRuneInven rune = SaveLoadManager.Instance.runeInven[0];
 			string soldier = DataBase.Instance.runeInfoList[rune.name].solidier;
 			GameRun.RunUntil(() => Player.FindActive(rune.uid) != null, "the rune rows");
 			GameRun.Click(rune.uid);
-			Assert.Equal(new[] { "Blow I (Goblin warrior)", "-", "-" }, new[] { Text("label_select"), Text("label_slot0"), Text("label_slot1") });
+			Assert.Equal(new[] { "Blow I (Goblin warrior)", "-", "-" }, new[] { GameRun.Text("label_select"), GameRun.Text("label_slot0"), GameRun.Text("label_slot1") });
 
 			// Put in the goblin warrior's first slot, then taken out, on both sides.
 			GameRun.Click("equip0");
-			GameRun.RunUntil(() => Text("label_slot0") == "Blow I", "the rune equipped");
+			GameRun.RunUntil(() => GameRun.Text("label_slot0") == "Blow I", "the rune equipped");
 			lock (run.Store) Assert.Equal(new[] { rune.name, rune.uid }, new[] { me.Soldiers[soldier].Rune1, me.Soldiers[soldier].Uid1 });
 			Assert.Equal(rune.uid, SaveLoadManager.Instance.GetEquipRuneUID(soldier, 0));
 			GameRun.Click("release0");
-			GameRun.RunUntil(() => Text("label_slot0") == "-", "the rune released");
+			GameRun.RunUntil(() => GameRun.Text("label_slot0") == "-", "the rune released");
 			lock (run.Store) Assert.Equal("x", me.Soldiers[soldier].Rune1);
 			Assert.Equal("x", SaveLoadManager.Instance.GetEquipRune(soldier, 0));
 

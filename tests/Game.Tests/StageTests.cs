@@ -24,11 +24,11 @@ public class StageTests
 	{
 		// After a theme's boss falls, the next theme's tile opens first.
 		GameRun.RunUntil(() => Player.FindActive("bosstileboxRoot") != null && Array.Exists(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>(), t => t.name == "1"), "theme 1's tile");
-		Player.Click(BattleTests.Child("bosstileboxRoot", "1"));
+		GameRun.Click("bosstileboxRoot", "1");
 		GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null && Array.Exists(Player.FindActive("stagelinebox").GetComponentsInChildren<Transform>(), t => t.name == box), "the stage line");
-		Player.Click(BattleTests.Child("stagelinebox", box));
+		GameRun.Click("stagelinebox", box);
 		GameRun.RunUntil(() => Player.FindActive("panel_stageinfo") != null && Array.Exists(Player.FindActive("panel_stageinfo").GetComponentsInChildren<Transform>(), t => t.name == button), "the stage panel");
-		Player.Click(BattleTests.Child("panel_stageinfo", button));
+		GameRun.Click("panel_stageinfo", button);
 		// A full storage asks first whether to go on all the same (text 349): yes.
 		Player.Frames(2);
 		if (Player.FindActive("popup_window_btn_blue") != null && SaveLoadManager.Instance.menuMng.label_window.text.StartsWith(Language.Instance.GetText(349)))
@@ -76,7 +76,7 @@ public class StageTests
 	{
 		GameRun.Click("real_item1");
 		GameRun.RunUntil(() => Array.Exists(Player.FindActive("ItemSelect").GetComponentsInChildren<Transform>(), t => t.name == "btn_next"), "the next button");
-		Player.Click(BattleTests.Child("ItemSelect", "btn_next"));
+		GameRun.Click("ItemSelect", "btn_next");
 		GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
 		GameRun.Click("btn_start");
 		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
