@@ -142,6 +142,7 @@ public class SmithTests
 			jjuguri = Player.FindActive("panel_AIR").transform.Find("pet_jjugurijjuguri");
 			GameRun.RunUntil(() => jjuguri.Find("slot").GetComponent<UISprite>().spriteName == "book_slot_on", "the pet book again");
 			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
+			GameRun.RunUntil(() => DataBase.Instance.loadingList.Count == 0, "the book's sets taken");
 			Assert.Equal("error", run.Post("MYZIP/bringPetBook.php", "pettype", "jjuguri", "petgrade", "jjuguri"));
 			GameRun.Click("menu_rune");
 			RuneSet("goblinwarrior");
