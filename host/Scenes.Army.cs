@@ -64,12 +64,12 @@ static partial class Scenes
 	/// choices of an evolution; and the village's effect of a finished level-up.</summary>
 	static void Lab(MenuManager menu)
 	{
-		// The effect of a finished level-up (moved onto the slot, and back under its root).
+		// The effect of a finished level-up (moved onto the slot, and back under its root by its DisableParent).
 		GameObject effects = Root("root_FullEffect");
 		Set(menu, "root_FullEffect", effects);
 		Set(menu, "fulleffectParent", effects.transform);
-		Set(menu, "fulleffect", Child(effects, "fulleffect", typeof(UISprite)).GetComponent<UISprite>());
-		Set(menu, "fullbackeffect", Child(effects, "fullbackeffect", typeof(UISprite)).GetComponent<UISprite>());
+		Set(menu, "fulleffect", Child(effects, "fulleffect", typeof(UISprite), typeof(DisableParent)).GetComponent<UISprite>());
+		Set(menu, "fullbackeffect", Child(effects, "fullbackeffect", typeof(UISprite), typeof(DisableParent)).GetComponent<UISprite>());
 		GameObject prefab = Resources.Load("UI_MENU/LAB") as GameObject;
 		if (prefab.transform.childCount > 0) return;
 		Lab lab = prefab.AddComponent<Lab>();
