@@ -187,6 +187,8 @@ namespace GameServerStandIn
 			if(State.Logins.TryGetValue(id, out string uid) && Find(uid) != null) return Find(uid);
 			uid = (State.NextUid++).ToString();
 			User u = NewUser(uid, id);
+			// The theater (its ads pay cash) comes with the player's village: the build list never offers it (Build.Init skips "movie").
+			u.Buildings.Add(new Building { Index = NextId(), Type = "movie", Row = 45, Col = 52, Level = 1 });
 			State.Users[uid] = u;
 			State.Logins[id] = uid;
 			return u;

@@ -178,7 +178,7 @@ public class BuildTests
 			GameRun.Click("mainicon_rematch");
 			Rematch rematch = SaveLoadManager.Instance.menuMng.mng_rematch;
 			RematchCreateBuilding preview = rematch.rematchBuildingObj.GetComponent<RematchCreateBuilding>();
-			Assert.Equal(8, rematch.listBuilding.Count);
+			Assert.Equal(9, rematch.listBuilding.Count);
 			string before;
 			lock (run.Store) before = string.Join("|", user.Buildings.Select(b => b.Row + "_" + b.Col));
 

@@ -134,11 +134,10 @@ public class ShopTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			// A theater built (from the build list) beside the house.
-			GameServerStandIn.Building theater = new GameServerStandIn.Building { Type = "movie", Row = 45, Col = 52, Level = 1 };
-			lock (run.Store) { theater.Index = run.Store.NextId(); run.Me.Buildings.Add(theater); }
-			run.ReloadVillageAtLevel(1, theater.Index);
-			Player.Click(Player.FindActive(theater.Index).transform.Find("tile").gameObject);
+			// The theater that stands in the player's village from the start.
+			string theater;
+			lock (run.Store) theater = run.Me.Buildings.Single(b => b.Type == "movie").Index;
+			GameRun.Click(theater, "tile");
 			GameRun.Click("buildInfoIcon1");
 			GameRun.RunUntil(() => GameRun.Text("label_time_movie").Length > 0 && Player.FindActive("btn_movie").GetComponent<BoxCollider>().enabled, "the ads ready");
 			string[] ads = { "movie", "popup", "movie3" };
