@@ -8,9 +8,7 @@ static partial class Scenes
 	static void House(MenuManager menu)
 	{
 		// The tutorial panel stands hidden; a tutorial shows it while it runs.
-		GameObject tuto = Root("panel_tuto", typeof(TutorialManager));
-		tuto.SetActive(false);
-		Set(menu, "panel_tuto", tuto);
+		Set(menu, "panel_tuto", TutorialPanel());
 
 		// A notice's close button.
 		GameObject notice = Resources.Load("UI_MENU/NOTICE") as GameObject;

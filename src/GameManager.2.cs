@@ -9,6 +9,8 @@ using Random = UnityEngine.Random;
 public partial class GameManager : MonoBehaviour {
     IEnumerator ServerData()
     {
+        // The tutorial's battle (theme 0, stage 0) has no result on the server.
+        if (tutoing) yield break;
         charAuto = false;
         solAuto = false;
         aiauto = false;

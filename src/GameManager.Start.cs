@@ -47,6 +47,11 @@ public partial class GameManager : MonoBehaviour
 			aiauto = true;
 		}
 
+		// The first battle is the tutorial's (the "tutorial" save value "0"), with its panel.
+		tutoing = SaveLoadManager.Instance.GetSaveData("tutorial") == "0";
+		panel_tuto.SetActive(tutoing);
+		if (tutoing) panel_tuto.GetComponent<TutorialManager>().SelectTutorial("0");
+
 		// Card N ("card_N") holds the player's soldiers of type N; an empty card sinks away.
 		for (int i = 0; i < 8; i++) {
 			Transform card = cardObj[i].transform;

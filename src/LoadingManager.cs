@@ -1392,6 +1392,7 @@ public class LoadingManager : MonoBehaviour
 				else if (tutoStr == "1")
 				{
 					CommonValue.Instance.worldbattle_id = CommonValue.Instance.id_dreamtuto;
+					CommonValue.Instance.worldbattle_mycost = SaveLoadManager.Instance.GetSupply();
 					yield return StartCoroutine(SaveLoadManager.Instance.SetInfo_WorldBattleMap());
 					yield return StartCoroutine("LoadWorldBattlePrefab");
 					SceneManager.Instance.nextScene = "WorldBattle";					

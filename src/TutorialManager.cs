@@ -2,11 +2,13 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The tutorial panel (panel_tuto) of the village, the friend's village, the world battle and the
-/// pig race. SelectTutorial opens one tutorial; the player reads it and closes it with the panel's
-/// button (FinishTutorial), which records it as done:
+/// The tutorial panel (panel_tuto) of the battle, the village, the friend's village, the world battle
+/// and the pig race. SelectTutorial opens one tutorial and shows its text; the player reads it and
+/// closes it with the panel's button (FinishTutorial), which records it as done:
 /// tutorials "0" to "8" are the first play, kept in the "tutorial" save value, which goes to the
-/// next one (after "8", "100": all done); the others each mark their trigger in "tutorialtrigger"
+/// next one (after "8", "100": all done): "0" in the first battle, "1" in the world battle, "2" to
+/// "8" one after another in the village, which after the last loads again past the tutorial, its
+/// stage line from theme 1, stage 1. The others each mark their trigger in "tutorialtrigger"
 /// ("|n|"), the string that the buildings and panels test before they open a tutorial. Both values
 /// are sent to the server (USER/setTutorial.php: uid, tutorial, tutorialtrigger).
 /// </summary>
@@ -14,6 +16,8 @@ public class TutorialManager : MonoBehaviour
 {
 	// The last tutorial of the first play.
 	const int MAINLAST = 8;
+	// The text of tutorial n of the first play is Language text TEXT + n.
+	const int TEXT = 1700;
 
 	// Tutorial id to the trigger it marks, as the callers pair them.
 	static readonly Dictionary<string, string> triggerList = new Dictionary<string, string>()
@@ -36,6 +40,11 @@ public class TutorialManager : MonoBehaviour
 	/// </summary>
 	[HideInInspector] public int runegachaindex;
 
+	/// <summary>
+	/// The tutorial's text.
+	/// </summary>
+	public UILabel label_tuto;
+
 	private string nowStep = string.Empty;
 
 	public void SelectTutorial(string step)
@@ -46,6 +55,8 @@ public class TutorialManager : MonoBehaviour
 		isCloseScroll = false;
 		runegachaindex = 1;
 		CommonValue.Instance.isTutoring = true;
+		int main;
+		label_tuto.text = int.TryParse(step, out main) && main <= MAINLAST ? Language.Instance.GetText(TEXT + main) : string.Empty;
 	}
 
 	/// <summary>
@@ -78,7 +89,8 @@ public class TutorialManager : MonoBehaviour
 			trigger = "|";
 
 		int main;
-		if (int.TryParse(nowStep, out main) && main <= MAINLAST)
+		bool first = int.TryParse(nowStep, out main) && main <= MAINLAST;
+		if (first)
 		{
 			tutorial = main == MAINLAST ? "100" : (main + 1).ToString();
 			SaveLoadManager.Instance.SetSaveData("tutorial", tutorial);
@@ -108,6 +120,15 @@ public class TutorialManager : MonoBehaviour
 		{
 			if (iserror || wwwtext == Constants.SERVER_ERROR)
 				BackGround.Instance.OpenErrorPopup("TUTORIAL", iserror ? 1 : 0);
+			// Once recorded, the village's steps follow one another; after the last, the village
+			// past the tutorial.
+			else if (first && SaveLoadManager.Instance.menuMng != null && tutorial != "100")
+				SaveLoadManager.Instance.menuMng.StartTuto(tutorial);
+			else if (first && SaveLoadManager.Instance.menuMng != null)
+			{
+				SaveLoadManager.Instance.SelectTutoStage();
+				SceneManager.Instance.LoadScene("Menu");
+			}
 		};
 		BackGround.Instance.StartCoroutine(BackGround.Instance.StartWWW(form, "USER/setTutorial.php", "tuto_set", sv, false));
 	}

@@ -21,12 +21,14 @@ sealed class GameRun : IDisposable
 	public readonly Store Store;
 	readonly string dir;
 
-	public GameRun()
+	/// <summary>pastStart: new accounts start past the tutorial (and named), as the tests of later
+	/// jobs take them; false: as the server makes them, at the tutorial's start.</summary>
+	public GameRun(bool pastStart = true)
 	{
 		dir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Server = GameServer.Start(0, Path.Combine(dir, "server"));
 		Store = (Store)typeof(GameServer).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Server);
-		Store.NewUsersPastStart = true;
+		Store.NewUsersPastStart = pastStart;
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
 		Environment.SetEnvironmentVariable("GAME_CHAT_ADDRESS", "127.0.0.1:" + Server.ChatPort);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(dir, "persistent"));
@@ -92,6 +94,14 @@ sealed class GameRun : IDisposable
 	/// <summary>From the splash to the village: the terms accepted, the download taken, the title touched.</summary>
 	public void BootToVillage()
 	{
+		BootToStart();
+		RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village");
+		Player.Frames(2);
+	}
+
+	/// <summary>From the splash to the title's touch: the terms accepted, the download taken.</summary>
+	public void BootToStart()
+	{
 		RunUntil(() => Player.FindActive("btn_promiss") != null, "the terms panel");
 		Click("btn_promiss1");
 		Click("btn_promiss2");
@@ -100,8 +110,6 @@ sealed class GameRun : IDisposable
 		Click("popupBtn");
 		RunUntil(() => Player.SceneName == "Title", "the title");
 		Click("btn_start");
-		RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village");
-		Player.Frames(2);
 	}
 
 	/// <summary>The player at that level on the server and in PlayerPrefs, then the village again, through
