@@ -133,8 +133,9 @@ namespace GameServerStandIn
 		public State State = new State();
 		public readonly Tables Tables;
 		readonly string file;
-		/// <summary>New users start past the tutorial (and with a nickname), as the tests of later jobs take them.</summary>
-		public bool NewUsersPastStart = true;
+		/// <summary>New users start at the tutorial, with no nickname, as the game expects a new player; set, past the
+		/// tutorial and named, as the tests of later jobs take them.</summary>
+		public bool NewUsersPastStart = false;
 
 		/// <summary>The fixed users the game names (CommonValue.id_haetnim, id_battletuto, id_dreamtuto
 		/// of both countries) and a few more villages to battle, visit and rank against.</summary>
@@ -254,7 +255,7 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>A new user: resources, counters, soldiers, items, runes, two friends, a starting village around
-		/// the main house and the tutorial marked done, so the game opens on the village.</summary>
+		/// the main house and the tutorial at its start (or, with NewUsersPastStart, marked done).</summary>
 		User NewUser(string uid, string id)
 		{
 			User u = new User { Uid = uid, Id = id };

@@ -207,8 +207,8 @@ public class GuildTests
 		{
 			run.BootToVillage();
 			User me;
-			// A new account that starts at the tutorial has no nickname; the tutorial can't be played
-			// through yet, so here the user's nick is emptied on the server and the village loaded again.
+			// A new account is asked at the tutorial's end (TutorialTests plays up to the popup); here,
+			// past the tutorial, the user's nick is emptied on the server and the village loaded again.
 			lock (run.Store) (me = run.Store.Find(DataBase.Instance.uid)).Set("nick", string.Empty);
 			run.ReloadVillageAtLevel(1, "btn_setnick");
 			UILabel info = Player.FindActive("btn_setnick").transform.parent.Find("label_info").GetComponent<UILabel>();
