@@ -42,6 +42,32 @@ static partial class Scenes
 		Button(story, "btn_skip", story, "CloseStory");
 	}
 
+	/// <summary>The heroes' prefabs (Char/char_NAME) hold their hero's script (hark's is Hero_Orc) and the
+	/// tag "Player", by which the battle tells the hero's fall from a monster's. The battle's camera is
+	/// pixel-perfect (tk2d): a point of the screen is a point of the field, where a touch aims the hero's shot.</summary>
+	static void Heroes(Camera camera)
+	{
+		camera.orthographicSize = 360;
+		string[] scripts = { "Hero_Orc", "Hero_Frank", "Hero_Miho", "Hero_Drain" };
+		for (int i = 0; i < scripts.Length; i++)
+		{
+			GameObject hero = (GameObject)Resources.Load("Char/char_" + new[] { "hark", "frank", "miho", "drain" }[i]);
+			hero.GetComponent(typeof(BaseHero).Assembly.GetType(scripts[i]));
+			hero.tag = "Player";
+		}
+	}
+
+	/// <summary>A unit's body (moveRoot/sprite), which bullets touch: its box over the sprite, tagged with
+	/// the unit's side ("Monster", "Solidier").</summary>
+	static void Body(GameObject unit, string side)
+	{
+		GameObject sprite = unit.transform.Find("moveRoot").Find("sprite").gameObject;
+		sprite.tag = side;
+		BoxCollider box = sprite.GetComponent<BoxCollider>();
+		box.center = new Vector3(0, 60, 0);
+		box.size = new Vector3(100, 120, 10);
+	}
+
 	/// <summary>The battle's bullet pools: ten of each kind under its root, each hiding itself in its
 	/// Start until a unit fires it, with its tween and the sprite, under and boom sprites it plays.</summary>
 	static void Bullets(BulletManager bullets)

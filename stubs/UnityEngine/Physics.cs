@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine: colliders and physics queries. There is no physics here and no trigger
-// message is sent: a ray hits only the collider of the object the player's finger is on (Player.Touch and
-// Drag name it, from the press until the finger lifts), whatever ray is cast; else nothing.
+// Stand-in for the Unity engine: colliders, trigger contacts and physics queries. There is no physics
+// otherwise: a ray hits only the collider of the object the player's finger is on (Player.Touch and Drag
+// name it, from the press until the finger lifts), whatever ray is cast; else nothing.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public struct Ray
@@ -31,6 +33,48 @@ namespace UnityEngine
 			Collider c = Under(~0);
 			return c == null ? new RaycastHit[0] : new[] { new RaycastHit(c) };
 		}
+		static HashSet<(BoxCollider, BoxCollider)> contacts = new HashSet<(BoxCollider, BoxCollider)>();
+
+		/// <summary>Trigger contacts, once a frame after the updates: two enabled box colliders on active
+		/// objects whose boxes overlap (centre and size in world space, scaled, not turned) touch, and the
+		/// scripts on each one's object get OnTriggerEnter with the other on the first frame, OnTriggerStay
+		/// on the next ones and OnTriggerExit when they part.</summary>
+		internal static void Contacts(List<GameObject> objects)
+		{
+			List<(BoxCollider box, Vector3 min, Vector3 max)> boxes = new List<(BoxCollider, Vector3, Vector3)>();
+			foreach (GameObject g in objects)
+				if (!g.destroyed && g.activeInHierarchy)
+					foreach (Component c in g.components)
+						if (c is BoxCollider box && box.enabled && !box.destroyed)
+						{
+							Vector3 centre = g.transform.TransformPoint(box.center), half = Vector3.Scale(g.transform.LossyScale, box.size) * 0.5f;
+							half = new Vector3(Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z));
+							boxes.Add((box, centre - half, centre + half));
+						}
+			HashSet<(BoxCollider, BoxCollider)> now = new HashSet<(BoxCollider, BoxCollider)>();
+			for (int i = 0; i < boxes.Count; i++)
+				for (int j = i + 1; j < boxes.Count; j++)
+					if (boxes[i].min.x <= boxes[j].max.x && boxes[j].min.x <= boxes[i].max.x && boxes[i].min.y <= boxes[j].max.y && boxes[j].min.y <= boxes[i].max.y
+						&& boxes[i].min.z <= boxes[j].max.z && boxes[j].min.z <= boxes[i].max.z)
+						now.Add((boxes[i].box, boxes[j].box));
+			foreach ((BoxCollider a, BoxCollider b) in now)
+			{
+				string message = contacts.Contains((a, b)) ? "OnTriggerStay" : "OnTriggerEnter";
+				Touch(a, b, message);
+				Touch(b, a, message);
+			}
+			foreach ((BoxCollider a, BoxCollider b) in contacts)
+				if (!now.Contains((a, b)) && a && b) { Touch(a, b, "OnTriggerExit"); Touch(b, a, "OnTriggerExit"); }
+			contacts = now;
+		}
+
+		static void Touch(Collider self, Collider other, string message)
+		{
+			if (!self || !other || !self.gameObject.activeInHierarchy) return;
+			foreach (Component c in self.gameObject.components.ToArray())
+				if (c is MonoBehaviour mb && mb.isActiveAndEnabled) Messages.Life(mb, message, other);
+		}
+
 		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return Under(layerMask) != null; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{

@@ -54,6 +54,7 @@ namespace UnityEngine
 			}
 			Coroutine.RunAll(false);
 			Send("LateUpdate");
+			Physics.Contacts(objects);
 			inEndOfFrame = true;
 			Coroutine.RunAll(true);
 			inEndOfFrame = false;

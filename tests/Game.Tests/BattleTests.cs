@@ -5,8 +5,9 @@ using Xunit;
 /// <summary>
 /// The stage battle, through the game's own scripts as the start (host/) joins them: from the
 /// village the stage panel starts stage 1, the monsters of the stage file come, a soldier card
-/// sends a soldier down a lane, the battle ends in a win (its result sent to the server), a reward
-/// box is picked and the result screen goes back to the village with stage 2 open.
+/// sends a soldier down a lane, the hero's shots go where the player touches, the battle is won when
+/// every monster has fallen (its result sent to the server), a reward box is picked and the result
+/// screen goes back to the village with stage 2 open.
 /// </summary>
 public class BattleTests
 {
@@ -33,12 +34,14 @@ public class BattleTests
 			// A soldier card, then a lane's arrow: the soldier goes out and the card counts it.
 			int cards = game.amountSolidier[1];
 			GameRun.Click("card_1");
-			GameRun.Click("arrow_2");
+			GameRun.Click("arrow_1");
 			Assert.Equal(1, game.mySolidier[1]);
 			Assert.Equal(cards - 1, game.amountSolidier[1]);
 			GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
-			GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
+			GameRun.RunUntil(() => { GameRun.PlayBattle(); return game.GetGameFinish(); }, "the end of the battle");
 			Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
+			Assert.Empty(MonsterManager.Instance.AliveMonsterList);
+			Assert.True(game.char_hp > 0);
 
 			// A win: a reward box, the next button, the result and its button back to the village,
 			// where stage 2 is open.

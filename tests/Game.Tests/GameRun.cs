@@ -73,6 +73,31 @@ sealed class GameRun : IDisposable
 		Player.Click(button);
 	}
 
+	/// <summary>In a battle, as a player plays it: a soldier card that is ready sends its soldier down the lane of
+	/// the monster nearest the hero, and once the hero can shoot again a touch on that monster, at its screen
+	/// point (the battle's camera is pixel-perfect), sends the hero's shot there.</summary>
+	public static void PlayBattle()
+	{
+		GameManager game = GameManager.Instance;
+		BaseUnit near = null;
+		foreach (BaseUnit monster in MonsterManager.Instance.AliveMonsterScriptList)
+			if (monster.state != BaseUnit.MonState.DEAD && (near == null || monster.trans.localPosition.x < near.trans.localPosition.x)) near = monster;
+		if (near == null) return;
+		for (int card = 0; card < 8; card++)
+		{
+			if (game.amountSolidier[card] == 0) continue;
+			Player.Click(Player.FindActive("card_" + card));
+			if (Player.FindActive("arrow_0") == null) continue;
+			Click("arrow_" + near.track);
+			break;
+		}
+		if (game.heroScript.state != BaseHero.HeroState.IDLE || !game.heroScript.attackLife) return;
+		Vector3 aim = MonsterManager.Instance.SearchNearMonster(game.heroTrans.localPosition);
+		if (aim == Vector3.zero) return;
+		Vector3 camera = game.gameCamera.transform.position;
+		Player.Touch(new Vector2(aim.x - camera.x + 640, aim.y + aim.z - camera.y + 360), null);
+	}
+
 	/// <summary>The text of the active label of that name.</summary>
 	public static string Text(string name) { return Player.FindActive(name).GetComponent<UILabel>().text; }
 

@@ -8,14 +8,14 @@ using Xunit;
 /// </summary>
 public class ModeTests
 {
-	/// <summary>From the stage panel's start to the battle's result.</summary>
+	/// <summary>From the stage panel's start to the battle's result, played: the soldiers sent and the hero's shots touched at the monsters.</summary>
 	static void PlayToTheResult()
 	{
 		GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
 		GameRun.Click("root_info", "btn_start");
 		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && !GameManager.Instance.readying, "the battle");
 		GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
-		GameRun.RunUntil(() => GameManager.Instance.GetGameFinish(), "the end of the battle");
+		GameRun.RunUntil(() => { GameRun.PlayBattle(); return GameManager.Instance.GetGameFinish(); }, "the end of the battle");
 	}
 
 	/// <summary>A win's reward box where the mode gives one, the result, and its button back to the village.</summary>

@@ -48,22 +48,22 @@ public class StageTests
 	/// <summary>Whether the last battle's boss came on the field.</summary>
 	static bool bossFought;
 
-	/// <summary>The stage's battle from its box: a soldier down lane 1, each dropped stone touched as it
-	/// shows, the win and its result back to the village. The stones picked up.</summary>
+	/// <summary>The stage's battle from its box, played (the soldiers sent down the lanes the monsters come,
+	/// the hero's shots touched at them), each dropped stone touched as it shows, the win and its result back
+	/// to the village. The stones picked up.</summary>
 	static int Fight(string box)
 	{
 		bossFought = false;
 		StartStage(box);
 		GameManager game = GameManager.Instance;
 		GameRun.RunUntil(() => !game.readying, "the countdown");
-		GameRun.Click("card_1");
-		GameRun.Click("arrow_1");
 		int picked = 0;
 		GameRun.RunUntil(() =>
 		{
 			GameObject stone = Array.Find(game.StoneRoot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("stone"))?.gameObject;
 			if (stone != null) { Player.Click(stone); picked++; }
 			bossFought |= game.bossMonster != null && game.bossMonster.gameObject.activeSelf;
+			GameRun.PlayBattle();
 			return game.GetGameFinish();
 		}, "the end of the battle");
 		Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
