@@ -18,17 +18,10 @@ public class BattleTests
 		{
 			run.BootToVillage();
 
-			// The tile of the first theme, the box of its stage 1, then the panel's start.
-			GameRun.Click("bosstileboxRoot", "1");
-			GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null, "the stage line");
-			GameRun.Click("stagelinebox", "1");
-			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+			// The tile of the first theme, the box of its stage 1, then the panel's start; its story skipped.
+			GameRun.OpenStageOne();
 			GameRun.Click("btn_start");
-			// Stage 1 opens with its story, skipped to its end.
-			GameRun.RunUntil(() => Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the story");
-			GameRun.Click("btn_skip");
-			GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
-			GameManager game = GameManager.Instance;
+			GameManager game = GameRun.ToTheBattle();
 			GameRun.RunUntil(() => !game.readying, "the countdown");
 
 			// A soldier card, then a lane's arrow: the soldier goes out and the card counts it.

@@ -73,6 +73,52 @@ sealed class GameRun : IDisposable
 		Player.Click(button);
 	}
 
+	/// <summary>From the village: theme 1's tile, then the box of its stage 1, which opens the stage panel.</summary>
+	public static void OpenStageOne()
+	{
+		Click("bosstileboxRoot", "1");
+		RunUntil(() => Under("stagelinebox", "1") != null, "the stage line");
+		Click("stagelinebox", "1");
+		RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+	}
+
+	/// <summary>A started stage: its story, where it opens with one, skipped to its end, then the battle in
+	/// its countdown.</summary>
+	public static GameManager ToTheBattle()
+	{
+		RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying
+			|| Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the battle");
+		if (Player.SceneName == "MainStory") Click("btn_skip");
+		RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
+		return GameManager.Instance;
+	}
+
+	/// <summary>From the village: stage 1 started and played to its end (PlayBattle).</summary>
+	public static GameManager PlayStageOne()
+	{
+		OpenStageOne();
+		Click("btn_start");
+		GameManager game = ToTheBattle();
+		RunUntil(() => { PlayBattle(); return game.GetGameFinish(); }, "the end of the battle");
+		return game;
+	}
+
+	/// <summary>A battle's end: a win's reward box where the mode gives one, the result, and its button back
+	/// to the village.</summary>
+	public static void BackToTheVillage()
+	{
+		RunUntil(() => Player.FindActive("resultObj") != null || Player.FindActive("ItemSelect") != null, "the result");
+		if (Player.FindActive("ItemSelect") != null)
+		{
+			Click("real_item1");
+			RunUntil(() => Under("ItemSelect", "btn_next") != null, "the next button");
+			Click("ItemSelect", "btn_next");
+			RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+		}
+		Click("resultObj", "btn_start");
+		RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
+	}
+
 	/// <summary>In a battle, as a player plays it: a soldier card that is ready sends its soldier down the lane of
 	/// the monster nearest the hero, and once the hero can shoot again a touch on that monster, at its screen
 	/// point (the battle's camera is pixel-perfect), sends the hero's shot there.</summary>

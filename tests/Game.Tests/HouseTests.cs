@@ -88,10 +88,7 @@ public class HouseTests
 			Assert.All(Player.FindActive("MYZIP(Clone)").GetComponentsInChildren<Transform>(true).Where(t => t.name == pet), row => Assert.True(row.Find("icon_check").gameObject.activeSelf));
 
 			// The battle brings Frank.
-			Player.Click(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>().First(t => t.name == "1").gameObject);
-			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "1") != null, "the stage line");
-			GameRun.Click("stagelinebox", "1");
-			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+			GameRun.OpenStageOne();
 			GameRun.Click("btn_start");
 			// Stage 1 opens with its story, skipped to its end.
 			GameRun.RunUntil(() => Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the story");

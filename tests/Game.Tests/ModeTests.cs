@@ -18,21 +18,6 @@ public class ModeTests
 		GameRun.RunUntil(() => { GameRun.PlayBattle(); return GameManager.Instance.GetGameFinish(); }, "the end of the battle");
 	}
 
-	/// <summary>A win's reward box where the mode gives one, the result, and its button back to the village.</summary>
-	static void BackToTheVillage()
-	{
-		GameRun.RunUntil(() => Player.FindActive("resultObj") != null || Player.FindActive("ItemSelect") != null, "the result");
-		if (Player.FindActive("ItemSelect") != null)
-		{
-			GameRun.Click("real_item1");
-			GameRun.RunUntil(() => GameRun.Under("ItemSelect", "btn_next") != null, "the next button");
-			GameRun.Click("ItemSelect", "btn_next");
-			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
-		}
-		GameRun.Click("resultObj", "btn_start");
-		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
-	}
-
 	[Fact]
 	public void DailyStage_FromItsIcon_IsPlayedToItsResult_AndASkullIsSpent()
 	{
@@ -44,7 +29,7 @@ public class ModeTests
 			GameRun.RunUntil(() => Player.FindActive("root_right") != null && GameRun.Under("root_right", "btn_start") != null, "today's stages");
 			GameRun.Click("root_right", "btn_start");
 			PlayToTheResult();
-			BackToTheVillage();
+			GameRun.BackToTheVillage();
 			// The stage's seed (2 in its row) in gold skulls, on both sides.
 			lock (run.Store) Assert.Equal(3, run.Store.State.Users[DataBase.Instance.uid].I("daily_count"));
 			Assert.Equal("3", SaveLoadManager.Instance.GetSaveData("daily_count"));
@@ -75,7 +60,7 @@ public class ModeTests
 			lock (run.Store) Assert.Equal(2, run.Store.State.Users[DataBase.Instance.uid].I("infinitystage"));
 
 			// Back in the village, the coins won buy a sweep ticket in the dungeon's shop.
-			BackToTheVillage();
+			GameRun.BackToTheVillage();
 			int coins = SaveLoadManager.Instance.GetProperty("infinitycoin");
 			Assert.True(coins >= 5, "coins won: " + coins);
 			GameRun.Click("btn_infinity");

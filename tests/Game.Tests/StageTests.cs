@@ -35,16 +35,6 @@ public class StageTests
 			GameRun.Click("popup_window_btn_blue");
 	}
 
-	static void StartStage(string box)
-	{
-		OpenStage(box, "btn_start");
-		// Stage 1's story, the first time: skipped to its end.
-		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying
-			|| Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the battle");
-		if (Player.SceneName == "MainStory") GameRun.Click("btn_skip");
-		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
-	}
-
 	/// <summary>Whether the last battle's boss came on the field.</summary>
 	static bool bossFought;
 
@@ -54,8 +44,8 @@ public class StageTests
 	static int Fight(string box)
 	{
 		bossFought = false;
-		StartStage(box);
-		GameManager game = GameManager.Instance;
+		OpenStage(box, "btn_start");
+		GameManager game = GameRun.ToTheBattle();
 		GameRun.RunUntil(() => !game.readying, "the countdown");
 		int picked = 0;
 		GameRun.RunUntil(() =>
@@ -67,19 +57,8 @@ public class StageTests
 			return game.GetGameFinish();
 		}, "the end of the battle");
 		Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
-		WinToVillage();
+		GameRun.BackToTheVillage();
 		return picked;
-	}
-
-	/// <summary>A won battle's reward box, the result, back to the village.</summary>
-	static void WinToVillage()
-	{
-		GameRun.Click("real_item1");
-		GameRun.RunUntil(() => Array.Exists(Player.FindActive("ItemSelect").GetComponentsInChildren<Transform>(), t => t.name == "btn_next"), "the next button");
-		GameRun.Click("ItemSelect", "btn_next");
-		GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
-		GameRun.Click("btn_start");
-		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 	}
 
 	[Fact]
