@@ -1,5 +1,6 @@
 // The start's scene table, the stage battles' part: the stage panel's sweep button and the sweep panel
-// (UI_MENU/SOTANG) it opens; the main story's scene.
+// (UI_MENU/SOTANG) it opens, its continue; the main story's scene; in the battle, the heroes' and the
+// units' prefabs as the battle tells them apart and their shots touch them, and the bullet pools.
 using System;
 using UnityEngine;
 
@@ -23,6 +24,31 @@ static partial class Scenes
 		}
 		foreach (string list in new[] { "root_itemlist", "root_resultlist" })
 			Set(sotang, list, Child(sweep, list, typeof(UIScrollView)).transform);
+		Continue(stage);
+	}
+
+	/// <summary>The stage panel's continue ("obj_continue"): its panel of the six reasons to stop ("check_0..5":
+	/// a full food, gold or item storage, a lost battle, the gold cart, and the soldiers sent by themselves),
+	/// "btn_continueok" and "btn_continueclose", and the mark shown while it goes on; the village's button
+	/// that ends it ("btn_continueexit"), and the totals it shows when it stops by itself (UI_MENU/CONTINUERESULT:
+	/// the stage, the experience, the eight soldier rows, and "btn_close").</summary>
+	static void Continue(StageInfo stage)
+	{
+		Set(stage, "obj_continue", Button(stage.root_info, "obj_continue", stage.gameObject, "OpenContinue").gameObject);
+		GameObject panel = Child(stage.gameObject, "panel_continue", typeof(UIPanel));
+		Set(stage, "panel_continue", panel);
+		for (int i = 0; i < 6; i++) Button(panel, "check_" + i, stage.gameObject, "ClickContinueCheck");
+		Button(panel, "btn_continueok", stage.gameObject, "OKContinue");
+		Button(panel, "btn_continueclose", stage.gameObject, "CloseContinue");
+		Set(stage, "continue_check", Child(stage.root_info, "continue_check"));
+		GameObject exit = Root("btn_continueexit");
+		Sends(exit, GameObject.Find("MenuManager"), "ClickContinuePause");
+		ContinueResult totals = Prefab<ContinueResult>("UI_MENU/CONTINUERESULT");
+		if (totals == null) return;
+		foreach (string list in new[] { "solidierIcon", "solidierImg", "solidierCount" }) Elements(totals, list, 8);
+		foreach (string label in new[] { "label_stagename", "label_exp", "label_solidier", "label_nosolidier" })
+			Set(totals, label, Child(totals.gameObject, label, typeof(UILabel)).GetComponent<UILabel>());
+		PrefabButton(totals.gameObject, "btn_close", "Close");
 	}
 
 	/// <summary>The story of a stage: its line and speakers' names, "btn_nextclick" shows the next
@@ -44,10 +70,12 @@ static partial class Scenes
 
 	/// <summary>The heroes' prefabs (Char/char_NAME) hold their hero's script (hark's is Hero_Orc) and the
 	/// tag "Player", by which the battle tells the hero's fall from a monster's. The battle's camera is
-	/// pixel-perfect (tk2d): a point of the screen is a point of the field, where a touch aims the hero's shot.</summary>
-	static void Heroes(Camera camera)
+	/// pixel-perfect (tk2d): a point of the screen is a point of the field, where a touch aims the hero's shot.
+	/// The hero's auto button ("auto_char") switches his shooting by himself on and off.</summary>
+	static void Heroes(GameManager game, Camera camera)
 	{
 		camera.orthographicSize = 360;
+		Set(game, "auto_char", Button(null, "auto_char", game.gameObject, "CharAuto").gameObject.AddComponent<UISprite>());
 		string[] scripts = { "Hero_Orc", "Hero_Frank", "Hero_Miho", "Hero_Drain" };
 		for (int i = 0; i < scripts.Length; i++)
 		{

@@ -1,0 +1,56 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// What a battle's real outcome brings, through the game's own scripts as the start joins them: a lost
+/// stage and the continue after it.
+/// </summary>
+public class OutcomeTests
+{
+	[Fact]
+	public void LostStage_GoesOnByItselfOnceContinued_AndTheVillagesButtonEndsIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Stage 1 cleared, and a player of level 5: its panel offers to continue.
+			GameRun.PlayStageOne();
+			GameRun.BackToTheVillage();
+			run.ReloadVillageAtLevel(5, "bosstileboxRoot");
+			GameRun.OpenStageOne();
+			// Continue, stopping only for the gold cart (not for a loss); the hero shoots by himself.
+			GameRun.Click("obj_continue");
+			GameRun.Click("panel_continue", "check_4");
+			GameRun.Click("btn_continueok");
+			Assert.True(CommonValue.Instance.GetContinueLife());
+			Assert.NotNull(GameRun.Under("root_info", "continue_check"));
+			int clover;
+			lock (run.Store) clover = run.Me.I("clover");
+			GameRun.Click("btn_start");
+
+			// His auto shooting switched off, no soldier sent: the monsters reach the hero and he falls.
+			// The battle is lost, and the stage starts again by itself (GAME/startGame.php, a clover more).
+			GameManager game = GameRun.ToTheBattle();
+			Assert.True(game.charAuto);
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			GameRun.Click("auto_char");
+			GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
+			Assert.Equal(GameManager.RESULT_LOSE, game.GetWin());
+			Assert.True(game.char_hp <= 0);
+			GameRun.RunUntil(() => GameManager.Instance != game && GameManager.Instance != null, "the next battle");
+			game = GameRun.ToTheBattle();
+			lock (run.Store) Assert.Equal(clover - 2 * DataBase.Instance.stageScoreList[1].seed, run.Me.I("clover"));
+
+			// Its result's button goes back to the village, where the continue still runs, and its button
+			// ends it: no battle starts again.
+			GameRun.RunUntil(() => { GameRun.PlayBattle(); return game.GetGameFinish(); }, "the end of the battle");
+			GameRun.BackToTheVillage();
+			GameRun.RunUntil(() => Player.FindActive("btn_continueexit") != null, "the continue's button");
+			GameRun.Click("btn_continueexit");
+			Assert.False(CommonValue.Instance.GetContinueLife());
+			Assert.Null(Player.FindActive("btn_continueexit"));
+			Player.Frames(150);
+			Assert.Equal("Menu", Player.SceneName);
+		}
+	}
+}
