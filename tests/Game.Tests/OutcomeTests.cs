@@ -3,7 +3,7 @@ using Xunit;
 
 /// <summary>
 /// What a battle's real outcome brings, through the game's own scripts as the start joins them: a lost
-/// stage and the continue after it.
+/// stage and the continue after it, and a support mission hunted in battle and claimed.
 /// </summary>
 public class OutcomeTests
 {
@@ -51,6 +51,42 @@ public class OutcomeTests
 			Assert.Null(Player.FindActive("btn_continueexit"));
 			Player.Frames(150);
 			Assert.Equal("Menu", Player.SceneName);
+		}
+	}
+
+	[Fact]
+	public void SupportMission_HuntedInABattle_IsClaimed_AnUnhuntedOneIsNot()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Stage 1, played: its goblin warriors fall, and the result tells the server how many.
+			Assert.Equal(GameManager.RESULT_WIN, GameRun.PlayStageOne().GetWin());
+			lock (run.Store) Assert.True(run.Me.SupportMissions["0"][0] > 0);
+			GameRun.BackToTheVillage();
+			// The village opens the stage line at the next stage.
+			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "2") != null, "the stage line");
+
+			// The goblin warriors' mission shows finished and is claimed, its gold by mail.
+			GameRun.Click("menu_supportmission");
+			GameRun.RunUntil(() => GameRun.Under("panel_supportmission", "label_value")?.GetComponent<UILabel>().text == "Defeat Goblin warrior: 1 / 1", "the support missions");
+			MainUI ui = SaveLoadManager.Instance.menuMng.mainUimng;
+			GameRun.Click("panel_supportmission", "0");
+			Assert.True(ui.btn_bring.GetComponent<BoxCollider>().enabled);
+			GameRun.Click("btn_bring");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.supportmissionInven[0].success && Player.FindActive("popup_mission") == null, "the claim");
+			lock (run.Store)
+			{
+				Assert.Equal(1, run.Me.SupportMissions["0"][1]);
+				Assert.Contains(run.Me.Mails, m => m.Tag == "#supportmission#" && m.Count == 500);
+			}
+
+			// A mission whose monster was not in the battle: its button is off and sends nothing.
+			GameRun.Click("panel_supportmission", "4");
+			Assert.False(ui.btn_bring.GetComponent<BoxCollider>().enabled);
+			GameRun.Click("btn_bring");
+			Player.Frames(10);
+			lock (run.Store) Assert.Equal(0, run.Me.SupportMissions["4"][1]);
 		}
 	}
 }
