@@ -75,6 +75,77 @@ sealed class GameRun : IDisposable
 		Player.Click(button);
 	}
 
+	/// <summary>From the village: theme 1's tile, then the box of its stage 1, which opens the stage panel.</summary>
+	public static void OpenStageOne()
+	{
+		Click("bosstileboxRoot", "1");
+		RunUntil(() => Under("stagelinebox", "1") != null, "the stage line");
+		Click("stagelinebox", "1");
+		RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+	}
+
+	/// <summary>A started stage: its story, where it opens with one, skipped to its end, then the battle in
+	/// its countdown.</summary>
+	public static GameManager ToTheBattle()
+	{
+		RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying
+			|| Player.SceneName == "MainStory" && Player.FindActive("btn_nextclick") != null, "the battle");
+		if (Player.SceneName == "MainStory") Click("btn_skip");
+		RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.readying, "the battle");
+		return GameManager.Instance;
+	}
+
+	/// <summary>From the village: stage 1 started and played to its end (PlayBattle).</summary>
+	public static GameManager PlayStageOne()
+	{
+		OpenStageOne();
+		Click("btn_start");
+		GameManager game = ToTheBattle();
+		RunUntil(() => { PlayBattle(); return game.GetGameFinish(); }, "the end of the battle");
+		return game;
+	}
+
+	/// <summary>A battle's end: a win's reward box where the mode gives one, the result, and its button back
+	/// to the village.</summary>
+	public static void BackToTheVillage()
+	{
+		RunUntil(() => Player.FindActive("resultObj") != null || Player.FindActive("ItemSelect") != null, "the result");
+		if (Player.FindActive("ItemSelect") != null)
+		{
+			Click("real_item1");
+			RunUntil(() => Under("ItemSelect", "btn_next") != null, "the next button");
+			Click("ItemSelect", "btn_next");
+			RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+		}
+		Click("resultObj", "btn_start");
+		RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
+	}
+
+	/// <summary>In a battle, as a player plays it: a soldier card that is ready sends its soldier down the lane of
+	/// the monster nearest the hero, and once the hero can shoot again a touch on that monster, at its screen
+	/// point (the battle's camera is pixel-perfect), sends the hero's shot there.</summary>
+	public static void PlayBattle()
+	{
+		GameManager game = GameManager.Instance;
+		BaseUnit near = null;
+		foreach (BaseUnit monster in MonsterManager.Instance.AliveMonsterScriptList)
+			if (monster.state != BaseUnit.MonState.DEAD && (near == null || monster.trans.localPosition.x < near.trans.localPosition.x)) near = monster;
+		if (near == null) return;
+		for (int card = 0; card < 8; card++)
+		{
+			if (game.amountSolidier[card] == 0) continue;
+			Player.Click(Player.FindActive("card_" + card));
+			if (Player.FindActive("arrow_0") == null) continue;
+			Click("arrow_" + near.track);
+			break;
+		}
+		if (game.heroScript.state != BaseHero.HeroState.IDLE || !game.heroScript.attackLife) return;
+		Vector3 aim = MonsterManager.Instance.SearchNearMonster(game.heroTrans.localPosition);
+		if (aim == Vector3.zero) return;
+		Vector3 camera = game.gameCamera.transform.position;
+		Player.Touch(new Vector2(aim.x - camera.x + 640, aim.y + aim.z - camera.y + 360), null);
+	}
+
 	/// <summary>The text of the active label of that name.</summary>
 	public static string Text(string name) { return Player.FindActive(name).GetComponent<UILabel>().text; }
 

@@ -8,29 +8,14 @@ using Xunit;
 /// </summary>
 public class ModeTests
 {
-	/// <summary>From the stage panel's start to the battle's result.</summary>
+	/// <summary>From the stage panel's start to the battle's result, played: the soldiers sent and the hero's shots touched at the monsters.</summary>
 	static void PlayToTheResult()
 	{
 		GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
 		GameRun.Click("root_info", "btn_start");
 		GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && !GameManager.Instance.readying, "the battle");
 		GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
-		GameRun.RunUntil(() => GameManager.Instance.GetGameFinish(), "the end of the battle");
-	}
-
-	/// <summary>A win's reward box where the mode gives one, the result, and its button back to the village.</summary>
-	static void BackToTheVillage()
-	{
-		GameRun.RunUntil(() => Player.FindActive("resultObj") != null || Player.FindActive("ItemSelect") != null, "the result");
-		if (Player.FindActive("ItemSelect") != null)
-		{
-			GameRun.Click("real_item1");
-			GameRun.RunUntil(() => GameRun.Under("ItemSelect", "btn_next") != null, "the next button");
-			GameRun.Click("ItemSelect", "btn_next");
-			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
-		}
-		GameRun.Click("resultObj", "btn_start");
-		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
+		GameRun.RunUntil(() => { GameRun.PlayBattle(); return GameManager.Instance.GetGameFinish(); }, "the end of the battle");
 	}
 
 	[Fact]
@@ -44,7 +29,7 @@ public class ModeTests
 			GameRun.RunUntil(() => Player.FindActive("root_right") != null && GameRun.Under("root_right", "btn_start") != null, "today's stages");
 			GameRun.Click("root_right", "btn_start");
 			PlayToTheResult();
-			BackToTheVillage();
+			GameRun.BackToTheVillage();
 			// The stage's seed (2 in its row) in gold skulls, on both sides.
 			lock (run.Store) Assert.Equal(3, run.Store.State.Users[DataBase.Instance.uid].I("daily_count"));
 			Assert.Equal("3", SaveLoadManager.Instance.GetSaveData("daily_count"));
@@ -75,7 +60,7 @@ public class ModeTests
 			lock (run.Store) Assert.Equal(2, run.Store.State.Users[DataBase.Instance.uid].I("infinitystage"));
 
 			// Back in the village, the coins won buy a sweep ticket in the dungeon's shop.
-			BackToTheVillage();
+			GameRun.BackToTheVillage();
 			int coins = SaveLoadManager.Instance.GetProperty("infinitycoin");
 			Assert.True(coins >= 5, "coins won: " + coins);
 			GameRun.Click("btn_infinity");
