@@ -68,6 +68,9 @@ public class BuildTests
 				Assert.False(preview.gameObject.activeInHierarchy);
 			}
 
+			// A new building's tap shows no tutorial (all done), so what is bought meanwhile is paid.
+			Player.Click(Player.FindActive(First(run, user, "goldstorage").Index).transform.Find("tile").gameObject);
+			Assert.False(CommonValue.Instance.isTutoring);
 			// The arrow tower finished at once for cash (OpenNowUpgrade, BUILD/LevelUpFinishWorldBuilding.php).
 			GameServerStandIn.Building tower = First(run, user, "arrowtower");
 			int cash = SaveLoadManager.Instance.GetProperty("cash");
