@@ -123,6 +123,7 @@ public class SmithTests
 			Assert.False(jjuguri.Find("gift").gameObject.activeSelf);
 
 			// The rune book: the goblin warrior's two attack runes, both held, complete a set whose gift gives its cash once.
+			GameRun.RunUntil(() => DataBase.Instance.loadingList.Count == 0, "the book's sets taken");
 			GameRun.Click("menu_rune");
 			RuneSet("goblinwarrior");
 			Transform set = Player.FindActive("rune_goblinwarrior").transform.Find("attack/Grid/1");

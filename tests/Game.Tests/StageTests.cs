@@ -159,7 +159,7 @@ public class StageTests
 			GameRun.RunUntil(() => Player.FindActive("popup_window_btn_blue") != null, "the offer");
 			Assert.Equal(Language.Instance.GetText(336), SaveLoadManager.Instance.menuMng.label_window.text);
 			GameRun.Click("popup_window_btn_blue");
-			Player.Frames(30);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng.label_window.text == Language.Instance.GetText(94), "the server's refusal");
 			Assert.Equal("0", SaveLoadManager.Instance.GetSaveData("boss_1_count"));
 			lock (run.Store) { Assert.Equal(0, user.I("boss_1_count")); Assert.Equal(5, user.I("cash")); }
 
