@@ -11,6 +11,7 @@ static partial class Scenes
 		MailPanel(menu);
 		Events(menu);
 		Missions(menu);
+		MainMissions(menu);
 	}
 
 	/// <summary>MainUI's side menu buttons of the daily and support missions ("menu_dailymission",

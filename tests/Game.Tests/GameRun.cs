@@ -95,10 +95,10 @@ sealed class GameRun : IDisposable
 		return GameManager.Instance;
 	}
 
-	/// <summary>From the village: stage 1 started and played to its end (PlayBattle).</summary>
-	public static GameManager PlayStageOne()
+	/// <summary>From the village (or from its stage panel, opened): stage 1 started and played to its end (PlayBattle).</summary>
+	public static GameManager PlayStageOne(bool opened = false)
 	{
-		OpenStageOne();
+		if (!opened) OpenStageOne();
 		Click("btn_start");
 		GameManager game = ToTheBattle();
 		RunUntil(() => { PlayBattle(); return game.GetGameFinish(); }, "the end of the battle");

@@ -1,0 +1,59 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The main missions, through the game's own scripts as the start joins them: one taken from the
+/// village's icon, hunted in a battle and claimed, its reward by mail.
+/// </summary>
+public class MissionTests
+{
+	static string Label(string name) { return GameRun.Under("panel_mainmission", name).GetComponent<UILabel>().text; }
+
+	[Fact]
+	public void MainMission_Taken_HuntedInABattle_IsClaimed_NotBefore()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// The missions on offer; the slimes' one taken: it moves to the tab of those taken.
+			GameRun.Click("mainicon_mainmission");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_poissible", "kill_slime") != null, "the missions");
+			GameRun.Click("scrollview_left_poissible", "kill_slime");
+			Assert.Equal("Defeat slimes", Label("label_title"));
+			GameRun.Click("panel_mainmission", "btn_start");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_grid", "kill_slime") != null, "the mission taken");
+			lock (run.Store) Assert.Equal(new[] { 0, 0 }, run.Me.MainMissions["kill_slime"]);
+
+			// Not hunted yet: "0 / 3", and its button opens stage 1's panel instead of claiming.
+			Assert.Equal("0 / 3", Label("label_hint"));
+			Assert.Equal("Go", Label("label_btn"));
+			GameRun.Click("panel_mainmission", "btn_start");
+			Assert.Null(Player.FindActive("panel_mainmission"));
+			GameRun.RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+			lock (run.Store) Assert.Equal(0, run.Me.MainMissions["kill_slime"][1]);
+
+			// Stage 1 won: its fire slimes fall, and the result tells the server how many.
+			Assert.Equal(GameManager.RESULT_WIN, GameRun.PlayStageOne(true).GetWin());
+			GameRun.BackToTheVillage();
+			// The village opens the stage line at the next stage.
+			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "2") != null, "the stage line");
+			lock (run.Store) Assert.True(run.Me.MainMissions["kill_slime"][0] >= 3);
+
+			// The tab of those taken shows it finished; its button claims it, 300 gold by mail.
+			GameRun.Click("mainicon_mainmission");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_poissible", "build_goldmine") != null, "the missions");
+			GameRun.Click("panel_mainmission", "menu_2");
+			Assert.True(GameRun.Under("scrollview_left_grid", "kill_slime").transform.Find("complete").gameObject.activeSelf);
+			Assert.Equal("3 / 3", Label("label_hint"));
+			Assert.Equal("Done", Label("label_btn"));
+			GameRun.Click("panel_mainmission", "btn_start");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_grid", "kill_slime") == null, "the claim");
+			Assert.Equal("All missions completed.", Label("emptyLabel"));
+			lock (run.Store)
+			{
+				Assert.Equal(1, run.Me.MainMissions["kill_slime"][1]);
+				Assert.Contains(run.Me.Mails, m => m.Tag == "#mainmission#" && m.Count == 300);
+			}
+		}
+	}
+}
