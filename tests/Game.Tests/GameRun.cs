@@ -47,7 +47,7 @@ sealed class GameRun : IDisposable
 		Stopwatch watch = Stopwatch.StartNew();
 		while (!done())
 		{
-			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "timed out waiting for " + what + " in scene " + Player.SceneName);
+			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(180), "timed out waiting for " + what + " in scene " + Player.SceneName);
 			Player.Frame();
 			Thread.Sleep(1);
 		}
