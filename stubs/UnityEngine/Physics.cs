@@ -41,20 +41,26 @@ namespace UnityEngine
 		/// on the next ones and OnTriggerExit when they part.</summary>
 		internal static void Contacts(List<GameObject> objects)
 		{
-			List<(BoxCollider box, Vector3 min, Vector3 max)> boxes = new List<(BoxCollider, Vector3, Vector3)>();
+			List<(BoxCollider box, bool listens)> found = new List<(BoxCollider, bool)>();
 			foreach (GameObject g in objects)
 				if (!g.destroyed && g.activeInHierarchy)
 					foreach (Component c in g.components)
-						if (c is BoxCollider box && box.enabled && !box.destroyed)
-						{
-							Vector3 centre = g.transform.TransformPoint(box.center), half = Vector3.Scale(g.transform.LossyScale, box.size) * 0.5f;
-							half = new Vector3(Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z));
-							boxes.Add((box, centre - half, centre + half));
-						}
+						if (c is BoxCollider box && box.enabled && !box.destroyed) found.Add((box, Listens(g)));
+			// A contact that no script on either side has a message for sends nothing: without one, and none
+			// to end, there is nothing to find.
+			if (contacts.Count == 0 && !found.Exists(f => f.listens)) return;
 			HashSet<(BoxCollider, BoxCollider)> now = new HashSet<(BoxCollider, BoxCollider)>();
+			List<(BoxCollider box, bool listens, Vector3 min, Vector3 max)> boxes = new List<(BoxCollider, bool, Vector3, Vector3)>();
+			foreach ((BoxCollider box, bool listens) in found)
+			{
+				Transform t = box.gameObject.transform;
+				Vector3 centre = t.TransformPoint(box.center), half = Vector3.Scale(t.LossyScale, box.size) * 0.5f;
+				half = new Vector3(Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z));
+				boxes.Add((box, listens, centre - half, centre + half));
+			}
 			for (int i = 0; i < boxes.Count; i++)
 				for (int j = i + 1; j < boxes.Count; j++)
-					if (boxes[i].min.x <= boxes[j].max.x && boxes[j].min.x <= boxes[i].max.x && boxes[i].min.y <= boxes[j].max.y && boxes[j].min.y <= boxes[i].max.y
+					if ((boxes[i].listens || boxes[j].listens) && boxes[i].min.x <= boxes[j].max.x && boxes[j].min.x <= boxes[i].max.x && boxes[i].min.y <= boxes[j].max.y && boxes[j].min.y <= boxes[i].max.y
 						&& boxes[i].min.z <= boxes[j].max.z && boxes[j].min.z <= boxes[i].max.z)
 						now.Add((boxes[i].box, boxes[j].box));
 			foreach ((BoxCollider a, BoxCollider b) in now)
@@ -66,6 +72,15 @@ namespace UnityEngine
 			foreach ((BoxCollider a, BoxCollider b) in contacts)
 				if (!now.Contains((a, b)) && a && b) { Touch(a, b, "OnTriggerExit"); Touch(b, a, "OnTriggerExit"); }
 			contacts = now;
+		}
+
+		/// <summary>A script on the object has a trigger message (enabled or not, so that a contact is kept while it is off).</summary>
+		static bool Listens(GameObject g)
+		{
+			foreach (Component c in g.components)
+				if (c is MonoBehaviour mb && (Messages.Has(mb, "OnTriggerEnter") || Messages.Has(mb, "OnTriggerStay") || Messages.Has(mb, "OnTriggerExit")))
+					return true;
+			return false;
 		}
 
 		static void Touch(Collider self, Collider other, string message)
