@@ -74,7 +74,8 @@ static class Program
 			break;
 		case "click":
 			GameObject button = Find(name);
-			if (button != null) Player.Click(button);
+			if (button != null && Player.Locked(button)) Console.WriteLine(name + ": locked (its collider is off), the touch reaches nothing");
+			else if (button != null) Player.Click(button);
 			break;
 		case "input":
 			GameObject field = Find(name);

@@ -124,16 +124,26 @@ namespace UnityEngine
 		/// <summary>What a touch on the object sends: "OnClick" to its scripts.</summary>
 		public static void Click(GameObject go)
 		{
-			if (go != null && go.activeInHierarchy) go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			if (go != null && go.activeInHierarchy && !Locked(go)) go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// ---- the finger and the back key (screen points in pixels from the bottom left)
+
+		/// <summary>A button the game has locked by turning off its collider (or its tk2dUIItem): a touch on it
+		/// reaches nothing, as on a device.</summary>
+		public static bool Locked(GameObject go)
+		{
+			foreach (Component c in go.components)
+				if (!c.destroyed && (c is Collider collider && !collider.enabled || c is tk2dUIItem item && !item.enabled)) return true;
+			return false;
+		}
 
 		/// <summary>A tap at a point, over two frames: the finger goes down, then lifts. With an object
 		/// under it (there are no colliders to find one by), that object gets the press ("OnPress" true as
 		/// the finger goes down) and the click as it lifts, and rays cast meanwhile hit its collider.</summary>
 		public static void Touch(Vector2 at, GameObject on)
 		{
+			if (on != null && Locked(on)) on = null;
 			Physics.touched = on;
 			Input.Set(at, true);
 			if (on != null) on.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
@@ -149,6 +159,7 @@ namespace UnityEngine
 		/// ("OnPress" false); no click. Rays cast meanwhile hit its collider.</summary>
 		public static void Drag(Vector2 from, Vector2 to, GameObject on, int steps = 10)
 		{
+			if (on != null && Locked(on)) on = null;
 			Physics.touched = on;
 			Input.Set(from, true);
 			if (on != null) on.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
