@@ -120,14 +120,22 @@ namespace GameServerStandIn
 			return u.S("gold") + "|" + Store.Now + TowerTail(u, b.Type);
 		}
 
-		/// <summary>Finishes an upgrade (cash pays for the time left): the level rises and the level's
-		/// exp is given: "exp|level|gold|cash|now|clover|maxclover|maxexp[|item 400]".</summary>
+		/// <summary>Finishes an upgrade (cash pays for the time left; one not started, upgraded at once, also
+		/// pays the gold the request names): the level rises and the level's exp is given:
+		/// "exp|level|gold|cash|now|clover|maxclover|maxexp[|item 400]".</summary>
 		string LevelUpFinishBuilding(Req r)
 		{
 			User u = Me(r);
 			Building b = u.B(r["code"]);
-			if(b == null || b.BuildTime == string.Empty) return "nobuild";
+			if(b == null) return "nobuild";
+			bool started = b.BuildTime != string.Empty;
+			if(!started && (r.Int("gold") < 0 || u.I("gold") < r.Int("gold"))) return "gold";
 			if(!Pay(u, "cash", r.Int("cash"))) return "cash";
+			if(!started)
+			{
+				Pay(u, "gold", r.Int("gold"));
+				CountDaily(u, "dm_build");
+			}
 			b.BuildTime = string.Empty;
 			b.Level++;
 			if(b.Type == "goldmine" || b.Type == "foodmine") b.CreateTime = Store.Now;

@@ -172,6 +172,25 @@ public class BuildTests
 	}
 
 	[Fact]
+	public void AGoldMineIsUpgradedAtOnceFromItsPanelForItsGoldAndTheCashForItsTime()
+	{
+		using (GameRun run = new GameRun())
+		{
+			User user = Village(run);
+			GameServerStandIn.Building mine = First(run, user, "goldmine");
+			int gold = SaveLoadManager.Instance.GetProperty("gold") - DataBase.Instance.buildStatList["goldmine_2"].price_gold;
+			int cash = SaveLoadManager.Instance.GetProperty("cash") - SaveLoadManager.Instance.menuMng.GetNowCompleteCash(DataBase.Instance.buildStatList["goldmine_2"].time);
+			GameRun.Click(mine.Index, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.Click("btn_upgrade_now");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetBuildingLevel("goldmine", mine.Index) == 2, "the mine's level 2");
+			lock (run.Store) Assert.Equal((2, gold, cash, string.Empty), (mine.Level, user.I("gold"), user.I("cash"), mine.BuildTime));
+			Assert.Equal((gold, cash), (SaveLoadManager.Instance.GetProperty("gold"), SaveLoadManager.Instance.GetProperty("cash")));
+			Assert.Equal(gold.ToString("##,##"), GameRun.Text("label_gold"));
+		}
+	}
+
+	[Fact]
 	public void ARematchedLayoutStandsOnBothSides()
 	{
 		using (GameRun run = new GameRun())
