@@ -9,6 +9,7 @@ static partial class Scenes
 		Button(null, "mainicon_book", menu.gameObject, "OpenBook");
 		BlackSmith();
 		BlackPlace();
+		RunePopup(menu);
 		Book();
 	}
 
@@ -28,6 +29,20 @@ static partial class Scenes
 		}
 		PrefabButton(place, "btn_runeoption", "ClickOption");
 		PrefabButton(place, "btn_runedelete", "ClickDelete");
+	}
+
+	/// <summary>The rune pop-up (its Start hides it): the list whose rows ("icon_0", "icontitle_0",
+	/// "iconlabel_0" ...) show a rune's stats and options, and its close button.</summary>
+	static void RunePopup(MenuManager menu)
+	{
+		GameObject view = Root("panel_viewrune", typeof(ViewRune));
+		Set(menu, "panel_viewrune", view);
+		ViewRune rune = view.GetComponent<ViewRune>();
+		rune.menuMng = menu;
+		GameObject rows = Blank("scrollvaluelist");
+		rows.transform.SetParent(view.transform, false);
+		rune.scrollvaluelist = rows.GetComponent<UIScrollView>();
+		rune.btn_close = Button(view, "btn_close", view, "Close");
 	}
 
 

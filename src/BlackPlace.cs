@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The dark place's panel (UI_MENU/BLACKPLACE): the player's runes, one row per rune of
-/// SaveLoadManager.runeInven, named after its uid. A tapped rune shows the soldier it belongs to
-/// and the two rune slots of that soldier; the buttons put it in a slot ("equip0", "equip1"),
+/// SaveLoadManager.runeInven, named after its uid. A tapped rune shows the soldier it belongs to,
+/// the two rune slots of that soldier and the rune's pop-up with its options; the buttons put it in a slot ("equip0", "equip1"),
 /// empty a slot ("release0", "release1"), change its option or delete it, each through the
 /// SaveLoadManager request of that name.
 /// </summary>
@@ -65,6 +65,15 @@ public class BlackPlace : MonoBehaviour
 	{
 		selectUid = g.name;
 		ShowSelect();
+		ShowOptions();
+	}
+
+	/// <summary>The picked rune's pop-up (DataBase.ViewRune): its stats and its two options (sockets).</summary>
+	void ShowOptions()
+	{
+		SaveLoadManager._tagRuneInven rune;
+		if (GetSelect(out rune))
+			DataBase.Instance.ViewRune(menuMng, rune.name, rune.uid);
 	}
 
 	bool GetSelect(out SaveLoadManager._tagRuneInven rune)
@@ -124,7 +133,7 @@ public class BlackPlace : MonoBehaviour
 	void ClickOption()
 	{
 		if (selectUid != string.Empty)
-			StartCoroutine(SaveLoadManager.Instance.RuneOptionChange(selectUid, Refresh));
+			StartCoroutine(SaveLoadManager.Instance.RuneOptionChange(selectUid, () => { Refresh(); ShowOptions(); }));
 	}
 
 	void ClickDelete()

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -166,6 +168,9 @@ public class SmithTests
 			GameRun.RunUntil(() => Player.FindActive(rune.uid) != null, "the rune rows");
 			GameRun.Click(rune.uid);
 			Assert.Equal(new[] { "Blow I (Goblin warrior)", "-", "-" }, new[] { GameRun.Text("label_select"), GameRun.Text("label_slot0"), GameRun.Text("label_slot1") });
+			// Its pop-up with its options, the two sockets, after its stats.
+			Assert.Equal(new[] { "Attack socket", "Defence socket" }, Options());
+			GameRun.Click("panel_viewrune", "btn_close");
 
 			// Put in the goblin warrior's first slot, then taken out, on both sides.
 			GameRun.Click("equip0");
@@ -185,11 +190,21 @@ public class SmithTests
 			GameRun.Click("btn_runeoption");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetProperty("runeoptionchange") == 1, "a ticket used");
 			lock (run.Store) Assert.Equal(new[] { "1", me.Runes[0].S1 + me.Runes[0].S2 }, new[] { me.S("runeoptionchange"), SaveLoadManager.Instance.runeInven[0].socket1_name + SaveLoadManager.Instance.runeInven[0].socket2_name });
+			Dictionary<string, string> socket = new Dictionary<string, string> { { "ATK", "Attack socket" }, { "DEF", "Defence socket" }, { "SUP", "Support socket" } };
+			lock (run.Store) Assert.Equal(new[] { socket[me.Runes[0].S1], socket[me.Runes[0].S2] }, Options());
+			GameRun.Click("panel_viewrune", "btn_close");
 
 			// Deleted: its row goes, and the server holds one rune.
 			GameRun.Click("btn_runedelete");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Count == 1 && Player.FindActive(rune.uid) == null, "the rune deleted");
 			lock (run.Store) Assert.DoesNotContain(me.Runes, r => r.Uid == rune.uid);
 		}
+	}
+
+	/// <summary>The rune pop-up's last two rows (the options after its stats): their titles.</summary>
+	static string[] Options()
+	{
+		Transform rows = Player.FindActive("panel_viewrune").GetComponent<ViewRune>().scrollvaluelist.transform;
+		return Enumerable.Range(0, 10).Select(i => rows.Find("icontitle_" + i)).Where(t => t.gameObject.activeSelf).Select(t => t.GetComponent<UILabel>().text).TakeLast(2).ToArray();
 	}
 }
