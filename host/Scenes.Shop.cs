@@ -1,6 +1,7 @@
 // The start's scene table: the shop (UI_MENU/SHOP), the theater's ads, the season shop
 // (UI_MENU/SEASONSHOP) and the packages, with the village icons that open them.
 using System;
+using System.Linq;
 using UnityEngine;
 
 static partial class Scenes
@@ -25,8 +26,8 @@ static partial class Scenes
 	/// <summary>UI_MENU/SHOP as the prefab held it: its seven tabs ("menu_gold" ... "menu_deco", each
 	/// sending its own name to ChangeMenu), the six panels with their scroll views and the roots the
 	/// shop fills with its items ("gold10", "clover20", "potionattack" ...), the pack info panel with
-	/// its buy and close buttons, and the gacha: its start button, the reveal ("real_item0".. under
-	/// gacha_back) and its next and close buttons.</summary>
+	/// its buy and close buttons, and the gacha: its start button, its choices, the reveal ("real_item0"..
+	/// under gacha_back, each with its view icon) and its next and close buttons.</summary>
 	static void ShopPrefab()
 	{
 		GameObject prefab = Prefab("SHOP", typeof(Shop));
@@ -68,13 +69,33 @@ static partial class Scenes
 		Set(shop, "gacha_item_selectcount0", Button(items, "selectcount_0", prefab, "SelectBringCount").gameObject);
 		Set(shop, "gacha_item_selectcount1", Button(items, "selectcount_1", prefab, "SelectBringCount").gameObject);
 		Set(shop, "label_itemstorage", Child(gacha, "label_itemstorage", typeof(UILabel)).GetComponent<UILabel>());
+		Set(shop, "gacha_item_cash", Child(gacha, "gacha_item_cash", typeof(UILabel)).GetComponent<UILabel>());
 		Elements(shop, "gacha_smalleffect", 4);
+		// The item gacha's choices, a row each ("check_itemtype", "check_char", "check_elemental",
+		// "check_solidier"): its small buttons ("back_" and the kind, hero, element or soldier, with its
+		// icon "in") choose one, and the big box of the choice made ("real_back") clears it.
+		string[][] choices = { new[] { "itemtype", "char", "elemental", "solidier", "scroll" }, new[] { "char", "hark", "frank", "miho", "drain" },
+			new[] { "elemental", "air", "earth", "water", "fire" },
+			new[] { "solidier", "shieldelemental", "goblinwarrior", "skeletonarcher", "goblinbig", "gabbywarrior", "goblinmagic", "mummybig", "reapermagic" } };
+		foreach (string[] choice in choices)
+		{
+			GameObject row = Child(items, "check_" + choice[0]);
+			foreach (string kind in choice.Skip(1))
+			{
+				GameObject small = Button(row, "back_" + kind, prefab, "ClickRightSmallBtn").gameObject;
+				small.AddComponent<UISprite>();
+				Child(small, "in", typeof(UISprite));
+			}
+			Set(shop, "gacha_item_real_back_" + choice[0], Button(row, "real_back", prefab, "ClickBigCheck").gameObject.AddComponent<UISprite>());
+		}
 		// The reveal: the items ("real_item0".."real_item10", grown with their parts), then next or close.
 		GameObject reveal = Blank("gacha_back");
 		reveal.transform.SetParent(prefab.transform, false);
 		Set(shop, "gacha_back", reveal.GetComponent<UISprite>());
 		Set(shop, "btn_nextGacha", Button(reveal, "btn_nextGacha", prefab, "ResetNext").gameObject);
 		Set(shop, "btn_closeGacha", Button(reveal, "btn_closeGacha", prefab, "GachaClose").gameObject);
+		// Each revealed item's view icon ("icon_view") shows what it is.
+		for (int i = 0; i < 11; i++) Sends(reveal.transform.Find("real_item" + i).Find("icon_view").gameObject, prefab, "OpenGachaInfo");
 	}
 
 	/// <summary>The theater's ad panel (its Start hides it, so it stands active): the three ads'

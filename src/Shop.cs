@@ -2232,7 +2232,7 @@ public class Shop : MonoBehaviour
 	void BuyCash(){
 		AudioManager.Instance.Play(9,false,"effect",1,-1);
 
-		this.menuMng.OpenPopupWindow(Language.Instance.GetText(207),this.gameObject,"RealBuyCash");
+		this.menuMng.OpenPopupWindow(Language.Instance.GetText(207),this.gameObject,"ClickBuyCash");
 	}
 	void ClickBuyCash(){
 		AudioManager.Instance.Play(9,false,"effect",1,-1);

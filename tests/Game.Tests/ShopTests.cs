@@ -129,6 +129,42 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void TheItemGachasChoicesAddToItsPriceAndARevealedItemShowsWhatItIs()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.Click("mainicon_shop");
+			GameRun.Click("menu_gachaitem");
+			Assert.Equal("100", GameRun.Text("gacha_item_cash"));
+			// A hero's pieces chosen (50 cash more), then a soldier's, which the big box clears again.
+			GameRun.Click("check_char", "back_hark");
+			GameRun.Click("check_solidier", "back_goblinmagic");
+			Assert.Equal("200", GameRun.Text("gacha_item_cash"));
+			GameRun.Click("check_solidier", "real_back");
+			Assert.Equal(("150", "hark", ""), (GameRun.Text("gacha_item_cash"), Shop().addgacha_item_char, Shop().addgacha_item_solidier));
+			// 150 cash is more than the player's 100: the shop sends him to the cash tab, the server nothing.
+			GameRun.Click("btn_startgacha");
+			Player.Frames(30);
+			Assert.Equal("Not enough cash.", GameRun.Text("label_window"));
+			lock (run.Store) Assert.Equal(100, run.Me.I("cash"));
+
+			// Without a choice it is 100; the first revealed item's view shows its name.
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.Click("menu_gachaitem");
+			GameRun.Click("btn_startgacha");
+			GameRun.RunUntil(() => Player.FindActive("btn_closeGacha") != null, "the end of the reveal");
+			lock (run.Store) Assert.Equal(0, run.Me.I("cash"));
+			GameRun.Click("real_item0", "icon_view");
+			string name = Player.FindActive("real_item0").transform.Find("label_name").GetComponent<UILabel>().text.Split('\n')[0];
+			Assert.NotEqual(string.Empty, name);
+			Assert.Equal(name, SaveLoadManager.Instance.menuMng.mng_viewwindow.label_title.text);
+		}
+	}
+
+	static Shop Shop() { return SaveLoadManager.Instance.menuMng.mng_shop; }
+
+	[Fact]
 	public void TheTheatersThreeAdsEachGiveCashAndCoolDown()
 	{
 		using (GameRun run = new GameRun())
