@@ -71,11 +71,13 @@ static partial class Scenes
 	/// <summary>The heroes' prefabs (Char/char_NAME) hold their hero's script (hark's is Hero_Orc) and the
 	/// tag "Player", by which the battle tells the hero's fall from a monster's. The battle's camera is
 	/// pixel-perfect (tk2d): a point of the screen is a point of the field, where a touch aims the hero's shot.
-	/// The hero's auto button ("auto_char") switches his shooting by himself on and off.</summary>
+	/// The hero's auto button ("auto_char") switches his shooting by himself on and off, the soldiers' one
+	/// ("auto_solidier") their sending by themselves.</summary>
 	static void Heroes(GameManager game, Camera camera)
 	{
 		camera.orthographicSize = 360;
 		Set(game, "auto_char", Button(null, "auto_char", game.gameObject, "CharAuto").gameObject.AddComponent<UISprite>());
+		Set(game, "auto_solidier", Button(null, "auto_solidier", game.gameObject, "SolidierAuto").gameObject.AddComponent<UISprite>());
 		string[] scripts = { "Hero_Orc", "Hero_Frank", "Hero_Miho", "Hero_Drain" };
 		for (int i = 0; i < scripts.Length; i++)
 		{

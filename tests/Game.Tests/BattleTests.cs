@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +46,27 @@ public class BattleTests
 			GameRun.Click("btn_start");
 			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 			Assert.Equal(2, SaveLoadManager.Instance.GetMaxStage());
+		}
+	}
+
+	[Fact]
+	public void TheSoldiersAutoButton_FromLevelFive_SendsThemByThemselves()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(5, "label_gold");
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+
+			// No card touched: once switched on, the soldiers go down the lanes by themselves.
+			int cards = game.amountSolidier.Sum();
+			GameRun.Click("auto_solidier");
+			Assert.True(game.auto_solidier.enabled);
+			GameRun.RunUntil(() => game.solidierMng.aliveSolidierList.Count >= 3, "three soldiers sent");
+			Assert.True(game.amountSolidier.Sum() <= cards - 3, "the cards did not count them");
 		}
 	}
 }
