@@ -51,6 +51,15 @@ static partial class Scenes
 		PrefabButton(totals.gameObject, "btn_close", "Close");
 	}
 
+	/// <summary>A reward box's buy button ("real_itemN/btn_buy"), shown on the boxes still closed once one
+	/// is open: it opens that box too, for cash.</summary>
+	static void BuyBox(ItemSelect_New select, int i, GameObject box)
+	{
+		UnityEngine.Object.Destroy(select.card_btn_buy[i]);
+		select.card_btn_buy[i] = Button(box, "btn_buy", select.gameObject, "ContinueBoxSelect").gameObject;
+		select.card_btn_buy[i].AddComponent<BoxCollider>();
+	}
+
 	/// <summary>The story of a stage: its line and speakers' names, "btn_nextclick" shows the next
 	/// line, the choices "select_0..2" take their branch, "btn_skip" goes to the story's end.</summary>
 	static void MainStory()

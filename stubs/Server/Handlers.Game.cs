@@ -203,10 +203,13 @@ namespace GameServerStandIn
 			return Json(d);
 		}
 
+		/// <summary>A reward box bought after a battle: its cash paid, its item given; gold, food and dark souls
+		/// are told back as the result's bonus.</summary>
 		string BuyGameItem(Req r)
 		{
 			User u = Me(r);
 			if(!Pay(u, "cash", r.Int("cash"))) return "nocash";
+			Reward(u, r["itemname"], r.Int("itemcount"));
 			Dictionary<string, string> d = new Dictionary<string, string> { { "cash", u.S("cash") } };
 			foreach(string k in new[] { "gold", "food", "darksoul" }) d["bunning_" + k] = r["itemname"] == k ? r.Int("itemcount").ToString() : "0";
 			return Json(d);

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -67,6 +69,43 @@ public class BattleTests
 			Assert.True(game.auto_solidier.enabled);
 			GameRun.RunUntil(() => game.solidierMng.aliveSolidierList.Count >= 3, "three soldiers sent");
 			Assert.True(game.amountSolidier.Sum() <= cards - 3, "the cards did not count them");
+		}
+	}
+
+	[Fact]
+	public void AfterAWin_ASecondRewardBoxIsBoughtForCash()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.PlayStageOne();
+			GameRun.RunUntil(() => Player.FindActive("ItemSelect") != null, "the reward boxes");
+			GameRun.Click("real_item1");
+			GameRun.RunUntil(() => GameRun.Under("real_item2", "btn_buy") != null, "the buy buttons");
+			int cash;
+			Dictionary<string, int> had;
+			lock (run.Store)
+			{
+				cash = run.Me.I("cash");
+				had = new Dictionary<string, int>(run.Me.Items);
+				foreach (string k in new[] { "gold", "food", "darksoul", "sotang" }) had[k] = run.Me.I(k);
+			}
+
+			// The second box's buy button: 10 cash (resultadd_ingame_1) on the server, the box opens.
+			GameRun.Click("real_item2", "btn_buy");
+			GameRun.RunUntil(() => GameRun.Under("real_item2", "btn_buy") == null, "the second box open");
+			// Its item is the player's on the server.
+			KeyValuePair<string, int> bought = Assert.Single(GameManager.Instance.addBuyItemList);
+			lock (run.Store)
+			{
+				Assert.Equal(cash - 10, run.Me.I("cash"));
+				if (bought.Key != "x") Assert.Equal(had.GetValueOrDefault(bought.Key) + bought.Value, char.IsDigit(bought.Key[0]) ? run.Me.Item(bought.Key) : run.Me.I(bought.Key));
+			}
+			Assert.Equal(cash - 10, SaveLoadManager.Instance.GetProperty("cash"));
+			Assert.NotNull(GameRun.Under("real_item3", "btn_buy"));
+			Assert.Equal("20", GameRun.Under("ItemSelect", "card_cashprice2").transform.Find("label").GetComponent<UILabel>().text);
+			GameRun.Click("ItemSelect", "btn_next");
+			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
 		}
 	}
 }
