@@ -87,6 +87,19 @@ static partial class Scenes
 		camera.orthographicSize = 360;
 		Set(game, "auto_char", Button(null, "auto_char", game.gameObject, "CharAuto").gameObject.AddComponent<UISprite>());
 		Set(game, "auto_solidier", Button(null, "auto_solidier", game.gameObject, "SolidierAuto").gameObject.AddComponent<UISprite>());
+		// The hero's move buttons ("btn_heroleft", "btn_heroright"): held, he walks that way (the infinity
+		// dungeon's hero points them at himself); the finger down sends HeroBtnOver_*, lifted HeroBtnOut_*.
+		foreach (string side in new[] { "Left", "Right" })
+		{
+			GameObject button = Child(null, "btn_hero" + side.ToLower());
+			Set(game, "btn_hero" + side.ToLower(), button);
+			foreach (UIButtonMessage.Trigger trigger in new[] { UIButtonMessage.Trigger.OnPress, UIButtonMessage.Trigger.OnRelease })
+			{
+				UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+				message.functionName = (trigger == UIButtonMessage.Trigger.OnPress ? "HeroBtnOver_" : "HeroBtnOut_") + side;
+				message.trigger = trigger;
+			}
+		}
 		string[] scripts = { "Hero_Orc", "Hero_Frank", "Hero_Miho", "Hero_Drain" };
 		for (int i = 0; i < scripts.Length; i++)
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -164,5 +165,42 @@ public class ModeTests
 		UIInput input = (names.Length > 1 ? GameRun.Under(names[0], names[1]) : Player.FindActive(names[0])).GetComponent<UIInput>();
 		input.value = text;
 		input.Submit();
+	}
+
+	[Fact]
+	public void InTheInfinityDungeon_FrankWalksWhileAMoveButtonIsHeld()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Frank, as the lab would have given him in time, picked in the house.
+			lock (run.Store) run.Me.Set("frank", 1);
+			run.ReloadVillageAtLevel(300, "btn_infinity");
+			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
+			GameRun.Click(house, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			GameRun.Click("MYZIP(Clone)", "btn_changechar");
+			GameRun.Click("frank", "btn");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSelectChar() == "frank", "the hero changed");
+			GameRun.Click("btn_infinity");
+			GameRun.RunUntil(() => GameRun.Under("INFINITY(Clone)", "1") != null, "the floors");
+			GameRun.Click("INFINITY(Clone)", "1");
+			GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
+			GameRun.Click("root_info", "btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			Transform frank = GameManager.Instance.heroTrans;
+			Assert.IsType<Hero_Frank>(GameManager.Instance.heroScript);
+
+			// Held, each button walks him that way; lifted, he stands.
+			float x = frank.localPosition.x;
+			Player.Drag(new Vector2(1200, 100), new Vector2(1200, 100), Player.FindActive("btn_heroright"));
+			Assert.True(frank.localPosition.x > x + 10, "right: " + x + " to " + frank.localPosition.x);
+			Assert.Equal(BaseHero.HeroState.IDLE, GameManager.Instance.heroScript.state);
+			x = frank.localPosition.x;
+			Player.Drag(new Vector2(80, 100), new Vector2(80, 100), Player.FindActive("btn_heroleft"));
+			Assert.True(frank.localPosition.x < x - 10, "left: " + x + " to " + frank.localPosition.x);
+		}
 	}
 }
