@@ -203,4 +203,33 @@ public class ModeTests
 			Assert.True(frank.localPosition.x < x - 10, "left: " + x + " to " + frank.localPosition.x);
 		}
 	}
+
+	[Fact]
+	public void InAnAiBattle_MeleeSoldiersTakeTheFirstGate()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(20, "btn_ai");
+			GameRun.Click("btn_ai");
+			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the opponents");
+			GameRun.Click("root_list_user", "btn_battle");
+			GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the boosters");
+			GameRun.Click("btn_gamestart");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+
+			// Goblin warriors, who fight hand to hand (a card sends its soldier at once here): at the first gate
+			// (x 120) they stop and hit it, and each hit counts toward taking it, until it is the player's.
+			for (int i = 0; i < 3; i++)
+			{
+				GameRun.Click("card_1");
+				Player.Frames(60);
+			}
+			GameRun.RunUntil(() => game.solidierMng.aliveSolidierScriptList.Exists(s => s.helloGate && s.trans.localPosition.x < game.gateXpos[0]), "a warrior at the gate");
+			Assert.All(game.solidierMng.aliveSolidierScriptList, s => Assert.IsType<Solidier_GoblinWarrior>(s));
+			GameRun.RunUntil(() => game.aigateLife[0] == 1, "the gate taken");
+			Assert.Equal(game.aigateMaxhp[0], game.aigatehp_me[0]);
+		}
+	}
 }
