@@ -109,6 +109,30 @@ static partial class Scenes
 		}
 	}
 
+	/// <summary>The pets' prefabs (Pet/pet_TYPEGRADE) hold their pet's script (pet_waterlowest: WaterLowest;
+	/// the jjuguri's pet_jjugurijjuguri: LowestLowest) and its sprite ("sprite"). A pet's icon ("skill0",
+	/// "skill1"), shown once its stone brings it out, and the animation over it once charged ("fulleffect0",
+	/// "fulleffect1", a sprite) send its skill as the finger goes down on them: a skill
+	/// on the whole field goes off at once, one aimed goes where the finger is lifted.</summary>
+	static void Pets(PetManager pets)
+	{
+		foreach (Type script in typeof(BasePet).Assembly.GetTypes())
+		{
+			if (!script.IsSubclassOf(typeof(BasePet))) continue;
+			GameObject prefab = (GameObject)Resources.Load("Pet/pet_" + (script == typeof(LowestLowest) ? "jjugurijjuguri" : script.Name.ToLower()));
+			((BasePet)prefab.GetComponent(script)).thisSprite = prefab.transform.Find("sprite").GetComponent<tk2dSprite>();
+		}
+		Elements(pets, "scroll_pet", 2);
+		for (int i = 0; i < 2; i++)
+		{
+			pets.scroll_pet[i].name = "skill" + i;
+			Sends(pets.scroll_pet[i], pets.gameObject, "SkillClick").trigger = UIButtonMessage.Trigger.OnPress;
+			pets.skillfulleffect[i] = Button(pets.scroll_pet[i], "fulleffect" + i, pets.gameObject, "SkillClick").gameObject.AddComponent<LoopAnimation>();
+			pets.skillfulleffect[i].gameObject.AddComponent<UISprite>();
+			pets.skillfulleffect[i].GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnPress;
+		}
+	}
+
 	/// <summary>A unit's body (moveRoot/sprite), which bullets touch: its box over the sprite, tagged with
 	/// the unit's side ("Monster", "Solidier").</summary>
 	static void Body(GameObject unit, string side)

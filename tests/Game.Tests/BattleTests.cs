@@ -108,4 +108,58 @@ public class BattleTests
 			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
 		}
 	}
+
+	[Fact]
+	public void APetEquippedInTheHouse_ComesOutOfItsStones_AndItsSkillActs()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A water pet, as the lab would have made it in time, equipped in the house's first slot.
+			string code;
+			lock (run.Store)
+			{
+				code = run.Store.NextId();
+				run.Me.Pets.Add(new Pet { Code = code, Type = "water", Grade = "lowest", Level = 1 });
+			}
+			run.ReloadVillageAtLevel(1, "label_gold");
+			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
+			GameRun.Click(house, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			GameRun.Click("pet0", "btn_pet");
+			GameRun.Click(code, "btn");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetEquipPet(0) == code, "the pet equipped");
+
+			// In the battle each of its stones picked up brings it out and charges its skill.
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			BasePet pet = null;
+			GameRun.RunUntil(() =>
+			{
+				GameObject stone = Array.Find(game.StoneRoot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("stone"))?.gameObject;
+				if (stone != null) Player.Click(stone);
+				if (pet == null && Player.FindActive("skill0") != null)
+				{
+					// Out: its icon shows, and a touch on it before five stones does nothing.
+					pet = (BasePet)UnityEngine.Object.FindObjectOfType(typeof(WaterLowest));
+					Assert.True(pet.gameObject.activeSelf);
+					int charged = game.petMng.stonecount[0];
+					Player.Touch(new Vector2(100, 100), Player.FindActive("skill0"));
+					Assert.Equal(charged, game.petMng.stonecount[0]);
+					Assert.False(pet.isSkilling);
+				}
+				GameRun.PlayBattle();
+				return game.petMng.stonecount[0] == 5 && MonsterManager.Instance.AliveMonsterList.Count > 0 || game.GetGameFinish();
+			}, "five stones");
+			Assert.Equal(5, game.petMng.stonecount[0]);
+
+			// Charged, a touch on its icon: the water pet's burst at the monsters nearest it, and the charge spent.
+			Player.Touch(new Vector2(100, 100), Player.FindActive("skill0"));
+			Assert.True(pet.isSkilling);
+			Assert.Equal(0, game.petMng.stonecount[0]);
+		}
+	}
 }
