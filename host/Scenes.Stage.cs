@@ -89,15 +89,15 @@ static partial class Scenes
 		Set(game, "auto_solidier", Button(null, "auto_solidier", game.gameObject, "SolidierAuto").gameObject.AddComponent<UISprite>());
 		// The hero's move buttons ("btn_heroleft", "btn_heroright"): held, he walks that way (the infinity
 		// dungeon's hero points them at himself); the finger down sends HeroBtnOver_*, lifted HeroBtnOut_*.
-		foreach (string side in new[] { "Left", "Right" })
+		foreach (string[] side in new[] { new[] { "btn_heroleft", "HeroBtnOver_Left", "HeroBtnOut_Left" }, new[] { "btn_heroright", "HeroBtnOver_Right", "HeroBtnOut_Right" } })
 		{
-			GameObject button = Child(null, "btn_hero" + side.ToLower());
-			Set(game, "btn_hero" + side.ToLower(), button);
-			foreach (UIButtonMessage.Trigger trigger in new[] { UIButtonMessage.Trigger.OnPress, UIButtonMessage.Trigger.OnRelease })
+			GameObject button = Child(null, side[0]);
+			Set(game, side[0], button);
+			for (int i = 1; i <= 2; i++)
 			{
 				UIButtonMessage message = button.AddComponent<UIButtonMessage>();
-				message.functionName = (trigger == UIButtonMessage.Trigger.OnPress ? "HeroBtnOver_" : "HeroBtnOut_") + side;
-				message.trigger = trigger;
+				message.functionName = side[i];
+				message.trigger = i == 1 ? UIButtonMessage.Trigger.OnPress : UIButtonMessage.Trigger.OnRelease;
 			}
 		}
 		string[] scripts = { "Hero_Orc", "Hero_Frank", "Hero_Miho", "Hero_Drain" };
