@@ -51,6 +51,15 @@ static partial class Scenes
 		PrefabButton(totals.gameObject, "btn_close", "Close");
 	}
 
+	/// <summary>A reward box's buy button ("real_itemN/btn_buy"), shown on the boxes still closed once one
+	/// is open: it opens that box too, for cash.</summary>
+	static void BuyBox(ItemSelect_New select, int i, GameObject box)
+	{
+		UnityEngine.Object.Destroy(select.card_btn_buy[i]);
+		select.card_btn_buy[i] = Button(box, "btn_buy", select.gameObject, "ContinueBoxSelect").gameObject;
+		select.card_btn_buy[i].AddComponent<BoxCollider>();
+	}
+
 	/// <summary>The story of a stage: its line and speakers' names, "btn_nextclick" shows the next
 	/// line, the choices "select_0..2" take their branch, "btn_skip" goes to the story's end.</summary>
 	static void MainStory()
@@ -71,17 +80,56 @@ static partial class Scenes
 	/// <summary>The heroes' prefabs (Char/char_NAME) hold their hero's script (hark's is Hero_Orc) and the
 	/// tag "Player", by which the battle tells the hero's fall from a monster's. The battle's camera is
 	/// pixel-perfect (tk2d): a point of the screen is a point of the field, where a touch aims the hero's shot.
-	/// The hero's auto button ("auto_char") switches his shooting by himself on and off.</summary>
+	/// The hero's auto button ("auto_char") switches his shooting by himself on and off, the soldiers' one
+	/// ("auto_solidier") their sending by themselves.</summary>
 	static void Heroes(GameManager game, Camera camera)
 	{
 		camera.orthographicSize = 360;
 		Set(game, "auto_char", Button(null, "auto_char", game.gameObject, "CharAuto").gameObject.AddComponent<UISprite>());
+		Set(game, "auto_solidier", Button(null, "auto_solidier", game.gameObject, "SolidierAuto").gameObject.AddComponent<UISprite>());
+		// The hero's move buttons ("btn_heroleft", "btn_heroright"): held, he walks that way (the infinity
+		// dungeon's hero points them at himself); the finger down sends HeroBtnOver_*, lifted HeroBtnOut_*.
+		foreach (string[] side in new[] { new[] { "btn_heroleft", "HeroBtnOver_Left", "HeroBtnOut_Left" }, new[] { "btn_heroright", "HeroBtnOver_Right", "HeroBtnOut_Right" } })
+		{
+			GameObject button = Child(null, side[0]);
+			Set(game, side[0], button);
+			for (int i = 1; i <= 2; i++)
+			{
+				UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+				message.functionName = side[i];
+				message.trigger = i == 1 ? UIButtonMessage.Trigger.OnPress : UIButtonMessage.Trigger.OnRelease;
+			}
+		}
 		string[] scripts = { "Hero_Orc", "Hero_Frank", "Hero_Miho", "Hero_Drain" };
 		for (int i = 0; i < scripts.Length; i++)
 		{
 			GameObject hero = (GameObject)Resources.Load("Char/char_" + new[] { "hark", "frank", "miho", "drain" }[i]);
 			hero.GetComponent(typeof(BaseHero).Assembly.GetType(scripts[i]));
 			hero.tag = "Player";
+		}
+	}
+
+	/// <summary>The pets' prefabs (Pet/pet_TYPEGRADE) hold their pet's script (pet_waterlowest: WaterLowest;
+	/// the jjuguri's pet_jjugurijjuguri: LowestLowest) and its sprite ("sprite"). A pet's icon ("skill0",
+	/// "skill1"), shown once its stone brings it out, and the animation over it once charged ("fulleffect0",
+	/// "fulleffect1", a sprite) send its skill as the finger goes down on them: a skill
+	/// on the whole field goes off at once, one aimed goes where the finger is lifted.</summary>
+	static void Pets(PetManager pets)
+	{
+		foreach (Type script in typeof(BasePet).Assembly.GetTypes())
+		{
+			if (!script.IsSubclassOf(typeof(BasePet))) continue;
+			GameObject prefab = (GameObject)Resources.Load("Pet/pet_" + (script == typeof(LowestLowest) ? "jjugurijjuguri" : script.Name.ToLower()));
+			((BasePet)prefab.GetComponent(script)).thisSprite = prefab.transform.Find("sprite").GetComponent<tk2dSprite>();
+		}
+		Elements(pets, "scroll_pet", 2);
+		for (int i = 0; i < 2; i++)
+		{
+			pets.scroll_pet[i].name = "skill" + i;
+			Sends(pets.scroll_pet[i], pets.gameObject, "SkillClick").trigger = UIButtonMessage.Trigger.OnPress;
+			pets.skillfulleffect[i] = Button(pets.scroll_pet[i], "fulleffect" + i, pets.gameObject, "SkillClick").gameObject.AddComponent<LoopAnimation>();
+			pets.skillfulleffect[i].gameObject.AddComponent<UISprite>();
+			pets.skillfulleffect[i].GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnPress;
 		}
 	}
 

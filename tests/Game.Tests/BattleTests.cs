@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +48,118 @@ public class BattleTests
 			GameRun.Click("btn_start");
 			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 			Assert.Equal(2, SaveLoadManager.Instance.GetMaxStage());
+		}
+	}
+
+	[Fact]
+	public void TheSoldiersAutoButton_FromLevelFive_SendsThemByThemselves()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(5, "label_gold");
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+
+			// No card touched: once switched on, the soldiers go down the lanes by themselves.
+			int cards = game.amountSolidier.Sum();
+			GameRun.Click("auto_solidier");
+			Assert.True(game.auto_solidier.enabled);
+			GameRun.RunUntil(() => game.solidierMng.aliveSolidierList.Count >= 3, "three soldiers sent");
+			Assert.True(game.amountSolidier.Sum() <= cards - 3, "the cards did not count them");
+		}
+	}
+
+	[Fact]
+	public void AfterAWin_ASecondRewardBoxIsBoughtForCash()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.PlayStageOne();
+			GameRun.RunUntil(() => Player.FindActive("ItemSelect") != null, "the reward boxes");
+			GameRun.Click("real_item1");
+			GameRun.RunUntil(() => GameRun.Under("real_item2", "btn_buy") != null, "the buy buttons");
+			int cash;
+			Dictionary<string, int> had;
+			lock (run.Store)
+			{
+				cash = run.Me.I("cash");
+				had = new Dictionary<string, int>(run.Me.Items);
+				foreach (string k in new[] { "gold", "food", "darksoul", "sotang" }) had[k] = run.Me.I(k);
+			}
+
+			// The second box's buy button: 10 cash (resultadd_ingame_1) on the server, the box opens.
+			GameRun.Click("real_item2", "btn_buy");
+			GameRun.RunUntil(() => GameRun.Under("real_item2", "btn_buy") == null, "the second box open");
+			// Its item is the player's on the server.
+			KeyValuePair<string, int> bought = Assert.Single(GameManager.Instance.addBuyItemList);
+			lock (run.Store)
+			{
+				Assert.Equal(cash - 10, run.Me.I("cash"));
+				if (bought.Key != "x") Assert.Equal(had.GetValueOrDefault(bought.Key) + bought.Value, char.IsDigit(bought.Key[0]) ? run.Me.Item(bought.Key) : run.Me.I(bought.Key));
+			}
+			Assert.Equal(cash - 10, SaveLoadManager.Instance.GetProperty("cash"));
+			Assert.NotNull(GameRun.Under("real_item3", "btn_buy"));
+			Assert.Equal("20", GameRun.Under("ItemSelect", "card_cashprice2").transform.Find("label").GetComponent<UILabel>().text);
+			GameRun.Click("ItemSelect", "btn_next");
+			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+		}
+	}
+
+	[Fact]
+	public void APetEquippedInTheHouse_ComesOutOfItsStones_AndItsSkillActs()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A water pet, as the lab would have made it in time, equipped in the house's first slot.
+			string code;
+			lock (run.Store)
+			{
+				code = run.Store.NextId();
+				run.Me.Pets.Add(new Pet { Code = code, Type = "water", Grade = "lowest", Level = 1 });
+			}
+			run.ReloadVillageAtLevel(1, "label_gold");
+			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
+			GameRun.Click(house, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			GameRun.Click("pet0", "btn_pet");
+			GameRun.Click(code, "btn");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetEquipPet(0) == code, "the pet equipped");
+
+			// In the battle each of its stones picked up brings it out and charges its skill.
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			BasePet pet = null;
+			GameRun.RunUntil(() =>
+			{
+				GameObject stone = Array.Find(game.StoneRoot.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("stone"))?.gameObject;
+				if (stone != null) Player.Click(stone);
+				if (pet == null && Player.FindActive("skill0") != null)
+				{
+					// Out: its icon shows, and a touch on it before five stones does nothing.
+					pet = (BasePet)UnityEngine.Object.FindObjectOfType(typeof(WaterLowest));
+					Assert.True(pet.gameObject.activeSelf);
+					int charged = game.petMng.stonecount[0];
+					Player.Touch(new Vector2(100, 100), Player.FindActive("skill0"));
+					Assert.Equal(charged, game.petMng.stonecount[0]);
+					Assert.False(pet.isSkilling);
+				}
+				GameRun.PlayBattle();
+				return game.petMng.stonecount[0] == 5 && MonsterManager.Instance.AliveMonsterList.Count > 0 || game.GetGameFinish();
+			}, "five stones");
+			Assert.Equal(5, game.petMng.stonecount[0]);
+
+			// Charged, a touch on its icon: the water pet's burst at the monsters nearest it, and the charge spent.
+			Player.Touch(new Vector2(100, 100), Player.FindActive("skill0"));
+			Assert.True(pet.isSkilling);
+			Assert.Equal(0, game.petMng.stonecount[0]);
 		}
 	}
 }
