@@ -20,6 +20,10 @@ static partial class Scenes
 		GameObject view = Root("panel_viewWindow", typeof(ViewWindow));
 		Set(menu, "panel_viewWindow", view);
 		Set(view.GetComponent<ViewWindow>(), "root_up_storage", Child(view, "root_up_storage"));
+		// The skill buttons of a hero's or a pet's info ("skillbtn_0".."skillbtn_2", as the panels tell them
+		// apart) show the skill's text, and a tap on that text ("obj_skillinfo") closes it.
+		for (int i = 0; i < 3; i++) view.GetComponent<ViewWindow>().btn_skill[i].name = "skillbtn_" + i;
+		Set(view.GetComponent<ViewWindow>(), "obj_skillinfo", Button(view, "obj_skillinfo", view, "CloseSkillInfo").gameObject);
 		// Its two buttons of an upgrade: the blue one (with food) and the yellow one (at once, for cash).
 		foreach (string kind in new[] { "blue", "now" })
 		{

@@ -14,6 +14,8 @@ static partial class Scenes
 		GameObject notice = Resources.Load("UI_MENU/NOTICE") as GameObject;
 		notice.GetComponent<MSBNotice>();
 		RealButton(notice, "btn_close", notice, "Close");
+		// Its "don't show again" box.
+		RealButton(notice, "btn_check", notice, "CheckView");
 
 		GoldCart(menu);
 		MyZip();
@@ -25,17 +27,20 @@ static partial class Scenes
 	}
 
 	/// <summary>The cart's icon in the village (shown while the cart is in), and its panel: the row
-	/// root the offers fill ("root_shop/N" buys offer N).</summary>
+	/// root the offers fill ("root_shop/N" buys offer N), and "btn_reset", new offers for an ad.</summary>
 	static void GoldCart(MenuManager menu)
 	{
 		Set(menu, "obj_goldcart", Button(null, "obj_goldcart", menu.gameObject, "OpenGoldCart").gameObject);
 		GameObject cart = Resources.Load("UI_MENU/GOLDCART") as GameObject;
 		Put(cart.GetComponent<GoldCart>(), "root_shop", RealPart(cart, "root_shop", typeof(UIScrollView)));
+		// The new offers for an ad, while the day's one is not used.
+		Put(cart.GetComponent<GoldCart>(), "btn_reset", RealButton(cart, "btn_reset", cart, "ResetView").gameObject);
 	}
 
 	/// <summary>The house's panel: the hero's story in its scroll view; "btn_changechar" opens the
 	/// four heroes (their "btn" selects one); a pet slot's "pet0/btn_pet" opens the pet tabs
-	/// ("menu_all", "menu_air" ...), each a root of rows whose "btn" equips that pet.</summary>
+	/// ("menu_all", "menu_air" ...), each a root of rows whose "btn" equips that pet; "pet0/pet_view"
+	/// shows the equipped pet; "btn_solidier" and "btn_scroll" lead to the barracks and the blacksmith.</summary>
 	static void MyZip()
 	{
 		GameObject prefab = Resources.Load("UI_MENU/MYZIP") as GameObject;
@@ -47,7 +52,7 @@ static partial class Scenes
 		GameObject chars = RealPart(back, "inven_char");
 		Put(zip, "inven_char", chars);
 		// The arrays' elements are the prefab's own, not the blanks that stood in them.
-		foreach (string field in new[] { "root_char", "petmenuout", "root_pet" }) Put(zip, field, ((System.Array)typeof(MyZip).GetField(field).GetValue(zip)).Clone());
+		foreach (string field in new[] { "root_char", "petmenuout", "root_pet", "pet_view" }) Put(zip, field, ((System.Array)typeof(MyZip).GetField(field).GetValue(zip)).Clone());
 		string[] heroes = { "hark", "frank", "miho", "drain" };
 		for (int i = 0; i < heroes.Length; i++)
 		{
@@ -58,7 +63,15 @@ static partial class Scenes
 			zip.root_char[i].transform.SetParent(chars.transform, false);
 			Button(zip.root_char[i], "btn", prefab, "SelectChar").gameObject.AddComponent<UISprite>().gameObject.AddComponent<BoxCollider>();
 		}
-		for (int i = 0; i < 2; i++) RealButton(RealPart(prefab, "pet" + i), "btn_pet", prefab, "ChangePet");
+		// A pet slot's view button ("pet0/pet_view", shown while a pet is equipped there) shows the pet's info.
+		for (int i = 0; i < 2; i++)
+		{
+			RealButton(RealPart(prefab, "pet" + i), "btn_pet", prefab, "ChangePet");
+			zip.pet_view[i] = RealButton(RealPart(prefab, "pet" + i), "pet_view", prefab, "ViewOutPet").gameObject;
+		}
+		// The army's and the scrolls' boxes ask to go to the barracks and to the blacksmith.
+		RealButton(prefab, "btn_solidier", prefab, "OpenAskBarracks");
+		RealButton(prefab, "btn_scroll", prefab, "OpenAskScroll");
 		// The tabs share one parent, where ChangePet finds "menu_all"; the roots are in the order of MyZip's PET_* values.
 		GameObject tabs = RealPart(back, "inven_menu");
 		Put(zip, "inven_menu", tabs);

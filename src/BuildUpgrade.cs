@@ -831,7 +831,7 @@ public class BuildUpgrade : MonoBehaviour {
 				{
 					// The callback refreshes money, buildings and character exp once the server
 					// confirms.
-					menuMng.Coroutine_BuildingUpgrade(myType,myCode,nextLevel,true,CallBack_Upgrade);
+					menuMng.Coroutine_BuildingUpgrade(myType,myCode,nextLevel,true,CallBack_MyzipUpgrade);
 				}
 				else
 				{

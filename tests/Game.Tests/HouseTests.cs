@@ -21,6 +21,11 @@ public class HouseTests
 			run.BootToVillage();
 			// Past the tutorial its panel is hidden, so the notice opens and purchases are not the tutorial's free ones.
 			Assert.Null(Player.FindActive("panel_tuto"));
+			// Its box "don't show again", ticked, is kept for the next start.
+			MSBNotice notice = Player.FindActive("NOTICE(Clone)").GetComponent<MSBNotice>();
+			GameRun.Click("NOTICE(Clone)", "btn_check");
+			Assert.True(notice.checkicon.activeSelf);
+			Assert.Equal(0, SaveLoadManager.Instance.GetOption(DataBase.Instance.gameNoticeList[0]));
 			GameRun.Click("NOTICE(Clone)", "btn_close");
 			Player.Frames(2);
 			Assert.Null(Player.FindActive("NOTICE(Clone)"));
@@ -49,6 +54,13 @@ public class HouseTests
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => PopupText() == "Not enough dark souls.", "the dark souls refused");
 			lock (run.Store) Assert.Equal(3000, user.I("gold"));
+
+			// An ad watched brings new offers, none of them bought, once: the button then hides.
+			GameRun.Click("GOLDCART(Clone)", "btn_reset");
+			Transform offers = GameRun.Under("GOLDCART(Clone)", "root_shop").transform;
+			GameRun.RunUntil(() => { lock (run.Store) return user.I("cart_reset") == 1 && offers.Cast<Transform>().Select(t => t.name).SequenceEqual(user.CartItems.Select(i => i.ToString())); }, "the new offers");
+			Assert.All(offers.Cast<Transform>(), t => Assert.Equal("BuyItem", t.GetComponent<UIButtonMessage>().functionName));
+			Assert.Null(GameRun.Under("GOLDCART(Clone)", "btn_reset"));
 		}
 	}
 
@@ -95,6 +107,60 @@ public class HouseTests
 			GameRun.Click("btn_skip");
 			GameRun.RunUntil(() => Player.SceneName == "Game" && (BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero)) != null, "the battle's hero");
 			Assert.Equal("frank", typeof(BaseHero).GetField("heroName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue((BaseHero)UnityEngine.Object.FindObjectOfType(typeof(BaseHero))));
+		}
+	}
+
+	[Fact]
+	public void TheHouseShowsItsPetLeadsToTheBarracksAndTheBlacksmithAndIsUpgraded()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A pet, as the lab would have given it in time.
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			string pet;
+			lock (run.Store)
+			{
+				pet = run.Store.NextId();
+				user.Pets.Add(new Pet { Code = pet, Type = "water", Grade = "lowest", Level = 1 });
+			}
+			run.ReloadVillageAtLevel(1, "label_gold");
+			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
+			GameRun.Click(house, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+
+			// The slot's view shows only with a pet in it; then the pet's info, its skill's text, and a tap closes that.
+			Assert.Null(GameRun.Under("pet0", "pet_view"));
+			GameRun.Click("pet0", "btn_pet");
+			GameRun.Click(pet, "btn");
+			GameRun.RunUntil(() => GameRun.Under("pet0", "pet_view") != null, "the pet equipped");
+			GameRun.Click("pet0", "pet_view");
+			ViewWindow view = SaveLoadManager.Instance.menuMng.mng_viewwindow;
+			Assert.Equal(DataBase.Instance.GetText("petInfo_title", "waterlowest") + " Lv. 1", view.label_title.text);
+			GameRun.Click("skillbtn_0");
+			Assert.NotEmpty(view.label_skillinfo.text);
+			Assert.NotNull(Player.FindActive("obj_skillinfo"));
+			GameRun.Click("obj_skillinfo");
+			Assert.Null(Player.FindActive("obj_skillinfo"));
+
+			// The scrolls' box leads to the blacksmith, which the village lacks; the army's to the barracks.
+			GameRun.Click("MYZIP(Clone)", "btn_scroll");
+			Assert.Equal("Make scrolls at the blacksmith?", PopupText());
+			GameRun.Click("popup_window_btn_blue");
+			Assert.Equal("You have no blacksmith.", PopupText());
+			GameRun.Click("MYZIP(Clone)", "btn_solidier");
+			Assert.Equal("Make soldiers at the barracks?", PopupText());
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Player.FindActive("root_sol") != null, "the barracks");
+			Assert.Null(Player.FindActive("MYZIP(Clone)"));
+
+			// The house's upgrade, for its 2,000 gold.
+			GameRun.Click(house, "tile");
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => GameRun.Text("label_gold") == "3,000", "the upgrade paid");
+			lock (run.Store) Assert.Equal(3000, user.I("gold"));
 		}
 	}
 
