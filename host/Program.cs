@@ -10,8 +10,8 @@
 //   touch X Y [NAME]  a tap at the screen point X Y (pixels from the bottom left) over two frames: the
 //                     finger goes down, then lifts; NAME, the object under it (there are no colliders
 //                     to find it by), gets the press and the click
-//   drag X1 Y1 X2 Y2 [NAME]  the finger goes down at X1 Y1, moves to X2 Y2 over ten frames, rests a
-//                     frame and lifts; NAME, the object it went down on, gets the press and the release
+//   drag X1 Y1 X2 Y2 [NAME [N]]  the finger goes down at X1 Y1, moves to X2 Y2 over ten frames (or N),
+//                     rests a frame and lifts; NAME, the object it went down on, gets the press and the release
 //   back              the back key, for one frame
 //   quit
 // Each scene that loads is printed as "scene: NAME".
@@ -109,7 +109,7 @@ static class Program
 			GameObject on = args.Length > count + 1 ? Find(args[count + 1]) : null;
 			if (args.Length > count + 1 && on == null) return;
 			if (count == 2) Player.Touch(new Vector2(at[0], at[1]), on);
-			else Player.Drag(new Vector2(at[0], at[1]), new Vector2(at[2], at[3]), on);
+			else Player.Drag(new Vector2(at[0], at[1]), new Vector2(at[2], at[3]), on, args.Length > 6 && int.TryParse(args[6], out int steps) ? steps : 10);
 			PrintScene();
 			break;
 		case "back":

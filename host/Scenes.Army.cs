@@ -33,8 +33,8 @@ static partial class Scenes
 		}
 	}
 
-	/// <summary>The barracks' panel: the soldiers' slots (a tap on one makes a soldier) under their
-	/// scroll view, the queue's rows, the army's counts with their discharge buttons and popup, the
+	/// <summary>The barracks' panel: the soldiers' slots (a tap on one makes a soldier, a press
+	/// held makes more) under their scroll view, the arrows to the other barracks, the queue's rows, the army's counts with their discharge buttons and popup, the
 	/// finish-now button. The prefab is the same on each load of the village.</summary>
 	static void Barracks()
 	{
@@ -59,8 +59,18 @@ static partial class Scenes
 		foreach (string step in new[] { "leftleft", "left", "right", "rightright" }) PrefabButton(discharge, step, prefab, "ClickCounting");
 		PrefabButton(discharge, "btn_ok", prefab, "DischargeOK");
 		PrefabButton(discharge, "btn_close", prefab, "CloseDischarge");
-		// A soldier's slot: a tap on it makes one.
-		PrefabButton(Resources.Load("UI/barracks_sollist") as GameObject, "", null, "CreateSolidier");
+		// The arrows between the village's barracks, shown where it has more than one.
+		Set(barracks, "btn_prevbarracks", Button(prefab, "btn_prevbarrack", prefab, "MoveBarracks").gameObject);
+		Set(barracks, "btn_nextbarracks", Button(prefab, "btn_nextbarrack", prefab, "MoveBarracks").gameObject);
+		// A soldier's slot: a tap on it makes one, and held down it makes one after a second, then
+		// one every 0.15 s until it is lifted.
+		GameObject slot = Resources.Load("UI/barracks_sollist") as GameObject;
+		PrefabButton(slot, "", null, "CreateSolidier");
+		UIButtonMessage press = slot.AddComponent<UIButtonMessage>(), release = slot.AddComponent<UIButtonMessage>();
+		press.functionName = "ClickStartSolidier";
+		press.trigger = UIButtonMessage.Trigger.OnPress;
+		release.functionName = "ReleaseStartSolidier";
+		release.trigger = UIButtonMessage.Trigger.OnRelease;
 	}
 
 	/// <summary>The lab's panel: the tabs of heroes, pets and soldiers, the pets' tabs of the four

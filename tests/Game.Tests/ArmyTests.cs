@@ -104,6 +104,47 @@ public class ArmyTests
 	}
 
 	[Fact]
+	public void BarracksSlotHeldQueuesSoldiersAndTheArrowsGoToTheOtherBarracks()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A second barracks, which a house of level 2 allows: the house raised and the barracks built and
+			// finished on the server as the upgrade and the build list would (not this test's job).
+			string house = SaveLoadManager.Instance.GetBuildIndexs("myzip");
+			run.Post("BUILD/LevelUpBuilding.php", "code", house);
+			run.Post("BUILD/LevelUpFinishWorldBuilding.php", "code", house, "cash", "0");
+			string second = run.Post("BUILD/CreateWorldBuilding.php", "name", "barracks", "row", "50", "col", "56").Split('|')[1];
+			run.Post("BUILD/LevelUpFinishWorldBuilding.php", "code", second, "cash", "0");
+			SceneManager.Instance.LoadScene("Menu");
+			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive(second) != null, "the village with its second barracks");
+			string first = SaveLoadManager.Instance.GetBuildIndexs("barracks").Split('|')[0];
+			GameRun.Click(first, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.RunUntil(() => Player.FindActive("root_sol") != null, "the barracks");
+			UILabel army = Player.FindActive("label_allcount").GetComponent<UILabel>();
+			Func<string> Title = () => GameRun.Under("panel_all", "label_title").GetComponent<UILabel>().text;
+
+			// Held two seconds, the shield elemental's slot queues one after a second, then one every 0.15 s
+			// until the supply is full (16 of 20 at the start, 1 each).
+			Player.Drag(new Vector2(640, 360), new Vector2(640, 360), GameRun.Under("root_sol", "shieldelemental"), 58);
+			Assert.Equal("Army 20 / 20", army.text);
+			Assert.Equal("Not enough army supply.", Popup());
+			GameRun.RunUntil(() => { lock (run.Store) return run.Me.Makes.Sum(m => m.Count) == 4; }, "the queue on the server");
+			lock (run.Store) Assert.All(run.Me.Makes, m => Assert.Equal(first, m.BuildIndex));
+
+			// The arrows go round the two barracks.
+			Assert.Equal("Barracks 1", Title());
+			GameRun.Click("btn_nextbarrack");
+			Assert.Equal("Barracks 2", Title());
+			GameRun.Click("btn_nextbarrack");
+			Assert.Equal("Barracks 1", Title());
+			GameRun.Click("btn_prevbarrack");
+			Assert.Equal("Barracks 2", Title());
+		}
+	}
+
+	[Fact]
 	public void LabLevelsUpAHeroByItsTimeAndASoldierAtOnce()
 	{
 		using (GameRun run = new GameRun())
