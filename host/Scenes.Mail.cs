@@ -63,7 +63,8 @@ static partial class Scenes
 
 	/// <summary>The mail icon ("mainicon_mail") and UI_MENU/MAIL: its six tabs (the sprites the code
 	/// marks, named as the tab each sends), select all ("btn_selectall"), take the selected
-	/// ("btn_bringgift"), the row root and the ten cards of a ticket's reveal; a row (UI/mailitem,
+	/// ("btn_bringgift"), the date order ("btn_dateorder"), the list again ("btn_refresh"), the delete of
+	/// the mail last touched ("btn_maildelete"), the row root and the ten cards of a ticket's reveal; a row (UI/mailitem,
 	/// named after the mail's id) holds "back_check" that selects it, "icon" that tells its gift, and
 	/// "btn_delete", with its check mark hidden.</summary>
 	static void MailPanel(MenuManager menu)
@@ -79,6 +80,11 @@ static partial class Scenes
 		Button(panel, "btn_selectall", panel, "SelectAll");
 		Button(panel, "btn_bringgift", panel, "BringAllGift");
 		Button(panel, "btn_close", panel, "Close");
+		// The date order's button (turns the rows newest or oldest first), the list fetched again, and
+		// the delete of the mail last touched.
+		Button(panel, "btn_dateorder", panel, "ClickDateOrder");
+		Button(panel, "btn_refresh", panel, "NowMailCheck");
+		Button(panel, "btn_maildelete", panel, "DeleteMail_Popup");
 		mail.root_mail = Child(panel, "root_mail", typeof(UIScrollView)).transform;
 		Elements(mail, "item_realobj", 10);
 		Elements(mail, "item_gachaani", 10);

@@ -67,6 +67,48 @@ public class MailTests
 	}
 
 	[Fact]
+	public void MailOrderedByDateFetchedAgainAndTheTouchedOneDeleted()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Presents from the team, one sent yesterday.
+			string old, recent, later;
+			lock (run.Store)
+			{
+				GameServerStandIn.Mail first = run.Store.AddMail(run.Me, "#gmpresent1#", "gold", 200);
+				first.Date = Store.T(System.DateTime.Now.AddDays(-1));
+				old = first.Id;
+				recent = run.Store.AddMail(run.Me, "#gmpresent1#", "food", 100).Id;
+			}
+			GameRun.Click("mainicon_mail");
+			GameRun.RunUntil(() => Player.FindActive(old) != null && Player.FindActive(recent) != null, "the mail list");
+			System.Func<string, float> Y = id => Player.FindActive(id).transform.localPosition.y;
+
+			// Newest first, then the date order turns it round, and back.
+			Assert.True(Y(recent) > Y(old));
+			GameRun.Click("btn_dateorder");
+			Assert.True(Y(old) > Y(recent));
+			GameRun.Click("btn_dateorder");
+			Assert.True(Y(recent) > Y(old));
+
+			// A mail that came while the list was open shows once it is fetched again.
+			lock (run.Store) later = run.Store.AddMail(run.Me, "#gmpresent1#", "cash", 10).Id;
+			Player.Frames(5);
+			Assert.Null(Player.FindActive(later));
+			GameRun.Click("btn_refresh");
+			GameRun.RunUntil(() => Player.FindActive(later) != null, "the list fetched again");
+
+			// The delete takes the mail last touched, after its confirm.
+			Player.Click(Player.FindActive(old).transform.Find("back_check").gameObject);
+			GameRun.Click("btn_maildelete");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Player.FindActive(old) == null, "the mail deleted");
+			lock (run.Store) Assert.Equal(new[] { recent, later }, run.Me.Mails.Select(m => m.Id));
+		}
+	}
+
+	[Fact]
 	public void AttendanceWeekReachedClaimedNotYetAndAlready()
 	{
 		using (GameRun run = new GameRun())
