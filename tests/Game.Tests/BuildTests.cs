@@ -264,6 +264,13 @@ public class BuildTests
 			GameRun.RunUntil(() => Player.SceneName == "FriendMap" && Player.FindActive("btn_home") != null, "the friend's village");
 			Assert.Null(Player.FindActive("popup_exit"));
 			Player.Back();
+			// Its link to the community page, where the game is downloaded (its Yes ends the process).
+			System.IO.TextWriter console = Console.Out;
+			System.IO.StringWriter opened = new System.IO.StringWriter();
+			Console.SetOut(opened);
+			try { GameRun.Click("btn_exitdownload"); }
+			finally { Console.SetOut(console); }
+			Assert.Contains("OpenURL: https://community.example/village", opened.ToString());
 			GameRun.Click("btn_exitno");
 			Assert.Null(Player.FindActive("popup_exit"));
 		}
