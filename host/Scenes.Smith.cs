@@ -35,7 +35,7 @@ static partial class Scenes
 	/// pet book's four element tabs ("menu_air" ...) over a panel each ("panel_AIR" ...), whose pets'
 	/// gifts ("gift", hidden until a pet is at its top level) take the pet book's reward; the rune book's
 	/// three kind tabs ("menu_attack" ...) over each soldier's rune lists ("rune_shieldelemental" ...),
-	/// whose grids the sets' rows fill.</summary>
+	/// whose grids the sets' rows fill; a pet's or a rune's "slot" shows its info.</summary>
 	static void Book()
 	{
 		GameObject book = Resources.Load("UI_MENU/BOOK") as GameObject;
@@ -50,6 +50,9 @@ static partial class Scenes
 		Put(script, "petpanel", System.Array.ConvertAll(elements, e => book.transform.Find("panel_pet/panel_" + e.ToUpper()).gameObject));
 		foreach (GameObject panel in script.petpanel)
 			foreach (string pet in pets) PrefabButton(book, "panel_pet/" + panel.name + "/pet_" + pet + "/gift", "giftclick").SetActive(false);
+		// A pet's slot shows its info (the locked ones, "lock0" .., are no pet of the tables).
+		foreach (GameObject panel in script.petpanel)
+			for (int i = 0; i < 5; i++) PrefabButton(book, "panel_pet/" + panel.name + "/pet_" + pets[i] + "/slot", "petPopup");
 		Put(script, "runemenuout", System.Array.ConvertAll(kinds, k => PrefabButton(book, "panel_rune/menu_" + k, "ChangeRuneMenu")));
 		Put(script, "runelist", System.Array.ConvertAll(soldiers, s => book.transform.Find("panel_rune/rune_" + s).gameObject));
 		// The soldiers' list ("btn_runesolidier" opens it) picks whose runes show; a set's gift
@@ -57,7 +60,10 @@ static partial class Scenes
 		PrefabButton(book, "panel_rune/btn_runesolidier", "OpenChangeList");
 		Put(script, "runeHide", book.transform.Find("panel_rune/runeHide").gameObject);
 		foreach (string soldier in soldiers) PrefabButton(book, "panel_rune/runeHide/" + soldier, "ChangeRuneList");
-		(Resources.Load("UI/book_rune") as GameObject).transform.Find("gift/gift_on").GetComponent<UIButtonMessage>().functionName = "giftclick_rune";
+		GameObject set = Resources.Load("UI/book_rune") as GameObject;
+		set.transform.Find("gift/gift_on").GetComponent<UIButtonMessage>().functionName = "giftclick_rune";
+		// A rune's slot in a set ("rune_0/slot" .. "rune_4/slot") shows that rune's info.
+		for (int i = 0; i < 5; i++) set.transform.Find("rune_" + i + "/slot").GetComponent<UIButtonMessage>().functionName = "runePopup";
 	}
 
 	/// <summary>The blacksmith's panel: its two tabs ("menu_make", "menu_lab"), the make panel with the

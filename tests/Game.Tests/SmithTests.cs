@@ -153,6 +153,29 @@ public class SmithTests
 	}
 
 	[Fact]
+	public void BookShowsAPetsInfoAndARunesInfo()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			ViewWindow view = SaveLoadManager.Instance.menuMng.mng_viewwindow;
+			// A pet of the air book, not collected: its top level's stats.
+			GameRun.Click("mainicon_book");
+			GameRun.RunUntil(() => DataBase.Instance.loadingList.Count == 0, "the book");
+			Player.Click(Player.FindActive("panel_AIR").transform.Find("pet_lowest/slot").gameObject);
+			Assert.Equal(DataBase.Instance.GetText("petInfo_title", "airlowest") + " Lv. 10", view.label_title.text);
+			Assert.Equal(DataBase.Instance.GetText("petInfo_story", "airlowest"), view.label_infocenter.text);
+
+			// The goblin warrior's first attack set: its first rune.
+			GameRun.Click("menu_rune");
+			RuneSet("goblinwarrior");
+			Player.Click(Player.FindActive("rune_goblinwarrior").transform.Find("attack/Grid/1/rune_0/slot").gameObject);
+			Assert.Equal("Blow I", view.label_title.text);
+			Assert.NotNull(Player.FindActive("panel_viewWindow"));
+		}
+	}
+
+	[Fact]
 	public void BlackPlaceEquipsReleasesChangesAndDeletesRunes()
 	{
 		using (GameRun run = new GameRun())
