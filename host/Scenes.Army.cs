@@ -23,7 +23,11 @@ static partial class Scenes
 		// The skill buttons of a hero's or a pet's info ("skillbtn_0".."skillbtn_2", as the panels tell them
 		// apart) show the skill's text, and a tap on that text ("obj_skillinfo") closes it.
 		for (int i = 0; i < 3; i++) view.GetComponent<ViewWindow>().btn_skill[i].name = "skillbtn_" + i;
-		Set(view.GetComponent<ViewWindow>(), "obj_skillinfo", Button(view, "obj_skillinfo", view, "CloseSkillInfo").gameObject);
+		GameObject skill = Button(view, "obj_skillinfo", view, "CloseSkillInfo").gameObject;
+		Set(view.GetComponent<ViewWindow>(), "obj_skillinfo", skill);
+		// Its title, its text and the skill's text, shown with it.
+		foreach (string label in new[] { "label_title", "label_infocenter", "label_skillinfo" })
+			Set(view.GetComponent<ViewWindow>(), label, Child(label == "label_skillinfo" ? skill : view, label, typeof(UILabel)).GetComponent<UILabel>());
 		// Its two buttons of an upgrade: the blue one (with food) and the yellow one (at once, for cash).
 		foreach (string kind in new[] { "blue", "now" })
 		{

@@ -991,7 +991,7 @@ public class Book : MonoBehaviour {
 		}
 		
 		if(tempPetLevel == 0){
-			tempPetLevel = 10;
+			tempPetLevel = DataBase.Instance.petInfoList[viewpettype + viewpetgrade].maxlevel;
 		}
 		if(viewpetgrade != "jjuguri"){
 			menuMng.mng_viewwindow.SetSmallIcon("iller",DataBase.Instance.petInfoList[viewpettype+viewpetgrade].elemental,1f);

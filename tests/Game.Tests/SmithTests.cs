@@ -159,12 +159,14 @@ public class SmithTests
 		{
 			run.BootToVillage();
 			ViewWindow view = SaveLoadManager.Instance.menuMng.mng_viewwindow;
-			// A pet of the air book, not collected: its top level's stats.
+			// A pet of the air book, not collected: its top level, and its attack's text.
 			GameRun.Click("mainicon_book");
 			GameRun.RunUntil(() => DataBase.Instance.loadingList.Count == 0, "the book");
 			Player.Click(Player.FindActive("panel_AIR").transform.Find("pet_lowest/slot").gameObject);
-			Assert.Equal(DataBase.Instance.GetText("petInfo_title", "airlowest") + " Lv. 10", view.label_title.text);
+			Assert.Equal(DataBase.Instance.GetText("petInfo_title", "airlowest") + " Lv. 2", view.label_title.text);
 			Assert.Equal(DataBase.Instance.GetText("petInfo_story", "airlowest"), view.label_infocenter.text);
+			GameRun.Click("skillbtn_0");
+			Assert.NotEmpty(view.label_skillinfo.text);
 
 			// The goblin warrior's first attack set: its first rune.
 			GameRun.Click("menu_rune");
