@@ -20,6 +20,14 @@ static partial class Scenes
 		GameObject view = Root("panel_viewWindow", typeof(ViewWindow));
 		Set(menu, "panel_viewWindow", view);
 		Set(view.GetComponent<ViewWindow>(), "root_up_storage", Child(view, "root_up_storage"));
+		// The skill buttons of a hero's or a pet's info ("skillbtn_0".."skillbtn_2", as the panels tell them
+		// apart) show the skill's text, and a tap on that text ("obj_skillinfo") closes it.
+		for (int i = 0; i < 3; i++) view.GetComponent<ViewWindow>().btn_skill[i].name = "skillbtn_" + i;
+		GameObject skill = Button(view, "obj_skillinfo", view, "CloseSkillInfo").gameObject;
+		Set(view.GetComponent<ViewWindow>(), "obj_skillinfo", skill);
+		// Its title, its text and the skill's text, shown with it.
+		foreach (string label in new[] { "label_title", "label_infocenter", "label_skillinfo" })
+			Set(view.GetComponent<ViewWindow>(), label, Child(label == "label_skillinfo" ? skill : view, label, typeof(UILabel)).GetComponent<UILabel>());
 		// Its two buttons of an upgrade: the blue one (with food) and the yellow one (at once, for cash).
 		foreach (string kind in new[] { "blue", "now" })
 		{
@@ -29,8 +37,8 @@ static partial class Scenes
 		}
 	}
 
-	/// <summary>The barracks' panel: the soldiers' slots (a tap on one makes a soldier) under their
-	/// scroll view, the queue's rows, the army's counts with their discharge buttons and popup, the
+	/// <summary>The barracks' panel: the soldiers' slots (a tap on one makes a soldier, a press
+	/// held makes more) under their scroll view, the arrows to the other barracks, the queue's rows, the army's counts with their discharge buttons and popup, the
 	/// finish-now button. The prefab is the same on each load of the village.</summary>
 	static void Barracks()
 	{
@@ -55,8 +63,18 @@ static partial class Scenes
 		foreach (string step in new[] { "leftleft", "left", "right", "rightright" }) PrefabButton(discharge, step, prefab, "ClickCounting");
 		PrefabButton(discharge, "btn_ok", prefab, "DischargeOK");
 		PrefabButton(discharge, "btn_close", prefab, "CloseDischarge");
-		// A soldier's slot: a tap on it makes one.
-		PrefabButton(Resources.Load("UI/barracks_sollist") as GameObject, "", null, "CreateSolidier");
+		// The arrows between the village's barracks, shown where it has more than one.
+		Set(barracks, "btn_prevbarracks", Button(prefab, "btn_prevbarrack", prefab, "MoveBarracks").gameObject);
+		Set(barracks, "btn_nextbarracks", Button(prefab, "btn_nextbarrack", prefab, "MoveBarracks").gameObject);
+		// A soldier's slot: a tap on it makes one, and held down it makes one after a second, then
+		// one every 0.15 s until it is lifted.
+		GameObject slot = Resources.Load("UI/barracks_sollist") as GameObject;
+		PrefabButton(slot, "", null, "CreateSolidier");
+		UIButtonMessage press = slot.AddComponent<UIButtonMessage>(), release = slot.AddComponent<UIButtonMessage>();
+		press.functionName = "ClickStartSolidier";
+		press.trigger = UIButtonMessage.Trigger.OnPress;
+		release.functionName = "ReleaseStartSolidier";
+		release.trigger = UIButtonMessage.Trigger.OnRelease;
 	}
 
 	/// <summary>The lab's panel: the tabs of heroes, pets and soldiers, the pets' tabs of the four

@@ -1,6 +1,7 @@
-// Stand-in for NGUI: on its trigger (a click: the "OnClick" message a touch sends, and the start's `click`
-// command; or the finger going down on it, "OnPress" true, or lifting, "OnPress" false), sends functionName
-// to the target object, or to its own object when no target is set, with its own object as the argument.
+// Stand-in for NGUI: on its trigger (a click by default: the "OnClick" message a touch sends, and the
+// start's `click` command; or the finger going down, "OnPress" true, or lifting, "OnPress" false),
+// sends functionName to the target object, or to its own object when no target is set, with its own
+// object as the argument.
 using UnityEngine;
 
 public class UIButtonMessage : MonoBehaviour
@@ -16,9 +17,9 @@ public class UIButtonMessage : MonoBehaviour
 		if (trigger == Trigger.OnClick) Send();
 	}
 
-	void OnPress(bool pressed)
+	void OnPress(bool isPressed)
 	{
-		if (trigger == (pressed ? Trigger.OnPress : Trigger.OnRelease)) Send();
+		if (trigger == (isPressed ? Trigger.OnPress : Trigger.OnRelease)) Send();
 	}
 
 	void Send()
