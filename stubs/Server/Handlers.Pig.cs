@@ -13,7 +13,7 @@ namespace GameServerStandIn
 		static readonly DateTime PigEpoch = new DateTime(2017, 1, 1);
 		static readonly string[] Conditions = { "worst", "bad", "normal", "good", "best" };
 
-		static int Inning() { return (int)((DateTime.Now - PigEpoch).TotalSeconds / PigPeriod) + 1; }
+		static int Inning() { return (int)((Store.Clock - PigEpoch).TotalSeconds / PigPeriod) + 1; }
 		static DateTime PigEnd(int inning) { return PigEpoch.AddSeconds((double)inning * PigPeriod - PigBreak); }
 		static DateTime PigBreakEnd(int inning) { return PigEpoch.AddSeconds((double)inning * PigPeriod); }
 
@@ -94,7 +94,7 @@ namespace GameServerStandIn
 		{
 			User u = Me(r);
 			int n = r.Int("inning");
-			if(n != Inning() || DateTime.Now >= PigEnd(n)) return "beforeinn";
+			if(n != Inning() || Store.Clock >= PigEnd(n)) return "beforeinn";
 			if(!Pay(u, "gold", r.Int("gold"))) return "money";
 			PigTicket t = S.PigTickets.FirstOrDefault(p => p.Uid == u.Uid && p.Inning == n);
 			if(t == null) S.PigTickets.Add(t = new PigTicket { Uid = u.Uid, Inning = n });
@@ -110,7 +110,7 @@ namespace GameServerStandIn
 			{
 				int n = r.Int("inning" + i);
 				PigTicket t = S.PigTickets.FirstOrDefault(p => p.Uid == u.Uid && p.Inning == n);
-				if(t == null || DateTime.Now < PigEnd(n) || t.Count[Winner(n) - 1] < r.Int("count" + i)) return "notenough";
+				if(t == null || Store.Clock < PigEnd(n) || t.Count[Winner(n) - 1] < r.Int("count" + i)) return "notenough";
 			}
 			for(int i = 0; i < r.Int("allcount"); i++)
 				S.PigTickets.First(p => p.Uid == u.Uid && p.Inning == r.Int("inning" + i)).Count[Winner(r.Int("inning" + i)) - 1] -= r.Int("count" + i);

@@ -172,7 +172,10 @@ namespace GameServerStandIn
 			File.WriteAllText(file, JsonConvert.SerializeObject(State, Formatting.Indented));
 		}
 
-		public static string Now { get { return T(DateTime.Now); } }
+		/// <summary>How far the server's clock runs ahead of this machine's: only a test moves it.</summary>
+		public static TimeSpan Ahead;
+		public static DateTime Clock { get { return DateTime.Now + Ahead; } }
+		public static string Now { get { return T(Clock); } }
 		public static string T(DateTime t) { return t.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); }
 		public static DateTime P(string t)
 		{
