@@ -32,6 +32,38 @@ static partial class Scenes
 		foreach (string booster in new[] { "booster_attack", "booster_shield" })
 			Sends(ai.popup_booster.transform.Find(booster).Find("btn_check").gameObject, ai.gameObject, "BoosterClick");
 		Sends(ai.popup_booster.transform.Find("btn_gamestart").gameObject, ai.gameObject, "BoosterGameStart");
+		Sends(ai.popup_booster.transform.Find("btn_close").gameObject, ai.gameObject, "CloseBooster");
+		AiRightSide(ai);
+	}
+
+	/// <summary>The panel's right side, beside each tab's list: its icons "icon_score" (the player's
+	/// score, "inner_myscore", whose "btn_solidier" goes to the barracks) and "icon_result" (the rewards,
+	/// "inner_result", with its side tabs "btn_rank" and "btn_join"); on the opponents' tab the list's
+	/// refresh, "btn_refresh"; on the record's tab the attacks' and defences' icons and the sort by time,
+	/// "btn_sort".</summary>
+	static void AiRightSide(AiBattle ai)
+	{
+		GameObject panel = ai.gameObject;
+		foreach (string part in new[] { "inner_myscore", "inner_result", "inner_pet" }) Put(ai, part, Part(ai, part));
+		string[][] icons = { new[] { "btn_user_score", "btn_user_result" }, new[] { "btn_rank_score", "btn_rank_result" }, new[] { "btn_battle_score", null } };
+		for (int i = 0; i < 3; i++)
+		{
+			Put(ai, icons[i][0], Sends(ai.rootback[i].transform.Find("icon_score").gameObject, panel, "ChangeRightMenu").GetComponent<UISprite>());
+			if (icons[i][1] != null) Put(ai, icons[i][1], Sends(ai.rootback[i].transform.Find("icon_result").gameObject, panel, "ChangeRightMenu").GetComponent<UISprite>());
+		}
+		foreach (string side in new[] { "rank", "join" })
+		{
+			Put(ai, "btn_result_" + side, Sends(ai.inner_result.transform.Find("btn_" + side).gameObject, panel, "ChangeRight_Result").GetComponent<UISprite>());
+			Put(ai, "inner_result_" + side, ai.inner_result.transform.Find("inner_result_" + side).gameObject);
+		}
+		Sends(ai.inner_myscore.transform.Find("btn_solidier").gameObject, panel, "GoSolidier");
+		Sends(ai.rootback[0].transform.Find("btn_refresh").gameObject, panel, "ClickFriendRefresh");
+		Put(ai, "label_refreshtime", ai.rootback[0].transform.Find("label_refreshtime").GetComponent<UILabel>());
+		Put(ai, "btn_battle_attack", Sends(ai.rootback[2].transform.Find("icon_list_attack").gameObject, panel, "ChangeBattleList").GetComponent<UISprite>());
+		Put(ai, "btn_battle_shield", Sends(ai.rootback[2].transform.Find("icon_list_shield").gameObject, panel, "ChangeBattleList").GetComponent<UISprite>());
+		GameObject sort = Sends(ai.rootback[2].transform.Find("btn_sort").gameObject, panel, "ClickBattleSortType").gameObject;
+		Put(ai, "battlelist_sort_icon", sort.transform.Find("battlelist_sort_icon").gameObject);
+		Put(ai, "battlelist_sort_label", sort.transform.Find("battlelist_sort_label").GetComponent<UILabel>());
 	}
 
 	/// <summary>What the battle scene held for the AI battle: the icon of the opponent's hero on its gauge, and

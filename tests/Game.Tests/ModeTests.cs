@@ -124,6 +124,69 @@ public class ModeTests
 		}
 	}
 
+	/// <summary>The AI panel's other controls: the right side's score and rewards with their tabs, the list's
+	/// refresh (free, then for cash within eight hours), the record's defences sorted by time both ways, the
+	/// boosters closed, and the way to the barracks.</summary>
+	[Fact]
+	public void AiPanel_RightSide_Refresh_RecordSort_Boosters_AndBarracks()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Two villages attacked the player, an hour apart and won (what other players did).
+			lock (run.Store)
+				foreach (int hours in new[] { 2, 1 })
+					run.Store.State.AiBattles.Add(new GameServerStandIn.AiRecord { Id = "d" + hours, Attacker = hours == 2 ? "501" : "502", Defender = run.Me.Uid, Result = "win", Time = GameServerStandIn.Store.T(DateTime.Now.AddHours(-hours)) });
+			run.ReloadVillageAtLevel(20, "btn_ai");
+			GameRun.Click("btn_ai");
+			AiBattle ai = (AiBattle)UnityEngine.Object.FindObjectOfType(typeof(AiBattle));
+			// The list's rows are in once its request is answered.
+			Func<bool> listed = () => !ai.label_status.enabled && GameRun.Under("root_list_user", "btn_battle") != null;
+			GameRun.RunUntil(listed, "the opponents");
+
+			GameRun.Click("rootback_0", "icon_result");
+			Assert.True(Player.FindActive("inner_result") != null && Player.FindActive("inner_myscore") == null);
+			GameRun.Click("inner_result", "btn_join");
+			Assert.True(Player.FindActive("inner_result_join") != null && Player.FindActive("inner_result_rank") == null);
+			GameRun.Click("rootback_0", "icon_score");
+			Assert.True(Player.FindActive("inner_myscore") != null && Player.FindActive("inner_result") == null);
+
+			MenuManager menu = SaveLoadManager.Instance.menuMng;
+			GameRun.Click("btn_refresh");
+			Assert.Equal(Language.Instance.GetText(435), menu.label_window.text);
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => run.Me.S("ai_usertime") != "2017-01-01 00:00:00" && listed(), "the free refresh");
+			Assert.Null(Player.FindActive("popup_window"));
+			GameRun.Click("btn_refresh");
+			Assert.Equal(Language.Instance.GetText(190), menu.label_window.text);
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => run.Me.I("cash") == 90 && listed(), "the paid refresh");
+
+			GameRun.Click("menu_battlelist");
+			GameRun.RunUntil(() => Player.FindActive("root_list_battle") != null && Player.FindActive("root_list_battle").transform.childCount == 2, "the record");
+			GameRun.Click("icon_list_shield");
+			Transform root = Player.FindActive("root_list_battle").transform, older = root.Find("501_0"), newer = root.Find("502_1");
+			Assert.True(older.gameObject.activeSelf && newer.gameObject.activeSelf);
+			GameRun.Click("btn_sort");
+			Assert.True(older.localPosition.y == 0 && newer.localPosition.y == -100);
+			Assert.Equal(Language.Instance.GetText(717), GameRun.Text("battlelist_sort_label"));
+			GameRun.Click("btn_sort");
+			Assert.True(newer.localPosition.y == 0 && older.localPosition.y == -100);
+			Assert.Equal(Language.Instance.GetText(718), GameRun.Text("battlelist_sort_label"));
+
+			GameRun.Click("menu_userlist");
+			GameRun.RunUntil(listed, "the opponents");
+			GameRun.Click("root_list_user", "btn_battle");
+			GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the boosters");
+			GameRun.Click("popup_booster", "btn_close");
+			Assert.Null(Player.FindActive("popup_booster"));
+
+			GameRun.Click("inner_myscore", "btn_solidier");
+			GameRun.RunUntil(() => Player.FindActive("root_sol") != null, "the barracks");
+			Assert.Null(Player.FindActive("root_list_user"));
+		}
+	}
+
 	/// <summary>The tool build (GAME_TOOL=1): the title goes to the stage tool, whose test battle starts
 	/// with the soldiers' levels and counts typed into its inputs.</summary>
 	[Fact]
