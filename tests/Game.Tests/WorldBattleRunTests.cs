@@ -28,16 +28,8 @@ public class WorldBattleRunTests
 			string target = CommonValue.Instance.worldbattle_id;
 			Assert.NotEmpty(mng.buildMng.realBuildingList);
 
-			// The map dragged towards the village; the free cell ("row_col", drawn at col*34, -row*28)
-			// nearest the screen's middle, touched where it shows.
-			Player.Drag(new Vector2(1000, 60), new Vector2(440, 660), null);
-			Player.Frames(30);
-			Camera camera = mng.worldcamera;
-			Vector3 origin = camera.ScreenToWorldPoint(Vector3.zero), unit = camera.ScreenToWorldPoint(Vector3.one) - origin;
-			Vector2 point = mng.battleGridList.Select(c => c.Split('_').Select(int.Parse).ToArray())
-				.Select(c => mng.npcMng.transform.position + new Vector3(c[1] * 34 + 17, -c[0] * 28 - 14, 0f))
-				.Select(w => new Vector2((w.x - origin.x) / unit.x, (w.y - origin.y) / unit.y))
-				.OrderBy(p => Mathf.Abs(p.x - 640) + Mathf.Abs(p.y - 360)).First();
+			// The map dragged towards the village; the free cell nearest the screen's middle, touched where it shows.
+			Vector2 point = FreeCell(mng);
 			Assert.InRange(point.x, 0f, 1280f);
 			Assert.InRange(point.y, 0f, 720f);
 			int before = mng.amountSolidier[0];
@@ -53,5 +45,122 @@ public class WorldBattleRunTests
 			GameRun.Click("btn_start");
 			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 		}
+	}
+
+	/// <summary>The player's hero (card_char) goes in once with the soldiers; the village falls, the result
+	/// shows its labels, the looted gold is traded for food (WORLDBATTLE/exchange.php) at the rank's
+	/// rate, on the result and on the server, and the result's search finds another village.</summary>
+	[Fact]
+	public void HeroAndSoldiersWinThenTradeTheLootedGoldForFood()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			lock (run.Store) foreach (Soldier s in run.Me.Soldiers.Values) s.Count = 20; // as the barracks make them
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			GameRun.Click("mainicon_worldbattle");
+			GameRun.RunUntil(() => Player.FindActive("btn_search") != null, "the world battle panel");
+			GameRun.Click("btn_search");
+			GameRun.RunUntil(() => Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "the enemy village");
+			WorldBattle_Manager mng = SaveLoadManager.Instance.worldbattleMng;
+			Vector2 point = FreeCell(mng);
+			GameRun.Click("card_0");
+			for (int i = 0; i < 20; i++) Player.Touch(point, Player.FindActive("btn_map"));
+			GameRun.Click("card_char");
+			Player.Touch(point, Player.FindActive("btn_map"));
+			Assert.True(mng.useChar && mng.npcMng.solidierList.Contains(mng.npcMng.charObj));
+			GameRun.Click("card_char"); // sent once: the card takes no second pick
+			Assert.False(mng.isChar);
+
+			GameRun.RunUntil(() => mng.loadResult && Player.FindActive("label_food") != null && GameRun.Text("label_food") != string.Empty
+				&& Player.FindActive("btn_exchange_gold") != null, "the result's exchange");
+			Assert.True(mng.iswin);
+			Assert.Equal("100%", GameRun.Text("label_complete"));
+			int gold, food, loot = int.Parse(GameRun.Text("label_gold").Split('(')[0]), lootFood = int.Parse(GameRun.Text("label_food").Split('(')[0]);
+			lock (run.Store) { gold = run.Me.I("gold"); food = run.Me.I("food"); }
+			Assert.True(loot > 0);
+			GameRun.Click("btn_exchange_gold");
+			Assert.Equal(loot.ToString(), GameRun.Text("label_mymoney_up"));
+			int got = int.Parse(GameRun.Text("label_mymoney_down"));
+			int rate = int.Parse(new string(GameRun.Text("label_exchange_tax").Where(char.IsDigit).ToArray())); // "Rate 50%", by the rank
+			Assert.Equal(loot * rate / 100, got);
+			GameRun.Click("btn_exchangeclose");
+			Assert.Null(Player.FindActive("panel_exchange"));
+			GameRun.Click("btn_exchange_gold");
+			GameRun.Click("btn_exchange");
+			GameRun.RunUntil(() => Player.FindActive("panel_exchange") == null, "the trade");
+			Assert.Equal("0", GameRun.Text("label_gold"));
+			Assert.Equal((lootFood + got).ToString(), GameRun.Text("label_food"));
+			Assert.Null(Player.FindActive("btn_exchange_food"));
+			lock (run.Store) { Assert.Equal(gold - loot, run.Me.I("gold")); Assert.Equal(food + got, run.Me.I("food")); }
+			// The result's search: another village than this one.
+			string target = CommonValue.Instance.worldbattle_id;
+			GameRun.Click("btn_search");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng != mng, "another village");
+			Assert.NotEqual(target, CommonValue.Instance.worldbattle_id);
+		}
+	}
+
+	/// <summary>Another player's attack on this village (posted as that player's game ends it,
+	/// WORLDBATTLE/endAttack.php) is listed in the village's world battle record (menu_worldbattle,
+	/// WORLDBATTLE/loadBattleList.php); its detail shows the attacker, the loot, his soldiers and the
+	/// trophies, whose captions show on a tap; a held defence's reward comes by mail
+	/// (WORLDBATTLE/bringBattleReward.php) and revenge on a lost one (WORLDBATTLE/checkRevenge.php)
+	/// loads the attacker's village.</summary>
+	[Fact]
+	public void AnAttackOnTheVillageIsListedAndAvenged()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.Post("WORLDBATTLE/endAttack.php", "uid", "502", "targetuid", DataBase.Instance.uid, "result", "lose", "solidier", "mummybig_3_3|");
+			run.Post("WORLDBATTLE/endAttack.php", "uid", "501", "targetuid", DataBase.Instance.uid, "result", "win", "trophy", "0|3|",
+				"lootgold", "300", "lootfood", "200", "solidier", "goblinwarrior_2_5|");
+			GameRun.Click("menu_worldbattle");
+			GameRun.RunUntil(() => GameRun.Under("root_worldbattle", "1") != null, "the record's rows");
+			Assert.Null(GameRun.Under("root_worldbattle", "2"));
+			// The held defence's reward, once, by mail.
+			GameObject held = GameRun.Under("root_worldbattle", "0");
+			Player.Click(held.transform.Find("icon_view").gameObject);
+			Assert.Null(Player.FindActive("btn_revenge"));
+			GameRun.Click("btn_bringreward");
+			GameRun.RunUntil(() => !held.transform.Find("label_cash").gameObject.activeSelf, "the reward");
+			lock (run.Store) Assert.Single(run.Me.Mails, m => m.Tag == "#battleshield#");
+
+			GameObject row = GameRun.Under("root_worldbattle", "1");
+			Assert.Equal(Language.Instance.GetText(842), row.transform.Find("label_title").GetComponent<UILabel>().text); // defence lost
+			Player.Click(row.transform.Find("icon_view").gameObject);
+			Assert.Equal("Goblin Chief", GameRun.Text("label_worldbattle_nickname"));
+			Assert.Equal("300", GameRun.Text("label_worldbattle_gold"));
+			Assert.EndsWith("2[-]/5", GameRun.Text("label_worldbattle_solidier0"));
+			Assert.Null(Player.FindActive("btn_bringreward"));
+			GameRun.Click("result_looter");
+			Assert.NotNull(Player.FindActive("label_worldbattle_result_looter"));
+			GameRun.RunUntil(() => Player.FindActive("label_worldbattle_result_looter") == null, "the caption's end");
+			GameRun.Click("btn_battleinfoclose");
+			Assert.Null(Player.FindActive("popup_battleinfo"));
+
+			Player.Click(row.transform.Find("icon_view").gameObject);
+			GameRun.Click("btn_revenge");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "the attacker's village");
+			Assert.Equal("501", CommonValue.Instance.worldbattle_id);
+			Assert.Equal("Goblin Chief", GameRun.Under("WorldBattle_Manager", "label_nick").GetComponent<UILabel>().text);
+			lock (run.Store) Assert.True(run.Store.State.Battles.Single(b => b.Owner == DataBase.Instance.uid && b.Result == "lose").Revenge);
+		}
+	}
+
+	/// <summary>The free cell ("row_col", drawn at col*34, -row*28) nearest the screen's middle, at its screen point,
+	/// once the map is dragged towards the village.</summary>
+	static Vector2 FreeCell(WorldBattle_Manager mng)
+	{
+		Player.Drag(new Vector2(1000, 60), new Vector2(440, 660), null);
+		Player.Frames(30);
+		Camera camera = mng.worldcamera;
+		Vector3 origin = camera.ScreenToWorldPoint(Vector3.zero), unit = camera.ScreenToWorldPoint(Vector3.one) - origin;
+		return mng.battleGridList.Select(c => c.Split('_').Select(int.Parse).ToArray())
+			.Select(c => mng.npcMng.transform.position + new Vector3(c[1] * 34 + 17, -c[0] * 28 - 14, 0f))
+			.Select(w => new Vector2((w.x - origin.x) / unit.x, (w.y - origin.y) / unit.y))
+			.OrderBy(p => Mathf.Abs(p.x - 640) + Mathf.Abs(p.y - 360)).First();
 	}
 }
