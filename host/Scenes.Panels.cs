@@ -1,5 +1,5 @@
 // The start's scene table, the village's menus and panels: the options' other switches, the top bar's
-// maximums, the message popup's close button, the stage line's close and the stage panel's other
+// maximums, the achievements icon, the message popup's close button, the stage line's close and the stage panel's other
 // buttons (the stages beside it, its monsters and rewards, its story again, the potions and the barracks).
 using UnityEngine;
 
@@ -19,6 +19,8 @@ static partial class Scenes
 			Set(menu, "backmax_" + bar[1], back);
 			Set(menu, "label_max" + bar[1], Child(back, "label_max" + bar[1], typeof(UILabel)).GetComponent<UILabel>());
 		}
+		// The village's achievements icon (nobody signs in, so it says so).
+		Button(null, "mainicon_achievement", menu.gameObject, "OpenAchevementBoard");
 		// The message popup's close button.
 		Button(menu.popup_window, "popup_window_btn_close", menu.gameObject, "ClosePopupWindow");
 		// The stage line's close button, which moves to the open theme's line.
@@ -47,6 +49,7 @@ static partial class Scenes
 	static void StagePanel(MenuManager menu, StageInfo stage)
 	{
 		foreach (string arrow in new[] { "btn_left", "btn_right" }) Set(stage, arrow, Button(stage.root_info, arrow, stage.gameObject, "StageMove").gameObject);
+		Set(stage, "label_title", Child(stage.root_info, "label_title", typeof(UILabel)).GetComponent<UILabel>());
 		Set(stage, "btn_story", Button(stage.root_info, "btn_story", stage.gameObject, "OpenStory").gameObject);
 		Button(stage.root_info, "btn_changepotion", menu.gameObject, "OpenChangePotion");
 		Button(stage.root_info, "btn_changebarracks", menu.gameObject, "OpenChangeBarracks");

@@ -36,7 +36,7 @@ public class PanelTests
 	}
 
 	[Fact]
-	public void TheTopBarShowsItsMaximumsAndAMessageCloses()
+	public void TheTopBarShowsItsMaximumsTheAchievementsSayNobodySignedInAndAMessageCloses()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -51,6 +51,12 @@ public class PanelTests
 			Player.Frames(61);
 			foreach (string back in new[] { "backmax_gold", "backmax_food", "backmax_exp" }) Assert.Null(Player.FindActive(back));
 
+			// Nobody signs in: the achievements icon says so.
+			GameRun.Click("mainicon_achievement");
+			Assert.Equal("nmo", Player.FindActive("PopupWindow").GetComponentInChildren<UILabel>().text);
+			GameRun.Click("popup_button");
+			Assert.Null(Player.FindActive("PopupWindow"));
+
 			// A message (the rematch sent before every building is placed) closes with its button.
 			Player.Frames(60);
 			GameRun.Click("mainicon_rematch");
@@ -58,6 +64,66 @@ public class PanelTests
 			Assert.Equal("Place every building first.", GameRun.Text("label_window"));
 			GameRun.Click("popup_window_btn_close");
 			Assert.Null(Player.FindActive("popup_window"));
+		}
+	}
+
+	[Fact]
+	public void TheStagePanelShowsItsMonstersAndRewardsGoesToPotionsBarracksAndTheStagesBesideAndItsStory()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// The stage line closes with its button.
+			GameRun.Click("bosstileboxRoot", "1");
+			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "1") != null, "the stage line");
+			GameRun.Click("stagebtn");
+			Assert.Null(Player.FindActive("stagelinebox"));
+
+			GameRun.OpenStageOne();
+			StageInfo stage = SaveLoadManager.Instance.menuMng.panel_stageinfo.GetComponent<StageInfo>();
+			// A monster's row shows it in the info window, a reward's row the item; gold shows nothing.
+			GameObject monster = stage.scroll_enemy.transform.GetChild(0).gameObject;
+			GameRun.Click("scroll_enemy", monster.name);
+			Assert.Equal(DataBase.Instance.GetText("monsterInfo_title", "monster_" + monster.name.Split('_')[1]), GameRun.Under("panel_viewWindow", "label_title").GetComponent<UILabel>().text);
+			GameRun.Click("panel_viewWindow", "btn_close");
+			Assert.Null(Player.FindActive("panel_viewWindow"));
+			GameRun.Click("scroll_reward", "gold");
+			Assert.Null(Player.FindActive("panel_viewWindow"));
+			Transform item = System.Array.Find(stage.scroll_reward.GetComponentsInChildren<Transform>(), t => t.parent == stage.scroll_reward.transform && int.TryParse(t.name, out _));
+			GameRun.Click("scroll_reward", item.name);
+			Assert.Equal(DataBase.Instance.GetText("itemInfo", item.name), GameRun.Under("panel_viewWindow", "label_title").GetComponent<UILabel>().text);
+			GameRun.Click("panel_viewWindow", "btn_close");
+
+			// The potions' button goes to the shop's potions, the barracks' to the barracks.
+			GameRun.Click("btn_changepotion");
+			Assert.NotNull(Player.FindActive("potionattack"));
+			Assert.Null(Player.FindActive("panel_stageinfo"));
+			GameRun.Click("btn_all_close");
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_changebarracks");
+			GameRun.RunUntil(() => Player.FindActive("root_sol") != null, "the barracks");
+			GameRun.Click("btn_all_close");
+
+			// Once stage 1 is cleared, stage 2's panel goes back to it, whose story plays again.
+			GameRun.PlayStageOne();
+			GameRun.BackToTheVillage();
+			// The line shows stage 2 opening (its box takes no touch until then), then its panel opens.
+			GameRun.RunUntil(() => Player.FindActive("panel_stageinfo") == null, "the village's start");
+			GameRun.Click("bosstileboxRoot", "1");
+			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "2")?.GetComponent<tk2dUIItem>().enabled == true, "stage 2 open");
+			GameRun.Click("stagelinebox", "2");
+			GameRun.RunUntil(() => GameRun.Under("panel_stageinfo", "btn_start") != null, "stage 2's panel");
+			stage = SaveLoadManager.Instance.menuMng.panel_stageinfo.GetComponent<StageInfo>();
+			Assert.Null(GameRun.Under("panel_stageinfo", "btn_right"));
+			Assert.Null(GameRun.Under("panel_stageinfo", "btn_story"));
+			string two = stage.label_title.text;
+			GameRun.Click("panel_stageinfo", "btn_left");
+			GameRun.RunUntil(() => stage.label_title.text != two, "stage 1's panel");
+			Assert.Null(GameRun.Under("panel_stageinfo", "btn_left"));
+			GameRun.Click("panel_stageinfo", "btn_story");
+			GameRun.RunUntil(() => Player.SceneName == "MainStory" && Player.FindActive("btn_skip") != null, "the story");
+			GameRun.Click("btn_skip");
+			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 		}
 	}
 }
