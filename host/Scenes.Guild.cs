@@ -45,23 +45,128 @@ static partial class Scenes
 		guild.create_input_guildmotto = Child(guild.root_not_make, "create_input_guildmotto", typeof(UIInput)).GetComponent<UIInput>();
 		guild.create_input_guildinfo = Child(guild.root_not_make, "create_input_guildinfo", typeof(UIInput)).GetComponent<UIInput>();
 		Button(guild.root_not_make, "btn_create", prefab, "GuildCreate_Create");
+		// The create form's limits (each label with its arrows btn_left and btn_right), its price and its picture.
+		Put(guild, "create_label_level", Arrows(guild.root_not_make, "create_label_level", prefab, "GuildCreate_LevelCur"));
+		Put(guild, "create_label_boogle", Arrows(guild.root_not_make, "create_label_boogle", prefab, "GuildCreate_BoogleCur"));
+		Put(guild, "create_label_join", Arrows(guild.root_not_make, "create_label_join", prefab, "GuildCreate_JoinCur"));
+		Put(guild, "create_label_price", Child(guild.root_not_make, "create_label_price", typeof(UILabel)).GetComponent<UILabel>());
+		Put(guild, "create_img_profile", Button(guild.root_not_make, "create_img_profile", prefab, "GuildCreate_OpenProfile").gameObject.AddComponent<UISprite>());
+
+		// The search tab's filters and its searches by them and by name.
+		Put(guild, "label_search_level", Arrows(guild.root_search, "label_search_level", prefab, "GuildSearch_LevelCur"));
+		Put(guild, "label_search_boogle", Arrows(guild.root_search, "label_search_boogle", prefab, "GuildSearch_BoogleCur"));
+		Button(guild.root_search, "btn_search_term", prefab, "SearchGuild_Terms");
+		Put(guild, "input_search_id", Child(guild.root_search, "input_search_id", typeof(UIInput)).GetComponent<UIInput>());
+		Button(guild.root_search, "btn_search_id", prefab, "SearchGuild_ID");
 
 		guild.root_mem_info = Child(member, "root_mem_info");
 		guild.root_mem_info_memlist = Child(Child(guild.root_mem_info, "scroll_mem_info", typeof(UIPanel), typeof(UIScrollView)), "root_mem_info_memlist", typeof(UIGrid));
 		guild.root_mem_member = Child(member, "root_mem_member");
 		guild.root_mem_memlist = Child(Child(guild.root_mem_member, "scroll_mem_member", typeof(UIPanel), typeof(UIScrollView)), "root_mem_memlist", typeof(UIGrid));
 		guild.root_mem_tool = Child(member, "root_mem_tool");
-		guild.root_guildskill_scroll = Child(prefab, "root_guildskill_scroll").transform;
+		GuildInfoTab(guild, prefab);
+		GuildToolTab(guild, prefab, guild.memmenuOut[3]);
+		GuildPopups(guild, prefab);
 
 		guild.popup_askguild = Child(prefab, "popup_askguild");
 		guild.askjoin_input_message = Child(guild.popup_askguild, "askjoin_input_message", typeof(UIInput)).GetComponent<UIInput>();
 		Button(guild.popup_askguild, "btn_askjoin", prefab, "OpenAskJoinMessage");
+		Button(guild.popup_askguild, "btn_askclose", prefab, "CloseAskJoin");
 
 		// A listed guild's row: its info panel's join button stands first, so that "click
 		// <table>/btn_join" finds it before the front's.
 		Transform row = (Resources.Load("UI/guild_list") as GameObject).transform;
 		row.Find("Tween/guild_list_info/btn_join");
 		row.Find("guild_list");
+	}
+
+	/// <summary>A member's info tab: the guild's level, exp and terms, its donation, its skills' view and the way out.</summary>
+	static void GuildInfoTab(Guild guild, GameObject prefab)
+	{
+		foreach (string label in new[] { "myguild_label_guildlevel", "myguild_label_guildexp", "myguild_label_terms" })
+			Put(guild, label, Child(guild.root_mem_info, label, typeof(UILabel)).GetComponent<UILabel>());
+		Button(guild.root_mem_info, "btn_donation", prefab, "OpenDonation");
+		Button(guild.root_mem_info, "btn_skillview", prefab, "OpenSkillView");
+		Button(guild.root_mem_info, "btn_exit", prefab, "CallExitGuild");
+	}
+
+	/// <summary>The master's tool tab (its tab button shown to the master alone): the guild's texts, its
+	/// limits and picture saved together, the members' grades and expelling, the skills and the upgrade.</summary>
+	static void GuildToolTab(Guild guild, GameObject prefab, GameObject tab)
+	{
+		GameObject tool = guild.root_mem_tool;
+		Put(guild, "ownerTool", tab);
+		Put(guild, "tool_label_levellimit", Arrows(tool, "tool_label_levellimit", prefab, "GuildTool_LevelCur"));
+		Put(guild, "tool_label_booglelimit", Arrows(tool, "tool_label_booglelimit", prefab, "GuildTool_BoogleCur"));
+		Put(guild, "tool_label_joinlimit", Arrows(tool, "tool_label_joinlimit", prefab, "GuildTool_JoinCur"));
+		foreach (string input in new[] { "tool_input_guildmotto", "tool_input_guildinfo", "tool_input_guildnotice" })
+			Put(guild, input, Child(tool, input, typeof(UIInput)).GetComponent<UIInput>());
+		Put(guild, "tool_img_profile", Button(tool, "tool_img_profile", prefab, "GuildTool_OpenProfile").gameObject.AddComponent<UISprite>());
+		Button(tool, "btn_refresh", prefab, "GuildTool_Refresh");
+		Button(tool, "btn_membergrade", prefab, "GuildTool_OpenMemberGrade");
+		Button(tool, "btn_memberout", prefab, "GuildTool_OpenMemberOut");
+		Button(tool, "btn_skilltool", prefab, "OpenSkillTool");
+		GameObject upgrade = Button(tool, "tool_btn_upgrade", prefab, "GuildUpgrade").gameObject;
+		upgrade.AddComponent<BoxCollider>();
+		Put(guild, "tool_btn_upgrade", upgrade);
+		foreach (string label in new[] { "tool_label_price", "tool_label_level", "tool_label_exp" })
+			Put(guild, label, Child(tool, label, typeof(UILabel)).GetComponent<UILabel>());
+	}
+
+	/// <summary>The panel's popups: members' grades and expelling (the lists the code fills with a row a
+	/// member, named by uid), donation, the skills (a row a skill, whose buttons the row's prefab held)
+	/// and the profile pictures (named by number).</summary>
+	static void GuildPopups(Guild guild, GameObject prefab)
+	{
+		GameObject grade = Child(prefab, "popup_membergrade");
+		Put(guild, "popup_membergrade", grade);
+		Put(guild, "tool_grade_list", Child(grade, "tool_grade_list"));
+		Button(grade, "btn_gradeok", prefab, "ChangeMemberGrade");
+		Button(grade, "btn_gradeclose", prefab, "CloseMemberGrade");
+
+		GameObject expel = Child(prefab, "popup_memberout");
+		Put(guild, "popup_memberout", expel);
+		Put(guild, "tool_out_list", Child(expel, "tool_out_list"));
+		Button(expel, "btn_outok", prefab, "ChangeMemberOut");
+		Button(expel, "btn_outclose", prefab, "CloseMemberOut");
+
+		GameObject donation = Child(prefab, "popup_donation");
+		Put(guild, "popup_donation", donation);
+		Put(guild, "member_donation_count", Child(donation, "member_donation_count", typeof(UIInput)).GetComponent<UIInput>());
+		Put(guild, "label_donation_mydarksoul", Child(donation, "label_donation_mydarksoul", typeof(UILabel)).GetComponent<UILabel>());
+		foreach (string step in new[] { "leftleft", "left", "right", "rightright" }) Button(donation, step, prefab, "ClickCounting");
+		Button(donation, "btn_donate", prefab, "Donation");
+		Button(donation, "btn_donationclose", prefab, "CloseDonation");
+
+		GameObject skills = Child(prefab, "popup_skilltool");
+		Put(guild, "popup_skilltool", skills);
+		guild.root_guildskill_scroll = Child(skills, "root_guildskill_scroll").transform;
+		Put(guild, "member_skill_point", Child(skills, "member_skill_point", typeof(UILabel)).GetComponent<UILabel>());
+		Put(guild, "member_skill_btn_clear", Button(skills, "member_skill_btn_clear", prefab, "SkillToolClear").gameObject);
+		Put(guild, "member_skill_btn_ok", Button(skills, "member_skill_btn_ok", prefab, "SkillToolCommit").gameObject);
+		Button(skills, "btn_skillclose", prefab, "CloseSkillTool");
+		Transform skill = (Resources.Load("UI/guildskill") as GameObject).transform;
+		Sends(skill.Find("btn_up").gameObject, null, "SkillLevelUp");
+		Sends(skill.Find("btn_down").gameObject, null, "SkillLevelDown");
+		Sends(skill.Find("img").gameObject, null, "ViewSkillInfo");
+
+		GameObject profile = Child(prefab, "popup_profile");
+		Put(guild, "popup_profile", profile);
+		GameObject list = Child(profile, "rootpanel_profilelist");
+		Put(guild, "rootpanel_profilelist", list);
+		for (int i = 0; i < 6; i++)
+			Child(Button(list, i.ToString(), prefab, "SelectGuildProfile").gameObject.AddComponent<UISprite>().gameObject, "in", typeof(UISprite));
+		Button(profile, "btn_profileok", prefab, "OKProfile");
+		Button(profile, "btn_profileclose", prefab, "CloseProfile");
+	}
+
+	/// <summary>A limit's label with its arrows, btn_left and btn_right, each sending function with itself.</summary>
+	static UILabel Arrows(GameObject parent, string name, GameObject target, string function)
+	{
+		GameObject label = Child(parent, name, typeof(UILabel));
+		Button(label, "btn_left", target, function);
+		Button(label, "btn_right", target, function);
+		return label.GetComponent<UILabel>();
 	}
 
 	/// <summary>A prefab stays loaded from one load of the village to the next: its script and parts
@@ -150,5 +255,9 @@ static partial class Scenes
 		chat.input_chat = Child(chat.ChatPanel, "input_chat", typeof(UIInput)).GetComponent<UIInput>();
 		Button(chat.ChatPanel, "btn_send", client, "SendChat");
 		Button(chat.ChatPanel, "btn_chatclose", client, "Close");
+		// The guild master's answer to a request to join that came in on the guild's channel.
+		chat.label_join = Child(chat.ChatPanel, "label_join", typeof(UILabel)).GetComponent<UILabel>();
+		Button(chat.ChatPanel, "btn_joinok", client, "AcceptJoin");
+		Button(chat.ChatPanel, "btn_joinno", client, "RefuseJoin");
 	}
 }

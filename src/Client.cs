@@ -26,6 +26,7 @@ public class Client : MonoBehaviour
 	public UILabel label_mapmsg;
 	public UILabel label_chat;
 	public UIInput input_chat;
+	public UILabel label_join;
 
 	// Lines kept per channel for the window; older lines are dropped.
 	private const int MAXLINE = 30;
@@ -41,6 +42,9 @@ public class Client : MonoBehaviour
 	private BlockingCollection<string> outbox;
 	private ConcurrentQueue<string> received = new ConcurrentQueue<string>();
 	private volatile bool connected;
+
+	// Requests to join the guild ("join" notices: the asker's uid and line), answered one at a time.
+	private List<JObject> joinAsks = new List<JObject>();
 
 	/// <summary>
 	/// First connection, made by LoadingManager on the first load: the guild channel comes from
@@ -105,6 +109,29 @@ public class Client : MonoBehaviour
 		RefreshChat();
 	}
 
+	/// <summary>
+	/// The guild master's answer to the oldest request shown (GUILD/joinOK.php, joinNO.php).
+	/// </summary>
+	void AcceptJoin()
+	{
+		AnswerJoin(true);
+	}
+
+	void RefuseJoin()
+	{
+		AnswerJoin(false);
+	}
+
+	void AnswerJoin(bool ok)
+	{
+		if (joinAsks.Count == 0)
+			return;
+		string uid = (string)joinAsks[0]["uid"];
+		joinAsks.RemoveAt(0);
+		SaveLoadManager.Instance.StartCoroutine(ok ? SaveLoadManager.Instance.JoinGuild_OK(guildIndex, uid) : SaveLoadManager.Instance.JoinGuild_NO(guildIndex, uid));
+		RefreshChat();
+	}
+
 	void ClickWorld()
 	{
 		viewChanel = "world";
@@ -146,6 +173,7 @@ public class Client : MonoBehaviour
 			return;
 		guildIndex = _guildindex;
 		guildLines.Clear();
+		joinAsks.Clear();
 		if (guildIndex < 0)
 			viewChanel = "world";
 		ConnectExit();
@@ -251,6 +279,8 @@ public class Client : MonoBehaviour
 				}
 				break;
 			}
+			if ((string)jo["kind"] == "join" && chanel == GuildChanel(guildIndex))
+				joinAsks.Add(jo);
 			AddLine(chanel, "[" + text + "]");
 			break;
 		}
@@ -269,6 +299,7 @@ public class Client : MonoBehaviour
 	void RefreshChat()
 	{
 		label_chat.text = string.Join("\n", viewChanel == "guild" ? guildLines : worldLines);
+		label_join.text = joinAsks.Count == 0 ? string.Empty : (string)joinAsks[0]["text"];
 	}
 
 	static string GuildChanel(int index)

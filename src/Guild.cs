@@ -1562,7 +1562,9 @@ public class Guild : MonoBehaviour
             }
         }
 
-        randGuildJoinType.Clear();
+        // The search tab's rows are joined through searchGuildJoinType, as SelectJoinGuild reads them there.
+        Dictionary<string, string> joinTypes = loadtype == "search" ? searchGuildJoinType : randGuildJoinType;
+        joinTypes.Clear();
 
         label_loading.enabled = true;
         BackGround.ServerCallback sv = (bool iserror, string wwwtext) =>
@@ -1599,7 +1601,7 @@ public class Guild : MonoBehaviour
 
                         // Join types are stored as strings keyed by guild index, matching what
                         // SelectJoinGuild looks up. A duplicate guild index makes Add throw.
-                        randGuildJoinType.Add(item["guildindex"].ToString(), item["jointype"].ToString());
+                        joinTypes.Add(item["guildindex"].ToString(), item["jointype"].ToString());
 
                         g.transform.Find("guild_list").Find("label_guildname").GetComponent<UILabel>().text = item["guildname"].ToString();
                         g.transform.Find("guild_list").Find("label_guildlevel").GetComponent<UILabel>().text = Language.Instance.GetText(43) + " " + item["level"].ToString();

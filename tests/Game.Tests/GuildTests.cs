@@ -125,6 +125,228 @@ public class GuildTests
 		}
 	}
 
+	/// <summary>The notice that fades (OpenPopupInvoke), while it shows.</summary>
+	static string Notice() { return Player.FindActive("popup_invokeObj")?.transform.Find("label").GetComponent<UILabel>().text; }
+
+	/// <summary>A request to join, as another player's panel sends it (GUILD/askJoin.php, then its notice on
+	/// the guild's chat channel, Client.Notice_Join).</summary>
+	static void AskToJoin(GameRun run, StreamWriter chat, User asker, string index, string message)
+	{
+		using (HttpClient http = new HttpClient())
+			Assert.Equal("ok", http.PostAsync(run.Server.Url + "/SCRIPTS/GUILD/askJoin.php", new FormUrlEncodedContent(new Dictionary<string, string> {
+				{ "uid", asker.Uid }, { "guildindex", index }, { "message", message } })).Result.Content.ReadAsStringAsync().Result);
+		chat.WriteLine(new JObject { ["type"] = "notice", ["channel"] = "guild:" + index, ["uid"] = asker.Uid, ["nick"] = asker.S("nick"),
+			["kind"] = "join", ["text"] = asker.S("nick") + " : " + message }.ToString(Newtonsoft.Json.Formatting.None));
+	}
+
+	[Fact]
+	public void AGuildFoundedWithLimitsTakesRequestsItsMasterAnswersGradesAndExpels()
+	{
+		using (GameRun run = new GameRun())
+		{
+			User second, third;
+			lock (run.Store) { second = run.Store.Login("second-player"); third = run.Store.Login("third-player"); second.Set("playerlevel", 10); third.Set("playerlevel", 10); }
+			run.BootToVillage();
+			WithGuildBuilding(run);
+			GameRun.Click("mainicon_guild");
+			GameRun.Click("menu_create");
+			GameRun.Click("create_label_level", "btn_left");
+			Assert.Equal("0", Label("create_label_level").text);
+			GameRun.Click("create_label_level", "btn_right");
+			GameRun.Click("create_label_level", "btn_right");
+			GameRun.Click("create_label_join", "btn_right");
+			Assert.Equal(Text(745), Label("create_label_join").text);
+			GameRun.Click("create_img_profile");
+			GameRun.Click("rootpanel_profilelist", "3");
+			GameRun.Click("btn_profileok");
+			Assert.Null(Player.FindActive("popup_profile"));
+			Assert.Equal("3", Player.FindActive("create_img_profile").GetComponent<UISprite>().spriteName);
+			Type("create_input_guildname", "Wolves");
+			GameRun.Click("btn_create");
+			GameRun.RunUntil(() => Player.FindActive("menu_tool") != null, "the master's tool tab");
+			GameServerStandIn.Guild guild;
+			lock (run.Store) guild = run.Store.State.Guilds.Values.Single();
+			Assert.Equal((10, 1, 3), (guild.LevelLimit, guild.JoinType, guild.Profile));
+			Assert.Equal(Text(43) + " 10\n" + Text(758) + " 0\n" + Text(745), Label("myguild_label_terms").text);
+
+			// The askers on the guild's channel: once the master's greeting reaches them, the master hears it.
+			using (TcpClient other = new TcpClient("127.0.0.1", run.Server.ChatPort))
+			{
+				StreamReader read = new StreamReader(other.GetStream());
+				StreamWriter write = new StreamWriter(other.GetStream()) { AutoFlush = true, NewLine = "\n" };
+				write.WriteLine("{\"type\":\"join\",\"channel\":\"guild:" + guild.Index + "\"}");
+				GameRun.Click("game_chat_icon");
+				GameRun.Click("btn_guild");
+				Type("input_chat", "hello");
+				GameRun.Click("btn_send");
+				System.Threading.Tasks.Task<string> greeting = read.ReadLineAsync();
+				GameRun.RunUntil(() => greeting.IsCompleted, "the master's greeting");
+				AskToJoin(run, write, second, guild.Index.ToString(), "let me in");
+				AskToJoin(run, write, third, guild.Index.ToString(), "me too");
+				GameRun.RunUntil(() => Label("label_join").text == second.S("nick") + " : let me in", "the first request");
+			}
+			GameRun.Click("btn_joinok");
+			GameRun.RunUntil(() => Notice() == Text(809), "the acceptance");
+			Assert.Equal(third.S("nick") + " : me too", Label("label_join").text);
+			GameRun.Click("btn_joinno");
+			GameRun.RunUntil(() => Notice() == Text(810), "the refusal");
+			lock (run.Store)
+			{
+				Assert.Equal(new[] { DataBase.Instance.uid, second.Uid }.OrderBy(k => k), guild.Members.Keys.OrderBy(k => k));
+				Assert.Empty(guild.Asks);
+			}
+			GameRun.Click("btn_chatclose");
+
+			// The guild opened again lists the new member, a newbie, who is made elite, then expelled.
+			GameRun.Click("btn_all_close");
+			GameRun.Click("mainicon_guild");
+			GameRun.RunUntil(() => Player.FindActive("root_mem_info_memlist") != null && Player.FindActive("root_mem_info_memlist").transform.childCount == 1 && Player.FindActive("menu_tool") != null, "the members");
+			GameRun.Click("menu_tool");
+			GameRun.Click("btn_membergrade");
+			GameRun.RunUntil(() => Under("tool_grade_list", "btn_right") != null, "the grades' list");
+			Transform row = Player.FindActive("tool_grade_list").transform.Find(second.Uid);
+			Player.Click(row.Find("btn_right").gameObject);
+			Player.Click(row.Find("btn_right").gameObject);
+			Assert.Equal(Text(787), row.Find("label_grade").GetComponent<UILabel>().text);
+			GameRun.Click("btn_gradeok");
+			GameRun.RunUntil(() => Player.FindActive("popup_membergrade") == null, "the grades saved");
+			lock (run.Store) Assert.Equal(10, guild.Members[second.Uid]);
+
+			GameRun.Click("btn_memberout");
+			GameRun.RunUntil(() => Under("tool_out_list", "back_check") != null, "the members' list");
+			Player.Click(Player.FindActive("tool_out_list").transform.Find(second.Uid + "/back_check").gameObject);
+			GameRun.Click("btn_outok");
+			Assert.Equal(Text(791), Label("label_window").text);
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Label("label_window").text == Text(792), "the member expelled");
+			lock (run.Store)
+			{
+				Assert.Equal(new[] { DataBase.Instance.uid }, guild.Members.Keys.ToArray());
+				Assert.Equal(-1, second.I("guildindex"));
+			}
+		}
+	}
+
+	static GameObject Under(string parent, string name) { return GameRun.Under(parent, name); }
+
+	[Fact]
+	public void TheMasterSavesTheSettingsSpendsASkillPointAndUpgradesWithDonations()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			WithGuildBuilding(run);
+			User me;
+			// The darksoul that battles bring.
+			lock (run.Store) (me = run.Store.Find(DataBase.Instance.uid)).Set("darksoul", 150);
+			SaveLoadManager.Instance.SetProperty("darksoul", 150);
+			GameRun.Click("mainicon_guild");
+			GameRun.Click("menu_create");
+			Type("create_input_guildname", "Wolves");
+			GameRun.Click("btn_create");
+			GameRun.RunUntil(() => Player.FindActive("menu_tool") != null, "the master's tool tab");
+			GameServerStandIn.Guild guild;
+			lock (run.Store) guild = run.Store.State.Guilds.Values.Single();
+
+			GameRun.Click("menu_tool");
+			GameRun.Click("tool_label_levellimit", "btn_right");
+			GameRun.Click("tool_label_booglelimit", "btn_right");
+			GameRun.Click("tool_label_joinlimit", "btn_left");
+			Type("tool_input_guildnotice", "war at nine");
+			GameRun.Click("tool_img_profile");
+			GameRun.Click("rootpanel_profilelist", "2");
+			GameRun.Click("btn_profileok");
+			GameRun.Click("btn_refresh");
+			GameRun.RunUntil(() => Label("label_window").text == Text(782), "the settings saved");
+			lock (run.Store) Assert.Equal((5, 20, 2, 2, "war at nine"), (guild.LevelLimit, guild.BugleLimit, guild.JoinType, guild.Profile, guild.Notice));
+
+			// A point of the guild's one: the second tier needs the first.
+			GameRun.Click("btn_skilltool");
+			Assert.Equal(Text(694) + " : 1", Label("member_skill_point").text);
+			Transform skills = Player.FindActive("root_guildskill_scroll").transform;
+			Player.Click(skills.Find("attack_2/btn_up").gameObject);
+			Assert.Equal(Text(709), Label("label_window").text);
+			Player.Click(skills.Find("attack_1/btn_up").gameObject);
+			Assert.Equal("1/5", skills.Find("attack_1/label_count").GetComponent<UILabel>().text);
+			Assert.Equal(Text(694) + " : 0", Label("member_skill_point").text);
+			GameRun.Click("member_skill_btn_ok");
+			GameRun.RunUntil(() => Player.FindActive("popup_skilltool") == null, "the skills committed");
+			lock (run.Store) Assert.Equal("solidierattackper_1|", guild.Skill);
+			Assert.Equal(1, SaveLoadManager.Instance.myGuildSkill["solidierattackper"]);
+
+			// Upgrading without the exp is refused; 100 darksoul donated give it.
+			GameRun.Click("tool_btn_upgrade");
+			Assert.Equal(Text(849), Label("label_window").text);
+			GameRun.Click("menu_info");
+			GameRun.Click("btn_donation");
+			GameRun.Click("btn_donate");
+			GameRun.Click("rightright");
+			GameRun.Click("rightright");
+			GameRun.Click("left");
+			Assert.Equal("19", Player.FindActive("member_donation_count").GetComponent<UIInput>().value);
+			Type("member_donation_count", "100");
+			GameRun.Click("btn_donate");
+			GameRun.RunUntil(() => Player.FindActive("popup_donation") == null, "the donation");
+			Assert.Equal("(100 / 100)", Label("myguild_label_guildexp").text);
+			lock (run.Store) Assert.Equal((50, 100), (me.I("darksoul"), guild.Exp));
+			GameRun.Click("menu_tool");
+			GameRun.Click("tool_btn_upgrade");
+			GameRun.RunUntil(() => Notice() == Text(793), "the upgrade");
+			lock (run.Store) Assert.Equal((2, 2000), (guild.Level, me.I("gold")));
+			Assert.Equal(Text(43) + " 2", Label("tool_label_level").text);
+		}
+	}
+
+	[Fact]
+	public void SearchFiltersNarrowTheListAndAMemberViewsTheSkillsAndLeaves()
+	{
+		using (GameRun run = new GameRun())
+		{
+			User owner, other;
+			lock (run.Store) { owner = run.Store.Login("second-player"); other = run.Store.Login("third-player"); }
+			string owls = CreateGuild(run, owner, "Owls", 0), bats = CreateGuild(run, other, "Bats", 0);
+			using (HttpClient http = new HttpClient())
+				http.PostAsync(run.Server.Url + "/SCRIPTS/GUILD/refreshGuild.php", new FormUrlEncodedContent(new Dictionary<string, string> {
+					{ "uid", other.Uid }, { "guildmotto", "" }, { "guildinfo", "" }, { "notice", "" }, { "levellimit", "20" }, { "booglelimit", "0" }, { "joinlimit", "0" }, { "profile", "0" } })).Wait();
+			lock (run.Store) run.Store.State.Guilds[int.Parse(owls)].Skill = "solidierattackper_2|";
+
+			run.BootToVillage();
+			WithGuildBuilding(run);
+			GameRun.Click("mainicon_guild");
+			GameRun.Click("menu_search");
+			GameRun.RunUntil(() => Player.FindActive("root_search_table").transform.childCount == 2, "the listed guilds");
+			GameRun.Click("label_search_level", "btn_right");
+			GameRun.Click("btn_search_term");
+			GameRun.RunUntil(() => Player.FindActive("root_search_table").transform.childCount == 1, "the guilds of a level-5 limit");
+			Transform row = Player.FindActive("root_search_table").transform.GetChild(0);
+			Assert.Equal(owls, row.name);
+			Player.Click(row.Find("Tween/guild_list_info/btn_join").gameObject);
+			GameRun.RunUntil(() => Player.FindActive("btn_exit") != null, "the member's tabs");
+			lock (run.Store) Assert.True(run.Store.State.Guilds[int.Parse(owls)].Members.ContainsKey(DataBase.Instance.uid));
+
+			// From the village's next load, the guild's skills in the read-only view.
+			run.ReloadVillageAtLevel(1, "mainicon_guild");
+			GameRun.Click("mainicon_guild");
+			GameRun.RunUntil(() => Player.FindActive("btn_skillview") != null, "the member's tabs");
+			GameRun.Click("btn_skillview");
+			Transform skill = Player.FindActive("root_guildskill_scroll").transform.Find("attack_1");
+			Assert.Equal(("solidierattackper_on", "2/5"), (skill.Find("img").GetComponent<UISprite>().spriteName, skill.Find("label_count").GetComponent<UILabel>().text));
+			Assert.Null(Under("root_guildskill_scroll", "btn_up"));
+			GameRun.Click("btn_skillclose");
+
+			GameRun.Click("btn_exit");
+			Assert.Equal(Text(783), Label("label_window").text);
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Notice() == Text(784), "the guild left");
+			Assert.NotNull(Player.FindActive("menu_create"));
+			lock (run.Store)
+			{
+				Assert.False(run.Store.State.Guilds[int.Parse(owls)].Members.ContainsKey(DataBase.Instance.uid));
+				Assert.Equal(-1, run.Store.Find(DataBase.Instance.uid).I("guildindex"));
+			}
+		}
+	}
+
 	[Fact]
 	public void OptionsStoreTheSoundSwitchesOpenTheLinksHelpPagesAndCouponEntry()
 	{
