@@ -30,12 +30,17 @@ static class Program
 	static void Main()
 	{
 		string data = Path.Combine(Directory.GetCurrentDirectory(), ".host");
-		GameServer server = GameServer.Start(0, Path.Combine(data, "server"));
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-		Environment.SetEnvironmentVariable("GAME_CHAT_ADDRESS", "127.0.0.1:" + server.ChatPort);
+		// A second player online with the first: GAME_SERVER_URL and GAME_CHAT_ADDRESS set to the first start's.
+		GameServer server = null;
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+		{
+			server = GameServer.Start(0, Path.Combine(data, "server"));
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+			Environment.SetEnvironmentVariable("GAME_CHAT_ADDRESS", "127.0.0.1:" + server.ChatPort);
+		}
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH")))
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(data, "persistent"));
-		Console.WriteLine("server stand-in at " + server.Url + ", chat on 127.0.0.1:" + server.ChatPort);
+		Console.WriteLine("server stand-in at " + Environment.GetEnvironmentVariable("GAME_SERVER_URL") + ", chat on " + Environment.GetEnvironmentVariable("GAME_CHAT_ADDRESS"));
 
 		Scenes.Register();
 		Player.Start("SplashDummy");
@@ -48,7 +53,7 @@ static class Program
 			catch (Exception e) { Console.WriteLine("error: " + e); }
 		}
 		Player.Quit();
-		server.Stop();
+		if (server != null) server.Stop();
 	}
 
 	static void Run(string line)
