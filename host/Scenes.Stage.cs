@@ -14,6 +14,8 @@ static partial class Scenes
 		// The start button is the one the panel hides while it asks for a boss stage's tries.
 		Set(stage, "btnobj_start", stage.root_info.transform.Find("btn_start").gameObject);
 		Set(stage, "btnobj_sotang", Button(stage.root_info, "btn_sotang", stage.gameObject, "GameStart_Sotang").gameObject);
+		// The stage's clover cost stands in its view, hidden with the panel (not the top bar's label_clover).
+		Set(stage, "label_clover", Child(stage.root_info, "label_clover", typeof(UILabel)).GetComponent<UILabel>());
 		GameObject sweep = Resources.Load("UI_MENU/SOTANG") as GameObject;
 		Sotang sotang = sweep.GetComponent<Sotang>();
 		for (int i = 0; i < 3; i++)
@@ -21,6 +23,8 @@ static partial class Scenes
 			GameObject count = Button(sweep, "btn_count_" + i, sweep, "StartSotang").gameObject;
 			count.AddComponent<BoxCollider>();
 			Set(sotang, "btn_count" + (i + 1), count.AddComponent<UISprite>());
+			// Its label stands in the prefab, not in the scene (where the barracks' label_count1 is).
+			Put(sotang, "label_count" + (i + 1), Part(sotang, "label_count" + (i + 1)).GetComponent<UILabel>());
 		}
 		foreach (string list in new[] { "root_itemlist", "root_resultlist" })
 			Set(sotang, list, Child(sweep, list, typeof(UIScrollView)).transform);

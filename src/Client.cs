@@ -71,9 +71,10 @@ public class Client : MonoBehaviour
 		connected = false;
 		if (outbox != null)
 			outbox.CompleteAdding();
-		if (tcp != null)
-			tcp.Close();
+		TcpClient closing = tcp;
 		tcp = null;
+		if (closing != null)
+			closing.Close();
 	}
 
 	public void DepthInit(string scene)

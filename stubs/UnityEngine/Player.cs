@@ -203,8 +203,11 @@ namespace UnityEngine
 				Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been registered.");
 				return;
 			}
-			foreach (GameObject g in objects.ToArray())
-				if (!g.destroyed && g.transform.parentTransform == null && !Kept(g)) DestroyNow(g);
+			// As Unity unloads a scene: OnDisable on all its objects, then they are destroyed (OnDestroy).
+			List<GameObject> unloaded = objects.FindAll(g => !g.destroyed && g.transform.parentTransform == null && !Kept(g));
+			foreach (GameObject g in unloaded)
+				if (!g.destroyed && g.activeInHierarchy) ActiveChanged(g, false);
+			foreach (GameObject g in unloaded) DestroyNow(g);
 			SceneName = name;
 			holdWake++;
 			try { build(); }

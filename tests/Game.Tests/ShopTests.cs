@@ -42,7 +42,7 @@ public class ShopTests
 			Buy("clover20", 64);
 			Buy("potionattack", 54);
 			lock (run.Store) Assert.Equal(new[] { 50, 1 }, new[] { me.I("clover"), me.Potions["potionattack"].Count });
-			Assert.Equal("50 / 30", SaveLoadManager.Instance.menuMng.label_clover.text);
+			Assert.Equal("50 / 30", GameRun.Text("label_clover"));
 
 			// The gold chest costs 80: the shop sends the player to the cash tab and the server nothing.
 			GameRun.Click("menu_gold");
