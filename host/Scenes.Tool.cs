@@ -32,5 +32,22 @@ static partial class Scenes
 		tool.charLevelInput = tool._open[2].transform.Find("lv").GetComponent<UIInput>();
 		Set(tool, "_Stage_imput", Child(tool.gameObject, "input_stage", typeof(UIInput)).GetComponent<UIInput>());
 		Button(tool.gameObject, "btn_teststart", tool.gameObject, "Test_Start");
+		// The daily and infinity stages' menus: their stage (and the daily's theme) inputs, the load and save of
+		// their wave files and the start of their test battle.
+		GameObject daily = Child(tool.gameObject, "dailyMenu");
+		Set(tool, "dailyMenu", daily);
+		Set(tool, "_Tema_imput_daily", Child(daily, "input_tema_daily", typeof(UIInput)).GetComponent<UIInput>());
+		Set(tool, "_Stage_imput_daily", Child(daily, "input_stage_daily", typeof(UIInput)).GetComponent<UIInput>());
+		foreach (string f in new[] { "dailyLoad", "dailySave", "dailyTest_Start" }) Button(daily, "btn_" + f.ToLower(), tool.gameObject, f);
+		GameObject infinity = Child(tool.gameObject, "infinityMenu");
+		Set(tool, "infinityMenu", infinity);
+		Set(tool, "_Stage_imput_infinity", Child(infinity, "input_stage_infinity", typeof(UIInput)).GetComponent<UIInput>());
+		foreach (string f in new[] { "infinityLoad", "infinitySave", "infinityTest_Start" }) Button(infinity, "btn_" + f.ToLower(), tool.gameObject, f);
+		// The tabs of the cards shown ("bunt1": none, "bunt2".."bunt11": the monster panels Card[1..10]), the
+		// pages of the map (">>", "<<": the camera 1250 points a page) and the save of the mode.
+		for (int i = 1; i <= 11; i++) Button(tool.gameObject, "bunt" + i, tool.gameObject, "CardChange");
+		Button(tool.gameObject, ">>", tool.gameObject, "map_move");
+		Button(tool.gameObject, "<<", tool.gameObject, "map_move");
+		Button(tool.gameObject, "btn_datasave", tool.gameObject, "datasave");
 	}
 }

@@ -157,6 +157,41 @@ public class ModeTests
 		finally { Environment.SetEnvironmentVariable("GAME_TOOL", null); }
 	}
 
+	/// <summary>The stage tool's pages, card tabs and modes: ">>" shows the monsters' page, "bunt3" its third card
+	/// panel, the mode saved, and the daily menu's test battle starts the typed daily stage for its gold skulls.</summary>
+	[Fact]
+	public void StageTool_PagesTabsAndTheDailyTestBattle()
+	{
+		Environment.SetEnvironmentVariable("GAME_TOOL", "1");
+		try
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.BootToStart();
+				GameRun.RunUntil(() => Player.SceneName == "ToolGame" && Player.FindActive("btn_teststart") != null, "the stage tool");
+				Player.Frames(2);
+				ToolGameManager tool = Player.FindActive("ToolGameManager").GetComponent<ToolGameManager>();
+				GameRun.Click(">>");
+				Assert.Equal(1250f, Camera.main.transform.localPosition.x);
+				Assert.False(tool.Card[0].activeSelf);
+				GameRun.Click("bunt3");
+				Assert.True(tool.Card[2].activeSelf);
+				GameRun.Click("<<");
+				Assert.True(tool.Card[0].activeSelf);
+				GameRun.Click("btn_datasave");
+				Assert.Equal("stage", PlayerPrefs.GetString("tool_stagetype"));
+
+				Type("input_tema_daily", "1");
+				Type("input_stage_daily", "1");
+				GameRun.Click("dailyMenu", "btn_dailytest_start");
+				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the daily test battle");
+				Assert.Equal("daily", DataBase.Instance.selectstage);
+				lock (run.Store) Assert.Equal("daily", run.Me.S("play_type"));
+			}
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_TOOL", null); }
+	}
+
 	/// <summary>What the start's `input NAME TEXT` does.</summary>
 	static void Type(string path, string text)
 	{
