@@ -2039,8 +2039,9 @@ public class ToolGameManager : MonoBehaviour
         LoadStartInfo();
         stage = int.Parse(_Stage_imput_infinity.value);
         // The infinity stage is stored in save data before the request, so it is kept even if the
-        // server call fails.
+        // server call fails; the battle's loading reads it from GetInfinityStage.
         SaveLoadManager.Instance.SetSaveData("infinitystage", stage.ToString());
+        SaveLoadManager.Instance.SetInfinityStage(stage);
         print("stage :" + stage);
         WWWForm form = new WWWForm();
         form.AddField("uid", DataBase.Instance.uid);

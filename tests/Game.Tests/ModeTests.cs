@@ -158,9 +158,11 @@ public class ModeTests
 	}
 
 	/// <summary>The stage tool's pages, card tabs and modes: ">>" shows the monsters' page, "bunt3" its third card
-	/// panel, the mode saved, and the daily menu's test battle starts the typed daily stage for its gold skulls.</summary>
-	[Fact]
-	public void StageTool_PagesTabsAndTheDailyTestBattle()
+	/// panel, the mode saved, and the daily (or infinity) menu's test battle starts the typed stage of that mode.</summary>
+	[Theory]
+	[InlineData("daily")]
+	[InlineData("infinity")]
+	public void StageTool_PagesTabsAndTheModesTestBattles(string mode)
 	{
 		Environment.SetEnvironmentVariable("GAME_TOOL", "1");
 		try
@@ -181,12 +183,13 @@ public class ModeTests
 				GameRun.Click("btn_datasave");
 				Assert.Equal("stage", PlayerPrefs.GetString("tool_stagetype"));
 
-				Type("input_tema_daily", "1");
-				Type("input_stage_daily", "1");
-				GameRun.Click("dailyMenu", "btn_dailytest_start");
-				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the daily test battle");
-				Assert.Equal("daily", DataBase.Instance.selectstage);
-				lock (run.Store) Assert.Equal("daily", run.Me.S("play_type"));
+				if (mode == "daily") Type("input_tema_daily", "1");
+				Type("input_stage_" + mode, "1");
+				GameRun.Click(mode + "Menu", "btn_" + mode + "test_start");
+				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the test battle");
+				GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
+				Assert.Equal(mode, DataBase.Instance.selectstage);
+				lock (run.Store) Assert.Equal(mode, run.Me.S("play_type"));
 			}
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_TOOL", null); }
