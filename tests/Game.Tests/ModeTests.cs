@@ -221,6 +221,44 @@ public class ModeTests
 		finally { Environment.SetEnvironmentVariable("GAME_TOOL", null); }
 	}
 
+	/// <summary>The stage tool's pages, card tabs and modes: ">>" shows the monsters' page, "bunt3" its third card
+	/// panel, the mode saved, and the daily (or infinity) menu's test battle starts the typed stage of that mode.</summary>
+	[Theory]
+	[InlineData("daily")]
+	[InlineData("infinity")]
+	public void StageTool_PagesTabsAndTheModesTestBattles(string mode)
+	{
+		Environment.SetEnvironmentVariable("GAME_TOOL", "1");
+		try
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.BootToStart();
+				GameRun.RunUntil(() => Player.SceneName == "ToolGame" && Player.FindActive("btn_teststart") != null, "the stage tool");
+				Player.Frames(2);
+				ToolGameManager tool = Player.FindActive("ToolGameManager").GetComponent<ToolGameManager>();
+				GameRun.Click(">>");
+				Assert.Equal(1250f, Camera.main.transform.localPosition.x);
+				Assert.False(tool.Card[0].activeSelf);
+				GameRun.Click("bunt3");
+				Assert.True(tool.Card[2].activeSelf);
+				GameRun.Click("<<");
+				Assert.True(tool.Card[0].activeSelf);
+				GameRun.Click("btn_datasave");
+				Assert.Equal("stage", PlayerPrefs.GetString("tool_stagetype"));
+
+				if (mode == "daily") Type("input_tema_daily", "1");
+				Type("input_stage_" + mode, "1");
+				GameRun.Click(mode + "Menu", "btn_" + mode + "test_start");
+				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the test battle");
+				GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
+				Assert.Equal(mode, DataBase.Instance.selectstage);
+				lock (run.Store) Assert.Equal(mode, run.Me.S("play_type"));
+			}
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_TOOL", null); }
+	}
+
 	/// <summary>What the start's `input NAME TEXT` does.</summary>
 	static void Type(string path, string text)
 	{
