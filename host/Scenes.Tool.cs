@@ -1,6 +1,7 @@
 // The start's scene table, its part for the stage tool: the tool build's setting, and what the ToolGame
 // scene held that ToolGameManager needs.
 using System;
+using System.IO;
 using UnityEngine;
 
 static partial class Scenes
@@ -9,6 +10,16 @@ static partial class Scenes
 	static void ToolBuild(SceneManager scene)
 	{
 		scene.isTool = Environment.GetEnvironmentVariable("GAME_TOOL") == "1";
+		if (!scene.isTool) return;
+		// The editor's working directory: the project's folder, whose Assets folder is Application.dataPath
+		// (the tool reads its wave files from "Assets/Resources/Stage/..." and writes them under dataPath).
+		string project = Path.Combine(Application.persistentDataPath, "tool-project");
+		if (!Directory.Exists(Path.Combine(project, "Assets")))
+		{
+			Directory.CreateDirectory(project);
+			Directory.CreateSymbolicLink(Path.Combine(project, "Assets"), Application.dataPath);
+		}
+		Directory.SetCurrentDirectory(project);
 	}
 
 	/// <summary>The tool's camera, its inputs (the soldier cards' level and count inputs are the ones under
@@ -39,6 +50,7 @@ static partial class Scenes
 		Set(tool, "_Tema_imput_daily", Child(daily, "input_tema_daily", typeof(UIInput)).GetComponent<UIInput>());
 		Set(tool, "_Stage_imput_daily", Child(daily, "input_stage_daily", typeof(UIInput)).GetComponent<UIInput>());
 		foreach (string f in new[] { "dailyLoad", "dailySave", "dailyTest_Start" }) Button(daily, "btn_" + f.ToLower(), tool.gameObject, f);
+		Set(tool, "stsgeMenu", Child(tool.gameObject, "stsgeMenu"));
 		GameObject infinity = Child(tool.gameObject, "infinityMenu");
 		Set(tool, "infinityMenu", infinity);
 		Set(tool, "_Stage_imput_infinity", Child(infinity, "input_stage_infinity", typeof(UIInput)).GetComponent<UIInput>());
@@ -49,5 +61,16 @@ static partial class Scenes
 		Button(tool.gameObject, ">>", tool.gameObject, "map_move");
 		Button(tool.gameObject, "<<", tool.gameObject, "map_move");
 		Button(tool.gameObject, "btn_datasave", tool.gameObject, "datasave");
+		// The modes' tabs: each shows its menu and makes its mode the one the saves write.
+		foreach (string tab in new[] { "stsgebut", "dailybut", "infinitybut" }) Button(tool.gameObject, tab, tool.gameObject, "menuChange");
+		// The map's column prefab: twelve cells, each with its monster's sprite, and its "name" and "Lv",
+		// whose one child is named after the monster placed there and its level ("GameObject" when none).
+		GameObject column = Resources.Load("Map/col_0") as GameObject;
+		for (int j = 0; j < 12; j++)
+			foreach (string part in new[] { "name", "Lv" })
+			{
+				Transform holder = column.transform.Find("row" + j + "/" + part);
+				if (holder.childCount == 0) Child(holder.gameObject, "GameObject");
+			}
 	}
 }

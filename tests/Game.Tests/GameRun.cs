@@ -19,7 +19,7 @@ sealed class GameRun : IDisposable
 	public readonly GameServer Server;
 	/// <summary>The server stand-in's state, for what a test sets up or reads back on the server's side.</summary>
 	public readonly Store Store;
-	readonly string dir;
+	readonly string dir, workingDirectory = Directory.GetCurrentDirectory(); // the tool build moves it into dir
 
 	/// <summary>pastStart: new accounts start past the tutorial (and named), as the tests of later
 	/// jobs take them; false: as the server makes them, at the tutorial's start.</summary>
@@ -198,6 +198,7 @@ sealed class GameRun : IDisposable
 		Player.Quit();
 		Player.Reset();
 		Server.Stop();
+		Directory.SetCurrentDirectory(workingDirectory);
 		try { Directory.Delete(dir, true); } catch (IOException) { }
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -180,10 +182,24 @@ public class ModeTests
 				Assert.True(tool.Card[2].activeSelf);
 				GameRun.Click("<<");
 				Assert.True(tool.Card[0].activeSelf);
+				GameRun.Click(mode + "but");
+				Assert.Null(Player.FindActive("stsgeMenu"));
 				GameRun.Click("btn_datasave");
-				Assert.Equal("stage", PlayerPrefs.GetString("tool_stagetype"));
+				Assert.Equal(mode, PlayerPrefs.GetString("tool_stagetype"));
 
-				if (mode == "daily") Type("input_tema_daily", "1");
+				if (mode == "daily")
+				{
+					// Daily stage 1-1's waves loaded into the map's cells, then saved as stage 1-9.
+					Type("input_tema_daily", "1");
+					Type("input_stage_daily", "1");
+					GameRun.Click("dailyMenu", "btn_dailyload");
+					Assert.Equal(8, tool.createInfo.Count);
+					Type("input_stage_daily", "9");
+					GameRun.Click("dailyMenu", "btn_dailysave");
+					string saved = System.IO.Path.Combine(Application.dataPath, "Resources/Stage/daily/daily1-9.json");
+					try { Assert.Equal(8, JObject.Parse(System.IO.File.ReadAllText(saved))["root"]["stageInfo"].Count()); }
+					finally { System.IO.File.Delete(saved); }
+				}
 				Type("input_stage_" + mode, "1");
 				GameRun.Click(mode + "Menu", "btn_" + mode + "test_start");
 				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the test battle");
