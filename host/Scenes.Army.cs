@@ -20,6 +20,7 @@ static partial class Scenes
 		GameObject view = Root("panel_viewWindow", typeof(ViewWindow));
 		Set(menu, "panel_viewWindow", view);
 		Set(view.GetComponent<ViewWindow>(), "root_up_storage", Child(view, "root_up_storage"));
+		Set(view.GetComponent<ViewWindow>(), "label_title", Child(view, "label_title", typeof(UILabel)).GetComponent<UILabel>());
 		// Its two buttons of an upgrade: the blue one (with food) and the yellow one (at once, for cash).
 		foreach (string kind in new[] { "blue", "now" })
 		{
