@@ -259,5 +259,10 @@ static partial class Scenes
 		chat.label_join = Child(chat.ChatPanel, "label_join", typeof(UILabel)).GetComponent<UILabel>();
 		Button(chat.ChatPanel, "btn_joinok", client, "AcceptJoin");
 		Button(chat.ChatPanel, "btn_joinno", client, "RefuseJoin");
+		// A member's ask for support soldiers, and a button a soldier kind to send one of them.
+		Button(chat.ChatPanel, "btn_asksolidier", client, "AskSolidier");
+		chat.label_solidier = Child(chat.ChatPanel, "label_solidier", typeof(UILabel)).GetComponent<UILabel>();
+		foreach (string kind in new[] { "shieldelemental", "goblinwarrior", "skeletonarcher", "goblinbig", "gabbywarrior", "goblinmagic", "mummybig", "reapermagic" })
+			Button(chat.ChatPanel, "support_" + kind, client, "SupportSolidier");
 	}
 }

@@ -27,6 +27,7 @@ public class Client : MonoBehaviour
 	public UILabel label_chat;
 	public UIInput input_chat;
 	public UILabel label_join;
+	public UILabel label_solidier;
 
 	// Lines kept per channel for the window; older lines are dropped.
 	private const int MAXLINE = 30;
@@ -45,6 +46,8 @@ public class Client : MonoBehaviour
 
 	// Requests to join the guild ("join" notices: the asker's uid and line), answered one at a time.
 	private List<JObject> joinAsks = new List<JObject>();
+	// Members' asks for support soldiers ("solidier" notices), answered one at a time.
+	private List<JObject> solidierAsks = new List<JObject>();
 
 	/// <summary>
 	/// First connection, made by LoadingManager on the first load: the guild channel comes from
@@ -122,6 +125,28 @@ public class Client : MonoBehaviour
 		AnswerJoin(false);
 	}
 
+	/// <summary>
+	/// Asks the guild for support soldiers (GUILD/askSolidier.php, then a notice to the guild).
+	/// </summary>
+	void AskSolidier()
+	{
+		SaveLoadManager.Instance.StartCoroutine(SaveLoadManager.Instance.AskSolidier(guildIndex));
+	}
+
+	/// <summary>
+	/// A soldier button ("support_" and the soldier's name) sends one of those soldiers to the member
+	/// of the oldest ask (GUILD/solidierSupport.php).
+	/// </summary>
+	void SupportSolidier(GameObject g)
+	{
+		if (solidierAsks.Count == 0)
+			return;
+		string uid = (string)solidierAsks[0]["uid"];
+		solidierAsks.RemoveAt(0);
+		SaveLoadManager.Instance.StartCoroutine(SaveLoadManager.Instance.Solidier_OK(guildIndex, g.name.Substring("support_".Length), uid, (sent, got) => { }));
+		RefreshChat();
+	}
+
 	void AnswerJoin(bool ok)
 	{
 		if (joinAsks.Count == 0)
@@ -174,6 +199,7 @@ public class Client : MonoBehaviour
 		guildIndex = _guildindex;
 		guildLines.Clear();
 		joinAsks.Clear();
+		solidierAsks.Clear();
 		if (guildIndex < 0)
 			viewChanel = "world";
 		ConnectExit();
@@ -281,6 +307,8 @@ public class Client : MonoBehaviour
 			}
 			if ((string)jo["kind"] == "join" && chanel == GuildChanel(guildIndex))
 				joinAsks.Add(jo);
+			if ((string)jo["kind"] == "solidier" && chanel == GuildChanel(guildIndex))
+				solidierAsks.Add(jo);
 			AddLine(chanel, "[" + text + "]");
 			break;
 		}
@@ -300,6 +328,7 @@ public class Client : MonoBehaviour
 	{
 		label_chat.text = string.Join("\n", viewChanel == "guild" ? guildLines : worldLines);
 		label_join.text = joinAsks.Count == 0 ? string.Empty : (string)joinAsks[0]["text"];
+		label_solidier.text = solidierAsks.Count == 0 ? string.Empty : (string)solidierAsks[0]["text"];
 	}
 
 	static string GuildChanel(int index)

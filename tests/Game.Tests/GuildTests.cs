@@ -140,7 +140,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void AGuildFoundedWithLimitsTakesRequestsItsMasterAnswersGradesAndExpels()
+	public void AGuildFoundedWithLimitsTakesRequestsAndAsksForSoldiersThatItsMasterAnswersGradesAndExpels()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -177,23 +177,45 @@ public class GuildTests
 				write.WriteLine("{\"type\":\"join\",\"channel\":\"guild:" + guild.Index + "\"}");
 				GameRun.Click("game_chat_icon");
 				GameRun.Click("btn_guild");
-				Type("input_chat", "hello");
-				GameRun.Click("btn_send");
+				// (The askers' join and the master's line come on two connections: until the join is in, a line is lost.)
 				System.Threading.Tasks.Task<string> greeting = read.ReadLineAsync();
-				GameRun.RunUntil(() => greeting.IsCompleted, "the master's greeting");
+				int frame = 0;
+				GameRun.RunUntil(() =>
+				{
+					if (frame++ % 30 == 0) { Type("input_chat", "hello"); GameRun.Click("btn_send"); }
+					return greeting.IsCompleted;
+				}, "the master's greeting");
 				AskToJoin(run, write, second, guild.Index.ToString(), "let me in");
 				AskToJoin(run, write, third, guild.Index.ToString(), "me too");
 				GameRun.RunUntil(() => Label("label_join").text == second.S("nick") + " : let me in", "the first request");
-			}
-			GameRun.Click("btn_joinok");
-			GameRun.RunUntil(() => Notice() == Text(809), "the acceptance");
-			Assert.Equal(third.S("nick") + " : me too", Label("label_join").text);
-			GameRun.Click("btn_joinno");
-			GameRun.RunUntil(() => Notice() == Text(810), "the refusal");
-			lock (run.Store)
-			{
-				Assert.Equal(new[] { DataBase.Instance.uid, second.Uid }.OrderBy(k => k), guild.Members.Keys.OrderBy(k => k));
-				Assert.Empty(guild.Asks);
+				GameRun.Click("btn_joinok");
+				GameRun.RunUntil(() => Notice() == Text(809), "the acceptance");
+				GameRun.RunUntil(() => Label("label_join").text == third.S("nick") + " : me too", "the second request");
+				GameRun.Click("btn_joinno");
+				GameRun.RunUntil(() => Notice() == Text(810), "the refusal");
+				lock (run.Store)
+				{
+					Assert.Equal(new[] { DataBase.Instance.uid, second.Uid }.OrderBy(k => k), guild.Members.Keys.OrderBy(k => k));
+					Assert.Empty(guild.Asks);
+				}
+
+				// Support soldiers: the master's ask reaches the guild; the new member's ask is answered with a goblin warrior.
+				GameRun.Click("btn_asksolidier");
+				System.Threading.Tasks.Task<string> ask = read.ReadLineAsync();
+				GameRun.RunUntil(() =>
+				{
+					if (ask.IsCompleted && (string)JObject.Parse(ask.Result)["kind"] != "solidier") ask = read.ReadLineAsync();
+					return ask.IsCompleted;
+				}, "the master's ask");
+				using (HttpClient http = new HttpClient())
+					Assert.Equal("0", http.PostAsync(run.Server.Url + "/SCRIPTS/GUILD/askSolidier.php", new FormUrlEncodedContent(new Dictionary<string, string> {
+						{ "uid", second.Uid }, { "guildindex", guild.Index.ToString() } })).Result.Content.ReadAsStringAsync().Result);
+				write.WriteLine(new JObject { ["type"] = "notice", ["channel"] = "guild:" + guild.Index, ["uid"] = second.Uid, ["nick"] = second.S("nick"),
+					["kind"] = "solidier", ["text"] = second.S("nick") + " : 0", ["value"] = "0" }.ToString(Newtonsoft.Json.Formatting.None));
+				GameRun.RunUntil(() => Label("label_solidier").text == second.S("nick") + " : 0", "the member's ask");
+				GameRun.Click("support_goblinwarrior");
+				GameRun.RunUntil(() => Notice() == Text(817), "the soldier sent");
+				lock (run.Store) Assert.Equal(("goblinwarrior|", 2), (second.S("guildsolidier"), run.Store.Find(DataBase.Instance.uid).Soldiers["goblinwarrior"].Count));
 			}
 			GameRun.Click("btn_chatclose");
 
