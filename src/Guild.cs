@@ -2751,10 +2751,10 @@ public class Guild : MonoBehaviour
             }
 
             bool isok = true;
-            // This walks the higher tiers of the same tree from level+1 up to, but not including,
-            // the tree's count. A tier is only blocked from losing its last point while a higher
-            // tier in that tree still holds points.
-            for (int i = level + 1; i < _max; i++)
+            // This walks the higher tiers of the same tree from level+1 up to the tree's count (its
+            // top tier). A tier is only blocked from losing its last point while a higher tier in
+            // that tree still holds points.
+            for (int i = level + 1; i <= _max; i++)
             {
                 if (tempSkill[DataBase.Instance.guildSkillList[skillname].skillname] < 2)
                 {

@@ -316,6 +316,15 @@ public class GuildTests
 			GameRun.RunUntil(() => Notice() == Text(793), "the upgrade");
 			lock (run.Store) Assert.Equal((2, 2000), (guild.Level, me.I("gold")));
 			Assert.Equal(Text(43) + " 2", Label("tool_label_level").text);
+
+			// Level 2's second point in the second tier: the first tier then keeps its point; Clear frees both.
+			GameRun.Click("btn_skilltool");
+			Player.Click(skills.Find("attack_2/btn_up").gameObject);
+			Player.Click(skills.Find("attack_1/btn_down").gameObject);
+			Assert.Equal(Text(710), Label("label_window").text);
+			Assert.Equal(("1/5", "1/5"), (skills.Find("attack_1/label_count").GetComponent<UILabel>().text, skills.Find("attack_2/label_count").GetComponent<UILabel>().text));
+			GameRun.Click("member_skill_btn_clear");
+			Assert.Equal(Text(694) + " : 2", Label("member_skill_point").text);
 		}
 	}
 
