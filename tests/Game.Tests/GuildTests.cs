@@ -291,6 +291,8 @@ public class GuildTests
 			Player.Click(skills.Find("attack_1/btn_up").gameObject);
 			Assert.Equal("1/5", skills.Find("attack_1/label_count").GetComponent<UILabel>().text);
 			Assert.Equal(Text(694) + " : 0", Label("member_skill_point").text);
+			Player.Click(skills.Find("attack_1/img").gameObject);
+			Assert.StartsWith("Soldier power +2", Label("label_window").text);
 			GameRun.Click("member_skill_btn_ok");
 			GameRun.RunUntil(() => Player.FindActive("popup_skilltool") == null, "the skills committed");
 			lock (run.Store) Assert.Equal("solidierattackper_1|", guild.Skill);
@@ -351,6 +353,12 @@ public class GuildTests
 			GameRun.RunUntil(() => Player.FindActive("root_search_table").transform.childCount == 1, "the guilds of a level-5 limit");
 			Transform row = Player.FindActive("root_search_table").transform.GetChild(0);
 			Assert.Equal(owls, row.name);
+			Type("input_search_id", "Bat");
+			GameRun.Click("btn_search_id");
+			GameRun.RunUntil(() => Player.FindActive("root_search_table").transform.childCount == 1 && Player.FindActive("root_search_table").transform.GetChild(0).name == bats, "the guild by its name");
+			GameRun.Click("btn_search_term");
+			GameRun.RunUntil(() => Player.FindActive("root_search_table").transform.childCount == 1 && Player.FindActive("root_search_table").transform.GetChild(0).name == owls, "the guilds of a level-5 limit");
+			row = Player.FindActive("root_search_table").transform.GetChild(0);
 			Player.Click(row.Find("Tween/guild_list_info/btn_join").gameObject);
 			GameRun.RunUntil(() => Player.FindActive("btn_exit") != null, "the member's tabs");
 			lock (run.Store) Assert.True(run.Store.State.Guilds[int.Parse(owls)].Members.ContainsKey(DataBase.Instance.uid));
