@@ -140,7 +140,7 @@ public class GuildTests
 	}
 
 	[Fact]
-	public void AGuildFoundedWithLimitsTakesRequestsItsMasterAnswersGradesAndExpels()
+	public void AGuildFoundedWithLimitsTakesRequestsAndAsksForSoldiersThatItsMasterAnswersGradesAndExpels()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -177,23 +177,45 @@ public class GuildTests
 				write.WriteLine("{\"type\":\"join\",\"channel\":\"guild:" + guild.Index + "\"}");
 				GameRun.Click("game_chat_icon");
 				GameRun.Click("btn_guild");
-				Type("input_chat", "hello");
-				GameRun.Click("btn_send");
+				// (The askers' join and the master's line come on two connections: until the join is in, a line is lost.)
 				System.Threading.Tasks.Task<string> greeting = read.ReadLineAsync();
-				GameRun.RunUntil(() => greeting.IsCompleted, "the master's greeting");
+				int frame = 0;
+				GameRun.RunUntil(() =>
+				{
+					if (frame++ % 30 == 0) { Type("input_chat", "hello"); GameRun.Click("btn_send"); }
+					return greeting.IsCompleted;
+				}, "the master's greeting");
 				AskToJoin(run, write, second, guild.Index.ToString(), "let me in");
 				AskToJoin(run, write, third, guild.Index.ToString(), "me too");
 				GameRun.RunUntil(() => Label("label_join").text == second.S("nick") + " : let me in", "the first request");
-			}
-			GameRun.Click("btn_joinok");
-			GameRun.RunUntil(() => Notice() == Text(809), "the acceptance");
-			Assert.Equal(third.S("nick") + " : me too", Label("label_join").text);
-			GameRun.Click("btn_joinno");
-			GameRun.RunUntil(() => Notice() == Text(810), "the refusal");
-			lock (run.Store)
-			{
-				Assert.Equal(new[] { DataBase.Instance.uid, second.Uid }.OrderBy(k => k), guild.Members.Keys.OrderBy(k => k));
-				Assert.Empty(guild.Asks);
+				GameRun.Click("btn_joinok");
+				GameRun.RunUntil(() => Notice() == Text(809), "the acceptance");
+				GameRun.RunUntil(() => Label("label_join").text == third.S("nick") + " : me too", "the second request");
+				GameRun.Click("btn_joinno");
+				GameRun.RunUntil(() => Notice() == Text(810), "the refusal");
+				lock (run.Store)
+				{
+					Assert.Equal(new[] { DataBase.Instance.uid, second.Uid }.OrderBy(k => k), guild.Members.Keys.OrderBy(k => k));
+					Assert.Empty(guild.Asks);
+				}
+
+				// Support soldiers: the master's ask reaches the guild; the new member's ask is answered with a goblin warrior.
+				GameRun.Click("btn_asksolidier");
+				System.Threading.Tasks.Task<string> ask = read.ReadLineAsync();
+				GameRun.RunUntil(() =>
+				{
+					if (ask.IsCompleted && (string)JObject.Parse(ask.Result)["kind"] != "solidier") ask = read.ReadLineAsync();
+					return ask.IsCompleted;
+				}, "the master's ask");
+				using (HttpClient http = new HttpClient())
+					Assert.Equal("0", http.PostAsync(run.Server.Url + "/SCRIPTS/GUILD/askSolidier.php", new FormUrlEncodedContent(new Dictionary<string, string> {
+						{ "uid", second.Uid }, { "guildindex", guild.Index.ToString() } })).Result.Content.ReadAsStringAsync().Result);
+				write.WriteLine(new JObject { ["type"] = "notice", ["channel"] = "guild:" + guild.Index, ["uid"] = second.Uid, ["nick"] = second.S("nick"),
+					["kind"] = "solidier", ["text"] = second.S("nick") + " : 0", ["value"] = "0" }.ToString(Newtonsoft.Json.Formatting.None));
+				GameRun.RunUntil(() => Label("label_solidier").text == second.S("nick") + " : 0", "the member's ask");
+				GameRun.Click("support_goblinwarrior");
+				GameRun.RunUntil(() => Notice() == Text(817), "the soldier sent");
+				lock (run.Store) Assert.Equal(("goblinwarrior|", 2), (second.S("guildsolidier"), run.Store.Find(DataBase.Instance.uid).Soldiers["goblinwarrior"].Count));
 			}
 			GameRun.Click("btn_chatclose");
 
@@ -269,6 +291,8 @@ public class GuildTests
 			Player.Click(skills.Find("attack_1/btn_up").gameObject);
 			Assert.Equal("1/5", skills.Find("attack_1/label_count").GetComponent<UILabel>().text);
 			Assert.Equal(Text(694) + " : 0", Label("member_skill_point").text);
+			Player.Click(skills.Find("attack_1/img").gameObject);
+			Assert.StartsWith("Soldier power +2", Label("label_window").text);
 			GameRun.Click("member_skill_btn_ok");
 			GameRun.RunUntil(() => Player.FindActive("popup_skilltool") == null, "the skills committed");
 			lock (run.Store) Assert.Equal("solidierattackper_1|", guild.Skill);
@@ -294,6 +318,15 @@ public class GuildTests
 			GameRun.RunUntil(() => Notice() == Text(793), "the upgrade");
 			lock (run.Store) Assert.Equal((2, 2000), (guild.Level, me.I("gold")));
 			Assert.Equal(Text(43) + " 2", Label("tool_label_level").text);
+
+			// Level 2's second point in the second tier: the first tier then keeps its point; Clear frees both.
+			GameRun.Click("btn_skilltool");
+			Player.Click(skills.Find("attack_2/btn_up").gameObject);
+			Player.Click(skills.Find("attack_1/btn_down").gameObject);
+			Assert.Equal(Text(710), Label("label_window").text);
+			Assert.Equal(("1/5", "1/5"), (skills.Find("attack_1/label_count").GetComponent<UILabel>().text, skills.Find("attack_2/label_count").GetComponent<UILabel>().text));
+			GameRun.Click("member_skill_btn_clear");
+			Assert.Equal(Text(694) + " : 2", Label("member_skill_point").text);
 		}
 	}
 
@@ -320,6 +353,12 @@ public class GuildTests
 			GameRun.RunUntil(() => Player.FindActive("root_search_table").transform.childCount == 1, "the guilds of a level-5 limit");
 			Transform row = Player.FindActive("root_search_table").transform.GetChild(0);
 			Assert.Equal(owls, row.name);
+			Type("input_search_id", "Bat");
+			GameRun.Click("btn_search_id");
+			GameRun.RunUntil(() => Player.FindActive("root_search_table").transform.childCount == 1 && Player.FindActive("root_search_table").transform.GetChild(0).name == bats, "the guild by its name");
+			GameRun.Click("btn_search_term");
+			GameRun.RunUntil(() => Player.FindActive("root_search_table").transform.childCount == 1 && Player.FindActive("root_search_table").transform.GetChild(0).name == owls, "the guilds of a level-5 limit");
+			row = Player.FindActive("root_search_table").transform.GetChild(0);
 			Player.Click(row.Find("Tween/guild_list_info/btn_join").gameObject);
 			GameRun.RunUntil(() => Player.FindActive("btn_exit") != null, "the member's tabs");
 			lock (run.Store) Assert.True(run.Store.State.Guilds[int.Parse(owls)].Members.ContainsKey(DataBase.Instance.uid));
