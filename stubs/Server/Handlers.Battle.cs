@@ -250,10 +250,11 @@ namespace GameServerStandIn
 			return u.S("gold") + "|" + u.S("food");
 		}
 
+		/// <summary>The player's world battles, the latest first.</summary>
 		string LoadBattleList(Req r)
 		{
 			User u = Me(r);
-			return Json(S.Battles.Where(b => b.Owner == u.Uid).Select(b =>
+			return Json(S.Battles.Where(b => b.Owner == u.Uid).OrderByDescending(b => b.Id).Select(b =>
 			{
 				User e = store.Find(b.Enemy);
 				return new Dictionary<string, string> {

@@ -120,14 +120,14 @@ public class WorldBattleRunTests
 			GameRun.RunUntil(() => GameRun.Under("root_worldbattle", "1") != null, "the record's rows");
 			Assert.Null(GameRun.Under("root_worldbattle", "2"));
 			// The held defence's reward, once, by mail.
-			GameObject held = GameRun.Under("root_worldbattle", "0");
+			GameObject held = GameRun.Under("root_worldbattle", "1"); // the latest first
 			Player.Click(held.transform.Find("icon_view").gameObject);
 			Assert.Null(Player.FindActive("btn_revenge"));
 			GameRun.Click("btn_bringreward");
 			GameRun.RunUntil(() => !held.transform.Find("label_cash").gameObject.activeSelf, "the reward");
 			lock (run.Store) Assert.Single(run.Me.Mails, m => m.Tag == "#battleshield#");
 
-			GameObject row = GameRun.Under("root_worldbattle", "1");
+			GameObject row = GameRun.Under("root_worldbattle", "0");
 			Assert.Equal(Language.Instance.GetText(842), row.transform.Find("label_title").GetComponent<UILabel>().text); // defence lost
 			Player.Click(row.transform.Find("icon_view").gameObject);
 			Assert.Equal("Goblin Chief", GameRun.Text("label_worldbattle_nickname"));
