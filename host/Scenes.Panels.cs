@@ -9,11 +9,10 @@ static partial class Scenes
 	{
 		OptionSwitches(menu.panel_option.GetComponent<Option>());
 		// A tap on the gold, food or exp bar shows its maximum for two seconds, over the bar.
-		foreach (string[] bar in new[] { new[] { "gold", "Gold" }, new[] { "food", "Food" }, new[] { "charexp", "Exp" } })
+		foreach (string[] bar in new[] { new[] { "gold", "gold", "OpenMaxGold" }, new[] { "food", "food", "OpenMaxFood" }, new[] { "charexp", "exp", "OpenMaxExp" } })
 		{
-			GameObject slider = Button(null, "slider_" + bar[0], menu.gameObject, "OpenMax" + bar[1]).gameObject;
+			GameObject slider = Button(null, "slider_" + bar[0], menu.gameObject, bar[2]).gameObject;
 			Set(menu, "slider_" + bar[0], slider.AddComponent<UISlider>());
-			bar[1] = bar[1].ToLower();
 			GameObject back = Child(slider, "backmax_" + bar[1]);
 			back.SetActive(false);
 			Set(menu, "backmax_" + bar[1], back);
