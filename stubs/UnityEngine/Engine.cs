@@ -150,7 +150,8 @@ namespace UnityEngine
 	/// <summary>Java calls of the Android player: there is no Java here; they answer nothing.</summary>
 	public class AndroidJavaObject
 	{
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		/// <summary>An object field (UnityPlayer.currentActivity) is a Java object that answers nothing.</summary>
+		public T GetStatic<T>(string fieldName) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject() : default(T); }
 		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 	}

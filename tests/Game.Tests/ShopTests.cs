@@ -247,4 +247,32 @@ public class ShopTests
 		Transform t = Player.FindActive(row).transform;
 		return new[] { "label_name", "label_input", "label_much" }.Select(l => t.Find(l).GetComponent<UILabel>().text).ToArray();
 	}
+
+	/// <summary>The options' entries that restore the store's purchases and sign in with Facebook: the
+	/// billing stand-in has nothing to restore and the Java side signs nobody in, so nothing comes and
+	/// nothing fails.</summary>
+	[Fact]
+	public void Options_RestorePurchases_AndFacebookSignIn_BringNothing()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			int cash = run.Me.I("cash");
+			GameRun.Click("menu_option");
+			GameRun.RunUntil(() => Player.FindActive("btn_restore") != null, "the options");
+			System.IO.TextWriter console = Console.Out;
+			System.IO.StringWriter log = new System.IO.StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				GameRun.Click("btn_restore");
+				GameRun.Click("btn_facebook");
+				Player.Frames(30);
+			}
+			finally { Console.SetOut(console); }
+			Assert.DoesNotContain("Exception", log.ToString());
+			Assert.Equal(cash, run.Me.I("cash"));
+			Assert.Equal(cash, SaveLoadManager.Instance.GetProperty("cash"));
+		}
+	}
 }
