@@ -1,6 +1,7 @@
 // The start's scene table, the village's menus and panels: the options' other switches, the top bar's
-// maximums, the achievements icon, the message popup's close button, the stage line's close and the stage panel's other
-// buttons (the stages beside it, its monsters and rewards, its story again, the potions and the barracks).
+// maximums, the achievements icon, the message popup's close button, the stage line's close and the
+// stage panel's other buttons (the stages beside it, its monsters and rewards, its story again, the
+// potions and the barracks).
 using UnityEngine;
 
 static partial class Scenes
