@@ -56,7 +56,6 @@ static partial class Scenes
 		(Resources.Load("UI/stageinfo_enemy") as GameObject).GetComponent<UIButtonMessage>().functionName = "OpenMonsterInfo";
 		(Resources.Load("UI/stageinfo_reward") as GameObject).GetComponent<UIButtonMessage>().functionName = "OpenItemInfo";
 		ViewWindow view = menu.panel_viewWindow.GetComponent<ViewWindow>();
-		Set(view, "label_title", Child(view.gameObject, "label_title", typeof(UILabel)).GetComponent<UILabel>());
 		Set(view, "btn_close", Button(view.gameObject, "btn_close", view.gameObject, "Close"));
 	}
 }
