@@ -58,8 +58,9 @@ public class HouseTests
 			// An ad watched brings new offers, none of them bought, once: the button then hides.
 			GameRun.Click("GOLDCART(Clone)", "btn_reset");
 			Transform offers = GameRun.Under("GOLDCART(Clone)", "root_shop").transform;
-			GameRun.RunUntil(() => { lock (run.Store) return user.I("cart_reset") == 1 && offers.Cast<Transform>().Select(t => t.name).SequenceEqual(user.CartItems.Select(i => i.ToString())); }, "the new offers");
-			Assert.All(offers.Cast<Transform>(), t => Assert.Equal("BuyItem", t.GetComponent<UIButtonMessage>().functionName));
+			// (The table has three offers, so the new ones may stand in the old order: the bought one's mark tells them apart.)
+			GameRun.RunUntil(() => { lock (run.Store) return user.I("cart_reset") == 1 && offers.Cast<Transform>().Select(t => t.name).SequenceEqual(user.CartItems.Select(i => i.ToString()))
+				&& offers.Cast<Transform>().All(t => t.GetComponent<UIButtonMessage>().functionName == "BuyItem"); }, "the new offers, none bought");
 			Assert.Null(GameRun.Under("GOLDCART(Clone)", "btn_reset"));
 		}
 	}
