@@ -28,6 +28,7 @@ public class PigRaceTests
 				GameRun.Click("popup_window_btn_blue");
 				GameRun.RunUntil(() => PigManager.Instance != null && PigManager.Instance.pigRoot.GetComponentsInChildren<PigPlayer>().Length == 6, "the racers");
 				PigManager pig = PigManager.Instance;
+				GameRun.RunUntil(() => GameRun.Text("timeLabel").Contains("buy your tickets! It starts in 14"), "the time to the race");
 				int won = pig.realwinner, lost = (won + 1) % 6, gold = run.Me.I("gold");
 
 				// Ten tickets (10,000 gold) on the winner are more than the player holds: refused.
