@@ -83,14 +83,14 @@ public class MailTests
 			Assert.Equal(string.Empty, Label("week1", "label_text"));
 			Assert.Equal(Language.Instance.GetText(103), Label("week2", "label_text"));
 
-			GameRun.Click("week2");
-			GameRun.RunUntil(() => menu.label_window.text == Language.Instance.GetText(120), "not yet");
+			// A week not reached takes no touch (its collider is off).
+			Assert.True(Player.Locked(Player.FindActive("week2")));
 			GameRun.Click("week1");
 			GameRun.RunUntil(() => Label("week1", "label_text") == Language.Instance.GetText(104), "the week's present");
 			lock (run.Store) { Assert.Equal(2, run.Me.I("attend_week1")); Assert.Contains(run.Me.Mails, m => m.Tag == "#attend#" && m.Kind == "cash"); }
 			Assert.Equal("1", menu.label_mailcount.text);
-			GameRun.Click("week1");
-			GameRun.RunUntil(() => menu.label_window.text == Language.Instance.GetText(304), "already");
+			// Claimed, it takes no touch either.
+			Assert.True(Player.Locked(Player.FindActive("week1")));
 		}
 	}
 
