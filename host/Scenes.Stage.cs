@@ -122,6 +122,12 @@ static partial class Scenes
 			GameObject prefab = (GameObject)Resources.Load("Pet/pet_" + (script == typeof(LowestLowest) ? "jjugurijjuguri" : script.Name.ToLower()));
 			((BasePet)prefab.GetComponent(script)).thisSprite = prefab.transform.Find("sprite").GetComponent<tk2dSprite>();
 		}
+		// The ring an aimed skill lands in, under its marker (the AI's under its own): the five points its
+		// shots fall on ("point"), the skill picking them in turn, and the zone a shield skill leaves.
+		pets.skillRound = Round(pets.skilldragObj);
+		pets.skillRoundScript = pets.skillRound.GetComponent<SkillRound>();
+		pets.aiskillRound = Round(pets.aiskilldragObj);
+		pets.aiskillRoundScript = pets.aiskillRound.GetComponent<SkillRound>();
 		Elements(pets, "scroll_pet", 2);
 		for (int i = 0; i < 2; i++)
 		{
@@ -131,6 +137,15 @@ static partial class Scenes
 			pets.skillfulleffect[i].gameObject.AddComponent<UISprite>();
 			pets.skillfulleffect[i].GetComponent<UIButtonMessage>().trigger = UIButtonMessage.Trigger.OnPress;
 		}
+	}
+
+	static GameObject Round(GameObject marker)
+	{
+		GameObject round = Child(marker, "skillRound", typeof(SkillRound));
+		round.AddComponent<BoxCollider>().size = new Vector3(120, 120, 10);
+		for (int i = 0; i < 5; i++)
+			Child(round, "point").transform.localPosition = new Vector3(50 * Mathf.Cos(i * 2 * (float)Math.PI / 5), 50 * Mathf.Sin(i * 2 * (float)Math.PI / 5), 0);
+		return round;
 	}
 
 	/// <summary>A unit's body (moveRoot/sprite), which bullets touch: its box over the sprite, tagged with

@@ -115,12 +115,12 @@ public class BattleTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			// A water pet, as the lab would have made it in time, equipped in the house's first slot.
+			// A fire pet, as the lab would have made it in time, equipped in the house's first slot.
 			string code;
 			lock (run.Store)
 			{
 				code = run.Store.NextId();
-				run.Me.Pets.Add(new Pet { Code = code, Type = "water", Grade = "lowest", Level = 1 });
+				run.Me.Pets.Add(new Pet { Code = code, Type = "fire", Grade = "lowest", Level = 1 });
 			}
 			run.ReloadVillageAtLevel(1, "label_gold");
 			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
@@ -144,22 +144,26 @@ public class BattleTests
 				if (pet == null && Player.FindActive("skill0") != null)
 				{
 					// Out: its icon shows, and a touch on it before five stones does nothing.
-					pet = (BasePet)UnityEngine.Object.FindObjectOfType(typeof(WaterLowest));
+					pet = (BasePet)UnityEngine.Object.FindObjectOfType(typeof(FireLowest));
 					Assert.True(pet.gameObject.activeSelf);
 					int charged = game.petMng.stonecount[0];
 					Player.Touch(new Vector2(100, 100), Player.FindActive("skill0"));
 					Assert.Equal(charged, game.petMng.stonecount[0]);
-					Assert.False(pet.isSkilling);
+					Assert.NotEqual(BasePet.PetState.SKILL, pet.state);
 				}
 				GameRun.PlayBattle();
 				return game.petMng.stonecount[0] == 5 && MonsterManager.Instance.AliveMonsterList.Count > 0 || game.GetGameFinish();
 			}, "five stones");
 			Assert.Equal(5, game.petMng.stonecount[0]);
 
-			// Charged, a touch on its icon: the water pet's burst at the monsters nearest it, and the charge spent.
-			Player.Touch(new Vector2(100, 100), Player.FindActive("skill0"));
-			Assert.True(pet.isSkilling);
+			// Charged, a drag from its icon aims its skill: where the finger lifts (the field's point under it), its
+			// fire falls on the five points of the skill's ring, and the charge is spent.
+			Vector3 camera = game.gameCamera.transform.position;
+			Player.Drag(new Vector2(100, 100), new Vector2(700, 300), Player.FindActive("skill0"));
+			Assert.Equal(BasePet.PetState.SKILL, pet.state);
 			Assert.Equal(0, game.petMng.stonecount[0]);
+			Assert.Equal(5, game.petMng.skillPosList.Count);
+			Assert.Equal(camera.x + 60, game.petMng.skilldragObj.transform.localPosition.x, 1);
 		}
 	}
 }
