@@ -122,8 +122,9 @@ static partial class Scenes
 			GameObject prefab = (GameObject)Resources.Load("Pet/pet_" + (script == typeof(LowestLowest) ? "jjugurijjuguri" : script.Name.ToLower()));
 			((BasePet)prefab.GetComponent(script)).thisSprite = prefab.transform.Find("sprite").GetComponent<tk2dSprite>();
 		}
-		// The ring an aimed skill lands in, under its marker (the AI's under its own): the five points its
-		// shots fall on ("point"), the skill picking them in turn, and the zone a shield skill leaves.
+		// The ring an aimed skill lands in, under its marker (the AI's under its own): the points its shots
+		// fall on ("point"; a pet's skill draws five different ones, Frank's six), and the zone a shield
+		// skill leaves.
 		pets.skillRound = Round(pets.skilldragObj);
 		pets.skillRoundScript = pets.skillRound.GetComponent<SkillRound>();
 		pets.aiskillRound = Round(pets.aiskilldragObj);
@@ -143,8 +144,8 @@ static partial class Scenes
 	{
 		GameObject round = Child(marker, "skillRound", typeof(SkillRound));
 		round.AddComponent<BoxCollider>().size = new Vector3(120, 120, 10);
-		for (int i = 0; i < 5; i++)
-			Child(round, "point").transform.localPosition = new Vector3(50 * Mathf.Cos(i * 2 * (float)Math.PI / 5), 50 * Mathf.Sin(i * 2 * (float)Math.PI / 5), 0);
+		for (int i = 0; i < 6; i++)
+			Child(round, "point").transform.localPosition = new Vector3(50 * Mathf.Cos(i * (float)Math.PI / 3), 50 * Mathf.Sin(i * (float)Math.PI / 3), 0);
 		return round;
 	}
 

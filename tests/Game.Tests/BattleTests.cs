@@ -157,12 +157,12 @@ public class BattleTests
 			Assert.Equal(5, game.petMng.stonecount[0]);
 
 			// Charged, a drag from its icon aims its skill: where the finger lifts (the field's point under it), its
-			// fire falls on the five points of the skill's ring, and the charge is spent.
+			// fire falls on five of the points of the skill's ring, and the charge is spent.
 			Vector3 camera = game.gameCamera.transform.position;
 			Player.Drag(new Vector2(100, 100), new Vector2(700, 300), Player.FindActive("skill0"));
 			Assert.Equal(BasePet.PetState.SKILL, pet.state);
 			Assert.Equal(0, game.petMng.stonecount[0]);
-			Assert.Equal(5, game.petMng.skillPosList.Count);
+			Assert.Equal(6, game.petMng.skillPosList.Count);
 			Assert.Equal(camera.x + 60, game.petMng.skilldragObj.transform.localPosition.x, 1);
 		}
 	}
