@@ -37,6 +37,12 @@ namespace UnityEngine
 			Player.destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
 
+		/// <summary>Destroys the object at once.</summary>
+		public static void DestroyImmediate(Object obj)
+		{
+			if (obj != null) Player.DestroyNow(obj);
+		}
+
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject g = target as GameObject ?? (target as Component)?.gameObject;
