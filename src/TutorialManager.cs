@@ -101,6 +101,9 @@ public class TutorialManager : MonoBehaviour
 			if (!trigger.Contains("|" + mark + "|"))
 				trigger += mark + "|";
 			SaveLoadManager.Instance.SetSaveData("tutorialtrigger", trigger);
+			// The building whose tutorial this was drops its mark, so that its next tap opens its menu alone.
+			if (SaveLoadManager.Instance.menuMng != null && SaveLoadManager.Instance.menuMng.GetSelectBuilding() != null)
+				SaveLoadManager.Instance.menuMng.GetSelectBuilding().TriggerCheck();
 		}
 
 		nowStep = string.Empty;

@@ -65,4 +65,26 @@ public class TutorialTests
 			Assert.Equal("5,000", GameRun.Text("label_gold"));
 		}
 	}
+
+	[Fact]
+	public void ABuildingsTutorialShowsOnItsFirstTapAlone()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// As a new player past the tutorial: no building's tutorial done yet.
+			lock (run.Store) run.Me.Set("tutorialtrigger", string.Empty);
+			run.ReloadVillageAtLevel(1, "label_gold");
+			string mine = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("goldmine_")).Split('_')[1];
+			GameRun.Click(mine, "tile");
+			GameRun.RunUntil(() => Player.FindActive("btn_tutonext") != null, "the gold mine's tutorial");
+			GameRun.Click("btn_tutonext");
+			GameRun.RunUntil(() => run.Me.S("tutorialtrigger").Contains("|1|"), "the tutorial recorded");
+			Player.Back();
+			GameRun.Click(mine, "tile");
+			Player.Frames(5);
+			Assert.Null(Player.FindActive("panel_tuto"));
+			Assert.NotNull(Player.FindActive("buildInfoIcon2"));
+		}
+	}
 }
