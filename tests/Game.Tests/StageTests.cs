@@ -25,7 +25,8 @@ public class StageTests
 		// After a theme's boss falls, the next theme's tile opens first.
 		GameRun.RunUntil(() => Player.FindActive("bosstileboxRoot") != null && Array.Exists(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>(), t => t.name == "1"), "theme 1's tile");
 		GameRun.Click("bosstileboxRoot", "1");
-		GameRun.RunUntil(() => Player.FindActive("stagelinebox") != null && Array.Exists(Player.FindActive("stagelinebox").GetComponentsInChildren<Transform>(), t => t.name == box), "the stage line");
+		// A stage just opened fades in before its box takes a touch.
+		GameRun.RunUntil(() => GameRun.Under("stagelinebox", box) != null && !Player.Locked(GameRun.Under("stagelinebox", box)), "the stage line");
 		GameRun.Click("stagelinebox", box);
 		GameRun.RunUntil(() => Player.FindActive("panel_stageinfo") != null && Array.Exists(Player.FindActive("panel_stageinfo").GetComponentsInChildren<Transform>(), t => t.name == button), "the stage panel");
 		GameRun.Click("panel_stageinfo", button);
