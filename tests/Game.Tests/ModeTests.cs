@@ -223,7 +223,7 @@ public class ModeTests
 	}
 
 	/// <summary>The stage tool's pages, card tabs and modes: ">>" shows the monsters' page, "bunt3" its third card
-	/// panel, the mode saved, and the daily (or infinity) menu's test battle starts the typed stage of that mode.</summary>
+	/// panel, the mode saved, the daily (or infinity) menu's load and save of its wave file, and its test battle starts the typed stage of that mode.</summary>
 	[Theory]
 	[InlineData("daily")]
 	[InlineData("infinity")]
@@ -250,19 +250,17 @@ public class ModeTests
 				GameRun.Click("btn_datasave");
 				Assert.Equal(mode, PlayerPrefs.GetString("tool_stagetype"));
 
-				if (mode == "daily")
-				{
-					// Daily stage 1-1's waves loaded into the map's cells, then saved as stage 1-9.
-					Type("input_tema_daily", "1");
-					Type("input_stage_daily", "1");
-					GameRun.Click("dailyMenu", "btn_dailyload");
-					Assert.Equal(8, tool.createInfo.Count);
-					Type("input_stage_daily", "9");
-					GameRun.Click("dailyMenu", "btn_dailysave");
-					string saved = System.IO.Path.Combine(Application.dataPath, "Resources/Stage/daily/daily1-9.json");
-					try { Assert.Equal(8, JObject.Parse(System.IO.File.ReadAllText(saved))["root"]["stageInfo"].Count()); }
-					finally { System.IO.File.Delete(saved); }
-				}
+				// Daily stage 1-1's (infinity floor 1's) waves loaded into the map's cells, then saved as stage 1-9 (floor 9).
+				if (mode == "daily") Type("input_tema_daily", "1");
+				Type("input_stage_" + mode, "1");
+				GameRun.Click(mode + "Menu", "btn_" + mode + "load");
+				int waves = mode == "daily" ? 8 : 10;
+				Assert.Equal(waves, tool.createInfo.Count);
+				Type("input_stage_" + mode, "9");
+				GameRun.Click(mode + "Menu", "btn_" + mode + "save");
+				string saved = System.IO.Path.Combine(Application.dataPath, mode == "daily" ? "Resources/Stage/daily/daily1-9.json" : "Resources/Stage/infinity/infinity9.json");
+				try { Assert.Equal(waves, JObject.Parse(System.IO.File.ReadAllText(saved))["root"]["stageInfo"].Count()); }
+				finally { System.IO.File.Delete(saved); }
 				Type("input_stage_" + mode, "1");
 				GameRun.Click(mode + "Menu", "btn_" + mode + "test_start");
 				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the test battle");
