@@ -241,12 +241,13 @@ static partial class Scenes
 		Button(prefab, "btn_setnick", prefab, "CheckNickname");
 	}
 
-	/// <summary>The chat client's window: the icon that opens it, the channel buttons (world, guild),
+	/// <summary>The chat client's window: the icon that opens it (shown from the first load on), the channel buttons (world, guild),
 	/// the lines, the input and the send button; hidden until opened.</summary>
 	static void ChatWindow(GameObject client)
 	{
 		Client chat = client.GetComponent<Client>();
 		chat.game_chat_icon = Button(client, "game_chat_icon", client, "OpenChat").gameObject;
+		chat.game_chat_icon.SetActive(false);
 		chat.ChatPanel = Child(client, "ChatPanel");
 		chat.ChatPanel.SetActive(false);
 		Button(chat.ChatPanel, "btn_world", client, "ClickWorld");
