@@ -183,6 +183,8 @@ public class MailTests
 			GameRun.Click("buildInfoIcon2");
 			GameRun.Click("btn_upgrade_blue");
 			GameRun.RunUntil(() => { lock (run.Store) return run.Me.DailyMissions.TryGetValue("dm_build", out int[] m) && m[0] == 1; }, "the upgrade");
+			// Its answer back (till then the loading cover takes the touches): the side menu drops the selection its callback refreshes.
+			GameRun.RunUntil(() => SaveLoadManager.Instance.buildingUpgradeList.ContainsKey("goldmine_" + mine), "the upgrade's answer");
 
 			GameRun.Click("menu_dailymission");
 			GameRun.RunUntil(() => Label("dm_build", "label_value") == "Buildings upgraded: 1 / 1", "the day's missions");
