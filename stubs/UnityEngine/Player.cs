@@ -37,12 +37,17 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.BeginFrame();
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-				if (!mb.started && mb.awoken && !mb.destroyed && mb.isActiveAndEnabled)
-				{
-					mb.started = true;
-					if (Messages.Life(mb, "Start") is System.Collections.IEnumerator routine) mb.StartCoroutine(routine);
-				}
+			// What a Start makes (a copied prefab) starts in the same frame, before the first Update.
+			for (bool any = true; any; )
+			{
+				any = false;
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+					if (!mb.started && mb.awoken && !mb.destroyed && mb.isActiveAndEnabled)
+					{
+						mb.started = any = true;
+						if (Messages.Life(mb, "Start") is System.Collections.IEnumerator routine) mb.StartCoroutine(routine);
+					}
+			}
 			Send("FixedUpdate");
 			Send("Update");
 			foreach (Invocation i in invokes.ToArray())
