@@ -473,9 +473,9 @@ public class PigManager : MonoBehaviour
                 }
                 // A ticket for the current inning is made with zero counts and a rate of 1.1 when
                 // the server returned none, so that later ticketList[inning] lookups find an
-                // entry. This step needs playerList, pigStatList and realwinner, so LoadPigList
+                // entry (its winner number one-based, as the server's). This step needs playerList, pigStatList and realwinner, so LoadPigList
                 // and LoadPigStat must run first.
-                tempTicket = new _tagTicket(playerList[realwinner], realwinner, pigStatList[playerList[realwinner].ToString()], 1.1f, 0, 0, 0, 0, 0, 0);
+                tempTicket = new _tagTicket(playerList[realwinner], realwinner + 1, pigStatList[playerList[realwinner].ToString()], 1.1f, 0, 0, 0, 0, 0, 0);
                 if (!ticketList.ContainsKey(inning))
                     ticketList.Add(inning, tempTicket);
             }
@@ -978,7 +978,7 @@ public class PigManager : MonoBehaviour
 
 				// The current inning's entry is reset before the server totals are written in, so
 				// the counts are replaced, not added to.
-				tempTicket = new _tagTicket(playerList[realwinner],realwinner,pigStatList[playerList[realwinner].ToString()],1.1f,0,0,0,0,0,0);
+				tempTicket = new _tagTicket(playerList[realwinner],realwinner + 1,pigStatList[playerList[realwinner].ToString()],1.1f,0,0,0,0,0,0);
 				if (!ticketList.ContainsKey(inning))
                     ticketList.Add(inning, tempTicket);
                 else
