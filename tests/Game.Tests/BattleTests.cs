@@ -123,10 +123,7 @@ public class BattleTests
 				run.Me.Pets.Add(new Pet { Code = code, Type = "fire", Grade = "lowest", Level = 1 });
 			}
 			run.ReloadVillageAtLevel(1, "label_gold");
-			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
-			GameRun.Click(house, "tile");
-			GameRun.Click("buildInfoIcon2");
-			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			GameRun.OpenHouse();
 			GameRun.Click("pet0", "btn_pet");
 			GameRun.Click(code, "btn");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetEquipPet(0) == code, "the pet equipped");

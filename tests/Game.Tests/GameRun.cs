@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading;
@@ -82,6 +83,16 @@ sealed class GameRun : IDisposable
 		RunUntil(() => Under("stagelinebox", "1") != null, "the stage line");
 		Click("stagelinebox", "1");
 		RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
+	}
+
+	/// <summary>From the village: the house's menu, then its icon to the house. The house's index.</summary>
+	public static string OpenHouse()
+	{
+		string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
+		Click(house, "tile");
+		Click("buildInfoIcon2");
+		RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+		return house;
 	}
 
 	/// <summary>A started stage: its story, where it opens with one, skipped to its end, then the battle in

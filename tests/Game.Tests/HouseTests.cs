@@ -83,10 +83,7 @@ public class HouseTests
 			run.ReloadVillageAtLevel(1, "label_gold");
 
 			// The house's menu, its icon to the house, the heroes, Frank.
-			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
-			GameRun.Click(house, "tile");
-			GameRun.Click("buildInfoIcon2");
-			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			GameRun.OpenHouse();
 			GameRun.Click("MYZIP(Clone)", "btn_changechar");
 			GameRun.Click("frank", "btn");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSelectChar() == "frank", "the hero changed");
@@ -126,10 +123,7 @@ public class HouseTests
 				user.Pets.Add(new Pet { Code = pet, Type = "water", Grade = "lowest", Level = 1 });
 			}
 			run.ReloadVillageAtLevel(1, "label_gold");
-			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
-			GameRun.Click(house, "tile");
-			GameRun.Click("buildInfoIcon2");
-			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			string house = GameRun.OpenHouse();
 
 			// The slot's view shows only with a pet in it; then the pet's info, its skill's text, and a tap closes that.
 			Assert.Null(GameRun.Under("pet0", "pet_view"));

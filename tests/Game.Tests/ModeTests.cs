@@ -290,10 +290,7 @@ public class ModeTests
 			// Frank, as the lab would have given him in time, picked in the house.
 			lock (run.Store) run.Me.Set("frank", 1);
 			run.ReloadVillageAtLevel(300, "btn_infinity");
-			string house = SaveLoadManager.Instance.buildingList.Keys.First(k => k.StartsWith("myzip_")).Split('_')[1];
-			GameRun.Click(house, "tile");
-			GameRun.Click("buildInfoIcon2");
-			GameRun.RunUntil(() => Player.FindActive("MYZIP(Clone)") != null, "the house");
+			GameRun.OpenHouse();
 			GameRun.Click("MYZIP(Clone)", "btn_changechar");
 			GameRun.Click("frank", "btn");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSelectChar() == "frank", "the hero changed");
