@@ -116,12 +116,7 @@ public class BattleTests
 		{
 			run.BootToVillage();
 			// A fire pet, as the lab would have made it in time, equipped in the house's first slot.
-			string code;
-			lock (run.Store)
-			{
-				code = run.Store.NextId();
-				run.Me.Pets.Add(new Pet { Code = code, Type = "fire", Grade = "lowest", Level = 1 });
-			}
+			string code = run.GivePet("fire");
 			run.ReloadVillageAtLevel(1, "label_gold");
 			GameRun.OpenHouse();
 			GameRun.Click("pet0", "btn_pet");

@@ -163,6 +163,18 @@ sealed class GameRun : IDisposable
 	/// <summary>The player on the server.</summary>
 	public User Me { get { lock (Store) return Store.State.Users[DataBase.Instance.uid]; } }
 
+	/// <summary>A pet of that element at its lowest grade, given to the player on the server as the lab would
+	/// make it in time; its code.</summary>
+	public string GivePet(string type)
+	{
+		lock (Store)
+		{
+			string code = Store.NextId();
+			Me.Pets.Add(new Pet { Code = code, Type = type, Grade = "lowest", Level = 1 });
+			return code;
+		}
+	}
+
 	/// <summary>A request to the server stand-in as a panel sends it, for the player: what a step that
 	/// another panel takes would send.</summary>
 	public string Post(string path, params string[] fields)

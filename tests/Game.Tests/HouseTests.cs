@@ -73,13 +73,8 @@ public class HouseTests
 			run.BootToVillage();
 			// A second hero and a pet, as the lab would have given them in time.
 			User user = run.Store.State.Users[DataBase.Instance.uid];
-			string pet;
-			lock (run.Store)
-			{
-				user.Set("frank", 1);
-				pet = run.Store.NextId();
-				user.Pets.Add(new Pet { Code = pet, Type = "water", Grade = "lowest", Level = 1 });
-			}
+			lock (run.Store) user.Set("frank", 1);
+			string pet = run.GivePet("water");
 			run.ReloadVillageAtLevel(1, "label_gold");
 
 			// The house's menu, its icon to the house, the heroes, Frank.
@@ -116,12 +111,7 @@ public class HouseTests
 			run.BootToVillage();
 			// A pet, as the lab would have given it in time.
 			User user = run.Store.State.Users[DataBase.Instance.uid];
-			string pet;
-			lock (run.Store)
-			{
-				pet = run.Store.NextId();
-				user.Pets.Add(new Pet { Code = pet, Type = "water", Grade = "lowest", Level = 1 });
-			}
+			string pet = run.GivePet("water");
 			run.ReloadVillageAtLevel(1, "label_gold");
 			string house = GameRun.OpenHouse();
 
