@@ -608,6 +608,7 @@ public class Barracks : MonoBehaviour {
         for (int i = 0; i < SaveLoadManager.Instance.barrackWaitList.Count; i++) {
             if (SaveLoadManager.Instance.barrackWaitList[i].buildindex == buildIndex) myBarCount++;
         }
+        firstSolidier = string.Empty;
         // An empty queue resets the cash, time, complete button, animation and looping sound, then
         // returns before any rows are built.
         if (myBarCount <= 0) {
@@ -639,7 +640,6 @@ public class Barracks : MonoBehaviour {
         }
 
         index = 0;
-        firstSolidier = string.Empty;
         nowCash = 0;
         for (int i = 0; i < SaveLoadManager.Instance.barrackWaitList.Count; i++) {
             tempMake = SaveLoadManager.Instance.barrackWaitList[i];

@@ -133,14 +133,18 @@ public class ArmyTests
 			GameRun.RunUntil(() => { lock (run.Store) return run.Me.Makes.Sum(m => m.Count) == 4; }, "the queue on the server");
 			lock (run.Store) Assert.All(run.Me.Makes, m => Assert.Equal(first, m.BuildIndex));
 
-			// The arrows go round the two barracks.
+			// The arrows go round the two barracks, a frame or two apart: the idle one shows no queue, the first
+			// its own, which goes on.
 			Assert.Equal("Barracks 1", Title());
-			GameRun.Click("btn_nextbarrack");
-			Assert.Equal("Barracks 2", Title());
-			GameRun.Click("btn_nextbarrack");
-			Assert.Equal("Barracks 1", Title());
-			GameRun.Click("btn_prevbarrack");
-			Assert.Equal("Barracks 2", Title());
+			for (int i = 0; i < 6; i++)
+			{
+				GameRun.Click(i % 3 == 0 ? "btn_prevbarrack" : "btn_nextbarrack");
+				Player.Frames(1 + i % 2);
+				Assert.Equal(i % 2 == 0 ? "Barracks 2" : "Barracks 1", Title());
+				Assert.Equal(i % 2 == 1, GameRun.Under("root_up", "shieldelemental") != null);
+			}
+			UILabel queued = GameRun.Under("root_up", "shieldelemental").transform.Find("label_createcount").GetComponent<UILabel>();
+			GameRun.RunUntil(() => queued.text == "x 3", "the first soldier made");
 		}
 	}
 
