@@ -991,7 +991,7 @@ public class Book : MonoBehaviour {
 		}
 		
 		if(tempPetLevel == 0){
-			tempPetLevel = DataBase.Instance.petInfoList[viewpettype + viewpetgrade].maxlevel;
+			tempPetLevel = 10;
 		}
 		if(viewpetgrade != "jjuguri"){
 			menuMng.mng_viewwindow.SetSmallIcon("iller",DataBase.Instance.petInfoList[viewpettype+viewpetgrade].elemental,1f);

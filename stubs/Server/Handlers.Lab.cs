@@ -38,8 +38,10 @@ namespace GameServerStandIn
 				case "pet":
 				{
 					Pet p = u.Pets.First(x => x.Code == name);
-					string pet = p.Type + p.Grade;
-					return new KeyValuePair<string, int>(Tables.Str(tables.Row("petinfo", pet), "itemname", "x"), Tables.Int(tables.Row("petstat", pet, next), "itemcount", 0));
+					string pet = p.Type + p.Grade, item = Tables.Str(tables.Row("petinfo", pet), "itemname", "x");
+					int count = Tables.Int(tables.Row("petstat", pet, next), "itemcount", 0);
+					// The jjuguri levels up with food alone (Lab.UpgradePet_Real); the snacks it has go, up to the count, as the game takes them.
+					return new KeyValuePair<string, int>(item, pet == "jjugurijjuguri" ? Math.Min(count, u.Item(item)) : count);
 				}
 				default: return new KeyValuePair<string, int>(Tables.Str(tables.Row("solidierinfo", name), "itemname", "x"), Tables.Int(tables.Row("barracks", name, next), "itemcount", 0));
 			}

@@ -19,17 +19,20 @@ public class ArmyTests
 	}
 
 
-	/// <summary>The village with a lab of level 2, then its panel open. The lab is built and raised on the
-	/// server through the build requests a player's build list and upgrade send, its times passed (the
-	/// build list is not this test's job), and the game loads the village again.</summary>
-	static void OpenLevelTwoLab(GameRun run, Action<User> give = null)
+	/// <summary>The village with a lab of that level, then its panel open. After what give gives, the lab is
+	/// built and raised on the server through the build requests a player's build list and upgrade send, its
+	/// times passed (the build list is not this test's job), and the game loads the village again.</summary>
+	static void OpenLab(GameRun run, int level, Action<User> give = null)
 	{
 		run.BootToVillage();
+		if (give != null) lock (run.Store) give(run.Me);
 		string lab = run.Post("BUILD/CreateWorldBuilding.php", "name", "lab", "row", "50", "col", "56").Split('|')[1];
 		run.Post("BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
-		run.Post("BUILD/LevelUpBuilding.php", "code", lab);
-		run.Post("BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
-		if (give != null) lock (run.Store) give(run.Me);
+		for (int i = 1; i < level; i++)
+		{
+			run.Post("BUILD/LevelUpBuilding.php", "code", lab);
+			run.Post("BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
+		}
 		SceneManager.Instance.LoadScene("Menu");
 		GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive(lab) != null, "the village with its lab");
 		OpenBuilding("lab", "buildInfoIcon2");
@@ -149,7 +152,7 @@ public class ArmyTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			OpenLevelTwoLab(run);
+			OpenLab(run, 2);
 			int food = SaveLoadManager.Instance.GetProperty("food"), cash = SaveLoadManager.Instance.GetProperty("cash");
 
 			// Frank has none of his 5 pieces.
@@ -190,8 +193,9 @@ public class ArmyTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			// Two of the air pets' item 304, as battles bring.
-			OpenLevelTwoLab(run, u => u.AddItem("304", 2));
+			// A lab of level 3, which levels 3 to 10 need (its 4500 gold), and the food of the pet's levels,
+			// as the mines bring in time; two of the air pets' item 304, as battles bring.
+			OpenLab(run, 3, u => { u.Add("gold", 2000); u.Add("food", 25000); u.AddItem("304", 2); });
 			int food = SaveLoadManager.Instance.GetProperty("food");
 
 			// A new pet for 500 food: its slot stands in every element's tab.
@@ -201,12 +205,19 @@ public class ArmyTests
 			string pet = SaveLoadManager.Instance.petInven.Keys.Single();
 			lock (run.Store) Assert.Equal((food - 500, "jjuguri", 1), (run.Me.I("food"), run.Me.Pets.Single().Type, run.Me.Pets.Single().Level));
 
-			// Its level 2 (1000 food, 4 of item 300) in the lab's 120 seconds.
-			GameRun.Click("root_pet0", pet);
-			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
-			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "pet", "the pet in the lab");
-			DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(121);
-			GameRun.RunUntil(() => SaveLoadManager.Instance.GetPetLevel(pet) == 2, "the pet's level 2");
+			// Each level N up to its top, 10, in the lab for 500 N food and the lab's 60 N seconds (and the 10
+			// of item 300 it has, up to 2 N a level: the jjuguri levels with food alone).
+			for (int level = 2; level <= 10; level++)
+			{
+				GameRun.Click("root_pet0", pet);
+				GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
+				GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "pet", "the pet in the lab");
+				// Half the time, a tap (ten minutes untouched send the village back to the title), then the rest.
+				DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(30 * level);
+				Player.Touch(new Vector2(640, 360), null);
+				DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(30 * level + 1);
+				GameRun.RunUntil(() => SaveLoadManager.Instance.GetPetLevel(pet) == level, "the pet's level " + level);
+			}
 
 			// At its top level it evolves into the air pet (500 food, 2 of item 304), which then takes the lab's 60 seconds.
 			GameRun.Click("root_pet0", pet);
@@ -215,11 +226,11 @@ public class ArmyTests
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetPetType(pet) == "air", "the evolution");
 			DataBase.Instance.serverTime = DataBase.Instance.serverTime.AddSeconds(61);
 			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "" && SaveLoadManager.Instance.GetPetLevel(pet) == 1, "the air pet's level 1");
-			Assert.Equal(food - 2000, SaveLoadManager.Instance.GetProperty("food"));
+			Assert.Equal(food - 28000, SaveLoadManager.Instance.GetProperty("food"));
 			lock (run.Store)
 			{
 				Pet p = run.Me.Pets.Single();
-				Assert.Equal(("air", "lowest", 1, food - 2000, 0, 6), (p.Type, p.Grade, p.Level, run.Me.I("food"), run.Me.Item("304"), run.Me.Item("300")));
+				Assert.Equal(("air", "lowest", 1, food - 28000, 0, 0), (p.Type, p.Grade, p.Level, run.Me.I("food"), run.Me.Item("304"), run.Me.Item("300")));
 			}
 		}
 	}

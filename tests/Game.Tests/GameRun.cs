@@ -163,14 +163,14 @@ sealed class GameRun : IDisposable
 	/// <summary>The player on the server.</summary>
 	public User Me { get { lock (Store) return Store.State.Users[DataBase.Instance.uid]; } }
 
-	/// <summary>A pet of that element at its lowest grade, given to the player on the server as the lab would
-	/// make it in time; its code.</summary>
-	public string GivePet(string type)
+	/// <summary>A pet of that element and grade (its lowest, at level 1, unless named), given to the player on the
+	/// server as the lab would make it in time; its code.</summary>
+	public string GivePet(string type, string grade = "lowest", int level = 1)
 	{
 		lock (Store)
 		{
 			string code = Store.NextId();
-			Me.Pets.Add(new Pet { Code = code, Type = type, Grade = "lowest", Level = 1 });
+			Me.Pets.Add(new Pet { Code = code, Type = type, Grade = grade, Level = level });
 			return code;
 		}
 	}

@@ -105,10 +105,15 @@ public class SmithTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			// A pet bought and raised to its top level in the lab (LAB/addPet, levelUpPet, FinishLab).
+			// A pet bought and raised to its top level in the lab (LAB/addPet, levelUpPet, FinishLab), for the food
+			// that the mines bring in time.
+			lock (run.Store) run.Me.Add("food", 25000);
 			string pet = run.Post("LAB/addPet.php").Split('|')[2];
-			run.Post("LAB/levelUpPet.php", "code", pet, "food", "1000");
-			run.Post("LAB/FinishLab.php");
+			for (int level = 2; level <= 10; level++)
+			{
+				run.Post("LAB/levelUpPet.php", "code", pet, "food", (500 * level).ToString());
+				run.Post("LAB/FinishLab.php");
+			}
 			SceneManager.Instance.LoadScene("Menu");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive("mainicon_book") != null, "the village again");
 
@@ -161,14 +166,25 @@ public class SmithTests
 		{
 			run.BootToVillage();
 			ViewWindow view = SaveLoadManager.Instance.menuMng.mng_viewwindow;
+			// Earth pets at level 1, at a middle level and at their top, as the lab would have made them in time.
+			run.GivePet("earth");
+			run.GivePet("earth", "lower", 5);
+			run.GivePet("earth", "middle0", 10);
 			// A pet of the air book, not collected: its top level, and its attack's text.
 			GameRun.Click("mainicon_book");
 			GameRun.RunUntil(() => DataBase.Instance.loadingList.Count == 0, "the book");
 			Player.Click(Player.FindActive("panel_AIR").transform.Find("pet_lowest/slot").gameObject);
-			Assert.Equal(DataBase.Instance.GetText("petInfo_title", "airlowest") + " Lv. 2", view.label_title.text);
+			Assert.Equal(DataBase.Instance.GetText("petInfo_title", "airlowest") + " Lv. 10", view.label_title.text);
 			Assert.Equal(DataBase.Instance.GetText("petInfo_story", "airlowest"), view.label_infocenter.text);
 			GameRun.Click("skillbtn_0");
 			Assert.NotEmpty(view.label_skillinfo.text);
+			// The earth book's pets: each at its level, with that level's power.
+			GameRun.Click("menu_earth");
+			foreach (var (grade, level) in new[] { ("lowest", 1), ("lower", 5), ("middle0", 10) })
+			{
+				GameRun.Click("pet_" + grade, "slot");
+				Assert.Equal((DataBase.Instance.GetText("petInfo_title", "earth" + grade) + " Lv. " + level, (15 * level).ToString()), (view.label_title.text, Utility.FindChildGameObject(view.root_up_iconscroll, "iconlabel_0").GetComponent<UILabel>().text));
+			}
 
 			// The goblin warrior's first attack set: its first rune.
 			GameRun.Click("menu_rune");
