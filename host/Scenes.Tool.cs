@@ -24,12 +24,14 @@ static partial class Scenes
 
 	/// <summary>The tool's camera, its inputs (the soldier cards' level and count inputs are the ones under
 	/// the first card panel, "card_N/lv" and "card_N/count"; the pets' and the hero's levels are the "lv"
-	/// under their panels) and the button that starts the test battle of the stage typed.</summary>
+	/// under their panels; the panels, Card0..Card10 and _open0.._open5, are the blanks that the table's
+	/// Fill gave the sized arrays) and the button that starts the test battle of the stage typed.</summary>
 	static void ToolGameParts(ToolGameManager tool)
 	{
 		Root("Camera", typeof(Camera)).tag = "MainCamera";
-		Elements(tool, "Card", 11);
-		Elements(tool, "_open", 6);
+		// The first page, the soldiers', as the scene held it (and openSol leaves it): the monster panels hidden.
+		for (int i = 1; i < tool.Card.Length; i++) tool.Card[i].SetActive(false);
+		tool._open[4].SetActive(false);
 		tool.solidierCard_level = new UIInput[8];
 		tool.solidierCard_count = new UIInput[8];
 		for (int i = 0; i < 8; i++)

@@ -240,9 +240,9 @@ public class ModeTests
 				ToolGameManager tool = Player.FindActive("ToolGameManager").GetComponent<ToolGameManager>();
 				GameRun.Click(">>");
 				Assert.Equal(1250f, Camera.main.transform.localPosition.x);
-				Assert.False(tool.Card[0].activeSelf);
+				Assert.Null(Player.FindActive("Card0")); // as `show Card0` finds the panels
 				GameRun.Click("bunt3");
-				Assert.True(tool.Card[2].activeSelf);
+				Assert.Same(tool.Card[2], Player.FindActive("Card2"));
 				GameRun.Click("<<");
 				Assert.True(tool.Card[0].activeSelf);
 				GameRun.Click(mode + "but");
