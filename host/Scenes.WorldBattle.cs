@@ -55,10 +55,13 @@ static partial class Scenes
 			ui.img_worldbattle_solidier[i] = Child(popup, "img_worldbattle_solidier" + i, typeof(UISprite)).GetComponent<UISprite>();
 			ui.label_worldbattle_solidier[i] = Child(popup, "label_worldbattle_solidier" + i, typeof(UILabel)).GetComponent<UILabel>();
 		}
-		foreach (string trophy in WbTrophies)
+		for (int i = 0; i < WbTrophies.Length; i++)
 		{
+			string trophy = WbTrophies[i];
 			Set(ui, "img_worldbattle_result_" + trophy, Button(popup, "result_" + trophy, ui.gameObject, "ClickWbLabel").gameObject.AddComponent<UISprite>());
-			GameObject caption = Child(popup, "label_worldbattle_result_" + trophy, typeof(UILabel), typeof(DisableObject));
+			// Its caption holds its text (750 looter ... 754 fastwin) through its ChangeLanguage, set on Start.
+			GameObject caption = Child(popup, "label_worldbattle_result_" + trophy, typeof(UILabel), typeof(DisableObject), typeof(ChangeLanguage));
+			caption.GetComponent<ChangeLanguage>().code = 750 + i;
 			caption.SetActive(false);
 			Set(ui, "label_worldbattle_result_" + trophy, caption.GetComponent<UILabel>());
 		}

@@ -135,7 +135,8 @@ public class WorldBattleRunTests
 			Assert.EndsWith("2[-]/5", GameRun.Text("label_worldbattle_solidier0"));
 			Assert.Null(Player.FindActive("btn_bringreward"));
 			GameRun.Click("result_looter");
-			Assert.NotNull(Player.FindActive("label_worldbattle_result_looter"));
+			Player.Frames(1);
+			Assert.Equal("Looter: every mine and storage destroyed", GameRun.Text("label_worldbattle_result_looter"));
 			GameRun.RunUntil(() => Player.FindActive("label_worldbattle_result_looter") == null, "the caption's end");
 			GameRun.Click("btn_battleinfoclose");
 			Assert.Null(Player.FindActive("popup_battleinfo"));
