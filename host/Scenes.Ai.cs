@@ -67,12 +67,11 @@ static partial class Scenes
 	}
 
 	/// <summary>What the battle scene held for the AI battle: the icon of the opponent's hero on its gauge, and
-	/// the three gates between the heroes (the player's at x -350, the opponent's at 1550), the first nearest
+	/// the three gates between the heroes (the blanks that Fill gave GameManager's sized array; the player's at x -350, the opponent's at 1550), the first nearest
 	/// the player.</summary>
 	static void AiGame(GameManager game)
 	{
 		Child(game.aihpGuage.gameObject, "icon", typeof(UISprite));
-		Elements(game, "aigateObj", 3);
 		for (int i = 0; i < 3; i++) game.aigateObj[i].transform.localPosition = new Vector3(120 + 465 * i, 0, 0);
 	}
 }

@@ -59,6 +59,7 @@ public class ModeTests
 			GameRun.Click("INFINITY(Clone)", "1");
 			PlayToTheResult();
 			Assert.Equal(GameManager.RESULT_WIN, GameManager.Instance.GetWin());
+			Assert.Null(Player.FindActive("aigateObj1")); // the floor's one gate stands, as `show` finds the gates
 			lock (run.Store) Assert.Equal(2, run.Store.State.Users[DataBase.Instance.uid].I("infinitystage"));
 
 			// Back in the village, the coins won buy a sweep ticket in the dungeon's shop.
