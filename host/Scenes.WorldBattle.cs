@@ -28,6 +28,8 @@ static partial class Scenes
 			Set(result, label, Child(exchange, label, typeof(UILabel)).GetComponent<UILabel>());
 		Button(exchange, "btn_exchange", result.gameObject, "ExchangeStart");
 		Button(exchange, "btn_exchangeclose", result.gameObject, "CloseExchange");
+		// The result's trophy captions hold their texts (750 looter ... 754 fastwin) through their ChangeLanguage, as the record's do.
+		for (int i = 0; i < WbTrophies.Length; i++) result.boogleLabelObj[i].AddComponent<ChangeLanguage>().code = 750 + i;
 	}
 
 	static readonly string[] WbTrophies = { "looter", "defence", "myzip", "conqueror", "fastwin" };
