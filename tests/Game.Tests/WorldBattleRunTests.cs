@@ -76,6 +76,7 @@ public class WorldBattleRunTests
 				&& Player.FindActive("btn_exchange_gold") != null, "the result's exchange");
 			Assert.True(mng.iswin);
 			Assert.Equal("100%", GameRun.Text("label_complete"));
+			Assert.Equal("Every building was destroyed!", GameRun.Text("label_bigbugle")); // the last trophy's banner
 			Assert.Equal("Conqueror: every building destroyed", GameRun.Text("boogleLabelObj3"));
 			int gold, food, loot = int.Parse(GameRun.Text("label_gold").Split('(')[0]), lootFood = int.Parse(GameRun.Text("label_food").Split('(')[0]);
 			lock (run.Store) { gold = run.Me.I("gold"); food = run.Me.I("food"); }
