@@ -18,13 +18,13 @@ public class StageTests
 		PlayerPrefs.SetInt("maxstage", stage);
 	}
 
-	/// <summary>From the village: theme 1's tile, the box on the page the stage line opens at, then the
-	/// stage panel's button.</summary>
-	static void OpenStage(string box, string button)
+	/// <summary>From the village: the theme's tile (theme 1's unless named), the box on the page the stage
+	/// line opens at, then the stage panel's button.</summary>
+	static void OpenStage(string box, string button, string tema = "1")
 	{
 		// After a theme's boss falls, the next theme's tile opens first.
-		GameRun.RunUntil(() => Player.FindActive("bosstileboxRoot") != null && Array.Exists(Player.FindActive("bosstileboxRoot").GetComponentsInChildren<Transform>(), t => t.name == "1"), "theme 1's tile");
-		GameRun.Click("bosstileboxRoot", "1");
+		GameRun.RunUntil(() => GameRun.Under("bosstileboxRoot", tema) != null, "the theme's tile");
+		GameRun.Click("bosstileboxRoot", tema);
 		// A stage just opened stays locked while its box fades from rock to open.
 		GameRun.RunUntil(() => GameRun.Under("stagelinebox", box) != null && !Player.Locked(GameRun.Under("stagelinebox", box)), "the stage line");
 		GameRun.Click("stagelinebox", box);
@@ -42,10 +42,10 @@ public class StageTests
 	/// <summary>The stage's battle from its box, played (the soldiers sent down the lanes the monsters come,
 	/// the hero's shots touched at them), each dropped stone touched as it shows, the win and its result back
 	/// to the village. The stones picked up.</summary>
-	static int Fight(string box)
+	static int Fight(string box, string tema = "1")
 	{
 		bossFought = false;
-		OpenStage(box, "btn_start");
+		OpenStage(box, "btn_start", tema);
 		GameManager game = GameRun.ToTheBattle();
 		GameRun.RunUntil(() => !game.readying, "the countdown");
 		int picked = 0;
@@ -172,6 +172,30 @@ public class StageTests
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSaveData("boss_1_count") == "3", "the tries bought");
 			Assert.Equal(90, SaveLoadManager.Instance.GetProperty("cash"));
 			lock (run.Store) { Assert.Equal(3, user.I("boss_1_count")); Assert.Equal(90, user.I("cash")); }
+		}
+	}
+
+	[Fact]
+	public void ThemeOnesBossWon_OpensThemeTwo_WhoseFirstStageIsWon()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Past the levels whose opening drops the stage line's (5 to 20), as 59 battles would bring.
+			ReachStage(run, 60);
+			run.ReloadVillageAtLevel(30, "label_gold");
+			Fight("20");
+			// The village opens theme 2 and its stage line by itself, its first stage open and the rest locked.
+			Assert.Equal(2, SaveLoadManager.Instance.GetMaxTema());
+			Assert.Equal(1, SaveLoadManager.Instance.GetMaxStage());
+			lock (run.Store) Assert.Equal(2, run.Me.I("maxtema"));
+			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "1") != null && !Player.Locked(GameRun.Under("stagelinebox", "1")), "theme 2's stage line");
+			Assert.True(Player.Locked(GameRun.Under("stagelinebox", "2")));
+			// Its first stage opens with its story, then its battle is won.
+			Fight("1", "2");
+			Assert.Equal(61, CommonValue.Instance.mainstory_stage);
+			Assert.Equal(2, SaveLoadManager.Instance.GetMaxStage());
+			lock (run.Store) { Assert.Equal(2, run.Me.I("maxtema")); Assert.Equal(2, run.Me.I("maxstage")); }
 		}
 	}
 }
