@@ -80,7 +80,7 @@ public partial class GameManager : MonoBehaviour {
                     CommonValue.Instance.mainstory_replay = false;
                     CommonValue.Instance.mainstory_type = DataBase.Instance.itemResultList[stageindex.ToString()].story;
                     CommonValue.Instance.mainstory_tema = playtema;
-                    CommonValue.Instance.mainstory_stage = playstage;
+                    CommonValue.Instance.mainstory_stage = stageindex;
                 }
             }
             // The max tema is read again after SetMaxStageAdd. A changed value means this clear
