@@ -22,8 +22,9 @@ public class StageTests
 	/// line opens at, then the stage panel's button.</summary>
 	static void OpenStage(string box, string button, string tema = "1")
 	{
-		// After a theme's boss falls, the next theme's tile opens first.
-		GameRun.RunUntil(() => GameRun.Under("bosstileboxRoot", tema) != null, "the theme's tile");
+		// After a theme's boss falls, the village opens the next theme first (its island, then its stage line
+		// with its first stage fading open); a tile touched meanwhile has its line covered by that one.
+		GameRun.RunUntil(() => CommonValue.Instance.nextStarOpenTema == -1 && CommonValue.Instance.nextStarOpenStage == -1, "the next theme's opening");
 		GameRun.Click("bosstileboxRoot", tema);
 		// A stage just opened stays locked while its box fades from rock to open.
 		GameRun.RunUntil(() => GameRun.Under("stagelinebox", box) != null && !Player.Locked(GameRun.Under("stagelinebox", box)), "the stage line");
