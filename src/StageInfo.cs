@@ -2164,7 +2164,7 @@ public class StageInfo : MonoBehaviour
                 CommonValue.Instance.mainstory_tema = selectTema;
                 CommonValue.Instance.mainstory_stage = realStage;
                 CommonValue.Instance.nextInfoOpenTema = selectTema;
-                CommonValue.Instance.nextInfoOpenStage = realStage;
+                CommonValue.Instance.nextInfoOpenStage = selectStage;
                 SceneManager.Instance.LoadScene("MainStory");
             }
         }
