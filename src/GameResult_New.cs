@@ -1229,7 +1229,7 @@ public class GameResult_New : MonoBehaviour
 								CommonValue.Instance.mainstory_replay = false;
 								CommonValue.Instance.mainstory_type = DataBase.Instance.itemResultList [newStage.ToString()].story;
 								CommonValue.Instance.mainstory_tema = tema;
-								CommonValue.Instance.mainstory_stage = stage;
+								CommonValue.Instance.mainstory_stage = newStage;
 							}
 						}
 						

@@ -116,9 +116,8 @@ sealed class GameRun : IDisposable
 		return game;
 	}
 
-	/// <summary>A battle's end: a win's reward box where the mode gives one, the result, and its button back
-	/// to the village.</summary>
-	public static void BackToTheVillage()
+	/// <summary>A battle's end: a win's reward box where the mode gives one, then the result.</summary>
+	public static void ToTheResult()
 	{
 		RunUntil(() => Player.FindActive("resultObj") != null || Player.FindActive("ItemSelect") != null, "the result");
 		if (Player.FindActive("ItemSelect") != null)
@@ -128,6 +127,12 @@ sealed class GameRun : IDisposable
 			Click("ItemSelect", "btn_next");
 			RunUntil(() => Player.FindActive("resultObj") != null, "the result");
 		}
+	}
+
+	/// <summary>A battle's end (ToTheResult), and the result's button back to the village.</summary>
+	public static void BackToTheVillage()
+	{
+		ToTheResult();
 		Click("resultObj", "btn_start");
 		RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 	}

@@ -45,8 +45,16 @@ public class StageTests
 	/// to the village. The stones picked up.</summary>
 	static int Fight(string box, string tema = "1")
 	{
-		bossFought = false;
 		OpenStage(box, "btn_start", tema);
+		int picked = Win();
+		GameRun.BackToTheVillage();
+		return picked;
+	}
+
+	/// <summary>The started stage's battle played to its win (as Fight), its result not yet left.</summary>
+	static int Win()
+	{
+		bossFought = false;
 		GameManager game = GameRun.ToTheBattle();
 		GameRun.RunUntil(() => !game.readying, "the countdown");
 		int picked = 0;
@@ -59,7 +67,6 @@ public class StageTests
 			return game.GetGameFinish();
 		}, "the end of the battle");
 		Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
-		GameRun.BackToTheVillage();
 		return picked;
 	}
 
@@ -197,6 +204,34 @@ public class StageTests
 			Assert.Equal(61, CommonValue.Instance.mainstory_stage);
 			Assert.Equal(2, SaveLoadManager.Instance.GetMaxStage());
 			lock (run.Store) { Assert.Equal(2, run.Me.I("maxtema")); Assert.Equal(2, run.Me.I("maxstage")); }
+		}
+	}
+
+	[Fact]
+	public void ResultsNextAndReplay_StartTheNextStage_WithItsStory_AndTheSameAgain()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			ReachStage(run, 60);
+			run.ReloadVillageAtLevel(30, "label_gold");
+			OpenStage("20", "btn_start");
+			Win();
+			// The boss's result: next goes on to theme 2's first stage, which opens with its own story.
+			GameRun.ToTheResult();
+			GameRun.Click("resultObj", "btn_next");
+			GameRun.RunUntil(() => Player.SceneName == "MainStory", "theme 2's story");
+			Assert.Equal(61, CommonValue.Instance.mainstory_stage);
+			Win();
+			Assert.Equal(2, SaveLoadManager.Instance.GetNowTema());
+			Assert.Equal(1, SaveLoadManager.Instance.GetNowStage());
+			// Its result: the same stage again.
+			GameRun.ToTheResult();
+			GameRun.Click("resultObj", "btn_prev");
+			GameRun.RunUntil(() => Player.SceneName == "Loading", "the replay's start");
+			GameRun.ToTheBattle();
+			Assert.Equal(2, SaveLoadManager.Instance.GetNowTema());
+			Assert.Equal(1, SaveLoadManager.Instance.GetNowStage());
 		}
 	}
 }
