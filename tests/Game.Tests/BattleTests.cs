@@ -27,6 +27,12 @@ public class BattleTests
 			GameManager game = GameRun.ToTheBattle();
 			GameRun.RunUntil(() => !game.readying, "the countdown");
 
+			// The speed button doubles the battle's speed, and a second touch brings it back.
+			GameRun.Click("btn_speed");
+			Assert.Equal((2f, 2f), (Time.timeScale, game.gameTimeScale));
+			GameRun.Click("btn_speed");
+			Assert.Equal((1f, 1f), (Time.timeScale, game.gameTimeScale));
+
 			// A soldier card, then a lane's arrow: the soldier goes out and the card counts it.
 			int cards = game.amountSolidier[1];
 			GameRun.Click("card_1");
