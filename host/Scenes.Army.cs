@@ -105,7 +105,8 @@ static partial class Scenes
 		foreach (string tab in new[] { "menu_air", "menu_earth", "menu_water", "menu_fire" }) PrefabButton(petmenu, tab, prefab, "ChangePetMenu");
 		// The sprites of those four tabs (the code sizes the array for three).
 		Set(lab, "petmenuout", new GameObject[4]);
-		// An evolution's choices ("item_evo0".."item_evo3"): a tap on one's back_img picks it.
+		// An evolution's choices ("item_evo0".."item_evo3"): a tap on one's back_img picks it, on its icon_view
+		// shows the pet it gives.
 		GameObject evolution = PrefabPart(prefab, "panel_evelo");
 		evolution.SetActive(false);
 		Set(lab, "panel_evelo", evolution);
@@ -116,6 +117,7 @@ static partial class Scenes
 			choices[i] = PrefabPart(evolution, "item_evo" + i);
 			images[i] = PrefabPart(choices[i], "img", typeof(UISprite)).GetComponent<UISprite>();
 			PrefabButton(choices[i], "back_img" + i, prefab, "EvolutionPet_Real");
+			PrefabButton(choices[i], "icon_view", prefab, "ViewEvolutionPet");
 		}
 		Set(lab, "item_evelo", choices);
 		Set(lab, "sprite_evelo_img", images);

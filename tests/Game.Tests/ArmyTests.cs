@@ -225,6 +225,9 @@ public class ArmyTests
 
 			// At its top level it evolves into the air pet (500 food, 2 of item 304), which then takes the lab's 60 seconds.
 			GameRun.Click("root_pet0", pet);
+			// The air choice's view shows the air pet it gives, at level 1.
+			GameRun.Click("item_evo0", "icon_view");
+			Assert.Equal("airlowest Lv. 1", GameRun.Text("label_title"));
 			GameRun.Click("panel_evelo", "back_img0");
 			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetPetType(pet) == "air", "the evolution");
