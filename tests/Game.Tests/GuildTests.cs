@@ -425,6 +425,11 @@ public class GuildTests
 			Player.Click(Player.FindActive("leftscroll").transform.Find("1").gameObject);
 			Assert.Equal(DataBase.Instance.doghelpList[1].info, Label("label_right").text);
 			GameRun.Click("btn_doghelp_close");
+			// The helper in the village (the help brought it back) opens the help on its pages, the choice hidden.
+			GameRun.Click("obj_doghelp");
+			Assert.NotNull(Player.FindActive("leftscroll"));
+			Assert.Null(Player.FindActive("panel_select"));
+			GameRun.Click("btn_doghelp_close");
 
 			// The help closed the side menu.
 			GameRun.Click("menu_option");
