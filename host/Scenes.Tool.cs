@@ -25,7 +25,7 @@ static partial class Scenes
 	/// <summary>The tool's camera, its inputs (the soldier cards' level and count inputs are the ones under
 	/// the first card panel, "card_N/lv" and "card_N/count"; the pets' and the hero's levels are the "lv"
 	/// under their panels; the panels, Card0..Card10 and _open0.._open5, are the blanks that the table's
-	/// Fill gave the sized arrays) and the button that starts the test battle of the stage typed.</summary>
+	/// Fill gave the sized arrays), the button that starts the test battle of the stage typed, the monsters' cards.</summary>
 	static void ToolGameParts(ToolGameManager tool)
 	{
 		Root("Camera", typeof(Camera)).tag = "MainCamera";
@@ -65,6 +65,22 @@ static partial class Scenes
 		Button(tool.gameObject, "btn_datasave", tool.gameObject, "datasave");
 		// The modes' tabs: each shows its menu and makes its mode the one the saves write.
 		foreach (string tab in new[] { "stsgebut", "dailybut", "infinitybut" }) Button(tool.gameObject, tab, tool.gameObject, "menuChange");
+		// The check of the stage's wave file against its meta (the soldiers' page shows both lists).
+		Button(tool.gameObject, "btn_checkmeta", tool.gameObject, "CheckMeta");
+		// The monster panels' cards, named after the monster's number, with its level's input: a click puts the
+		// monster on the cursor (the _monster_Img, hidden on the first page, with its "name" and "Lv" to fill).
+		string[] numbers = new string[DataBase.Instance.monNumber.Count];
+		DataBase.Instance.monNumber.Values.CopyTo(numbers, 0);
+		int perPanel = (numbers.Length + tool.Card.Length - 2) / (tool.Card.Length - 1);
+		for (int n = 0; n < numbers.Length; n++)
+		{
+			GameObject card = Button(tool.Card[1 + n / perPanel], numbers[n], tool.gameObject, "ClickMonster").gameObject;
+			Child(card, "back", typeof(UISprite));
+			Child(card, "lv", typeof(UIInput));
+		}
+		tool._monster_Img = Child(tool.gameObject, "_monster_Img", typeof(tk2dSprite));
+		foreach (string part in new[] { "name", "Lv" }) Child(Child(tool._monster_Img, part), "GameObject");
+		tool._monster_Img.SetActive(false);
 		// The map's column prefab: twelve cells, each with its monster's sprite, and its "name" and "Lv",
 		// whose one child is named after the monster placed there and its level ("GameObject" when none).
 		GameObject column = Resources.Load("Map/col_0") as GameObject;

@@ -213,6 +213,19 @@ public class ModeTests
 				Type("card_1/lv", "3");
 				Type("card_1/count", "2");
 				Type("input_stage", "1");
+				// Stage 1's wave file against its meta: both its monsters allowed.
+				GameRun.Click("btn_checkmeta");
+				Assert.Equal("Goblin warrior : 4 /  일치\nFire slime : 4 /  일치\n", Player.FindActive("label_stageinfo").GetComponent<UILabel>().text);
+				// The fire slime's card (its number, 4) on the first monster panel puts it on the cursor at the level typed.
+				GameRun.Click(">>");
+				GameRun.Click("bunt2");
+				Type("4/lv", "5");
+				GameRun.Click("Card1", "4");
+				GameObject cursor = Player.FindActive("_monster_Img");
+				Assert.Equal("4", cursor.transform.Find("name").GetChild(0).name);
+				Assert.Equal("5", cursor.transform.Find("Lv").GetChild(0).name);
+				GameRun.Click("<<");
+				Assert.Null(Player.FindActive("_monster_Img"));
 				GameRun.Click("btn_teststart");
 				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the test battle");
 				Assert.Equal(3, SaveLoadManager.Instance.GetSolidierLevel("goblinwarrior"));
