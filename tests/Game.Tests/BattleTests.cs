@@ -32,6 +32,11 @@ public class BattleTests
 			Assert.Equal((2f, 2f), (Time.timeScale, game.gameTimeScale));
 			GameRun.Click("btn_speed");
 			Assert.Equal((1f, 1f), (Time.timeScale, game.gameTimeScale));
+			// The fast button too, its choice kept for the next battle's start.
+			GameRun.Click("btn_fast");
+			Assert.Equal((2f, true), (Time.timeScale, CommonValue.Instance.ingame_fast));
+			GameRun.Click("btn_fast");
+			Assert.Equal((1f, false), (Time.timeScale, CommonValue.Instance.ingame_fast));
 
 			// A soldier card, then a lane's arrow: the soldier goes out and the card counts it.
 			int cards = game.amountSolidier[1];
