@@ -183,15 +183,21 @@ public class StageTests
 		}
 	}
 
+	/// <summary>In the village with theme 1's boss open, past the levels whose opening drops the stage line's
+	/// (5 to 20), as 59 battles would bring.</summary>
+	static void AtThemeOnesBoss(GameRun run)
+	{
+		run.BootToVillage();
+		ReachStage(run, 60);
+		run.ReloadVillageAtLevel(30, "label_gold");
+	}
+
 	[Fact]
 	public void ThemeOnesBossWon_OpensThemeTwo_WhoseFirstStageIsWon()
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			// Past the levels whose opening drops the stage line's (5 to 20), as 59 battles would bring.
-			ReachStage(run, 60);
-			run.ReloadVillageAtLevel(30, "label_gold");
+			AtThemeOnesBoss(run);
 			Fight("20");
 			// The village opens theme 2 and its stage line by itself, its first stage open and the rest locked.
 			Assert.Equal(2, SaveLoadManager.Instance.GetMaxTema());
@@ -212,9 +218,7 @@ public class StageTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			ReachStage(run, 60);
-			run.ReloadVillageAtLevel(30, "label_gold");
+			AtThemeOnesBoss(run);
 			OpenStage("20", "btn_start");
 			Win();
 			// The boss's result: next goes on to theme 2's first stage, which opens with its own story.
