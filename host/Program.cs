@@ -12,6 +12,8 @@
 //                     to find it by), gets the press and the click
 //   drag X1 Y1 X2 Y2 [NAME [N]]  the finger goes down at X1 Y1, moves to X2 Y2 over ten frames (or N),
 //                     rests a frame and lifts; NAME, the object it went down on, gets the press and the release
+//   right X Y         the mouse's right button at the screen point X Y: the pointer moves there and rests
+//                     five frames, then the button is held a frame
 //   back              the back key, for one frame
 //   quit
 // Each scene that loads is printed as "scene: NAME".
@@ -117,12 +119,23 @@ static class Program
 			else Player.Drag(new Vector2(at[0], at[1]), new Vector2(at[2], at[3]), on, args.Length > 6 && int.TryParse(args[6], out int steps) ? steps : 10);
 			PrintScene();
 			break;
+		case "right":
+			string[] xy = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			float x = 0f, y = 0f;
+			if (xy.Length < 3 || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(xy[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+			{
+				Console.WriteLine("right X Y");
+				return;
+			}
+			Player.Right(new Vector2(x, y));
+			PrintScene();
+			break;
 		case "back":
 			Player.Back();
 			PrintScene();
 			break;
 		default:
-			Console.WriteLine("commands: frames N, click NAME, input NAME TEXT, show NAME, scene, touch X Y [NAME], drag X1 Y1 X2 Y2 [NAME], back, quit");
+			Console.WriteLine("commands: frames N, click NAME, input NAME TEXT, show NAME, scene, touch X Y [NAME], drag X1 Y1 X2 Y2 [NAME], right X Y, back, quit");
 			break;
 		}
 	}

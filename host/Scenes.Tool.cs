@@ -28,7 +28,10 @@ static partial class Scenes
 	/// Fill gave the sized arrays), the button that starts the test battle of the stage typed, the monsters' cards.</summary>
 	static void ToolGameParts(ToolGameManager tool)
 	{
-		Root("Camera", typeof(Camera)).tag = "MainCamera";
+		// The camera shows the map a point a pixel, as its pages (1250 points) and the cursor that follows the mouse need.
+		GameObject camera = Root("Camera", typeof(Camera));
+		camera.tag = "MainCamera";
+		camera.GetComponent<Camera>().orthographicSize = 360;
 		// The first page, the soldiers', as the scene held it (and openSol leaves it): the monster panels hidden.
 		for (int i = 1; i < tool.Card.Length; i++) tool.Card[i].SetActive(false);
 		tool._open[4].SetActive(false);
@@ -52,7 +55,11 @@ static partial class Scenes
 		Set(tool, "_Tema_imput_daily", Child(daily, "input_tema_daily", typeof(UIInput)).GetComponent<UIInput>());
 		Set(tool, "_Stage_imput_daily", Child(daily, "input_stage_daily", typeof(UIInput)).GetComponent<UIInput>());
 		foreach (string f in new[] { "dailyLoad", "dailySave", "dailyTest_Start" }) Button(daily, "btn_" + f.ToLower(), tool.gameObject, f);
-		Set(tool, "stsgeMenu", Child(tool.gameObject, "stsgeMenu"));
+		// The stages' menu: the load of the typed stage's wave file into the cells and the save of the cells as it.
+		GameObject stsge = Child(tool.gameObject, "stsgeMenu");
+		Set(tool, "stsgeMenu", stsge);
+		Button(stsge, "btn_load", tool.gameObject, "Load");
+		Button(stsge, "btn_save", tool.gameObject, "Save");
 		GameObject infinity = Child(tool.gameObject, "infinityMenu");
 		Set(tool, "infinityMenu", infinity);
 		Set(tool, "_Stage_imput_infinity", Child(infinity, "input_stage_infinity", typeof(UIInput)).GetComponent<UIInput>());
@@ -78,17 +85,28 @@ static partial class Scenes
 			Child(card, "back", typeof(UISprite));
 			Child(card, "lv", typeof(UIInput));
 		}
-		tool._monster_Img = Child(tool.gameObject, "_monster_Img", typeof(tk2dSprite));
+		// The cursor carries the monster, and its trigger finds the cell under it (MonsterPlacement, on a point-sized box).
+		tool._monster_Img = Child(tool.gameObject, "_monster_Img", typeof(tk2dSprite), typeof(BoxCollider), typeof(MonsterPlacement));
+		tool._monster_Img.GetComponent<MonsterPlacement>().toGameMgr = tool;
 		foreach (string part in new[] { "name", "Lv" }) Child(Child(tool._monster_Img, part), "GameObject");
 		tool._monster_Img.SetActive(false);
-		// The map's column prefab: twelve cells, each with its monster's sprite, and its "name" and "Lv",
-		// whose one child is named after the monster placed there and its level ("GameObject" when none).
+		// The map's column prefab: twelve cells, each with its monster's sprite (hidden while the cell is empty), and its
+		// "name" and "Lv", whose one child is named after the monster placed there and its level ("GameObject" when none).
+		// The cells are tagged "Solidier" for the cursor's trigger and stacked down the column, three to a gate (the gates
+		// stand 100 points apart from y 129, ToolGameManager.loadGate), their 130-point boxes scaled to fit a cell.
 		GameObject column = Resources.Load("Map/col_0") as GameObject;
 		for (int j = 0; j < 12; j++)
+		{
+			Transform row = column.transform.Find("row" + j);
+			row.gameObject.tag = "Solidier";
+			row.localPosition = new Vector3(0f, 162f - j * 100f / 3f, 0f);
+			row.localScale = new Vector3(0.25f, 0.25f, 1f);
+			row.Find("sprite").gameObject.SetActive(false);
 			foreach (string part in new[] { "name", "Lv" })
 			{
-				Transform holder = column.transform.Find("row" + j + "/" + part);
+				Transform holder = row.Find(part);
 				if (holder.childCount == 0) Child(holder.gameObject, "GameObject");
 			}
+		}
 	}
 }

@@ -60,10 +60,10 @@ namespace UnityEngine
 
 	/// <summary>One finger, which is also the mouse's left button, and the back key, as the player sets
 	/// them for the frame: pressed in the frame it goes down (Began), held while it moves (Moved) or
-	/// stays (Stationary), and still counted in the frame it lifts (Ended).</summary>
+	/// stays (Stationary), and still counted in the frame it lifts (Ended); the mouse's right button, held a frame.</summary>
 	public static class Input
 	{
-		internal static bool held, down, up, back;
+		internal static bool held, down, up, back, right;
 		internal static Vector2 position, delta;
 
 		public static int touchCount { get { return held || up ? 1 : 0; } }
@@ -74,7 +74,7 @@ namespace UnityEngine
 			return new Touch(position, delta, phase);
 		}
 		public static Vector3 mousePosition { get { return position; } }
-		public static bool GetMouseButton(int button) { return button == 0 && held; }
+		public static bool GetMouseButton(int button) { return button == 0 ? held : button == 1 && right; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Escape && back; }
@@ -91,7 +91,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>After a frame: what lasts one frame is over; a held finger stays where it is.</summary>
-		internal static void EndFrame() { down = up = back = false; delta = Vector2.zero; }
+		internal static void EndFrame() { down = up = back = right = false; delta = Vector2.zero; }
 
 		internal static void Reset() { EndFrame(); held = false; position = Vector2.zero; }
 	}

@@ -132,7 +132,7 @@ namespace UnityEngine
 			if (go != null && go.activeInHierarchy && !Locked(go)) go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 		}
 
-		// ---- the finger and the back key (screen points in pixels from the bottom left)
+		// ---- the finger, the mouse's right button and the back key (screen points in pixels from the bottom left)
 
 		/// <summary>A button the game has locked by turning off its collider (or its tk2dUIItem): a touch on it
 		/// reaches nothing, as on a device.</summary>
@@ -179,6 +179,16 @@ namespace UnityEngine
 			if (on != null) on.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			Frame();
 			Physics.touched = null;
+		}
+
+		/// <summary>The mouse's right button at a point: the pointer (no finger down) moves there and rests five
+		/// frames, then the button is held for one.</summary>
+		public static void Right(Vector2 at)
+		{
+			Input.Set(at, false);
+			for (int i = 0; i < 5; i++) Frame();
+			Input.right = true;
+			Frame();
 		}
 
 		/// <summary>The back key, down for one frame.</summary>
