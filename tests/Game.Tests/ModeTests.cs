@@ -286,6 +286,52 @@ public class ModeTests
 		finally { Environment.SetEnvironmentVariable("GAME_TOOL", null); }
 	}
 
+	/// <summary>The stages' menu: stage 1 loaded into the map's cells, the fire slime put into an empty cell at level 5 (the
+	/// finger held on it) and a loaded one taken off with the right button, saved as stage 1, and the test battle plays that file.</summary>
+	[Fact]
+	public void StageTool_PlacesAndTakesOffMonsters_SavesTheStage()
+	{
+		Environment.SetEnvironmentVariable("GAME_TOOL", "1");
+		string saved = System.IO.Path.Combine(Application.dataPath, "Resources/Stage/stage/stage1.json");
+		string original = System.IO.File.ReadAllText(saved);
+		try
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.BootToStart();
+				GameRun.RunUntil(() => Player.SceneName == "ToolGame" && Player.FindActive("btn_teststart") != null, "the stage tool");
+				Player.Frames(2);
+				GameRun.Click("stsgebut");
+				Type("input_stage", "1");
+				GameRun.Click("stsgeMenu", "btn_load");
+				// Its waves 1.5 s apart, three columns at the 0.5 s step: the last, a fire slime, in col_25's row 5.
+				Assert.NotNull(GameRun.Under("col_25", "sprite"));
+				GameRun.Click(">>");
+				GameRun.Click("bunt2");
+				Type("4/lv", "5");
+				GameRun.Click("Card1", "4");
+				// The page's middle is col_35; 62 points up, its row 3.
+				Player.Drag(new Vector2(640, 422), new Vector2(640, 422), null);
+				Assert.Equal("4", GameRun.Under("col_35", "sprite").transform.parent.Find("name").GetChild(0).name);
+				Player.Right(new Vector2(140, 355));
+				Assert.Null(GameRun.Under("col_25", "sprite"));
+				GameRun.Click("stsgeMenu", "btn_save");
+				JToken[] waves = JObject.Parse(System.IO.File.ReadAllText(saved))["root"]["stageInfo"].ToArray();
+				Assert.Equal(8, waves.Length);
+				Assert.Equal("4 6.5 3 5", string.Join(" ", new[] { "number", "time", "row", "level" }.Select(k => (string)waves[7][k])));
+				GameRun.Click("<<");
+				GameRun.Click("btn_teststart");
+				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && MonsterManager.Instance != null && MonsterManager.Instance.createInfo.Count == 8, "the test battle");
+				Assert.Equal(3, MonsterManager.Instance.createInfo[7].row);
+			}
+		}
+		finally
+		{
+			System.IO.File.WriteAllText(saved, original);
+			Environment.SetEnvironmentVariable("GAME_TOOL", null);
+		}
+	}
+
 	/// <summary>What the start's `input NAME TEXT` does.</summary>
 	static void Type(string path, string text)
 	{
