@@ -85,6 +85,16 @@ sealed class GameRun : IDisposable
 		RunUntil(() => Player.FindActive("btn_start") != null, "the stage panel");
 	}
 
+	/// <summary>From the village: the infinity dungeon's icon, the floor's icon on its first page, then the floor's panel's start.</summary>
+	public static void StartInfinityFloor(string floor)
+	{
+		Click("btn_infinity");
+		RunUntil(() => Under("INFINITY(Clone)", floor) != null, "the floors");
+		Click("INFINITY(Clone)", floor);
+		RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
+		Click("root_info", "btn_start");
+	}
+
 	/// <summary>From the village: the house's menu, then its icon to the house. The house's index.</summary>
 	public static string OpenHouse()
 	{

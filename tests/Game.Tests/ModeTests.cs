@@ -308,11 +308,7 @@ public class ModeTests
 			GameRun.Click("MYZIP(Clone)", "btn_changechar");
 			GameRun.Click("frank", "btn");
 			GameRun.RunUntil(() => SaveLoadManager.Instance.GetSelectChar() == "frank", "the hero changed");
-			GameRun.Click("btn_infinity");
-			GameRun.RunUntil(() => GameRun.Under("INFINITY(Clone)", "1") != null, "the floors");
-			GameRun.Click("INFINITY(Clone)", "1");
-			GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
-			GameRun.Click("root_info", "btn_start");
+			GameRun.StartInfinityFloor("1");
 			GameManager game = GameRun.ToTheBattle();
 			GameRun.RunUntil(() => !game.readying, "the countdown");
 			Transform frank = GameManager.Instance.heroTrans;
