@@ -1,0 +1,45 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The monsters of the daily dungeons, met from the village's daily stages.</summary>
+public partial class MonsterTests
+{
+	/// <summary>The mat house (dungeon 3): its first stage won opens the second, where the mat king (Boss_Mat) calls
+	/// mat babies, whom the stage's waves don't bring.</summary>
+	[Fact]
+	public void DailyMatKing_CallsMatBabies()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			foreach (int stage in new[] { 1, 2 })
+			{
+				run.ReloadVillageAtLevel(10, "btn_daily");
+				GameRun.Click("btn_daily");
+				string row = SaveLoadManager.Instance.GetSaveData("weekend") + "_3";
+				GameRun.RunUntil(() => GameRun.Under("root_left", row) != null, "the mat house");
+				GameRun.Click("root_left", row);
+				GameRun.RunUntil(() => GameRun.Under("root_right", "3_" + stage) != null, "its stages");
+				Player.Click(GameRun.Under("root_right", "3_" + stage).transform.Find("btn_start").gameObject);
+				GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
+				GameRun.Click("root_info", "btn_start");
+				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && !GameManager.Instance.readying, "the battle");
+				if (stage == 2) break;
+				GameRun.RunUntil(() => { GameRun.PlayBattle(); return GameManager.Instance.GetGameFinish(); }, "the end of the battle");
+				Assert.Equal(GameManager.RESULT_WIN, GameManager.Instance.GetWin());
+				GameRun.BackToTheVillage();
+			}
+			Assert.DoesNotContain(MonsterManager.Instance.createInfo, c => c.type == DataBase.Instance.monNumber["monster_matbaby"]);
+			bool baby = false;
+			GameRun.RunUntil(() =>
+			{
+				GameRun.PlayBattle();
+				baby = MonsterManager.Instance.AliveMonsterList.Any(m => m.name.StartsWith("monster_matbaby"));
+				return baby || GameManager.Instance.GetGameFinish();
+			}, "a mat baby");
+			Assert.True(baby, "no mat baby came out in the battle");
+			Assert.IsType<Boss_Mat>(GameManager.Instance.bossMonster);
+		}
+	}
+}
