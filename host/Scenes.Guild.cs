@@ -193,8 +193,7 @@ static partial class Scenes
 		Set(menu, "panel_option", side);
 		foreach (string entry in new[] { "sound", "code", "review", "help", "cafe" }) Button(side, entry, side, "OpenMenu");
 		// The helper hopping in the village (the option's "help" brings it back): a touch opens the help's pages.
-		Set(menu, "obj_doghelp", Button(null, "obj_doghelp", menu.gameObject, "OpenDogHelp_Info").gameObject);
-		menu.obj_doghelp.AddComponent<DogHelpAnimation>();
+		Set(menu, "obj_doghelp", Sends(GameObject.Find("obj_doghelp"), menu.gameObject, "OpenDogHelp_Info").gameObject);
 
 		option.panel_back = Root("option_popup");
 		option.panel_back.SetActive(false);

@@ -435,6 +435,18 @@ public class GuildTests
 			GameRun.Click("menu_option");
 			GameRun.Click("code");
 			Assert.NotNull(Player.FindActive("input_coupon_code"));
+
+			// Its farewell hides it, on the village's next load too; the help brings it back hopping, with its choice.
+			GameRun.Click("help");
+			GameRun.Click("btn_closetuto");
+			run.ReloadVillageAtLevel(1, "menu_option");
+			Assert.Null(Player.FindActive("obj_doghelp"));
+			GameRun.Click("menu_option");
+			GameRun.Click("help");
+			Assert.NotNull(Player.FindActive("panel_select"));
+			float x = Player.FindActive("obj_doghelp").transform.localPosition.x;
+			Player.Frames(30);
+			Assert.NotEqual(x, Player.FindActive("obj_doghelp").transform.localPosition.x);
 		}
 	}
 
