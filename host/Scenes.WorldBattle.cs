@@ -30,6 +30,8 @@ static partial class Scenes
 		Button(exchange, "btn_exchangeclose", result.gameObject, "CloseExchange");
 		// The result's trophy captions hold their texts (750 looter ... 754 fastwin) through their ChangeLanguage, as the record's do.
 		for (int i = 0; i < WbTrophies.Length; i++) result.boogleLabelObj[i].AddComponent<ChangeLanguage>().code = 750 + i;
+		// So does "No soldiers were lost." (726), which the result turns on when none fell.
+		result.label_nosolidier.gameObject.AddComponent<ChangeLanguage>().code = 726;
 	}
 
 	static readonly string[] WbTrophies = { "looter", "defence", "myzip", "conqueror", "fastwin" };

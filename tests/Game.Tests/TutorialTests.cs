@@ -9,6 +9,12 @@ using Xunit;
 /// </summary>
 public class TutorialTests
 {
+	/// <summary>The result turns on "No soldiers were lost." (text 726).</summary>
+	static void NoneLost()
+	{
+		GameRun.RunUntil(() => Player.FindActive("label_nosolidier")?.GetComponent<UILabel>() is UILabel label && label.enabled && label.text == Language.Instance.GetText(726), "No soldiers were lost.");
+	}
+
 	[Fact]
 	public void ANewPlayerPlaysTheTutorialToTheVillage()
 	{
@@ -29,6 +35,7 @@ public class TutorialTests
 			GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
 			Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
 			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+			NoneLost();
 			GameRun.Click("resultObj", "btn_start");
 
 			// Step 1: the world battle; a soldier put down, then sent, fells the village.
@@ -45,6 +52,7 @@ public class TutorialTests
 			Player.Touch(new Vector2(916, 270), Player.FindActive("btn_map"));
 			GameRun.RunUntil(() => mng.loadResult && Player.FindActive("btn_start") != null, "the world battle's result");
 			Assert.All(mng.buildMng.realBuildingList.Values, b => Assert.True(b.GetDead()));
+			NoneLost();
 			GameRun.Click("btn_start");
 
 			// Steps 2 to 8 in the village, one after another; its build icon hidden in the tutorial.
