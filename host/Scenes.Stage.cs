@@ -51,7 +51,7 @@ static partial class Scenes
 		if (totals == null) return;
 		foreach (string list in new[] { "solidierIcon", "solidierImg", "solidierCount" }) Elements(totals, list, 8);
 		foreach (string label in new[] { "label_stagename", "label_exp", "label_solidier", "label_nosolidier" })
-			Set(totals, label, Child(totals.gameObject, label, typeof(UILabel)).GetComponent<UILabel>());
+			Put(totals, label, Child(totals.gameObject, label, typeof(UILabel)).GetComponent<UILabel>());
 		PrefabButton(totals.gameObject, "btn_close", "Close");
 	}
 

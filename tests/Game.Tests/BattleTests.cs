@@ -50,12 +50,13 @@ public class BattleTests
 			Assert.Empty(MonsterManager.Instance.AliveMonsterList);
 			Assert.True(game.char_hp > 0);
 
-			// A win: a reward box, the next button, the result and its button back to the village,
-			// where stage 2 is open.
+			// A win: a reward box, the next button, the result with the stage's name and its button back to the
+			// village, where stage 2 is open.
 			GameRun.Click("real_item1");
 			GameRun.RunUntil(() => Array.Exists(Player.FindActive("ItemSelect").GetComponentsInChildren<Transform>(), t => t.name == "btn_next"), "the next button");
 			GameRun.Click("ItemSelect", "btn_next");
 			GameRun.RunUntil(() => Player.FindActive("resultObj") != null, "the result");
+			GameRun.RunUntil(() => GameRun.Text("label_stagename") == "Goblin Forest - 1", "the stage's name");
 			GameRun.Click("btn_start");
 			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
 			Assert.Equal(2, SaveLoadManager.Instance.GetMaxStage());
