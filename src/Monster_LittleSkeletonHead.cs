@@ -21,7 +21,6 @@ public class Monster_LittleSkeletonHead : BaseMonster {
 	private Bullet_Bomb bulletBomb;
 
 	public override void OnceInit () {
-		isLittle = true;
 		base.OnceInit();
 		initloopTime = 0.05f;
 		
