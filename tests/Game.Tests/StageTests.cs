@@ -12,7 +12,7 @@ public class StageTests
 {
 	/// <summary>The player has cleared the stages before this one (on the server and in PlayerPrefs, as the
 	/// village loads it): what 59 battles would bring, for the boss stage.</summary>
-	static void ReachStage(GameRun run, int stage)
+	internal static void ReachStage(GameRun run, int stage)
 	{
 		lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("maxstage", stage);
 		PlayerPrefs.SetInt("maxstage", stage);
@@ -20,7 +20,7 @@ public class StageTests
 
 	/// <summary>From the village: the theme's tile (theme 1's unless named), the box on the page the stage
 	/// line opens at, then the stage panel's button.</summary>
-	static void OpenStage(string box, string button, string tema = "1")
+	internal static void OpenStage(string box, string button, string tema = "1")
 	{
 		// After a theme's boss falls, the village opens the next theme first (its island, then its stage line
 		// with its first stage fading open); a tile touched meanwhile has its line covered by that one.
