@@ -52,7 +52,7 @@ namespace GameServerStandIn
 		{
 			int[] t = new int[6];
 			foreach(PigTicket p in S.PigTickets.Where(x => x.Inning == inning))
-				for(int i = 0; i < 6; i++) t[i] += p.Count[i];
+				for(int i = 0; i < 6; i++) t[i] += p.Count[i] + p.Sold[i];
 			return t;
 		}
 
@@ -113,7 +113,11 @@ namespace GameServerStandIn
 				if(t == null || Store.Clock < PigEnd(n) || t.Count[Winner(n) - 1] < r.Int("count" + i)) return "notenough";
 			}
 			for(int i = 0; i < r.Int("allcount"); i++)
-				S.PigTickets.First(p => p.Uid == u.Uid && p.Inning == r.Int("inning" + i)).Count[Winner(r.Int("inning" + i)) - 1] -= r.Int("count" + i);
+			{
+				PigTicket t = S.PigTickets.First(p => p.Uid == u.Uid && p.Inning == r.Int("inning" + i));
+				t.Count[Winner(t.Inning) - 1] -= r.Int("count" + i);
+				t.Sold[Winner(t.Inning) - 1] += r.Int("count" + i);
+			}
 			u.Add("gold", r.Int("gold"));
 			return u.S("gold");
 		}

@@ -110,7 +110,7 @@ namespace GameServerStandIn
 
 	public class AiRecord { public string Id, Attacker, Defender, Result, Time; }
 
-	public class PigTicket { public string Uid; public int Inning; public int[] Count = new int[6]; }
+	public class PigTicket { public string Uid; public int Inning; public int[] Count = new int[6], Sold = new int[6]; }
 
 	public class State
 	{

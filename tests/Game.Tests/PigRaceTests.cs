@@ -8,7 +8,7 @@ using Xunit;
 /// The pig race, through the game's own scripts as the start joins them: from the village of a
 /// level 15 player the race's icon, its confirm popup, the race loaded from the server (PIGRACE/*.php),
 /// a bet refused past the gold held, a bet on two racers, the race run on the server's clock, the won
-/// tickets cashed in, and home again.
+/// tickets cashed in over two sales at the same rate, and home again.
 /// </summary>
 public class PigRaceTests
 {
@@ -40,13 +40,14 @@ public class PigRaceTests
 				GameRun.RunUntil(() => Player.FindActive("errorWindow") != null, "the refusal");
 				Assert.Equal(Language.Instance.GetText(93), GameRun.Text("errorInfo"));
 				GameRun.Click("errorBtn");
-				// One ticket on the winner and one on another racer.
+				// Two tickets on the winner and one on another racer.
 				GameRun.Click("buy_" + won, "btn_leftleft");
 				GameRun.Click("buy_" + won, "btn_right");
+				GameRun.Click("buy_" + won, "btn_right");
 				GameRun.Click("buy_" + lost, "btn_right");
-				Assert.Equal("2000", GameRun.Text("gold"));
+				Assert.Equal("3000", GameRun.Text("gold"));
 				GameRun.Click("btn_ok");
-				GameRun.RunUntil(() => Player.FindActive("Popup_buy") == null && run.Me.I("gold") == gold - 2000, "the bet on the server");
+				GameRun.RunUntil(() => Player.FindActive("Popup_buy") == null && run.Me.I("gold") == gold - 3000, "the bet on the server");
 				lock (run.Store) Assert.Equal(1, run.Store.State.PigTickets.Single(t => t.Uid == run.Me.Uid).Count[lost]);
 
 				// The race's start, two seconds ahead on both clocks; the leader crosses the line and the ranking shows.
@@ -57,20 +58,24 @@ public class PigRaceTests
 				PigPlayer winner = pig.pigRoot.GetComponentsInChildren<PigPlayer>()[won];
 				Assert.Equal(winner.playernum + ". " + winner.playername, GameRun.Under("rank_0", "name").GetComponent<UILabel>().text);
 
-				// The won ticket is cashed at the race's rate (80% of the pool of 2 on the 1 winning ticket: 1.6); the lost one has no row.
+				// The won tickets are cashed one at a time, each at the race's rate (80% of the pool of 3 on the 2 winning tickets: 1.2),
+				// which the first sale leaves as it was; the lost one has no row.
 				// The server's clock as far on as the game's, which ran its frames faster than real time.
 				Store.Ahead += DataBase.Instance.serverTime - Store.Clock;
-				GameRun.Click("btn_sell");
-				GameRun.RunUntil(() => Player.FindActive("Popup_sell") != null, "the cash-in");
-				string row = pig.sell_grid.transform.GetChild(0).name;
-				Assert.Equal(1, pig.sell_grid.transform.childCount);
-				Assert.EndsWith("_" + won, row);
-				GameRun.Click(row, "btn_right");
-				Assert.Equal("1600", GameRun.Text("gold"));
-				GameRun.Click("btn_ok");
-				GameRun.RunUntil(() => Player.FindActive("Popup_sell") == null, "the gold cashed");
-				Assert.Equal(gold - 2000 + 1600, run.Me.I("gold"));
-				Assert.Equal((gold - 400).ToString("#,#"), GameRun.Text("label_gold"));
+				for(int sale = 1; sale <= 2; sale++)
+				{
+					GameRun.Click("btn_sell");
+					GameRun.RunUntil(() => Player.FindActive("Popup_sell") != null, "the cash-in");
+					string row = pig.sell_grid.transform.GetChild(0).name;
+					Assert.Equal(1, pig.sell_grid.transform.childCount);
+					Assert.EndsWith("_" + won, row);
+					GameRun.Click(row, "btn_right");
+					Assert.Equal("1200", GameRun.Text("gold"));
+					GameRun.Click("btn_ok");
+					GameRun.RunUntil(() => Player.FindActive("Popup_sell") == null, "the gold cashed");
+					Assert.Equal(gold - 3000 + 1200 * sale, run.Me.I("gold"));
+				}
+				Assert.Equal((gold - 600).ToString("#,#"), GameRun.Text("label_gold"));
 
 				GameRun.Click("btn_home");
 				GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("label_gold") != null, "the village again");
