@@ -13,8 +13,12 @@ public partial class MonsterTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			foreach (int stage in new[] { 1, 2 })
+			// The king calls on one hit in ten outside his combos: a battle may end before he does, so the
+			// second stage is played up to three times, with the gold skulls that the hours between would bring.
+			bool baby = false;
+			foreach (int stage in new[] { 1, 2, 2, 2 })
 			{
+				lock (run.Store) run.Me.Set("daily_count", 5);
 				run.ReloadVillageAtLevel(10, "btn_daily");
 				GameRun.Click("btn_daily");
 				string row = SaveLoadManager.Instance.GetSaveData("weekend") + "_3";
@@ -25,19 +29,17 @@ public partial class MonsterTests
 				GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
 				GameRun.Click("root_info", "btn_start");
 				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && !GameManager.Instance.readying, "the battle");
-				if (stage == 2) break;
-				GameRun.RunUntil(() => { GameRun.PlayBattle(); return GameManager.Instance.GetGameFinish(); }, "the end of the battle");
-				Assert.Equal(GameManager.RESULT_WIN, GameManager.Instance.GetWin());
+				if (stage == 2) Assert.DoesNotContain(MonsterManager.Instance.createInfo, c => c.type == DataBase.Instance.monNumber["monster_matbaby"]);
+				GameRun.RunUntil(() =>
+				{
+					GameRun.PlayBattle();
+					baby = stage == 2 && MonsterManager.Instance.AliveMonsterList.Any(m => m.name.StartsWith("monster_matbaby"));
+					return baby || GameManager.Instance.GetGameFinish();
+				}, "the end of the battle or a mat baby");
+				if (baby) break;
+				if (stage == 1) Assert.Equal(GameManager.RESULT_WIN, GameManager.Instance.GetWin());
 				GameRun.BackToTheVillage();
 			}
-			Assert.DoesNotContain(MonsterManager.Instance.createInfo, c => c.type == DataBase.Instance.monNumber["monster_matbaby"]);
-			bool baby = false;
-			GameRun.RunUntil(() =>
-			{
-				GameRun.PlayBattle();
-				baby = MonsterManager.Instance.AliveMonsterList.Any(m => m.name.StartsWith("monster_matbaby"));
-				return baby || GameManager.Instance.GetGameFinish();
-			}, "a mat baby");
 			Assert.True(baby, "no mat baby came out in the battle");
 			Assert.IsType<Boss_Mat>(GameManager.Instance.bossMonster);
 		}
