@@ -104,30 +104,26 @@ static class Program
 			break;
 		case "touch":
 		case "drag":
+		case "right":
 			string[] args = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			int count = words[0] == "touch" ? 2 : 4;
+			int count = words[0] == "drag" ? 4 : 2;
 			float[] at = new float[count];
 			for (int i = 0; i < count; i++)
 				if (i + 1 >= args.Length || !float.TryParse(args[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out at[i]))
 				{
-					Console.WriteLine(words[0] == "touch" ? "touch X Y [NAME]" : "drag X1 Y1 X2 Y2 [NAME]");
+					Console.WriteLine(words[0] == "touch" ? "touch X Y [NAME]" : words[0] == "drag" ? "drag X1 Y1 X2 Y2 [NAME]" : "right X Y");
 					return;
 				}
+			if (words[0] == "right")
+			{
+				Player.Right(new Vector2(at[0], at[1]));
+				PrintScene();
+				break;
+			}
 			GameObject on = args.Length > count + 1 ? Find(args[count + 1]) : null;
 			if (args.Length > count + 1 && on == null) return;
 			if (count == 2) Player.Touch(new Vector2(at[0], at[1]), on);
 			else Player.Drag(new Vector2(at[0], at[1]), new Vector2(at[2], at[3]), on, args.Length > 6 && int.TryParse(args[6], out int steps) ? steps : 10);
-			PrintScene();
-			break;
-		case "right":
-			string[] xy = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			float x = 0f, y = 0f;
-			if (xy.Length < 3 || !float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) || !float.TryParse(xy[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
-			{
-				Console.WriteLine("right X Y");
-				return;
-			}
-			Player.Right(new Vector2(x, y));
 			PrintScene();
 			break;
 		case "back":

@@ -13,9 +13,7 @@ public partial class MonsterTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			lock (run.Store) run.Me.Set("maxtema", 2);
-			PlayerPrefs.SetInt("maxtema", 2);
-			StageTests.ReachStage(run, 14);
+			StageTests.ReachStage(run, 14, 2);
 			run.ReloadVillageAtLevel(30, "label_gold");
 			StageTests.OpenStage("14", "btn_start", "2");
 			GameManager game = GameRun.ToTheBattle();

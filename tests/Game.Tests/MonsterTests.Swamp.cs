@@ -15,15 +15,9 @@ public partial class MonsterTests
 		{
 			// Ghost Castle (theme 5) open to its stage 10, as the battles before would bring, past the levels' openings.
 			run.BootToVillage();
-			lock (run.Store) { run.Me.Set("maxtema", 5); run.Me.Set("maxstage", 10); }
-			PlayerPrefs.SetInt("maxtema", 5);
-			PlayerPrefs.SetInt("maxstage", 10);
+			StageTests.ReachStage(run, 10, 5);
 			run.ReloadVillageAtLevel(30, "label_gold");
-			GameRun.Click("bosstileboxRoot", "5");
-			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "10") != null && !Player.Locked(GameRun.Under("stagelinebox", "10")), "theme 5's stage line");
-			GameRun.Click("stagelinebox", "10");
-			GameRun.RunUntil(() => GameRun.Under("panel_stageinfo", "btn_start") != null, "the stage panel");
-			GameRun.Click("panel_stageinfo", "btn_start");
+			StageTests.OpenStage("10", "btn_start", "5");
 			GameManager game = GameRun.ToTheBattle();
 			Assert.Equal(250, SaveLoadManager.Instance.GetNowStage() + 60 * (SaveLoadManager.Instance.GetNowTema() - 1));
 

@@ -11,11 +11,12 @@ using Xunit;
 public class StageTests
 {
 	/// <summary>The player has cleared the stages before this one (on the server and in PlayerPrefs, as the
-	/// village loads it): what 59 battles would bring, for the boss stage.</summary>
-	internal static void ReachStage(GameRun run, int stage)
+	/// village loads it): what 59 battles would bring, for the boss stage; of a later theme, the themes before too.</summary>
+	internal static void ReachStage(GameRun run, int stage, int tema = 1)
 	{
-		lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("maxstage", stage);
+		lock (run.Store) { run.Me.Set("maxstage", stage); run.Me.Set("maxtema", tema); }
 		PlayerPrefs.SetInt("maxstage", stage);
+		PlayerPrefs.SetInt("maxtema", tema);
 	}
 
 	/// <summary>From the village: the theme's tile (theme 1's unless named), the box on the page the stage
