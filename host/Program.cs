@@ -3,9 +3,10 @@
 // the first scene and reads typed commands, one a line, until `quit` or the end of the input:
 //   frames N          runs N frames (each 1/30 s of game time and of real time)
 //   click NAME        what a touch on the active object of that name sends
-//                     (NAME/CHILD: the active object CHILD under the active object NAME)
+//                     (NAME/CHILD/...: the active object CHILD under the active object NAME, and so on)
 //   input NAME TEXT   sets the UIInput of that object to TEXT and submits it
-//   show NAME         the object's active state and the texts of the UILabels under it
+//   show NAME         the object's active state and the texts of the UILabels under it ("(off)" after
+//                     the name of a label switched off or under an inactive object: not seen)
 //   scene             the loaded scene
 //   touch X Y [NAME]  a tap at the screen point X Y (pixels from the bottom left) over two frames: the
 //                     finger goes down, then lifts; NAME, the object under it (there are no colliders
@@ -97,7 +98,7 @@ static class Program
 			if (shown == null) return;
 			Console.WriteLine(name + ": active");
 			foreach (UILabel label in shown.GetComponentsInChildren<UILabel>(true))
-				Console.WriteLine("  " + label.name + ": " + label.text);
+				Console.WriteLine("  " + label.name + (label.enabled && label.gameObject.activeInHierarchy ? "" : " (off)") + ": " + label.text);
 			break;
 		case "scene":
 			Console.WriteLine("scene: " + Player.SceneName);
@@ -136,12 +137,12 @@ static class Program
 		}
 	}
 
-	/// <summary>The active object of that name; "A/B": the active object B under the active object A.</summary>
+	/// <summary>The active object of that name; "A/B/C": the active object C under the active object B under the active object A.</summary>
 	static GameObject Find(string name)
 	{
-		string[] path = name.Split(new[] { '/' }, 2);
+		string[] path = name.Split('/');
 		GameObject go = Player.FindActive(path[0]);
-		if (go != null && path.Length > 1) go = Array.Find(go.GetComponentsInChildren<Transform>(), t => t.name == path[1])?.gameObject;
+		for (int i = 1; i < path.Length && go != null; i++) go = Array.Find(go.GetComponentsInChildren<Transform>(), t => t.name == path[i])?.gameObject;
 		if (go == null) Console.WriteLine(name + ": no active object of that name");
 		return go;
 	}
