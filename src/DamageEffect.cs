@@ -485,11 +485,12 @@ public class DamageEffect : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Deactivates after 5 s whatever animation is running, so a pooled label returns to the pool
-	/// even if its fade never finishes.
+	/// Deactivates 5 s after its latest Appear whatever animation is running, so a pooled label returns
+	/// to the pool even if its fade never finishes.
 	/// </summary>
 	public void ReserveDisable()
 	{
+		CancelInvoke("DisableObject");
 		Invoke("DisableObject", 5.0f);
 	}
 	void DisableObject()

@@ -170,4 +170,65 @@ public class BattleTests
 			Assert.Equal(camera.x + 60, game.petMng.skilldragObj.transform.localPosition.x, 1);
 		}
 	}
+
+	[Fact]
+	public void StageOne_AShotsHitAndAMonstersHitOnTheHero_ShowTheirDamage_OnLabelsThatFadeBackToThePool()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			// From the countdown on, the hero shoots alone till a label has gone back to the pool and been taken
+			// again, then holds his fire while the monsters hit him ten times. Each hit, his shot's on a monster and a
+			// monster's on him, shows its damage (its whole number) on a label newly shown; each label stays its whole
+			// fade (some 1.5 s) before it hides, a label taken again too (5 s after its first showing it once hid midway).
+			UILabel[] labels = Player.FindActive("DamageLabelManager").GetComponentsInChildren<UILabel>(true);
+			float[] shownAt = new float[labels.Length];
+			bool[] faded = new bool[labels.Length];
+			int shots = 0, heroHits = 0;
+			bool reused = false;
+			Dictionary<BaseUnit, float> hp = new Dictionary<BaseUnit, float>();
+			float heroHp = game.char_hp;
+			string[] before = new string[labels.Length];
+			// What the frames since the last look brought.
+			void Look()
+			{
+				List<UILabel> shown = new List<UILabel>();
+				for (int i = 0; i < labels.Length; i++)
+				{
+					bool active = labels[i].gameObject.activeSelf;
+					if (active && labels[i].text != before[i])
+					{
+						shown.Add(labels[i]);
+						shownAt[i] = Time.time;
+						reused |= faded[i];
+					}
+					if (!active && before[i] != null)
+					{
+						Assert.True(Time.time - shownAt[i] > 1.3f, labels[i].name + " hid " + (Time.time - shownAt[i]) + " s after it showed");
+						faded[i] = true;
+					}
+					before[i] = active ? labels[i].text : null;
+				}
+				// A blow past the last hp takes it to 0 and no further: its label shows the whole blow.
+				List<(float, bool)> drops = hp.Where(m => m.Key.hp < m.Value).Select(m => (m.Value - m.Key.hp, m.Key.hp <= 0)).ToList();
+				shots += drops.Count;
+				if (game.char_hp < heroHp) { drops.Add((heroHp - game.char_hp, game.char_hp <= 0)); heroHits++; }
+				foreach ((float drop, bool last) in drops)
+					Assert.True(shown.Any(l => int.TryParse(l.text, out int n) && n >= Math.Floor(drop) - 1 && (last || n <= drop + 1)), drop + " hp lost, labels shown: " + string.Join(",", shown.Select(l => l.text)));
+				hp = MonsterManager.Instance.AliveMonsterScriptList.ToDictionary(m => m, m => m.hp);
+				heroHp = game.char_hp;
+			}
+			GameRun.RunUntil(() =>
+			{
+				Look();
+				if (!reused) GameRun.PlayBattle(false);
+				Look();
+				return shots > 0 && heroHits >= 10 && reused || game.GetGameFinish();
+			}, "a shot's hit, a label taken again and ten hits on the hero");
+			Assert.True(shots > 0 && heroHits >= 10 && reused, "shots " + shots + ", hits on the hero " + heroHits + ", a label taken again: " + reused);
+		}
+	}
 }

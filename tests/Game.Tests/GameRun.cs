@@ -149,15 +149,15 @@ sealed class GameRun : IDisposable
 
 	/// <summary>In a battle, as a player plays it: a soldier card that is ready sends its soldier down the lane of
 	/// the monster nearest the hero, and once the hero can shoot again a touch on that monster, at its screen
-	/// point (the battle's camera is pixel-perfect), sends the hero's shot there.</summary>
-	public static void PlayBattle()
+	/// point (the battle's camera is pixel-perfect), sends the hero's shot there. Without soldiers, the hero's shots alone.</summary>
+	public static void PlayBattle(bool soldiers = true)
 	{
 		GameManager game = GameManager.Instance;
 		BaseUnit near = null;
 		foreach (BaseUnit monster in MonsterManager.Instance.AliveMonsterScriptList)
 			if (monster.state != BaseUnit.MonState.DEAD && (near == null || monster.trans.localPosition.x < near.trans.localPosition.x)) near = monster;
 		if (near == null) return;
-		for (int card = 0; card < 8; card++)
+		for (int card = 0; card < 8 && soldiers; card++)
 		{
 			if (game.amountSolidier[card] == 0) continue;
 			Player.Click(Player.FindActive("card_" + card));
