@@ -6,7 +6,7 @@ using Xunit;
 public partial class MonsterTests
 {
 	[Fact]
-	public void OnInfinityFloorFour_TheDoctorDropsInAndCallsHisFourCannons()
+	public void OnInfinityFloorFour_TheDoctorDropsInAndCallsHisFourCannons_AndSoldiersSentDownTheLanesWin()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -15,11 +15,15 @@ public partial class MonsterTests
 			lock (run.Store) run.Me.Set("infinitystage", 4);
 			run.ReloadVillageAtLevel(300, "btn_infinity");
 			GameRun.StartInfinityFloor("4");
-			GameRun.ToTheBattle();
+			GameManager game = GameRun.ToTheBattle();
 			GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterScriptList.OfType<Monster_Cannon>().Count() == 4, "the cannons");
 			Boss_Doctor doctor = MonsterManager.Instance.AliveMonsterScriptList.OfType<Boss_Doctor>().Single();
 			Assert.All(MonsterManager.Instance.AliveMonsterScriptList.OfType<Monster_Cannon>(), c => Assert.Same(doctor, c.parentscript));
 			Assert.Equal(new[] { 1, 4, 7, 10 }, MonsterManager.Instance.AliveMonsterScriptList.OfType<Monster_Cannon>().Select(c => c.row).OrderBy(r => r));
+
+			// The soldiers stop at a cannon, which never falls: 30% of what it loses goes to the doctor's gauge, wherever he walks.
+			GameRun.RunUntil(() => { for (int card = 0; card < 3; card++) GameRun.Click("card_" + card); return game.GetGameFinish(); }, "the end of the battle");
+			Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
 		}
 	}
 }
