@@ -164,15 +164,18 @@ static partial class Scenes
 		box.size = new Vector3(100, 120, 10);
 	}
 
-	/// <summary>The battle's bullet pools: ten of each kind under its root, each hiding itself in its
-	/// Start until a unit fires it, with its tween and the sprite, under and boom sprites it plays.</summary>
-	static void Bullets(BulletManager bullets)
+	/// <summary>A bullet manager's pools (the battle's, scripts Bullet_*; the world battle's, WorldBattle_Bullet_*):
+	/// ten of each kind under its root, each hiding itself in its Start until a unit or tower fires it, with
+	/// its tween and the sprite, under and boom sprites it plays.</summary>
+	static void Bullets(MonoBehaviour bullets)
 	{
+		string prefix = bullets is WorldBattle_BulletManager ? "WorldBattle_Bullet_" : "Bullet_";
 		foreach (string kind in new[] { "straight", "boom", "circle", "object", "meteo", "totem" })
 		{
+			if (prefix == "WorldBattle_Bullet_" && kind == "object") continue; // the world battle has no object bullets
 			GameObject root = Child(bullets.gameObject, "root_" + kind);
 			Set(bullets, "root_" + kind, root.transform);
-			Type script = typeof(Bullet_Base).Assembly.GetType("Bullet_" + (kind == "boom" ? "Bomb" : char.ToUpper(kind[0]) + kind.Substring(1)));
+			Type script = typeof(Bullet_Base).Assembly.GetType(prefix + (kind == "boom" ? "Bomb" : char.ToUpper(kind[0]) + kind.Substring(1)));
 			for (int i = 0; i < 10; i++)
 			{
 				GameObject bullet = Child(root, kind + i, typeof(BoxCollider), typeof(TweenPosition), script);

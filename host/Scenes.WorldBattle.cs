@@ -32,6 +32,27 @@ static partial class Scenes
 		for (int i = 0; i < WbTrophies.Length; i++) result.boogleLabelObj[i].AddComponent<ChangeLanguage>().code = 750 + i;
 		// So does "No soldiers were lost." (726), which the result turns on when none fell.
 		result.label_nosolidier.gameObject.AddComponent<ChangeLanguage>().code = 726;
+		Set(Object.FindObjectOfType(typeof(WorldBattle_BulletManager)), "menuMng", manager);
+		WorldBattleBodies();
+	}
+
+	/// <summary>What the bullets touch: a soldier's body ("img", its sprite) and shadow ("shadow"), which his
+	/// side's tags mark, and a building's tile ("tile", tagged "world_building"), each a child of the one its
+	/// hit goes to, in their prefabs.</summary>
+	static void WorldBattleBodies()
+	{
+		GameObject npc = (GameObject)Resources.Load("UI/npc_worldbattlesolidier");
+		WorldBattle_Character character = npc.GetComponent<WorldBattle_Character>();
+		foreach (string[] part in new[] { new[] { "img", "sprite" }, new[] { "shadow", "shadowSprite" } })
+		{
+			npc.transform.Find(part[0]).GetComponent<BoxCollider>();
+			Set(character, part[1], npc.transform.Find(part[0]).GetComponent<tk2dSprite>());
+		}
+		foreach (string tile in new[] { "UI/tile_worldbattlenormal", "UI/tile_worldbattletree" })
+		{
+			GameObject prefab = (GameObject)Resources.Load(tile);
+			Set(prefab.GetComponent<WorldBattle_Building>(), "tile", prefab.transform.Find("tile").GetComponent<tk2dSprite>());
+		}
 	}
 
 	static readonly string[] WbTrophies = { "looter", "defence", "myzip", "conqueror", "fastwin" };

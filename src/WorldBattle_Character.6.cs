@@ -386,7 +386,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 				bulletStraight.Init(elem,_attackPMType,trans.localPosition+StartBulletPos(),searchAttackPos,menuMng.GetCollections("chareffect"),"orcball_",7,0.05f,false,false,true);
 				bulletStraight.SetDoubleAttack(rune_doubleattack_per);
 				bulletStraight.SetBloodPer(rune_blood_per+bloodper);
-				bulletStraight.SetBoom(menuMng.GetCollections("common_effect"),"whitepong_",8,0.05f);
+				bulletStraight.SetBoom(menuMng.GetCollections("common_effect"),"whitepong_",8,0.05f,-1,true);
 				bulletStraight.SetBoomPos(new Vector3(27f,12f,0f));
 				bulletStraight.SetColor("boom",new Color(79f/255f,79f/255f,79f/255f));
 				bulletStraight.SetScale(0.2f);

@@ -162,6 +162,12 @@ namespace GameServerStandIn
 				u.Set("playerlevel", 3 + i);
 				u.Set("ai_battlescore", 1000 + 50 * i);
 				foreach(Soldier sol in u.Soldiers.Values) { sol.Count = 2 + i / 2; sol.Level = 1 + i / 3; }
+				// The villages to battle (Goblin Chief, Slime Farmer) hold an arrow tower, a fire magic tower
+				// and a post (skeleton archers, goblin mages) beside the main house, numbered apart from the
+				// server's counter (5011 ...), so that a new player's indexes stay as they were.
+				if(Npcs[i][0].StartsWith("50"))
+					foreach(string[] v in new[] { new[] { "arrowtower", "45", "45" }, new[] { "firemagictower", "45", "32" }, new[] { Npcs[i][0] == "501" ? "postcc" : "postdd", "40", "38" } })
+						u.Buildings.Add(new Building { Index = Npcs[i][0] + (u.Buildings.Count - 11), Type = v[0], Row = int.Parse(v[1]), Col = int.Parse(v[2]), Level = 1 });
 				s.State.Users[u.Uid] = u;
 			}
 			return s;

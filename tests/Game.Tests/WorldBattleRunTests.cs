@@ -20,11 +20,7 @@ public class WorldBattleRunTests
 			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
 			Store store = run.Store;
 
-			GameRun.Click("mainicon_worldbattle");
-			GameRun.RunUntil(() => Player.FindActive("btn_search") != null, "the world battle panel");
-			GameRun.Click("btn_search");
-			GameRun.RunUntil(() => Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "the enemy village");
-			WorldBattle_Manager mng = SaveLoadManager.Instance.worldbattleMng;
+			WorldBattle_Manager mng = Search();
 			string target = CommonValue.Instance.worldbattle_id;
 			Assert.NotEmpty(mng.buildMng.realBuildingList);
 
@@ -58,11 +54,7 @@ public class WorldBattleRunTests
 			run.BootToVillage();
 			lock (run.Store) foreach (Soldier s in run.Me.Soldiers.Values) s.Count = 20; // as the barracks make them
 			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
-			GameRun.Click("mainicon_worldbattle");
-			GameRun.RunUntil(() => Player.FindActive("btn_search") != null, "the world battle panel");
-			GameRun.Click("btn_search");
-			GameRun.RunUntil(() => Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "the enemy village");
-			WorldBattle_Manager mng = SaveLoadManager.Instance.worldbattleMng;
+			WorldBattle_Manager mng = Search();
 			Vector2 point = FreeCell(mng);
 			GameRun.Click("card_0");
 			for (int i = 0; i < 20; i++) Player.Touch(point, Player.FindActive("btn_map"));
@@ -151,6 +143,67 @@ public class WorldBattleRunTests
 			Assert.Equal("Goblin Chief", GameRun.Under("WorldBattle_Manager", "label_nick").GetComponent<UILabel>().text);
 			lock (run.Store) Assert.True(run.Store.State.Battles.Single(b => b.Owner == DataBase.Instance.uid && b.Result == "lose").Revenge);
 		}
+	}
+
+	/// <summary>A village with towers (the stand-in's Goblin Chief or Slime Farmer: an arrow tower, a fire magic
+	/// tower and a post beside the main house), searched again (btn_exit, the result's btn_search) until found. The
+	/// whole army and the hero go in: the towers shoot the soldiers that come near, one falls to a tower's shot,
+	/// the post sends out its defenders, and the result counts the fallen (solidierCountN), as does the record.</summary>
+	[Fact]
+	public void ATowerFellsASoldierAndTheResultCountsIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			WorldBattle_Manager mng = Search();
+			while (!CommonValue.Instance.worldbattle_id.StartsWith("50"))
+			{
+				GameRun.Click("btn_exit");
+				GameRun.RunUntil(() => mng.loadResult && Player.FindActive("btn_search") != null, "the result");
+				GameRun.Click("btn_search");
+				GameRun.RunUntil(() => SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng != mng && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "another village");
+				mng = SaveLoadManager.Instance.worldbattleMng;
+			}
+			Vector2 point = FreeCell(mng);
+			for (int card = 0; card < 3; card++)
+			{
+				GameRun.Click("card_" + card);
+				while (mng.amountSolidier[card] > 0) Player.Touch(point, Player.FindActive("btn_map"));
+			}
+			GameRun.Click("card_char");
+			Player.Touch(point, Player.FindActive("btn_map"));
+			WorldBattle_Character[] sent = mng.npcMng.solidierList.Where(s => s.GetAnimalName() != string.Empty).ToArray();
+			WorldBattle_Bullet_Base[] shots = mng.bulletMng.root_straight.GetComponentsInChildren<WorldBattle_Bullet_Base>(true);
+			// A soldier falls in the frame after a tower's shot flew at him.
+			GameObject[] aimed = new GameObject[0];
+			WorldBattle_Character felled = null;
+			bool defended = false;
+			GameRun.RunUntil(() =>
+			{
+				defended |= mng.npcMng.AIsolidierList.Count > 0; // the post's defenders came out
+				felled = felled ?? sent.FirstOrDefault(s => s.GetDead() && aimed.Contains(s.gameObject));
+				aimed = shots.Where(b => b.gameObject.activeSelf && b.myBuild != null).Select(b => b.enemyUnit).ToArray();
+				return mng.loadResult && Player.FindActive("solidierCount0") != null && GameRun.Text("solidierCount0") != string.Empty;
+			}, "the result's count of the soldiers lost");
+			Assert.NotNull(felled);
+			Assert.True(defended);
+			string name = felled.GetAnimalName();
+			int lost = sent.Count(s => s.GetDead() && s.GetAnimalName() == name);
+			Assert.Contains(Enumerable.Range(0, 8).Where(i => Player.FindActive("solidierCount" + i) != null), i => GameRun.Text("solidierCount" + i) == "x" + lost);
+			Assert.False(Player.FindActive("label_nosolidier").GetComponent<UILabel>().enabled);
+			lock (run.Store) Assert.Contains(run.Store.State.Battles, b => b.Owner == DataBase.Instance.uid && b.Soldiers.Contains(name + "_" + lost + "_" + sent.Count(s => s.GetAnimalName() == name)));
+		}
+	}
+
+	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded.</summary>
+	static WorldBattle_Manager Search()
+	{
+		GameRun.Click("mainicon_worldbattle");
+		GameRun.RunUntil(() => Player.FindActive("btn_search") != null, "the world battle panel");
+		GameRun.Click("btn_search");
+		GameRun.RunUntil(() => Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "the enemy village");
+		return SaveLoadManager.Instance.worldbattleMng;
 	}
 
 	/// <summary>The free cell ("row_col", drawn at col*34, -row*28) nearest the screen's middle, at its screen point,
