@@ -81,6 +81,21 @@ static partial class Scenes
 		Button(story, "btn_skip", story, "CloseStory");
 	}
 
+	/// <summary>A battle's four scroll slots ("scroll0" .. "scroll3", the slot's index after its 6-letter name): each the
+	/// slot's back sprite (scroll_back) with the box the code locks, whose click sends ClickScroll with the slot to the
+	/// battle's manager; the scroll's image (scroll_img) and the mark over a locked slot (scroll_not) under it.</summary>
+	static void ScrollSlots(GameObject manager, UISprite[] back, UISprite[] img, UISprite[] not)
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			back[i].gameObject.name = "scroll" + i;
+			back[i].gameObject.AddComponent<BoxCollider>();
+			Sends(back[i].gameObject, manager, "ClickScroll");
+			img[i].transform.SetParent(back[i].transform, false);
+			not[i].transform.SetParent(back[i].transform, false);
+		}
+	}
+
 	/// <summary>The heroes' prefabs (Char/char_NAME) hold their hero's script (hark's is Hero_Orc) and the
 	/// tag "Player", by which the battle tells the hero's fall from a monster's. The battle's camera is
 	/// pixel-perfect (tk2d): a point of the screen is a point of the field, where a touch aims the hero's shot.
@@ -170,6 +185,8 @@ static partial class Scenes
 	static void Bullets(MonoBehaviour bullets)
 	{
 		string prefix = bullets is WorldBattle_BulletManager ? "WorldBattle_Bullet_" : "Bullet_";
+		GameObject none = new GameObject("none");
+		UnityEngine.Object.DestroyImmediate(none);
 		foreach (string kind in new[] { "straight", "boom", "circle", "object", "meteo", "totem" })
 		{
 			if (prefix == "WorldBattle_Bullet_" && kind == "object") continue; // the world battle has no object bullets
@@ -182,6 +199,9 @@ static partial class Scenes
 				foreach (string part in new[] { "sprite", "under", "boom" }) Child(bullet, part, typeof(tk2dSprite));
 				// A totem's ground hit.
 				if (kind == "totem") Child(bullet, "undercol", typeof(MeshCollider));
+				// Whom it is fired by and at is set as it is fired (a scroll's shot has no shooter): the prefab held no one,
+				// for which an object gone at once stands (a field left empty would get a placeholder as the scene wakes).
+				if (prefix == "WorldBattle_Bullet_") foreach (string field in new[] { "myUnit", "myBuild", "enemyUnit", "enemyBuild" }) Set(bullet.GetComponent(script), field, none);
 			}
 		}
 	}

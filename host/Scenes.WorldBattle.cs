@@ -33,6 +33,7 @@ static partial class Scenes
 		// So does "No soldiers were lost." (726), which the result turns on when none fell.
 		result.label_nosolidier.gameObject.AddComponent<ChangeLanguage>().code = 726;
 		Set(Object.FindObjectOfType(typeof(WorldBattle_BulletManager)), "menuMng", manager);
+		ScrollSlots(manager.gameObject, manager.scroll_back, manager.scroll_img, manager.scroll_not);
 		WorldBattleBodies();
 	}
 

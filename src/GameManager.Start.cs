@@ -79,6 +79,9 @@ public partial class GameManager : MonoBehaviour
 		}
 		for (int i = 0; i < 4; i++) {
 			scroll_img[i].enabled = i < slot;
+			// An empty slot is hidden and takes no touch, as FinishScroll leaves it.
+			scroll_back[i].enabled = i < slot;
+			scroll_back[i].GetComponent<BoxCollider>().enabled = i < slot;
 			if (i < slot) scroll_img[i].spriteName = "scroll_" + SaveLoadManager.Instance.scrollInven[scrollList[i]];
 			scroll_not[i].enabled = false;
 		}

@@ -203,7 +203,7 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>An attack's end: the loot moves from the defender to the attacker (with the rank's
-		/// bonus), bugles follow the result, lost soldiers are gone, and both sides' battle lists get
+		/// bonus), bugles follow the result, lost soldiers and the scrolls cast are gone, and both sides' battle lists get
 		/// the battle. A friendly battle changes nothing. Reply: {gold, food, bugle, teargold,
 		/// tearfood, sotang, redsocks}.</summary>
 		string EndAttack(Req r)
@@ -234,6 +234,7 @@ namespace GameServerStandIn
 			}
 			foreach(string[] s in r["solidier"].Split('|', StringSplitOptions.RemoveEmptyEntries).Select(x => x.Split('_')))
 				if(s.Length == 3 && u.Soldiers.TryGetValue(s[0], out Soldier sol)) sol.Count = Math.Max(0, sol.Count - int.Parse(s[1]));
+			foreach(string code in r["scroll"].Split('|', StringSplitOptions.RemoveEmptyEntries)) u.Scrolls.Remove(code);
 			return Json(new Dictionary<string, string> {
 				{ "gold", u.S("gold") }, { "food", u.S("food") }, { "bugle", bugle.ToString() }, { "teargold", tearGold.ToString() },
 				{ "tearfood", tearFood.ToString() }, { "sotang", win && !friendly ? "1" : "0" }, { "redsocks", "0" } });

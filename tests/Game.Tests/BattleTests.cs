@@ -63,6 +63,35 @@ public class BattleTests
 		}
 	}
 
+	/// <summary>A heal scroll made at the blacksmith, used in stage 1 by its slot ("scroll0") once a soldier is hurt: the
+	/// soldier's HP rises, the slot is emptied, and the battle's result takes the scroll off the server's inventory.</summary>
+	[Fact]
+	public void AScrollMadeAtTheBlacksmith_HealsTheSoldiersInStageOne_AndLeavesTheInventory()
+	{
+		using (GameRun run = new GameRun())
+		{
+			SmithTests.MakeHealScroll(run);
+			lock (run.Store) Assert.Single(run.Me.Scrolls);
+
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			Assert.False(game.scroll_back[1].GetComponent<BoxCollider>().enabled); // an empty slot takes no touch
+			BaseUnit hurt = null;
+			GameRun.RunUntil(() => { GameRun.PlayBattle(); hurt = game.solidierMng.aliveSolidierScriptList.Find(s => s.hp < s.maxhp / 2); return hurt != null; }, "a hurt soldier");
+			float hp = hurt.hp;
+			GameRun.Click("scroll0");
+			GameRun.RunUntil(() => hurt.hp > hp, "the heal");
+			Assert.Empty(SaveLoadManager.Instance.scrollInven);
+			GameRun.RunUntil(() => !game.scroll_img[0].enabled && game.scroll_back[0].color == Color.white, "the slot rebuilt");
+			Assert.False(game.scroll_back[0].GetComponent<BoxCollider>().enabled);
+			GameRun.RunUntil(() => { GameRun.PlayBattle(); return game.GetGameFinish(); }, "the end of the battle");
+			GameRun.ToTheResult();
+			lock (run.Store) Assert.Empty(run.Me.Scrolls);
+		}
+	}
+
 	[Fact]
 	public void TheSoldiersAutoButton_FromLevelFive_SendsThemByThemselves()
 	{

@@ -21,6 +21,19 @@ public class SmithTests
 		return index;
 	}
 
+	/// <summary>From the start to a village with a blacksmith, whose make tab queues a heal scroll, made once its time has passed.</summary>
+	internal static void MakeHealScroll(GameRun run)
+	{
+		string smith = BootAndBuild(run, "blacksmith");
+		GameRun.Click(smith, "tile");
+		GameRun.Click("buildInfoIcon2");
+		GameRun.Click("heal");
+		GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the scroll queued");
+		lock (run.Store) run.Me.MakeStart[smith] = Store.T(System.DateTime.Now.AddSeconds(-31));
+		SaveLoadManager.Instance.makeStartTimeList[smith] = DataBase.Instance.serverTime.AddSeconds(-31).ToString();
+		GameRun.RunUntil(() => SaveLoadManager.Instance.scrollInven.Count == 1, "the scroll made");
+	}
+
 	/// <summary>The building's upgrade time passes and the village loads again, until the game has
 	/// finished the building at that level with the server.</summary>
 	static void Reload(GameRun run, string kind, string index, int level)

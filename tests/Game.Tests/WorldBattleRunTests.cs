@@ -156,15 +156,7 @@ public class WorldBattleRunTests
 		{
 			run.BootToVillage();
 			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
-			WorldBattle_Manager mng = Search();
-			while (!CommonValue.Instance.worldbattle_id.StartsWith("50"))
-			{
-				GameRun.Click("btn_exit");
-				GameRun.RunUntil(() => mng.loadResult && Player.FindActive("btn_search") != null, "the result");
-				GameRun.Click("btn_search");
-				GameRun.RunUntil(() => SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng != mng && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "another village");
-				mng = SaveLoadManager.Instance.worldbattleMng;
-			}
+			WorldBattle_Manager mng = SearchTowers();
 			Vector2 point = FreeCell(mng);
 			for (int card = 0; card < 3; card++)
 			{
@@ -196,6 +188,37 @@ public class WorldBattleRunTests
 		}
 	}
 
+	/// <summary>A heal scroll made at the blacksmith, its slot ("scroll0") picked in a world battle and cast by a touch on the
+	/// map where a soldier hurt by the towers stands: the soldiers in its circle heal, the slot is emptied once it ends, and
+	/// the attack's end (WORLDBATTLE/endAttack.php) takes the scroll off the server's inventory.</summary>
+	[Fact]
+	public void AHealScrollCastOnTheMapHealsTheSoldiersInItsCircle_AndLeavesTheInventory()
+	{
+		using (GameRun run = new GameRun())
+		{
+			SmithTests.MakeHealScroll(run);
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			WorldBattle_Manager mng = SearchTowers();
+			Vector2 point = FreeCell(mng);
+			GameRun.Click("card_0");
+			while (mng.amountSolidier[0] > 0) Player.Touch(point, Player.FindActive("btn_map"));
+			WorldBattle_Character hurt = null;
+			GameRun.RunUntil(() => (hurt = mng.npcMng.solidierList.FirstOrDefault(s => !s.GetDead() && s.hp < s.maxhp)) != null, "a hurt soldier");
+			float hp = hurt.hp;
+			Camera camera = mng.worldcamera;
+			Vector3 origin = camera.ScreenToWorldPoint(Vector3.zero), unit = camera.ScreenToWorldPoint(Vector3.one) - origin, at = hurt.transform.position;
+			GameRun.Click("scroll0");
+			Player.Touch(new Vector2((at.x - origin.x) / unit.x, (at.y - origin.y) / unit.y), Player.FindActive("btn_map"));
+			Assert.Empty(SaveLoadManager.Instance.scrollInven);
+			GameRun.RunUntil(() => hurt.hp > hp, "the heal");
+			GameRun.RunUntil(() => !mng.skillRound.gameObject.activeInHierarchy, "the scroll's end");
+			Assert.False(mng.scroll_img[0].enabled || mng.scroll_back[0].GetComponent<BoxCollider>().enabled);
+			GameRun.Click("btn_exit");
+			GameRun.RunUntil(() => mng.loadResult && Player.FindActive("btn_start") != null, "the result");
+			lock (run.Store) Assert.Empty(run.Me.Scrolls);
+		}
+	}
+
 	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded.</summary>
 	static WorldBattle_Manager Search()
 	{
@@ -204,6 +227,22 @@ public class WorldBattleRunTests
 		GameRun.Click("btn_search");
 		GameRun.RunUntil(() => Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "the enemy village");
 		return SaveLoadManager.Instance.worldbattleMng;
+	}
+
+	/// <summary>From the village: the search, given up (btn_exit) and repeated from the result, until it lands on one of the
+	/// stand-in's own villages (Goblin Chief's or Slime Farmer's, ids 50...), which hold towers.</summary>
+	static WorldBattle_Manager SearchTowers()
+	{
+		WorldBattle_Manager mng = Search();
+		while (!CommonValue.Instance.worldbattle_id.StartsWith("50"))
+		{
+			GameRun.Click("btn_exit");
+			GameRun.RunUntil(() => mng.loadResult && Player.FindActive("btn_search") != null, "the result");
+			GameRun.Click("btn_search");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng != mng && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "another village");
+			mng = SaveLoadManager.Instance.worldbattleMng;
+		}
+		return mng;
 	}
 
 	/// <summary>The free cell ("row_col", drawn at col*34, -row*28) nearest the screen's middle, at its screen point,
