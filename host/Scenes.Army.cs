@@ -121,6 +121,13 @@ static partial class Scenes
 		}
 		Set(lab, "item_evelo", choices);
 		Set(lab, "sprite_evelo_img", images);
+		// The bar under the slots while one is in the lab: its time and finish-now cash, and its button
+		// ("btn_downnow") that offers the finish-now again.
+		GameObject down = Child(prefab, "root_down");
+		Set(lab, "root_down", down);
+		Set(lab, "label_downcash", Child(down, "label_downcash", typeof(UILabel)).GetComponent<UILabel>());
+		Set(lab, "label_downtime", Child(down, "label_downtime", typeof(UILabel)).GetComponent<UILabel>());
+		Set(lab, "btn_downnow", Button(down, "btn_downnow", prefab, "FinishYellowNow"));
 	}
 
 	/// <summary>The part of a prefab of that name, with those scripts ("" the prefab itself).</summary>

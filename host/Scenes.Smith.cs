@@ -102,7 +102,13 @@ static partial class Scenes
 		GameObject lab = Child(smith, "panel_lab");
 		Put(blacksmith, "panel_lab", lab);
 		Put(blacksmith, "root_lab_scroll", Child(lab, "root_lab_scroll"));
-		Put(blacksmith, "root_lab_down", Child(lab, "root_lab_down"));
+		// The bar under the lab's cards while a scroll levels up: its time and finish-now cash, and its
+		// button ("btn_lab_downnow") that offers the finish-now again.
+		GameObject down = Child(lab, "root_lab_down");
+		Put(blacksmith, "root_lab_down", down);
+		Put(blacksmith, "label_lab_downcash", Child(down, "label_lab_downcash", typeof(UILabel)).GetComponent<UILabel>());
+		Put(blacksmith, "label_lab_downtime", Child(down, "label_lab_downtime", typeof(UILabel)).GetComponent<UILabel>());
+		Button(down, "btn_lab_downnow", smith, "FinishYellowNow");
 		(Resources.Load("UI/smith_createlist") as GameObject).transform.Find("close").GetComponent<UIButtonMessage>().functionName = "DeleteWaitList";
 	}
 
