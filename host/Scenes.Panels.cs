@@ -1,7 +1,7 @@
 // The start's scene table, the village's menus and panels: the options' other switches, the top bar's
 // maximums, the achievements icon, the message popup's close button, the stage line's close and the
 // stage panel's other buttons (the stages beside it, its monsters and rewards, its story again, the
-// potions and the barracks).
+// potions and the barracks), and the boards of the stage panel and the info window.
 using UnityEngine;
 
 static partial class Scenes
@@ -57,5 +57,26 @@ static partial class Scenes
 		(Resources.Load("UI/stageinfo_reward") as GameObject).GetComponent<UIButtonMessage>().functionName = "OpenItemInfo";
 		ViewWindow view = menu.panel_viewWindow.GetComponent<ViewWindow>();
 		Set(view, "btn_close", Button(view.gameObject, "btn_close", view.gameObject, "Close"));
+		// The boards: the stage's ("btn_bbs" in its view) and the info window's ("icon_bbs", shown for a hero, pet or soldier).
+		Button(stage.root_info, "btn_bbs", stage.gameObject, "OpenBBS");
+		Put(stage, "root_bbsscroll", Board(stage, "root_bbsscroll").transform);
+		Put(view, "icon_bbs", Button(view.gameObject, "icon_bbs", view.gameObject, "OpenBBS").gameObject);
+		Put(view, "root_in_bbsscroll", Board(view, "root_in_bbsscroll"));
+		// A comment's row: its like and dislike ("icon_good", "icon_bad") and the writer's delete ("btn_delete").
+		GameObject row = Resources.Load("UI/bbsitem") as GameObject;
+		foreach (string button in new[] { "icon_good", "icon_bad", "btn_delete" }) row.transform.Find(button).GetComponent<UIButtonMessage>().functionName = button == "btn_delete" ? "DeleteBBS" : "CommandBBS";
+	}
+
+	/// <summary>A board of the panel of that script: its root (hidden until opened), the comment's input
+	/// ("bbs_input") and its "btn_write", and the root that the comments' rows fill (a real object: the code
+	/// looks rows up by name).</summary>
+	static GameObject Board(Component script, string rows)
+	{
+		GameObject board = Child(script.gameObject, "root_bbs", typeof(UIPanel), typeof(TweenPosition), typeof(TweenScale));
+		board.SetActive(false);
+		Put(script, "root_bbs", board);
+		Put(script, "bbs_input", Child(board, "bbs_input", typeof(UIInput)).GetComponent<UIInput>());
+		Button(board, "btn_write", script.gameObject, "WriteBBS");
+		return Child(board, rows, typeof(UIPanel), typeof(UIScrollView));
 	}
 }
