@@ -59,6 +59,8 @@ static partial class Scenes
 		Set(view, "btn_close", Button(view.gameObject, "btn_close", view.gameObject, "Close"));
 		// The boards: the stage's ("btn_bbs" in its view) and the info window's ("icon_bbs", shown for a hero, pet or soldier).
 		Button(stage.root_info, "btn_bbs", stage.gameObject, "OpenBBS");
+		// Its close ("btn_close"): from the board back to the stage's view, else the panel shut.
+		Button(stage.gameObject, "btn_close", stage.gameObject, "Close");
 		Put(stage, "root_bbsscroll", Board(stage, "root_bbsscroll").transform);
 		Put(view, "icon_bbs", Button(view.gameObject, "icon_bbs", view.gameObject, "OpenBBS").gameObject);
 		Put(view, "root_in_bbsscroll", Board(view, "root_in_bbsscroll"));
