@@ -38,7 +38,7 @@ static partial class Scenes
 
 	/// <summary>The panel's right side, beside each tab's list: its icons "icon_score" (the player's
 	/// score, "inner_myscore", whose "btn_solidier" goes to the barracks) and "icon_result" (the rewards,
-	/// "inner_result", with its side tabs "btn_rank" and "btn_join"); on the opponents' tab the list's
+	/// "inner_result", with its side tabs "btn_rank" and "btn_join" and its "btn_result"); on the opponents' tab the list's
 	/// refresh, "btn_refresh"; on the record's tab the attacks' and defences' icons and the sort by time,
 	/// "btn_sort".</summary>
 	static void AiRightSide(AiBattle ai)
@@ -56,6 +56,8 @@ static partial class Scenes
 			Put(ai, "btn_result_" + side, Sends(ai.inner_result.transform.Find("btn_" + side).gameObject, panel, "ChangeRight_Result").GetComponent<UISprite>());
 			Put(ai, "inner_result_" + side, ai.inner_result.transform.Find("inner_result_" + side).gameObject);
 		}
+		// The rewards' button, lit while a reward waits: it takes them (AI/getMyAIResult.php) into the village's popup_result.
+		Put(ai, "btn_result", Sends(ai.inner_result.transform.Find("btn_result").gameObject, panel, "GetMyAIResult").gameObject);
 		Sends(ai.inner_myscore.transform.Find("btn_solidier").gameObject, panel, "GoSolidier");
 		Sends(ai.rootback[0].transform.Find("btn_refresh").gameObject, panel, "ClickFriendRefresh");
 		Put(ai, "label_refreshtime", ai.rootback[0].transform.Find("label_refreshtime").GetComponent<UILabel>());

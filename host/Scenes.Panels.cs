@@ -21,6 +21,11 @@ static partial class Scenes
 		}
 		// The village's achievements icon (nobody signs in, so it says so).
 		Button(null, "mainicon_achievement", menu.gameObject, "OpenAchevementBoard");
+		// The rewards' popup (an AI battle's, the time online's), hidden until a reward shows it, and its close.
+		GameObject result = Root("popup_result", typeof(ResultPopup));
+		result.SetActive(false);
+		Set(menu, "popup_result", result);
+		Button(result, "btn_resultclose", result, "Close");
 		// The message popup's close button.
 		Button(menu.popup_window, "popup_window_btn_close", menu.gameObject, "ClosePopupWindow");
 		// The stage line's close button, which moves to the open theme's line.

@@ -114,6 +114,16 @@ public class ModeTests
 			Assert.Contains("->", Player.FindActive("value_airank").GetComponent<UILabel>().text);
 			GameRun.Click("resultObj", "btn_start");
 			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the panel again");
+			// The battle's reward waits on the right side's rewards: its button takes it, shown in the popup that closes.
+			int cash = run.Me.I("cash");
+			GameRun.Click("rootback_0", "icon_result");
+			GameRun.RunUntil(() => !Player.Locked(GameRun.Under("inner_result", "btn_result")), "the lit reward button");
+			GameRun.Click("inner_result", "btn_result");
+			GameRun.RunUntil(() => Player.FindActive("popup_result") != null, "the reward's popup");
+			Assert.True(run.Me.I("cash") > cash);
+			Assert.Equal(0, run.Me.I("ai_result_join_count"));
+			GameRun.Click("popup_result", "btn_resultclose");
+			Assert.Null(Player.FindActive("popup_result"));
 
 			// With no skull left the battle is refused.
 			lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("ai_count", 0);
