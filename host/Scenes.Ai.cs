@@ -26,6 +26,15 @@ static partial class Scenes
 		GameObject row = Resources.Load("UI/aibattle_userlist") as GameObject;
 		Sends(row, ai.gameObject, "ClickFriend");
 		Sends(row.transform.Find("btn_battle").gameObject, ai.gameObject, "StartAI");
+		// A ranker's row: a tap shows the army, its btn_friend asks the ranker (the row's name) to be a friend.
+		GameObject rank = Resources.Load("UI/aibattle_ranklist") as GameObject;
+		Sends(rank, ai.gameObject, "ClickFriend");
+		Sends(rank.transform.Find("btn_friend").gameObject, ai.gameObject, "AskFriend");
+		// A record's row: a tap shows the army, a lost one's btn_revenge opens the boosters against that opponent
+		// (its btn_replay sends nothing: no script of the game handles a replay).
+		GameObject record = Resources.Load("UI/aibattle_battlelist") as GameObject;
+		Sends(record, ai.gameObject, "ClickFriend");
+		Sends(record.transform.Find("btn_revenge").gameObject, ai.gameObject, "StartAI");
 		// The boosters: a part of the panel, copied with it; a tick each (found by its parent's name), then the start.
 		Object.Destroy(ai.popup_booster);
 		ai.popup_booster = Part(ai, "popup_booster");

@@ -138,8 +138,8 @@ public class ModeTests
 	}
 
 	/// <summary>The AI panel's other controls: the right side's score and rewards with their tabs, the list's
-	/// refresh (free, then for cash within eight hours), the record's defences sorted by time both ways, the
-	/// boosters closed, and the way to the barracks.</summary>
+	/// refresh (free, then for cash within eight hours), a ranker's army and friend request, the record's lost
+	/// defences sorted by time both ways and a revenge's boosters, the boosters closed, and the way to the barracks.</summary>
 	[Fact]
 	public void AiPanel_RightSide_Refresh_RecordSort_Boosters_AndBarracks()
 	{
@@ -175,6 +175,17 @@ public class ModeTests
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => run.Me.I("cash") == 90 && listed(), "the paid refresh");
 
+			// The ranking: a ranker's row shows its army, its btn_friend asks the ranker to be a friend (none on the player's own row).
+			GameRun.Click("menu_rank");
+			GameRun.RunUntil(() => GameRun.Under("root_list_rank", "190") != null && GameRun.Under("root_list_rank", run.Me.Uid) != null, "the ranking");
+			Assert.Null(GameRun.Under(run.Me.Uid, "btn_friend"));
+			GameRun.Click("root_list_rank", "190");
+			GameRun.RunUntil(() => GameRun.Text("solidier_label0") == "x 4", "the ranker's army");
+			GameRun.Click("190", "btn_friend");
+			GameRun.RunUntil(() => menu.label_window.text == Language.Instance.GetText(197), "the request sent");
+			lock (run.Store) Assert.True(run.Store.State.Users["190"].Friends.Contains(run.Me.Uid) && run.Store.State.Users["190"].I("newfriend") == 1);
+			GameRun.Click("popup_window_btn_close");
+
 			GameRun.Click("menu_battlelist");
 			GameRun.RunUntil(() => Player.FindActive("root_list_battle") != null && Player.FindActive("root_list_battle").transform.childCount == 2, "the record");
 			GameRun.Click("icon_list_shield");
@@ -186,6 +197,12 @@ public class ModeTests
 			GameRun.Click("btn_sort");
 			Assert.True(newer.localPosition.y == 0 && older.localPosition.y == -100);
 			Assert.Equal(Language.Instance.GetText(718), GameRun.Text("battlelist_sort_label"));
+
+			// A lost defence's revenge: the boosters against its attacker.
+			GameRun.Click("501_0", "btn_revenge");
+			GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the revenge's boosters");
+			Assert.Equal("501", CommonValue.Instance.game_ainame);
+			GameRun.Click("popup_booster", "btn_close");
 
 			GameRun.Click("menu_userlist");
 			GameRun.RunUntil(listed, "the opponents");
