@@ -184,12 +184,13 @@ static partial class Scenes
 	/// its tween and the sprite, under and boom sprites it plays.</summary>
 	static void Bullets(MonoBehaviour bullets)
 	{
-		string prefix = bullets is WorldBattle_BulletManager ? "WorldBattle_Bullet_" : "Bullet_";
-		GameObject none = new GameObject("none");
-		UnityEngine.Object.DestroyImmediate(none);
+		bool world = bullets is WorldBattle_BulletManager;
+		string prefix = world ? "WorldBattle_Bullet_" : "Bullet_";
+		GameObject none = world ? new GameObject("none") : null;
+		if (world) UnityEngine.Object.DestroyImmediate(none);
 		foreach (string kind in new[] { "straight", "boom", "circle", "object", "meteo", "totem" })
 		{
-			if (prefix == "WorldBattle_Bullet_" && kind == "object") continue; // the world battle has no object bullets
+			if (world && kind == "object") continue; // the world battle has no object bullets
 			GameObject root = Child(bullets.gameObject, "root_" + kind);
 			Set(bullets, "root_" + kind, root.transform);
 			Type script = typeof(Bullet_Base).Assembly.GetType(prefix + (kind == "boom" ? "Bomb" : char.ToUpper(kind[0]) + kind.Substring(1)));
@@ -201,7 +202,7 @@ static partial class Scenes
 				if (kind == "totem") Child(bullet, "undercol", typeof(MeshCollider));
 				// Whom it is fired by and at is set as it is fired (a scroll's shot has no shooter): the prefab held no one,
 				// for which an object gone at once stands (a field left empty would get a placeholder as the scene wakes).
-				if (prefix == "WorldBattle_Bullet_") foreach (string field in new[] { "myUnit", "myBuild", "enemyUnit", "enemyBuild" }) Set(bullet.GetComponent(script), field, none);
+				if (world) foreach (string field in new[] { "myUnit", "myBuild", "enemyUnit", "enemyBuild" }) Set(bullet.GetComponent(script), field, none);
 			}
 		}
 	}
