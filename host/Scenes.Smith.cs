@@ -70,11 +70,12 @@ static partial class Scenes
 			for (int i = 0; i < 5; i++) PrefabButton(book, "panel_pet/" + panel.name + "/pet_" + pets[i] + "/slot", "petPopup");
 		Put(script, "runemenuout", System.Array.ConvertAll(kinds, k => PrefabButton(book, "panel_rune/menu_" + k, "ChangeRuneMenu")));
 		Put(script, "runelist", System.Array.ConvertAll(soldiers, s => book.transform.Find("panel_rune/rune_" + s).gameObject));
-		// The soldiers' list ("btn_runesolidier" opens it) picks whose runes show; a set's gift
+		// The soldiers' list ("btn_runesolidier" opens it, "x" closes it) picks whose runes show; a set's gift
 		// ("gift_on" of its row) takes the rune book's reward.
 		PrefabButton(book, "panel_rune/btn_runesolidier", "OpenChangeList");
 		Put(script, "runeHide", book.transform.Find("panel_rune/runeHide").gameObject);
 		foreach (string soldier in soldiers) PrefabButton(book, "panel_rune/runeHide/" + soldier, "ChangeRuneList");
+		PrefabButton(book, "panel_rune/runeHide/x", "ChangeRuneList");
 		GameObject set = Resources.Load("UI/book_rune") as GameObject;
 		set.transform.Find("gift/gift_on").GetComponent<UIButtonMessage>().functionName = "giftclick_rune";
 		// A rune's slot in a set ("rune_0/slot" .. "rune_4/slot") shows that rune's info.
