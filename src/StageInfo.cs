@@ -2327,7 +2327,7 @@ public class StageInfo : MonoBehaviour
                         tempTrans.Find("count_bad").GetComponent<UILabel>().text = pair.Value.bad.ToString();
                         tempTrans.Find("best").GetComponent<UISprite>().enabled = true;
 
-                        if (pair.Value.useruid == DataBase.Instance.id)
+                        if (pair.Value.useruid == DataBase.Instance.uid)
                         {
                             tempTrans.Find("btn_delete").GetComponent<UISprite>().enabled = true;
                             tempTrans.Find("btn_delete").GetComponent<BoxCollider>().enabled = true;

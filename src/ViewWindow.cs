@@ -721,7 +721,7 @@ public class ViewWindow : MonoBehaviour
 						
 						// The author's own comment shows the delete button and hides the dislike
 						// count and button, so a player cannot dislike their own comment.
-						if(pair.Value.useruid == DataBase.Instance.id)
+						if(pair.Value.useruid == DataBase.Instance.uid)
 						{
 							tempBBS.Find("btn_delete").GetComponent<UISprite>().enabled = true;				tempBBS.Find("btn_delete").GetComponent<BoxCollider>().enabled = true;
 							tempBBS.Find("count_bad").GetComponent<UILabel>().enabled = false;
