@@ -70,6 +70,21 @@ static partial class Scenes
 		Button(tool.gameObject, ">>", tool.gameObject, "map_move");
 		Button(tool.gameObject, "<<", tool.gameObject, "map_move");
 		Button(tool.gameObject, "btn_datasave", tool.gameObject, "datasave");
+		// The test battle's loadout: the hero's arrows ("0", "1" under its panel, _open2), each pet's grade down and up
+		// ("0_0", "0_1": the buttons shown for a pet other than the jjuguri) and its type ("0_2") under its panel (_open0,
+		// _open1), and the four scroll slots' sprites ("scroll0".."scroll3", under _open3), a tap each to the next scroll.
+		for (int i = 0; i < 2; i++) Button(tool._open[2], i.ToString(), tool.gameObject, "CharChange");
+		for (int i = 0; i < 6; i++)
+		{
+			GameObject button = Button(tool._open[i / 3], i / 3 + "_" + i % 3, tool.gameObject, "PetChange").gameObject;
+			if (i % 3 < 2) Set(tool, "_pet" + i / 3 + "_button" + (i % 3 == 0 ? "L" : "R"), button);
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			tool._scroll[i].name = "scroll" + i;
+			tool._scroll[i].transform.SetParent(tool._open[3].transform, false);
+			Sends(tool._scroll[i].gameObject, tool.gameObject, "ScrollChange");
+		}
 		// The modes' tabs: each shows its menu and makes its mode the one the saves write.
 		foreach (string tab in new[] { "stsgebut", "dailybut", "infinitybut" }) Button(tool.gameObject, tab, tool.gameObject, "menuChange");
 		// The check of the stage's wave file against its meta (the soldiers' page shows both lists).

@@ -218,7 +218,7 @@ public class ModeTests
 	}
 
 	/// <summary>The tool build (GAME_TOOL=1): the title goes to the stage tool, whose test battle starts
-	/// with the soldiers' levels and counts typed into its inputs.</summary>
+	/// with the soldiers' levels and counts typed into its inputs, and the hero, pet and scroll picked.</summary>
 	[Fact]
 	public void StageTool_StartsItsTestBattle_WithTheTypedLevels()
 	{
@@ -253,10 +253,19 @@ public class ModeTests
 				Assert.Equal("5", cursor.transform.Find("Lv").GetChild(0).name);
 				GameRun.Click("<<");
 				Assert.Null(Player.FindActive("_monster_Img"));
+				// The loadout: the next hero (frank), the first pet's type (air) and its grade up (lower) at level 3, the first scroll slot's next scroll (heal).
+				GameRun.Click("_open2", "1");
+				GameRun.Click("_open0", "0_2");
+				GameRun.Click("_open0", "0_1");
+				Type("_open0/lv", "3");
+				GameRun.Click("_open3", "scroll0");
 				GameRun.Click("btn_teststart");
 				GameRun.RunUntil(() => Player.SceneName == "Game" && GameManager.Instance != null && GameManager.Instance.solidierMng != null, "the test battle");
 				Assert.Equal(3, SaveLoadManager.Instance.GetSolidierLevel("goblinwarrior"));
 				Assert.Equal(2, GameManager.Instance.amountSolidier[1]);
+				Assert.Equal("frank", SaveLoadManager.Instance.GetSelectChar());
+				Assert.Equal(new SaveLoadManager._tagPetInven("air", "lower", 3), SaveLoadManager.Instance.petInven["test0"]);
+				Assert.Equal("heal", SaveLoadManager.Instance.scrollInven["testscroll0"]);
 				GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterList.Count > 0, "the monsters");
 			}
 		}
