@@ -35,6 +35,20 @@ static partial class Scenes
 			Set(view.GetComponent<ViewWindow>(), "obj_upgrade_" + kind, holder);
 			Set(view.GetComponent<ViewWindow>(), "btn_upgrade_" + kind, Child(holder, "btn_upgrade_" + kind, typeof(UISprite), typeof(UIButtonMessage), typeof(BoxCollider)).GetComponent<UISprite>());
 		}
+		// Its other labels under what holds them: the story's ("scrolllabel"), an upgrade's costs and time
+		// ("root_down_upgrade", shown for an upgrade), the buttons' texts and the rest.
+		ViewWindow script = view.GetComponent<ViewWindow>();
+		Put(script, "scrolllabel", Child(view, "scrolllabel", typeof(UIScrollView)).GetComponent<UIScrollView>());
+		Put(script, "root_down_upgrade", Child(view, "root_down_upgrade"));
+		Put(script, "upgrade_materialitemObj", Child(script.root_down_upgrade, "upgrade_materialitemObj"));
+		Put(script, "storage_darksoul", Child(view, "storage_darksoul"));
+		foreach (string path in new[] { "scrolllabel/label_infoscroll", "root_down_upgrade/label_upgrade_time", "root_down_upgrade/label_upgrade_gold", "root_down_upgrade/label_upgrade_cash",
+			"root_down_upgrade/label_upgrade_item", "root_down_upgrade/upgrade_materialitemObj/upgrade_materialcount", "obj_upgrade_blue/label_btn_blue", "obj_upgrade_now/label_btn_now",
+			"storage_darksoul/label_storage_darksoul", "label_empty", "label_deletelabel", "label_scroll", "label_deleteinfo", "title_worldbattle" })
+		{
+			int cut = path.LastIndexOf('/');
+			Put(script, path.Substring(cut + 1), Child(cut < 0 ? view : view.transform.Find(path.Substring(0, cut)).gameObject, path.Substring(cut + 1), typeof(UILabel)).GetComponent<UILabel>());
+		}
 	}
 
 	/// <summary>The barracks' panel: the soldiers' slots (a tap on one makes a soldier, a press

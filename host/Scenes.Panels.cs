@@ -21,11 +21,13 @@ static partial class Scenes
 		}
 		// The village's achievements icon (nobody signs in, so it says so).
 		Button(null, "mainicon_achievement", menu.gameObject, "OpenAchevementBoard");
-		// The rewards' popup (an AI battle's, the time online's), hidden until a reward shows it, and its close.
+		// The rewards' popup (an AI battle's, the time online's), hidden until a reward shows it, its labels
+		// (the reward, the mail's note) and its close.
 		GameObject result = Root("popup_result", typeof(ResultPopup));
 		result.SetActive(false);
 		Set(menu, "popup_result", result);
 		Button(result, "btn_resultclose", result, "Close");
+		foreach (string label in new[] { "label_info", "label_mail" }) Put(result.GetComponent<ResultPopup>(), label, Child(result, label, typeof(UILabel)).GetComponent<UILabel>());
 		// The message popup's close button.
 		Button(menu.popup_window, "popup_window_btn_close", menu.gameObject, "ClosePopupWindow");
 		// The stage line's close button, which moves to the open theme's line.
