@@ -219,6 +219,37 @@ public class WorldBattleRunTests
 		}
 	}
 
+	/// <summary>The map's drags reach the whole village: each building of one of the stand-in's villages (its towers stand
+	/// at x 1088 .. 1530, y -1260), dragged towards the screen's middle, comes on screen and stays there once the drag ends.</summary>
+	[Fact]
+	public void ADragBringsEachBuildingOnScreen()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			WorldBattle_Manager mng = SearchTowers();
+			Camera camera = mng.worldcamera;
+			System.Func<Vector3, Vector2> screen = w =>
+			{
+				Vector3 origin = camera.ScreenToWorldPoint(Vector3.zero), unit = camera.ScreenToWorldPoint(Vector3.one) - origin;
+				return new Vector2((w.x - origin.x) / unit.x, (w.y - origin.y) / unit.y);
+			};
+			foreach (WorldBattle_Building building in mng.buildMng.realBuildingList.Values)
+			{
+				for (int i = 0; i < 3; i++)
+				{
+					Vector2 at = screen(building.transform.position);
+					Vector2 move = new Vector2(Mathf.Clamp(640 - at.x, -600, 600), Mathf.Clamp(360 - at.y, -330, 330));
+					Player.Drag(new Vector2(640, 360) - move / 2, new Vector2(640, 360) + move / 2, null);
+					Player.Frames(30);
+				}
+				Assert.InRange(screen(building.transform.position).x, 0f, 1280f);
+				Assert.InRange(screen(building.transform.position).y, 0f, 720f);
+			}
+		}
+	}
+
 	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded.</summary>
 	static WorldBattle_Manager Search()
 	{
