@@ -1,6 +1,6 @@
 // The start's scene table, the village's part for the tutorial panel, the notice, the gold cart,
-// the house with its heroes and pets, and the state board: what the Menu scene and these UI_MENU
-// prefabs held that the code needs.
+// the house with its heroes and pets, the state board and the "where to get it" popup: what the Menu
+// scene and these UI_MENU prefabs held that the code needs.
 using UnityEngine;
 
 static partial class Scenes
@@ -24,6 +24,7 @@ static partial class Scenes
 		StateBoard(menu);
 		// A tap on a village animal (the pig, the squirrel) opens its menu, whose middle icon catches it.
 		(Resources.Load("UI/npc_animal") as GameObject).GetComponent<tk2dUIItem>().SendMessageOnClickMethodName = "Hit";
+		WhereToGet(menu);
 	}
 
 	/// <summary>The cart's icon in the village (shown while the cart is in), and its panel: the row
@@ -96,6 +97,28 @@ static partial class Scenes
 		Put(board.GetComponent<StateBoard>(), "root_left", RealPart(board, "root_left"));
 		foreach (string row in new[] { "pigrace", "myzip", "barracks", "lab", "scroll", "rune" }) RealButton(RealPart(board, row), "btn_" + row, board, "ClickRight");
 		RealButton(board, "btn_close", board, "Close");
+	}
+
+	/// <summary>The "where to get it" popup (rostWTF, WantItem), hidden until a lost stage or a lacking item opens it:
+	/// root_lose holds the ways to grow stronger, root_item the lacking items' three slots (their picture and
+	/// name) and the places they are got; each "back_*" button sends OpenWTF (its name tells where), "btn_close" closes it.</summary>
+	static void WhereToGet(MenuManager menu)
+	{
+		GameObject popup = Root("rostWTF");
+		popup.SetActive(false);
+		Set(menu, "rostWTF", popup);
+		WantItem want = popup.AddComponent<WantItem>();
+		want.root_lose = Child(popup, "root_lose");
+		want.root_item = Child(popup, "root_item");
+		for (int i = 0; i < 3; i++)
+		{
+			want.itemObj[i] = Child(want.root_item, "item" + i);
+			want.img_item[i] = Child(want.itemObj[i], "img_item", typeof(UISprite)).GetComponent<UISprite>();
+			want.label_item[i] = Child(want.itemObj[i], "label_item", typeof(UILabel)).GetComponent<UILabel>();
+		}
+		foreach (string place in new[] { "barracks", "item", "myzip", "shop", "rune", "lab", "scroll" }) Button(want.root_lose, "back_" + place, menu.gameObject, "OpenWTF");
+		foreach (string place in new[] { "daily", "tema1", "tema2", "tema3", "tema4", "tema5", "tema6", "tema7", "tema8", "tema9", "tema10" }) Button(want.root_item, "back_" + place, menu.gameObject, "OpenWTF");
+		Button(popup, "btn_close", popup, "Close");
 	}
 
 	/// <summary>The prefab's child of that name, made when the village is first built: a prefab outlives

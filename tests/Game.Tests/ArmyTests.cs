@@ -193,6 +193,30 @@ public class ArmyTests
 	}
 
 	[Fact]
+	public void ALabLevelUpRefusedForItems_ShowsTheLackingItemAndWhereToGetIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenLab(run, 2);
+			// Frank has none of his 5 pieces: the popup's blue button shows them in the "where to get it" popup.
+			GameRun.Click("root_char", "frank");
+			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
+			Assert.Equal("Not enough items.", Popup());
+			GameRun.Click("popup_window_btn_blue");
+			Assert.Null(GameRun.Under("rostWTF", "root_lose"));
+			string piece = GameRun.Under("rostWTF", "item0").GetComponentInChildren<UISprite>().spriteName;
+			Assert.Equal(DataBase.Instance.GetText("itemInfo", piece), GameRun.Under("rostWTF", "item0").GetComponentInChildren<UILabel>().text);
+			Assert.Null(GameRun.Under("rostWTF", "item1"));
+
+			// Its first theme's button closes the lab and opens theme 1's stage line.
+			GameRun.Click("rostWTF", "back_tema1");
+			GameRun.RunUntil(() => GameRun.Under("stagelinebox", "1") != null, "theme 1's stage line");
+			Assert.Null(Player.FindActive("root_char"));
+			Assert.Null(Player.FindActive("rostWTF"));
+		}
+	}
+
+	[Fact]
 	public void LabMakesAPetLevelsItUpAndEvolvesIt()
 	{
 		using (GameRun run = new GameRun())

@@ -126,6 +126,16 @@ sealed class GameRun : IDisposable
 		return game;
 	}
 
+	/// <summary>From the village: stage 1 started, its story skipped, the battle past its countdown.</summary>
+	public static GameManager StartStageOne()
+	{
+		OpenStageOne();
+		Click("btn_start");
+		GameManager game = ToTheBattle();
+		RunUntil(() => !game.readying, "the countdown");
+		return game;
+	}
+
 	/// <summary>A battle's end: a win's reward box where the mode gives one, then the result.</summary>
 	public static void ToTheResult()
 	{

@@ -55,6 +55,29 @@ public class OutcomeTests
 	}
 
 	[Fact]
+	public void LostStage_TheVillageShowsWhereToGrowStronger_AndItsButtonOpensTheBarracks()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// Stage 1, the hero's auto shooting switched off and no soldier sent: the monsters reach him and he falls.
+			GameManager game = GameRun.StartStageOne();
+			GameRun.Click("auto_char");
+			GameRun.RunUntil(() => game.GetGameFinish(), "the end of the battle");
+			Assert.Equal(GameManager.RESULT_LOSE, game.GetWin());
+			GameRun.BackToTheVillage();
+
+			// The "where to get it" popup shows its advice after a loss; its barracks button opens the barracks.
+			GameRun.RunUntil(() => Player.FindActive("rostWTF") != null, "the popup");
+			Assert.NotNull(GameRun.Under("rostWTF", "root_lose"));
+			Assert.Null(GameRun.Under("rostWTF", "root_item"));
+			GameRun.Click("rostWTF", "back_barracks");
+			GameRun.RunUntil(() => Player.FindActive("root_sol") != null, "the barracks");
+			Assert.Null(Player.FindActive("rostWTF"));
+		}
+	}
+
+	[Fact]
 	public void SupportMission_HuntedInABattle_IsClaimed_AnUnhuntedOneIsNot()
 	{
 		using (GameRun run = new GameRun())
