@@ -48,6 +48,8 @@ static partial class Scenes
 		MyZip zip = prefab.GetComponent<MyZip>();
 		Put(zip, "label_info", RealPart(RealPart(prefab, "scroll_info", typeof(UIScrollView)), "label_info", typeof(UILabel)).GetComponent<UILabel>());
 		RealButton(prefab, "btn_changechar", prefab, "ChangeChar");
+		// The selected hero's info ("charview").
+		RealButton(prefab, "charview", prefab, "ViewChar");
 		GameObject back = RealPart(prefab, "inven_back");
 		Put(zip, "inven_back", back);
 		GameObject chars = RealPart(back, "inven_char");
@@ -63,6 +65,8 @@ static partial class Scenes
 			zip.root_char[i] = Blank(heroes[i]);
 			zip.root_char[i].transform.SetParent(chars.transform, false);
 			Button(zip.root_char[i], "btn", prefab, "SelectChar").gameObject.AddComponent<UISprite>().gameObject.AddComponent<BoxCollider>();
+			// Its "icon_view" shows that hero's info (stats, story, board, skills) in the info window.
+			Button(zip.root_char[i], "icon_view", prefab, "ViewChar");
 		}
 		// A pet slot's view button ("pet0/pet_view", shown while a pet is equipped there) shows the pet's info.
 		for (int i = 0; i < 2; i++)

@@ -104,6 +104,28 @@ public class HouseTests
 	}
 
 	[Fact]
+	public void TheHouseShowsTheSelectedHerosInfoAndARowsHeroWithTheirSkills()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.OpenHouse();
+			GameRun.Click("MYZIP(Clone)", "charview");
+			Assert.Equal(DataBase.Instance.GetText("charInfo_name", "hark") + " Lv. 1", GameRun.Under("panel_viewWindow", "label_title").GetComponent<UILabel>().text);
+			Assert.Null(GameRun.Under("panel_viewWindow", "skillbtn_2"));
+			GameRun.Click("panel_viewWindow", "skillbtn_1");
+			Assert.Equal(DataBase.Instance.GetText("charInfo_skillinfo1", "hark"), GameRun.Under("panel_viewWindow", "label_skillinfo").GetComponent<UILabel>().text);
+
+			// A row's view shows its hero, one not yet had too: Frank's three skills.
+			GameRun.Click("MYZIP(Clone)", "btn_changechar");
+			GameRun.Click("frank", "icon_view");
+			Assert.StartsWith(DataBase.Instance.GetText("charInfo_name", "frank"), GameRun.Under("panel_viewWindow", "label_title").GetComponent<UILabel>().text);
+			GameRun.Click("panel_viewWindow", "skillbtn_2");
+			Assert.Equal(DataBase.Instance.GetText("charInfo_skillinfo2", "frank"), GameRun.Under("panel_viewWindow", "label_skillinfo").GetComponent<UILabel>().text);
+		}
+	}
+
+	[Fact]
 	public void TheHouseShowsItsPetLeadsToTheBarracksAndTheBlacksmithAndIsUpgraded()
 	{
 		using (GameRun run = new GameRun())
