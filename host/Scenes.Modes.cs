@@ -58,6 +58,8 @@ static partial class Scenes
 			Real(daily, "root_right", typeof(UIScrollView));
 			Sends(Resources.Load<GameObject>("UI/daily_left"), daily.gameObject, "RightChange");
 			Sends(Resources.Load<GameObject>("UI/daily_right").transform.Find("btn_start").gameObject, daily.gameObject, "GameStart");
+			// A dungeon row's reward icon (named after its reward) selects its row as the row does.
+			Sends(Resources.Load<GameObject>("UI/dailyinfo_reward"), daily.gameObject, "RightChange");
 		}
 
 		// The infinity dungeon: ten floor icons named by their slot, the pages, the tabs, the shop's row root.
