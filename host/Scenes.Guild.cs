@@ -191,7 +191,7 @@ static partial class Scenes
 		Option option = side.AddComponent<Option>();
 		option.menuMng = menu;
 		Set(menu, "panel_option", side);
-		foreach (string entry in new[] { "sound", "code", "review", "help", "cafe" }) Button(side, entry, side, "OpenMenu");
+		foreach (string entry in new[] { "sound", "code", "review", "help", "cafe", "personal", "google_reader", "google_achieve" }) Button(side, entry, side, "OpenMenu");
 		// The helper hopping in the village (the option's "help" brings it back): a touch opens the help's pages.
 		Set(menu, "obj_doghelp", Sends(GameObject.Find("obj_doghelp"), menu.gameObject, "OpenDogHelp_Info").gameObject);
 
@@ -212,6 +212,11 @@ static partial class Scenes
 		Button(option.panel_coupon, "btn_coupon", side, "BringCoupon");
 		option.panel_personal = Child(option.panel_back, "panel_personal");
 		option.panel_personal.SetActive(false);
+		// The side menu's sixth tab ("menu_googleoption") and its panel: the leaderboard's and the achievements' entries.
+		main.optionPanel[5] = Child(main.gameObject, "panel_googleoption");
+		main.optionPanel[5].SetActive(false);
+		Button(main.gameObject, "menu_googleoption", main.gameObject, "ClickOption");
+		foreach (string entry in new[] { "google_reader", "google_achieve" }) Button(main.optionPanel[5], entry, side, "OpenMenu");
 	}
 
 	/// <summary>The help panel: its choice (the pages, or the helper's farewell), the pages' list
