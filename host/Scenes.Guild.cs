@@ -217,6 +217,29 @@ static partial class Scenes
 		main.optionPanel[5].SetActive(false);
 		Button(main.gameObject, "menu_googleoption", main.gameObject, "ClickOption");
 		foreach (string entry in new[] { "google_reader", "google_achieve" }) Button(main.optionPanel[5], entry, side, "OpenMenu");
+		QuestionsForm(side);
+	}
+
+	/// <summary>The questions form (QnA), a village popup hidden until the option panel's "qna" shows it and sends
+	/// it Init: its type box ("title" opens and shuts the three types "bot0".."bot2", each choosing its own), the
+	/// question ("label_info"), "btn_send" (SendQA) and "btn_close".</summary>
+	static void QuestionsForm(GameObject side)
+	{
+		GameObject form = Root("popup_qna");
+		form.SetActive(false);
+		QnA qna = form.AddComponent<QnA>();
+		qna.titleComboLabel = Child(Button(form, "title", form, "ClickCombobox").gameObject, "label_title", typeof(UILabel)).GetComponent<UILabel>();
+		qna.combobox = new GameObject[3];
+		qna.combolabel = new UILabel[3];
+		for (int i = 0; i < 3; i++)
+		{
+			qna.combobox[i] = Button(form, "bot" + i, form, "ClickCombobox").gameObject;
+			qna.combolabel[i] = Child(qna.combobox[i], "label_bot", typeof(UILabel)).GetComponent<UILabel>();
+		}
+		qna.label_info = Child(form, "label_info", typeof(UIInput)).GetComponent<UIInput>();
+		Button(form, "btn_send", form, "SendQA");
+		Button(form, "btn_close", form, "Close");
+		Sends(Child(side, "qna", typeof(UIButtonActivate)), form, "Init").GetComponent<UIButtonActivate>().target = form;
 	}
 
 	/// <summary>The help panel: its choice (the pages, or the helper's farewell), the pages' list

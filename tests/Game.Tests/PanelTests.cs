@@ -36,6 +36,39 @@ public class PanelTests
 	}
 
 	[Fact]
+	public void TheQuestionsFormSendsAQuestionOfEachType_AndNoneWithItsTextEmpty()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.Click("menu_option");
+			for (int type = 0; type < 3; type++)
+			{
+				GameRun.Click("qna");
+				GameRun.Click("popup_qna", "title");
+				GameRun.Click("popup_qna", "bot" + type);
+				Assert.Null(GameRun.Under("popup_qna", "bot0"));
+				GameRun.Under("popup_qna", "label_info").GetComponent<UIInput>().value = "question " + type;
+				GameRun.Click("popup_qna", "btn_send");
+				GameRun.RunUntil(() => Player.FindActive("popup_window") != null, "the answer");
+				Assert.Equal(Language.Instance.GetText(432), GameRun.Text("label_window"));
+				Assert.Null(Player.FindActive("popup_qna"));
+				lock (run.Store) Assert.Equal(new[] { DataBase.Instance.id, type.ToString(), "question " + type }, run.Store.State.Questions[type][..3]);
+				GameRun.Click("popup_window_btn_close");
+			}
+
+			// With its text empty the server refuses it, and the form stays open.
+			GameRun.Click("qna");
+			GameRun.Click("popup_qna", "btn_send");
+			Player.Frames(30);
+			Assert.NotNull(Player.FindActive("popup_qna"));
+			lock (run.Store) Assert.Equal(3, run.Store.State.Questions.Count);
+			GameRun.Click("popup_qna", "btn_close");
+			Assert.Null(Player.FindActive("popup_qna"));
+		}
+	}
+
+	[Fact]
 	public void TheTopBarShowsItsMaximumsTheAchievementsSayNobodySignedInAndAMessageCloses()
 	{
 		using (GameRun run = new GameRun())
