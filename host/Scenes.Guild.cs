@@ -191,7 +191,7 @@ static partial class Scenes
 		Option option = side.AddComponent<Option>();
 		option.menuMng = menu;
 		Set(menu, "panel_option", side);
-		foreach (string entry in new[] { "sound", "code", "review", "help", "cafe" }) Button(side, entry, side, "OpenMenu");
+		foreach (string entry in new[] { "sound", "code", "review", "help", "cafe", "personal", "google_reader", "google_achieve" }) Button(side, entry, side, "OpenMenu");
 		// The helper hopping in the village (the option's "help" brings it back): a touch opens the help's pages.
 		Set(menu, "obj_doghelp", Sends(GameObject.Find("obj_doghelp"), menu.gameObject, "OpenDogHelp_Info").gameObject);
 
@@ -212,6 +212,34 @@ static partial class Scenes
 		Button(option.panel_coupon, "btn_coupon", side, "BringCoupon");
 		option.panel_personal = Child(option.panel_back, "panel_personal");
 		option.panel_personal.SetActive(false);
+		// The side menu's sixth tab ("menu_googleoption") and its panel: the leaderboard's and the achievements' entries.
+		main.optionPanel[5] = Child(main.gameObject, "panel_googleoption");
+		main.optionPanel[5].SetActive(false);
+		Button(main.gameObject, "menu_googleoption", main.gameObject, "ClickOption");
+		foreach (string entry in new[] { "google_reader", "google_achieve" }) Button(main.optionPanel[5], entry, side, "OpenMenu");
+		QuestionsForm(side);
+	}
+
+	/// <summary>The questions form (QnA), a village popup hidden until the option panel's "qna" shows it and sends
+	/// it Init: its type box ("title" opens and shuts the three types "bot0".."bot2", each choosing its own), the
+	/// question ("label_info"), "btn_send" (SendQA) and "btn_close".</summary>
+	static void QuestionsForm(GameObject side)
+	{
+		GameObject form = Root("popup_qna");
+		form.SetActive(false);
+		QnA qna = form.AddComponent<QnA>();
+		qna.titleComboLabel = Child(Button(form, "title", form, "ClickCombobox").gameObject, "label_title", typeof(UILabel)).GetComponent<UILabel>();
+		qna.combobox = new GameObject[3];
+		qna.combolabel = new UILabel[3];
+		for (int i = 0; i < 3; i++)
+		{
+			qna.combobox[i] = Button(form, "bot" + i, form, "ClickCombobox").gameObject;
+			qna.combolabel[i] = Child(qna.combobox[i], "label_bot", typeof(UILabel)).GetComponent<UILabel>();
+		}
+		qna.label_info = Child(form, "label_info", typeof(UIInput)).GetComponent<UIInput>();
+		Button(form, "btn_send", form, "SendQA");
+		Button(form, "btn_close", form, "Close");
+		Sends(Child(side, "qna", typeof(UIButtonActivate)), form, "Init").GetComponent<UIButtonActivate>().target = form;
 	}
 
 	/// <summary>The help panel: its choice (the pages, or the helper's farewell), the pages' list
