@@ -80,15 +80,29 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>On the first login of a day: attendance and connect-event counters move on, the day's
-		/// missions and helps start again, and a week of attendance opens that week's present.</summary>
+		/// attendance present (the attend table's row of the day) and the new event's next day (newattend's
+		/// rows, while it is shown) go to the mail, and newattend tells the village to open their pages; the
+		/// day's missions and helps start again, and a week of attendance opens that week's present.</summary>
 		void NewDay(User u)
 		{
 			string today = DateTime.Now.ToString("yyyy-MM-dd");
+			u.Set("newattend", 0);
 			if(u.S("lastlogin") == today) return;
 			if(u.S("lastlogin") != string.Empty)
 			{
-				u.Set("attendcount", Math.Min(28, u.I("attendcount") + 1));
 				u.Add("connectday", 1);
+				if(u.I("attendcount") < 28)
+				{
+					u.Add("attendcount", 1);
+					Attend(u, "#attend#", tables.Row("attend", u.S("attendcount")), "item", "count");
+				}
+				var gift = tables.Row("newattend", (u.I("newattend_count") + 1).ToString());
+				if(u.I("viewnewattend") == 1 && gift == null) u.Set("viewnewattend", 0);
+				else if(u.I("viewnewattend") == 1)
+				{
+					u.Add("newattend_count", 1);
+					Attend(u, "#event#", gift, "itemname", "itemcount");
+				}
 			}
 			u.Set("lastlogin", today);
 			u.Set("connectsuccess", 0);
@@ -97,6 +111,12 @@ namespace GameServerStandIn
 			u.DailyMissions.Clear();
 			for(int w = 1; w <= 4; w++)
 				if(u.I("attend_week" + w) == 0 && u.I("attendcount") >= 7 * w) u.Set("attend_week" + w, 1);
+		}
+
+		void Attend(User u, string tag, Dictionary<string, string> row, string kind, string count)
+		{
+			store.AddMail(u, tag, Tables.Str(row, kind, "gold"), Tables.Int(row, count, 1));
+			u.Set("newattend", 1);
 		}
 
 		/// <summary>buildinglist: buildings joined by '#', fields by '*', "&lt;n&gt;key&amp;value"; mines

@@ -109,7 +109,7 @@ public class MailTests
 	}
 
 	[Fact]
-	public void AttendanceWeekReachedClaimedAndLocked()
+	public void AttendanceDaysPresentComesOnTheDaysStart_WeekReachedClaimedAndLocked()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -118,7 +118,19 @@ public class MailTests
 			lock (run.Store) { run.Me.Set("attendcount", 6); run.Me.Set("lastlogin", System.DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd")); }
 			run.ReloadVillageAtLevel(1, "mainicon_attend");
 			MenuManager menu = SaveLoadManager.Instance.menuMng;
-
+			// The day's start opens the attendance and the new event's pages by itself; the seventh day's
+			// present (10 clovers) and the new event's first (a rune ticket) are in the mail.
+			Assert.Equal("Clover", Label("main_day_7", "label_name"));
+			Assert.Equal(Language.Instance.GetText(104), Label("ATTEND_NEWEVENT(Clone)", "label_btn"));
+			string day;
+			lock (run.Store) { day = run.Me.Mails.Single(m => m.Tag == "#attend#" && m.Kind == "clover" && m.Count == 10).Id; Assert.Contains(run.Me.Mails, m => m.Tag == "#event#" && m.Kind == "runecash"); }
+			GameRun.Click("mainicon_mail");
+			GameRun.RunUntil(() => Player.FindActive(day) != null, "the mail list");
+			Player.Click(Player.FindActive(day).transform.Find("back_check").gameObject);
+			GameRun.Click("btn_bringgift");
+			GameRun.RunUntil(() => Player.FindActive(day) == null, "the day's present taken");
+			lock (run.Store) Assert.Equal(40, run.Me.I("clover"));
+			Assert.Equal("Menu", Player.SceneName);
 			GameRun.Click("mainicon_attend");
 			Assert.Equal("7", Label("main_day_7", "label_day"));
 			Assert.True(Player.FindActive("main_day_7").transform.Find("img_complete").GetComponent<UISprite>().enabled);
@@ -130,7 +142,8 @@ public class MailTests
 			GameRun.Click("week1");
 			GameRun.RunUntil(() => Label("week1", "label_text") == Language.Instance.GetText(104), "the week's present");
 			lock (run.Store) { Assert.Equal(2, run.Me.I("attend_week1")); Assert.Contains(run.Me.Mails, m => m.Tag == "#attend#" && m.Kind == "cash"); }
-			Assert.Equal("1", menu.label_mailcount.text);
+			// The week's present beside the new event's rune ticket.
+			Assert.Equal("2", menu.label_mailcount.text);
 			// Claimed, it takes no touch either.
 			Assert.True(Player.Locked(Player.FindActive("week1")));
 		}
