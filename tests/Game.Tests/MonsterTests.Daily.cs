@@ -7,7 +7,7 @@ public partial class MonsterTests
 {
 	/// <summary>From the village, with the gold skulls the hours bring given on the server: the daily panel, today's row
 	/// of the dungeon, its stage's start and the stage panel's, until the battle's countdown has ended.</summary>
-	static void StartDailyStage(GameRun run, int dungeon, int stage)
+	internal static void StartDailyStage(GameRun run, int dungeon, int stage)
 	{
 		lock (run.Store) run.Me.Set("daily_count", 5);
 		run.ReloadVillageAtLevel(10, "btn_daily");

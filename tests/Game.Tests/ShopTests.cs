@@ -191,29 +191,32 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void TheSeasonShopSellsForRedSocksCountsWhatIsLeftAndRefusesTooFew()
+	public void TheSeasonShopSellsForRedSocksWonInABattleCountsWhatIsLeftAndRefusesTooFew()
 	{
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
 			User me = run.Me;
-			// Red socks, which battles bring.
-			lock (run.Store) me.Set("redsocks", 12);
-			run.ReloadVillageAtLevel(1, "mainicon_seasonshop");
+			// While the redsocks event runs, a daily stage won brings five times its seed (2) in red socks.
+			MonsterTests.StartDailyStage(run, 1, 1);
+			GameRun.RunUntil(() => { GameRun.PlayBattle(); return GameManager.Instance.GetGameFinish(); }, "the end of the battle");
+			Assert.Equal(GameManager.RESULT_WIN, GameManager.Instance.GetWin());
+			GameRun.BackToTheVillage();
+			lock (run.Store) Assert.Equal(10, me.I("redsocks"));
 			GameRun.Click("mainicon_seasonshop");
 			GameRun.RunUntil(() => Player.FindActive("sotang") != null, "the season shop's items");
 			Assert.Equal(new[] { "Sweep ticket", "5", "10 left" }, Labels("sotang"));
 			GameRun.Click("sotang");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => Labels("sotang")[2] == "9 left", "the sweep ticket's purchase");
-			Assert.Equal("7", GameRun.Text("label_redsocks"));
-			lock (run.Store) Assert.Equal(new[] { 7, 1, 1 }, new[] { me.I("redsocks"), me.I("sotang"), me.ShopBought["season:sotang"] });
+			Assert.Equal("5", GameRun.Text("label_redsocks"));
+			lock (run.Store) Assert.Equal(new[] { 5, 1, 1 }, new[] { me.I("redsocks"), me.I("sotang"), me.ShopBought["season:sotang"] });
 
 			GameRun.Click("socketsuccess");
 			GameRun.Click("popup_window_btn_blue");
 			GameRun.RunUntil(() => GameRun.Text("label_window") == "Not enough red socks.", "the refusal");
 			Assert.Equal("5 left", Labels("socketsuccess")[2]);
-			lock (run.Store) Assert.Equal(new[] { 7, 0 }, new[] { me.I("redsocks"), me.I("socketsuccess") });
+			lock (run.Store) Assert.Equal(new[] { 5, 0 }, new[] { me.I("redsocks"), me.I("socketsuccess") });
 		}
 	}
 
