@@ -272,6 +272,40 @@ public class BuildTests
 	}
 
 	[Fact]
+	public void ACampfireBoughtInTheShopAndPlacedRaisesTheHerosHpInABattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			User user = Village(run);
+			// The shop's decoration tab: the campfire (deco6, hero HP +5%) for the player's 100 cash.
+			GameRun.Click("mainicon_shop");
+			GameRun.Click("menu_deco");
+			GameRun.Click("deco6");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.decoList.ContainsKey("deco6"), "the campfire bought");
+			GameServerStandIn.Building deco = First(run, user, "deco6");
+			lock (run.Store) Assert.Equal(0, user.I("cash"));
+			GameRun.Click("btn_all_close");
+			// Placed from the build list's decoration tab.
+			GameRun.Click("mainicon_build");
+			GameRun.Click("menu_deco");
+			GameRun.Click("deco6");
+			CreateBuilding preview = SaveLoadManager.Instance.menuMng.tempBuilding;
+			int row = -(int)preview.transform.localPosition.y / 28, col = (int)preview.transform.localPosition.x / 34;
+			DragCells(preview.tile.gameObject, row, col, FreePlace(row, col, 2));
+			GameRun.Click("btn_o");
+			GameRun.RunUntil(() => { lock (run.Store) return deco.Other1 == "1"; }, "the campfire placed");
+			GameRun.RunUntil(() => Player.FindActive(deco.Index) != null, "the campfire on the map");
+
+			// In stage 1 the hero (Hark, level 1) stands with 5% more HP.
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			Assert.Equal(DataBase.Instance.charStatList["hark_1"].hp * 1.05f, game.char_maxhp, 3);
+		}
+	}
+
+	[Fact]
 	public void TheBackKeyInAFriendsVillageAsksWhetherToLeaveTheGame()
 	{
 		using (GameRun run = new GameRun())
