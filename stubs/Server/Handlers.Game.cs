@@ -98,6 +98,9 @@ namespace GameServerStandIn
 			{
 				if(r.Int("maxtema") * 100 + r.Int("maxstage") > u.I("maxtema") * 100 + u.I("maxstage"))
 				{
+					// A theme cleared opens the next: its reward (temaclear cash) by mail, twice while tema2plus runs.
+					if(r.Int("maxtema") > u.I("maxtema"))
+						for(int i = Running("tema2plus") ? 2 : 1; i > 0; i--) store.AddMail(u, "#cleartema#", "cash", tables.Game("temaclear", 5));
 					u.Set("maxtema", r.Int("maxtema"));
 					u.Set("maxstage", r.Int("maxstage"));
 				}
@@ -133,6 +136,13 @@ namespace GameServerStandIn
 			d["islevelup"] = levelup ? "1" : "0";
 			foreach(string k in new[] { "bunning_gold", "bunning_food", "bunning_darksoul", "bunning_exp" }) d[k] = "0";
 			return Json(d);
+		}
+
+		/// <summary>Whether the gameevent table's event runs now: strictly between its start and end, as the game counts it.</summary>
+		bool Running(string name)
+		{
+			var row = tables.Row("gameevent", name);
+			return row != null && Store.P(row["starttime"]) < Store.Clock && Store.Clock < Store.P(row["endtime"]);
 		}
 
 		/// <summary>Kills counted toward accepted main missions (by the table's att2) or the support
