@@ -305,7 +305,7 @@ namespace GameServerStandIn
 			string[] names = { "shieldelemental", "goblinwarrior", "skeletonarcher", "goblinbig", "gabbywarrior", "goblinmagic", "mummybig", "reapermagic" };
 			for(int i = 0; i < names.Length; i++) u.Soldiers[names[i]] = new Soldier { Count = army[i] };
 			// A few hero pieces, soldier and scroll items for the lab, and two runes to equip.
-			foreach(string item in new[] { "0", "100", "101", "102", "200", "300" }) u.Items[item] = 10;
+			foreach(string item in new[] { "0", "100", "101", "102", "200", "201", "202", "203", "204", "300" }) u.Items[item] = 10;
 			foreach(string rune in Tables.RowsOf("runeinfo_public").Where(r => Tables.Int(r, "appearPer", 0) > 0).Select(r => r["key"]).Take(2))
 			{
 				u.Runes.Add(new Rune { Uid = NextId(), Name = rune, S1 = "ATK", S2 = "DEF" });

@@ -70,7 +70,7 @@ public class BattleTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			SmithTests.MakeHealScroll(run);
+			SmithTests.MakeScroll(run);
 			lock (run.Store) Assert.Single(run.Me.Scrolls);
 
 			GameRun.OpenStageOne();
@@ -89,6 +89,27 @@ public class BattleTests
 			GameRun.RunUntil(() => { GameRun.PlayBattle(); return game.GetGameFinish(); }, "the end of the battle");
 			GameRun.ToTheResult();
 			lock (run.Store) Assert.Empty(run.Me.Scrolls);
+		}
+	}
+
+	/// <summary>A meteo scroll researched in the blacksmith's lab tab and made there, cast in stage 1: every monster on the field
+	/// is hit, and the scroll ends (its ticks and the burn's time and chance, att[1] to att[6], read from its row) so the slot
+	/// is rebuilt; its stat row held four values and the first tick threw.</summary>
+	[Fact]
+	public void AMeteoScrollResearchedAndMade_HitsEveryMonsterInStageOne_AndEnds()
+	{
+		using (GameRun run = new GameRun())
+		{
+			SmithTests.MakeScroll(run, "meteo");
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying && MonsterManager.Instance.AliveMonsterScriptList.Count >= 2, "two monsters");
+			Dictionary<BaseUnit, float> hp = MonsterManager.Instance.AliveMonsterScriptList.ToDictionary(m => m, m => m.hp);
+			GameRun.Click("scroll0");
+			GameRun.RunUntil(() => hp.All(m => m.Key.hp < m.Value), "every monster hit");
+			GameRun.RunUntil(() => !game.scroll_img[0].enabled && game.scroll_back[0].color == Color.white, "the slot rebuilt");
+			Assert.Empty(SaveLoadManager.Instance.scrollInven);
 		}
 	}
 

@@ -21,13 +21,25 @@ public class SmithTests
 		return index;
 	}
 
-	/// <summary>From the start to a village with a blacksmith, whose make tab queues a heal scroll, made once its time has passed.</summary>
-	internal static void MakeHealScroll(GameRun run)
+	/// <summary>From the start to a village with a blacksmith, whose make tab queues a scroll of that kind, made once its time
+	/// has passed; a kind the player has not yet (all but heal) is first researched to level 1 in its lab tab.</summary>
+	internal static void MakeScroll(GameRun run, string kind = "heal")
 	{
 		string smith = BootAndBuild(run, "blacksmith");
 		GameRun.Click(smith, "tile");
 		GameRun.Click("buildInfoIcon2");
-		GameRun.Click("heal");
+		if (SaveLoadManager.Instance.GetScrollLevel(kind) == 0)
+		{
+			GameRun.Click("menu_lab");
+			GameRun.Click(kind);
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.nowSmithLabName == kind, "the research started");
+			lock (run.Store) run.Me.Set("smithlab_time", Store.T(System.DateTime.Now.AddSeconds(-61)));
+			SaveLoadManager.Instance.smithLabTime = DataBase.Instance.serverTime.AddSeconds(-61).ToString();
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetScrollLevel(kind) == 1, "the research finished");
+			GameRun.Click("menu_make");
+		}
+		GameRun.Click(kind);
 		GameRun.RunUntil(() => SaveLoadManager.Instance.scrollWaitList.Count == 1, "the scroll queued");
 		lock (run.Store) run.Me.MakeStart[smith] = Store.T(System.DateTime.Now.AddSeconds(-31));
 		SaveLoadManager.Instance.makeStartTimeList[smith] = DataBase.Instance.serverTime.AddSeconds(-31).ToString();

@@ -196,7 +196,7 @@ public class WorldBattleRunTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			SmithTests.MakeHealScroll(run);
+			SmithTests.MakeScroll(run);
 			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
 			WorldBattle_Manager mng = SearchTowers();
 			Vector2 point = FreeCell(mng);
