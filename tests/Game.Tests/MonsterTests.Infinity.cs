@@ -26,4 +26,31 @@ public partial class MonsterTests
 			Assert.Equal(GameManager.RESULT_WIN, game.GetWin());
 		}
 	}
+
+	/// <summary>Infinity floor 1's disaster, named in its stage panel: some 50 seconds into the battle (its cooldown, 60, less 10 a
+	/// ten floors) lightning strikes and shocks the soldiers on the field; the floor's row named "meteo", which no case takes.</summary>
+	[Fact]
+	public void OnInfinityFloorOne_ItsDisaster_LightningShocksTheSoldiers()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(300, "btn_infinity");
+			GameRun.Click("btn_infinity");
+			GameRun.RunUntil(() => GameRun.Under("INFINITY(Clone)", "1") != null, "the floors");
+			GameRun.Click("INFINITY(Clone)", "1");
+			GameRun.RunUntil(() => Player.FindActive("root_info") != null, "the stage panel");
+			GameRun.RunUntil(() => GameRun.Text("info_infinity_disaster") == "Disaster: lightning", "the disaster named");
+			GameRun.Click("root_info", "btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			int frame = 0;
+			GameRun.RunUntil(() =>
+			{
+				if (++frame % 130 == 0) for (int card = 0; card < 3; card++) GameRun.Click("card_" + card);
+				return game.solidierMng.aliveSolidierScriptList.Any(s => s.state_shock);
+			}, "a soldier shocked");
+			Assert.InRange(frame, 1450, 1600);
+		}
+	}
 }
