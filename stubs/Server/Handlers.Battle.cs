@@ -226,6 +226,7 @@ namespace GameServerStandIn
 				u.Add("bugle", bugle);
 				t.Set("bugle", Math.Max(0, t.I("bugle") - bugle));
 				if(win) u.Add("sotang", 1);
+				CountMain(u, "att1", "worldbattle", 1);
 				string sols = r["solidier"];
 				S.Battles.Add(new BattleRecord { Id = S.Battles.Count + 1, Owner = u.Uid, Enemy = t.Uid, AttackType = "attack", Result = win ? "win" : "lose", Time = Store.Now,
 					Bugle = Math.Abs(bugle), LootGold = gold, LootFood = food, Trophy = r["trophy"], Soldiers = sols });

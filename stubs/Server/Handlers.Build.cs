@@ -87,6 +87,7 @@ namespace GameServerStandIn
 				u.Add("deletetree", 1);
 			}
 			u.Buildings.Remove(b);
+			CountMain(u, "att1", "deletebuild", 1);
 			int reward = Rules.TreedeleteGold;
 			u.Add("gold", reward);
 			return "gold|" + reward + "|" + u.S("cash") + "|" + u.S("gold") + "|" + u.S("food") + "|" + Store.Now + "|" + u.S("deletetree");

@@ -123,6 +123,7 @@ namespace GameServerStandIn
 				d["addinfinitycoin"] = coin.ToString();
 			}
 			if(type == "aibattle") AiResult(u, r["airesult"], store.Find(r["aiuser"]), d);
+			if(type == "aibattle" && win) CountMain(u, "att1", "aibattle", 1);
 			d["gold"] = u.S("gold");
 			d["food"] = u.S("food");
 			d["clover"] = u.S("clover");
@@ -141,12 +142,19 @@ namespace GameServerStandIn
 		{
 			if(main)
 			{
-				foreach(var m in u.MainMissions.Where(m => m.Value[1] == 0 && Tables.Str(tables.Row("mainmission", m.Key), "att2", null) == name))
-					m.Value[0] += kills;
+				CountMain(u, "att2", name, kills);
 				return;
 			}
 			foreach(var m in u.SupportMissions.Where(m => SupportQuest(m.Key)[3] == name))
 				m.Value[0] += kills;
+		}
+
+		/// <summary>Steps toward the accepted, unclaimed main missions whose column (att1: the kind, such as "rune" or
+		/// "barracks"; att2: what is hunted) holds that value.</summary>
+		void CountMain(User u, string column, string value, int count)
+		{
+			foreach(var m in u.MainMissions.Where(m => m.Value[1] == 0 && Tables.Str(tables.Row("mainmission", m.Key), column, null) == value))
+				m.Value[0] += count;
 		}
 
 		string GetBossStage(Req r)

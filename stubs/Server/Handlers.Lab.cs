@@ -246,6 +246,7 @@ namespace GameServerStandIn
 				if(!u.Makes.Any(m => m.Building == "barracks" && m.BuildIndex == c[2])) u.MakeStart[c[2]] = Store.Now;
 				u.Makes.Add(new MakeJob { Building = "barracks", BuildIndex = c[2], Item = c[0], ClickTime = c[3], Count = int.Parse(c[1]) });
 			}
+			CountMain(u, "att1", "barracks", clicks.Sum(c => int.Parse(c[1])));
 			return u.S("food") + "|" + Store.Now;
 		}
 

@@ -297,6 +297,7 @@ namespace GameServerStandIn
 			Rune r = new Rune { Uid = store.NextId(), Name = name, S1 = codes[random.Next(3)], S2 = codes[random.Next(3)] };
 			u.Runes.Add(r);
 			u.RuneBook.Add(name);
+			CountMain(u, "att1", "rune", 1);
 			return r;
 		}
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +55,42 @@ public class MissionTests
 				Assert.Equal(1, run.Me.MainMissions["kill_slime"][1]);
 				Assert.Contains(run.Me.Mails, m => m.Tag == "#mainmission#" && m.Count == 300);
 			}
+		}
+	}
+
+	/// <summary>A mission of a kind the server counts (deletebuild): taken, a tree cleared at once from its menu
+	/// (BUILD/deleteFinishBuilding.php counts it), then shown done and claimed.</summary>
+	[Fact]
+	public void ClearingATree_CountsTowardTheLandMission_WhichIsThenClaimed()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.Click("mainicon_mainmission");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_poissible", "clear_tree") != null, "the missions");
+			GameRun.Click("scrollview_left_poissible", "clear_tree");
+			Assert.Equal("Clear the land", Label("label_title"));
+			GameRun.Click("panel_mainmission", "btn_start");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_grid", "clear_tree") != null, "the mission taken");
+			Assert.Equal("0 / 1", Label("label_hint"));
+			GameRun.Click("panel_mainmission", "btn_start"); // Go: to the map
+
+			string tree;
+			lock (run.Store) tree = run.Me.Buildings.First(b => b.Type == "tree").Index;
+			GameRun.Click(tree, "tile");
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_now");
+			GameRun.RunUntil(() => Player.FindActive(tree) == null, "the tree cleared");
+			lock (run.Store) Assert.Equal(new[] { 1, 0 }, run.Me.MainMissions["clear_tree"]);
+
+			GameRun.Click("mainicon_mainmission");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.mainmissionList["clear_tree"].nowcount == 1, "the count loaded");
+			GameRun.Click("panel_mainmission", "menu_2");
+			Assert.Equal("1 / 1", Label("label_hint"));
+			Assert.Equal("Done", Label("label_btn"));
+			GameRun.Click("panel_mainmission", "btn_start");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_grid", "clear_tree") == null, "the claim");
+			lock (run.Store) Assert.Contains(run.Me.Mails, m => m.Tag == "#mainmission#" && m.Count == 300);
 		}
 	}
 }
