@@ -66,6 +66,7 @@ namespace GameServerStandIn
 			u.Set("newmail", u.Mails.Count(m => !m.Read));
 			Dictionary<string, string> d = new Dictionary<string, string>(u.Data);
 			d["useruid"] = u.Uid;
+			d["nowfriendcount"] = u.Friends.Count.ToString();
 			Guild g = MyGuild(u);
 			d["guildskill"] = g == null ? string.Empty : g.Skill;
 			d["petcount"] = u.Pets.Count.ToString();
