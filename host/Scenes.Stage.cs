@@ -169,7 +169,8 @@ static partial class Scenes
 	}
 
 	/// <summary>A unit's body (moveRoot/sprite), which bullets touch: its box over the sprite, tagged with
-	/// the unit's side ("Monster", "Solidier").</summary>
+	/// the unit's side ("Monster", "Solidier"); a monster also holds its foot collider, a direct child that
+	/// the shots along the ground touch (the tornado scroll's, "MonsterFootCollider").</summary>
 	static void Body(GameObject unit, string side)
 	{
 		GameObject sprite = unit.transform.Find("moveRoot").Find("sprite").gameObject;
@@ -177,6 +178,10 @@ static partial class Scenes
 		BoxCollider box = sprite.GetComponent<BoxCollider>();
 		box.center = new Vector3(0, 60, 0);
 		box.size = new Vector3(100, 120, 10);
+		if (side != "Monster") return;
+		GameObject foot = Child(unit, "footcollider", typeof(BoxCollider));
+		foot.tag = "MonsterFootCollider";
+		foot.GetComponent<BoxCollider>().size = new Vector3(100, 40, 10);
 	}
 
 	/// <summary>A bullet manager's pools (the battle's, scripts Bullet_*; the world battle's, WorldBattle_Bullet_*):

@@ -92,15 +92,18 @@ public class BattleTests
 		}
 	}
 
-	/// <summary>A meteo scroll researched in the blacksmith's lab tab and made there, cast in stage 1: every monster on the field
-	/// is hit, and the scroll ends (its ticks and the burn's time and chance, att[1] to att[6], read from its row) so the slot
-	/// is rebuilt; its stat row held four values and the first tick threw.</summary>
-	[Fact]
-	public void AMeteoScrollResearchedAndMade_HitsEveryMonsterInStageOne_AndEnds()
+	/// <summary>A meteo scroll (and a tornado) researched in the blacksmith's lab tab and made there, cast in stage 1: every
+	/// monster on the field is hit, and the scroll ends so the slot is rebuilt. Meteo's stat row held four values (it reads
+	/// its ticks and the burn's time and chance, att[1] to att[6]) and its first tick threw; the tornado's whirls touch the
+	/// monsters' foot colliders, which the scene table's monsters lacked.</summary>
+	[Theory]
+	[InlineData("meteo")]
+	[InlineData("tornado")]
+	public void AScrollResearchedAndMade_HitsEveryMonsterInStageOne_AndEnds(string kind)
 	{
 		using (GameRun run = new GameRun())
 		{
-			SmithTests.MakeScroll(run, "meteo");
+			SmithTests.MakeScroll(run, kind);
 			GameRun.OpenStageOne();
 			GameRun.Click("btn_start");
 			GameManager game = GameRun.ToTheBattle();
