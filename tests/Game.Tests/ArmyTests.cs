@@ -51,7 +51,7 @@ public class ArmyTests
 			GameRun.RunUntil(() => Player.FindActive("root_up_storage") != null, "the item storage");
 			UILabel count = GameRun.Under("root_up_storage", "100").transform.Find("Label").GetComponent<UILabel>();
 			Assert.Equal("x 10", count.text);
-			Assert.Equal(6, Player.FindActive("root_up_storage").transform.childCount);
+			Assert.Equal(10, Player.FindActive("root_up_storage").transform.childCount);
 
 			// Item 100: three steps up in the counting popup, then the blue button throws them away.
 			GameRun.Click("root_up_storage", "100");
