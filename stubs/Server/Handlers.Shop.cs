@@ -155,8 +155,8 @@ namespace GameServerStandIn
 			return u.I("havepack_levelup") + "|" + string.Join("_", u.Claimed.Where(c => c.StartsWith("levelpack:")).Select(c => c.Substring(10)));
 		}
 
-		/// <summary>The monthly pack sends its day's items to the mail each day for 28 days:
-		/// "0#" without the pack, else "1#days sent|".</summary>
+		/// <summary>The monthly pack sends its day's items to the mail each day for 28 days, tagged
+		/// "#monthcash#|day" as the mail list reads it: "0#" without the pack, else "1#days sent|".</summary>
 		string GetMyMonthPackage(Req r)
 		{
 			User u = Me(r);
@@ -167,7 +167,7 @@ namespace GameServerStandIn
 			{
 				if(("|" + u.S("monthcash")).Contains("|" + d + "|")) continue;
 				foreach(string[] it in items.Select(x => x.Split('_')).Where(x => x.Length > 1))
-					store.AddMail(u, "#shop_package#", it[0], int.Parse(it[1]));
+					store.AddMail(u, "#monthcash#|" + d, it[0], int.Parse(it[1]));
 				u.Set("monthcash", u.S("monthcash") + d + "|");
 			}
 			return "1#" + u.S("monthcash");

@@ -278,6 +278,36 @@ public class ShopTests
 		}
 	}
 
+	/// <summary>The monthly pack, paid with the store's receipt: its panel (mainicon_packmonth) sends the day's items
+	/// to the mail, and the mail list tells them as the pack's day ("#monthcash#|1").</summary>
+	[Fact]
+	public void APaidMonthlyPacksDayComesByMailAsItsDay()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.Server.AcceptReceipt("order-month");
+			UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt("{\"Payload\":\"{\\\"json\\\":\\\"order\\\",\\\"signature\\\":\\\"signed\\\"}\",\"TransactionID\":\"order-month\"}");
+			try
+			{
+				GameRun.Click("mainicon_package");
+				GameRun.Click("monthcash");
+				GameRun.Click("btn_packinfo_buy");
+				GameRun.Click("popup_window_btn_blue");
+				GameRun.RunUntil(() => Player.FindActive("obj_pack_monthcash") != null, "the monthly pack's mark");
+			}
+			finally { UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt(null); }
+			GameRun.Click("btn_all_close");
+			GameRun.Click("mainicon_packmonth");
+			GameRun.RunUntil(() => { lock (run.Store) return run.Me.Mails.Count == 2; }, "the day's mails");
+			string mail;
+			lock (run.Store) mail = run.Me.Mails[0].Id;
+			GameRun.Click("mainicon_mail");
+			GameRun.RunUntil(() => Player.FindActive(mail) != null, "the mail list");
+			Assert.Equal("Monthly package day 1", Player.FindActive(mail).transform.Find("label_info").GetComponent<UILabel>().text);
+		}
+	}
+
 	static string[] Labels(string row)
 	{
 		Transform t = Player.FindActive(row).transform;
