@@ -164,9 +164,13 @@ namespace GameServerStandIn
 				foreach(Soldier sol in u.Soldiers.Values) { sol.Count = 2 + i / 2; sol.Level = 1 + i / 3; }
 				// The villages to battle (Goblin Chief, Slime Farmer) hold an arrow tower, a fire magic tower
 				// and a post (skeleton archers, goblin mages) beside the main house, numbered apart from the
-				// server's counter (5011 ...), so that a new player's indexes stay as they were.
+				// server's counter (5011 ...), so that a new player's indexes stay as they were; Goblin Chief's
+				// also an ice and a lightning tower and post A (shield elementals), Slime Farmer's a bomb, a
+				// thorn and an element tower and post B (goblin warriors).
 				if(Npcs[i][0].StartsWith("50"))
-					foreach(string[] v in new[] { new[] { "arrowtower", "45", "45" }, new[] { "firemagictower", "45", "32" }, new[] { Npcs[i][0] == "501" ? "postcc" : "postdd", "40", "38" } })
+					foreach(string[] v in new[] { new[] { "arrowtower", "45", "45" }, new[] { "firemagictower", "45", "32" }, new[] { Npcs[i][0] == "501" ? "postcc" : "postdd", "40", "38" } }
+						.Concat(Npcs[i][0] == "501" ? new[] { new[] { "icemagictower", "55", "44" }, new[] { "electricmagictower", "55", "48" }, new[] { "postaa", "58", "46" } }
+							: new[] { new[] { "boomtower", "55", "44" }, new[] { "thornmagictower", "55", "48" }, new[] { "elementaltower", "58", "44" }, new[] { "postbb", "58", "47" } }))
 						u.Buildings.Add(new Building { Index = Npcs[i][0] + (u.Buildings.Count - 11), Type = v[0], Row = int.Parse(v[1]), Col = int.Parse(v[2]), Level = 1 });
 				s.State.Users[u.Uid] = u;
 			}

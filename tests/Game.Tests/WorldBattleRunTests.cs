@@ -166,25 +166,29 @@ public class WorldBattleRunTests
 			GameRun.Click("card_char");
 			Player.Touch(point, Player.FindActive("btn_map"));
 			WorldBattle_Character[] sent = mng.npcMng.solidierList.Where(s => s.GetAnimalName() != string.Empty).ToArray();
+			string[] names = sent.Select(s => s.GetAnimalName()).ToArray();
 			WorldBattle_Bullet_Base[] shots = mng.bulletMng.root_straight.GetComponentsInChildren<WorldBattle_Bullet_Base>(true);
-			// A soldier falls in the frame after a tower's shot flew at him.
+			// A soldier falls in the frame after a tower's shot flew at him. (A fallen soldier's object may come back
+			// as a post's defender, so each is counted as it falls.)
 			GameObject[] aimed = new GameObject[0];
 			WorldBattle_Character felled = null;
+			System.Collections.Generic.HashSet<int> fallen = new System.Collections.Generic.HashSet<int>();
 			bool defended = false;
 			GameRun.RunUntil(() =>
 			{
 				defended |= mng.npcMng.AIsolidierList.Count > 0; // the post's defenders came out
-				felled = felled ?? sent.FirstOrDefault(s => s.GetDead() && aimed.Contains(s.gameObject));
+				felled = felled ?? sent.FirstOrDefault(s => s.GetDead() && aimed.Contains(s.gameObject) && !fallen.Contains(System.Array.IndexOf(sent, s)));
+				fallen.UnionWith(Enumerable.Range(0, sent.Length).Where(i => sent[i].GetDead() && sent[i].enemyType == "our"));
 				aimed = shots.Where(b => b.gameObject.activeSelf && b.myBuild != null).Select(b => b.enemyUnit).ToArray();
 				return mng.loadResult && Player.FindActive("solidierCount0") != null && GameRun.Text("solidierCount0") != string.Empty;
 			}, "the result's count of the soldiers lost");
 			Assert.NotNull(felled);
 			Assert.True(defended);
-			string name = felled.GetAnimalName();
-			int lost = sent.Count(s => s.GetDead() && s.GetAnimalName() == name);
+			string name = names[System.Array.IndexOf(sent, felled)];
+			int lost = fallen.Count(i => names[i] == name);
 			Assert.Contains(Enumerable.Range(0, 8).Where(i => Player.FindActive("solidierCount" + i) != null), i => GameRun.Text("solidierCount" + i) == "x" + lost);
 			Assert.False(Player.FindActive("label_nosolidier").GetComponent<UILabel>().enabled);
-			lock (run.Store) Assert.Contains(run.Store.State.Battles, b => b.Owner == DataBase.Instance.uid && b.Soldiers.Contains(name + "_" + lost + "_" + sent.Count(s => s.GetAnimalName() == name)));
+			lock (run.Store) Assert.Contains(run.Store.State.Battles, b => b.Owner == DataBase.Instance.uid && b.Soldiers.Contains(name + "_" + lost + "_" + names.Count(n => n == name)));
 		}
 	}
 
@@ -219,6 +223,42 @@ public class WorldBattleRunTests
 		}
 	}
 
+	/// <summary>The stand-in's two tower villages (Goblin Chief's, Slime Farmer's) hold, between them, every tower and post
+	/// kind the world battle knows: twenty shield elementals and the hero take each, and on the way every tower shoots at them
+	/// and every post sends out its defenders.</summary>
+	[Fact]
+	public void EveryTowerAndPostKindOfTheStandInsVillagesActs()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			lock (run.Store) foreach (Soldier s in run.Me.Soldiers.Values) s.Count = 40;
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			System.Collections.Generic.HashSet<string> acted = new System.Collections.Generic.HashSet<string>();
+			foreach (string village in new[] { "501", "502" })
+			{
+				WorldBattle_Manager mng = SearchTowers(village);
+				Vector2 point = FreeCell(mng);
+				GameRun.Click("card_0");
+				for (int i = 0; i < 20; i++) Player.Touch(point, Player.FindActive("btn_map"));
+				GameRun.Click("card_char");
+				Player.Touch(point, Player.FindActive("btn_map"));
+				WorldBattle_Bullet_Base[] shots = mng.bulletMng.root_straight.GetComponentsInChildren<WorldBattle_Bullet_Base>(true);
+				GameRun.RunUntil(() =>
+				{
+					acted.UnionWith(shots.Where(b => b.gameObject.activeSelf && b.myBuildScript != null).Select(b => b.myBuildScript.GetBuildName()));
+					acted.UnionWith(mng.npcMng.AIsolidierList.Select(d => "defender " + d.GetAnimalName()));
+					return mng.loadResult && Player.FindActive("btn_start") != null;
+				}, "the battle's result");
+				Assert.True(mng.iswin);
+				GameRun.Click("btn_start");
+				GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("mainicon_worldbattle") != null, "the village again");
+			}
+			Assert.Equal(new[] { "arrowtower", "boomtower", "defender goblinmagic", "defender goblinwarrior", "defender shieldelemental", "defender skeletonarcher",
+				"electricmagictower", "elementaltower", "firemagictower", "icemagictower", "thornmagictower" }, acted.OrderBy(a => a, System.StringComparer.Ordinal));
+		}
+	}
+
 	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded.</summary>
 	static WorldBattle_Manager Search()
 	{
@@ -230,11 +270,11 @@ public class WorldBattleRunTests
 	}
 
 	/// <summary>From the village: the search, given up (btn_exit) and repeated from the result, until it lands on one of the
-	/// stand-in's own villages (Goblin Chief's or Slime Farmer's, ids 50...), which hold towers.</summary>
-	static WorldBattle_Manager SearchTowers()
+	/// stand-in's own villages (Goblin Chief's or Slime Farmer's, ids 50...; or the one named), which hold towers.</summary>
+	static WorldBattle_Manager SearchTowers(string id = "50")
 	{
 		WorldBattle_Manager mng = Search();
-		while (!CommonValue.Instance.worldbattle_id.StartsWith("50"))
+		while (!CommonValue.Instance.worldbattle_id.StartsWith(id))
 		{
 			GameRun.Click("btn_exit");
 			GameRun.RunUntil(() => mng.loadResult && Player.FindActive("btn_search") != null, "the result");
