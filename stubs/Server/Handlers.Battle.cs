@@ -72,21 +72,30 @@ namespace GameServerStandIn
 			}));
 		}
 
-		/// <summary>"rank|{ai_* values}".</summary>
+		/// <summary>"rank|{ai_* values}". A day on which the player fought (ai_rankday) pays, once it is over, the rank
+		/// reward of the rank then held.</summary>
 		string GetMyRanking(Req r)
 		{
 			User u = Me(r);
 			store.Refill(u);
+			if(u.S("ai_rankday") != string.Empty && string.CompareOrdinal(u.S("ai_rankday"), Store.Clock.ToString("yyyy-MM-dd")) < 0)
+			{
+				u.Add("ai_result_rank_count", 1);
+				u.Add("ai_result_rank_price", Rules.AibattleRankprice[Math.Min(AiRank(u), Rules.AibattleRankprice.Length) - 1]);
+				u.Set("ai_rankday", string.Empty);
+			}
 			return AiRank(u) + "|" + Json(u.Data.Where(kv => kv.Key.StartsWith("ai_")).ToDictionary(kv => kv.Key, kv => kv.Value));
 		}
 
-		/// <summary>Takes the AI battle rewards (rank and join prices, in cash): "rank price|join price".</summary>
+		/// <summary>Takes the AI battle rewards (rank and join prices, in cash) into the mail, tagged as the mail list reads
+		/// them (#aibattle1# the rank's, #aibattle2# the join's): "rank price|join price".</summary>
 		string GetMyAIResult(Req r)
 		{
 			User u = Me(r);
 			int rank = u.I("ai_result_rank_price"), join = u.I("ai_result_join_price");
 			if(u.I("ai_result_rank_count") == 0 && u.I("ai_result_join_count") == 0) return "error";
-			u.Add("cash", rank + join);
+			if(rank > 0) store.AddMail(u, "#aibattle1#", "cash", rank);
+			if(join > 0) store.AddMail(u, "#aibattle2#", "cash", join);
 			foreach(string k in new[] { "ai_result_rank_count", "ai_result_join_count", "ai_result_rank_price", "ai_result_join_price" }) u.Set(k, 0);
 			return rank + "|" + join;
 		}
@@ -119,6 +128,7 @@ namespace GameServerStandIn
 			u.Add("ai_allcount", 1);
 			u.Add("ai_result_join_count", 1);
 			u.Add("ai_result_join_price", Rules.AibattleJoinprice);
+			u.Set("ai_rankday", Store.Clock.ToString("yyyy-MM-dd"));
 			if(result == "win") { u.Add("ai_attack_win", 1); u.Add("ai_nowwin", 1); }
 			else { if(result == "lose") u.Add("ai_attack_lose", 1); u.Set("ai_nowwin", 0); }
 			if(enemy != null)

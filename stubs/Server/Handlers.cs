@@ -18,6 +18,8 @@ namespace GameServerStandIn
 		/// count toward dm_stage, upgrades toward dm_build.</summary>
 		public static readonly Dictionary<string, int> DailymissionGoal = new Dictionary<string, int> { { "dm_stage", 3 }, { "dm_build", 1 } };
 		public const int AibattleJoinprice = 1, WorldbattleSearchprice = 100, GuildSupportmax = 50;
+		/// <summary>The AI battle's rank reward in cash, paid for a day's ranking: ranks 1, 2, 3 and the rest.</summary>
+		public static readonly int[] AibattleRankprice = { 50, 30, 20, 10 };
 		/// <summary>World battle: bugles won by a win and lost by a defeat, and the rank bonus in
 		/// percent of the loot.</summary>
 		public const int BugleWin = 10, BugleLose = 5, TearPercent = 10;

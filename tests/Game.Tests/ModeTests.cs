@@ -112,18 +112,32 @@ public class ModeTests
 			GameRun.RunUntil(() => Player.FindActive("value_aiscore") != null && Player.FindActive("value_aiscore").GetComponent<UILabel>().text != string.Empty, "the score");
 			Assert.StartsWith(win == GameManager.RESULT_WIN ? "1030" : "980", Player.FindActive("value_aiscore").GetComponent<UILabel>().text);
 			Assert.Contains("->", Player.FindActive("value_airank").GetComponent<UILabel>().text);
-			GameRun.Click("resultObj", "btn_start");
-			GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the panel again");
-			// The battle's reward waits on the right side's rewards: its button takes it, shown in the popup that closes.
-			int cash = run.Me.I("cash");
-			GameRun.Click("rootback_0", "icon_result");
-			GameRun.RunUntil(() => !Player.Locked(GameRun.Under("inner_result", "btn_result")), "the lit reward button");
-			GameRun.Click("inner_result", "btn_result");
-			GameRun.RunUntil(() => Player.FindActive("popup_result") != null, "the reward's popup");
-			Assert.True(run.Me.I("cash") > cash);
-			Assert.Equal(0, run.Me.I("ai_result_join_count"));
+			// The battle's join reward waits on the right side's rewards, and, once its day is over, the day's rank reward:
+			// its button takes them into the mail, as the popup tells them.
+			GameServerStandIn.Store.Ahead = TimeSpan.FromDays(1);
+			try
+			{
+				GameRun.Click("resultObj", "btn_start");
+				GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the panel again");
+				GameRun.Click("rootback_0", "icon_result");
+				GameRun.RunUntil(() => !Player.Locked(GameRun.Under("inner_result", "btn_result")), "the lit reward button");
+				GameRun.Click("inner_result", "btn_result");
+				GameRun.RunUntil(() => Player.FindActive("popup_result") != null, "the reward's popup");
+			}
+			finally { GameServerStandIn.Store.Ahead = TimeSpan.Zero; }
+			Assert.Equal("Rank reward: 10\nJoin reward: 1", Player.FindActive("popup_result").GetComponent<ResultPopup>().label_info.text);
+			string rankMail;
+			lock (run.Store)
+			{
+				Assert.Equal(new[] { "#aibattle1# cash 10", "#aibattle2# cash 1" }, run.Me.Mails.Select(m => m.Tag + " " + m.Kind + " " + m.Count));
+				Assert.Equal(0, run.Me.I("ai_result_rank_count") + run.Me.I("ai_result_join_count"));
+				rankMail = run.Me.Mails[0].Id;
+			}
 			GameRun.Click("popup_result", "btn_resultclose");
 			Assert.Null(Player.FindActive("popup_result"));
+			GameRun.Click("mainicon_mail");
+			GameRun.RunUntil(() => Player.FindActive(rankMail) != null, "the mail list");
+			Assert.Equal("AI battle rank reward", Player.FindActive(rankMail).transform.Find("label_info").GetComponent<UILabel>().text);
 
 			// With no skull left the battle is refused.
 			lock (run.Store) run.Store.State.Users[DataBase.Instance.uid].Set("ai_count", 0);
