@@ -279,7 +279,9 @@ namespace GameServerStandIn
 			return "ok";
 		}
 
-		/// <summary>The gold cart's offers (goldcart table ids with a quantity), made anew on a reset.</summary>
+		/// <summary>The gold cart's offers (goldcart table ids with a quantity): one for each price the cart
+		/// reads (gold, dark souls, chuu, cash, food, clover), the table's first of each, drawn anew at random on
+		/// a reset.</summary>
 		string GetSecretStoreList(Req r)
 		{
 			User u = Me(r);
@@ -287,8 +289,8 @@ namespace GameServerStandIn
 			if(reset && u.I("cart_reset") == 1) return "error";
 			if(reset || u.CartItems.Count == 0)
 			{
-				List<int> ids = tables.Rows("goldcart").Select((row, i) => Tables.Int(row, "key", i + 1)).ToList();
-				u.CartItems = ids.OrderBy(i => random.Next()).Take(6).ToList();
+				u.CartItems = tables.Rows("goldcart").Select((row, i) => new { id = Tables.Int(row, "key", i + 1), price = Tables.Str(row, "pricetype", "gold") })
+					.GroupBy(o => o.price).Select(g => reset ? g.ElementAt(random.Next(g.Count())).id : g.First().id).ToList();
 				u.CartBought.Clear();
 				if(reset) u.Set("cart_reset", 1);
 			}
