@@ -255,17 +255,7 @@ public class ShopTests
 			}
 
 			// The level-up pack paid with the store's receipt (the shop's package tab, as the popup leads).
-			run.Server.AcceptReceipt("order-levelup");
-			UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt("{\"Payload\":\"{\\\"json\\\":\\\"order\\\",\\\"signature\\\":\\\"signed\\\"}\",\"TransactionID\":\"order-levelup\"}");
-			try
-			{
-				GameRun.Click("mainicon_package");
-				GameRun.Click("levelup");
-				GameRun.Click("btn_packinfo_buy");
-				GameRun.Click("popup_window_btn_blue");
-				GameRun.RunUntil(() => Player.FindActive("obj_pack_levelup") != null, "the level-up pack's mark");
-			}
-			finally { UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt(null); }
+			PayPack(run, "levelup");
 			lock (run.Store) Assert.Equal(new[] { "levelup|", "1" }, new[] { me.S("mypacklist"), me.S("havepack_levelup") });
 			GameRun.Click("btn_all_close");
 			GameRun.Click("mainicon_packlevelup");
@@ -286,17 +276,7 @@ public class ShopTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			run.Server.AcceptReceipt("order-month");
-			UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt("{\"Payload\":\"{\\\"json\\\":\\\"order\\\",\\\"signature\\\":\\\"signed\\\"}\",\"TransactionID\":\"order-month\"}");
-			try
-			{
-				GameRun.Click("mainicon_package");
-				GameRun.Click("monthcash");
-				GameRun.Click("btn_packinfo_buy");
-				GameRun.Click("popup_window_btn_blue");
-				GameRun.RunUntil(() => Player.FindActive("obj_pack_monthcash") != null, "the monthly pack's mark");
-			}
-			finally { UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt(null); }
+			PayPack(run, "monthcash");
 			GameRun.Click("btn_all_close");
 			GameRun.Click("mainicon_packmonth");
 			GameRun.RunUntil(() => { lock (run.Store) return run.Me.Mails.Count == 2; }, "the day's mails");
@@ -306,6 +286,22 @@ public class ShopTests
 			GameRun.RunUntil(() => Player.FindActive(mail) != null, "the mail list");
 			Assert.Equal("Monthly package day 1", Player.FindActive(mail).transform.Find("label_info").GetComponent<UILabel>().text);
 		}
+	}
+
+	/// <summary>A pack of the shop's package tab bought and paid with the store's receipt, until its mark shows.</summary>
+	static void PayPack(GameRun run, string pack)
+	{
+		run.Server.AcceptReceipt("order-" + pack);
+		UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt("{\"Payload\":\"{\\\"json\\\":\\\"order\\\",\\\"signature\\\":\\\"signed\\\"}\",\"TransactionID\":\"order-" + pack + "\"}");
+		try
+		{
+			GameRun.Click("mainicon_package");
+			GameRun.Click(pack);
+			GameRun.Click("btn_packinfo_buy");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Player.FindActive("obj_pack_" + pack) != null, "the pack's mark");
+		}
+		finally { UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt(null); }
 	}
 
 	static string[] Labels(string row)
