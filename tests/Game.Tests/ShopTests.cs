@@ -258,17 +258,7 @@ public class ShopTests
 			}
 
 			// The level-up pack paid with the store's receipt (the shop's package tab, as the popup leads).
-			run.Server.AcceptReceipt("order-levelup");
-			UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt("{\"Payload\":\"{\\\"json\\\":\\\"order\\\",\\\"signature\\\":\\\"signed\\\"}\",\"TransactionID\":\"order-levelup\"}");
-			try
-			{
-				GameRun.Click("mainicon_package");
-				GameRun.Click("levelup");
-				GameRun.Click("btn_packinfo_buy");
-				GameRun.Click("popup_window_btn_blue");
-				GameRun.RunUntil(() => Player.FindActive("obj_pack_levelup") != null, "the level-up pack's mark");
-			}
-			finally { UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt(null); }
+			PayPack(run, "levelup");
 			lock (run.Store) Assert.Equal(new[] { "levelup|", "1" }, new[] { me.S("mypacklist"), me.S("havepack_levelup") });
 			GameRun.Click("btn_all_close");
 			GameRun.Click("mainicon_packlevelup");
@@ -279,6 +269,42 @@ public class ShopTests
 			GameRun.RunUntil(() => !level1.GetComponent<BoxCollider>().enabled, "the level 1 present taken");
 			lock (run.Store) Assert.Equal(new[] { "cash 10", "gold 100", "food 100" }, me.Mails.Select(m => m.Kind + " " + m.Count));
 		}
+	}
+
+	/// <summary>The monthly pack, paid with the store's receipt: its panel (mainicon_packmonth) sends the day's items
+	/// to the mail, and the mail list tells them as the pack's day ("#monthcash#|1").</summary>
+	[Fact]
+	public void APaidMonthlyPacksDayComesByMailAsItsDay()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			PayPack(run, "monthcash");
+			GameRun.Click("btn_all_close");
+			GameRun.Click("mainicon_packmonth");
+			GameRun.RunUntil(() => { lock (run.Store) return run.Me.Mails.Count == 2; }, "the day's mails");
+			string mail;
+			lock (run.Store) mail = run.Me.Mails[0].Id;
+			GameRun.Click("mainicon_mail");
+			GameRun.RunUntil(() => Player.FindActive(mail) != null, "the mail list");
+			Assert.Equal("Monthly package day 1", Player.FindActive(mail).transform.Find("label_info").GetComponent<UILabel>().text);
+		}
+	}
+
+	/// <summary>A pack of the shop's package tab bought and paid with the store's receipt, until its mark shows.</summary>
+	static void PayPack(GameRun run, string pack)
+	{
+		run.Server.AcceptReceipt("order-" + pack);
+		UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt("{\"Payload\":\"{\\\"json\\\":\\\"order\\\",\\\"signature\\\":\\\"signed\\\"}\",\"TransactionID\":\"order-" + pack + "\"}");
+		try
+		{
+			GameRun.Click("mainicon_package");
+			GameRun.Click(pack);
+			GameRun.Click("btn_packinfo_buy");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => Player.FindActive("obj_pack_" + pack) != null, "the pack's mark");
+		}
+		finally { UnityEngine.Purchasing.UnityPurchasing.PayWithTestReceipt(null); }
 	}
 
 	static string[] Labels(string row)
