@@ -169,8 +169,9 @@ static partial class Scenes
 	}
 
 	/// <summary>A unit's body (moveRoot/sprite), which bullets touch: its box over the sprite, tagged with
-	/// the unit's side ("Monster", "Solidier"); a monster also holds its foot collider, a direct child that
-	/// the shots along the ground touch (the tornado scroll's, "MonsterFootCollider").</summary>
+	/// the unit's side ("Monster", "Solidier"); a soldier's shadow ("shadow", "SolidierShadow"), which the
+	/// infinity floors' hurdles touch, a box at his feet as a monster's foot collider; a monster also holds
+	/// its foot collider, a direct child that the shots along the ground touch (the tornado scroll's, "MonsterFootCollider").</summary>
 	static void Body(GameObject unit, string side)
 	{
 		GameObject sprite = unit.transform.Find("moveRoot").Find("sprite").gameObject;
@@ -178,10 +179,29 @@ static partial class Scenes
 		BoxCollider box = sprite.GetComponent<BoxCollider>();
 		box.center = new Vector3(0, 60, 0);
 		box.size = new Vector3(100, 120, 10);
-		if (side != "Monster") return;
+		if (side != "Monster")
+		{
+			GameObject shadow = unit.transform.Find("shadow").gameObject;
+			shadow.tag = "SolidierShadow";
+			shadow.GetComponent<BoxCollider>().size = new Vector3(100, 40, 10);
+			return;
+		}
 		GameObject foot = Child(unit, "footcollider", typeof(BoxCollider));
 		foot.tag = "MonsterFootCollider";
 		foot.GetComponent<BoxCollider>().size = new Vector3(100, 40, 10);
+	}
+
+	/// <summary>The infinity floors' hurdles (Hurdle/NAME, MonsterManager.LoadInfinityHurdle): the Hurdle script and
+	/// its box, a column wide (55, as Hurdle.Init steps them) and over the three rows the soldiers walk (30 apart
+	/// about the track's centre, where it lies), which their shadows touch.</summary>
+	static void Hurdles()
+	{
+		foreach (string name in DataBase.Instance.infinity_hurdle.Keys)
+		{
+			GameObject prefab = (GameObject)Resources.Load("Hurdle/" + name);
+			prefab.GetComponent<Hurdle>();
+			prefab.GetComponent<BoxCollider>().size = new Vector3(55, 90, 10);
+		}
 	}
 
 	/// <summary>A bullet manager's pools (the battle's, scripts Bullet_*; the world battle's, WorldBattle_Bullet_*):

@@ -53,4 +53,32 @@ public partial class MonsterTests
 			Assert.InRange(frame, 1450, 1600);
 		}
 	}
+	/// <summary>Infinity floor 1's springs, laid on the soldiers' way: a soldier walking onto one (his shadow on its box) is
+	/// thrown back, the spring playing (its box off meanwhile); its prefab and the soldiers' shadows held no box.</summary>
+	[Fact]
+	public void OnInfinityFloorOne_ASpringThrowsBackTheSoldierWhoWalksOntoIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(300, "btn_infinity");
+			GameRun.StartInfinityFloor("1");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			Transform hurdles = MonsterManager.Instance.root_hurdle;
+			Assert.Equal(3, hurdles.childCount);
+			int frame = 0;
+			Transform spring = null;
+			GameRun.RunUntil(() =>
+			{
+				if (++frame % 130 == 0) for (int card = 0; card < 3; card++) GameRun.Click("card_" + card);
+				for (int i = 0; i < hurdles.childCount; i++)
+					if (!hurdles.GetChild(i).GetComponent<BoxCollider>().enabled) spring = hurdles.GetChild(i);
+				return spring != null || frame > 1400;
+			}, "a spring played");
+			Assert.NotNull(spring);
+			Assert.Contains(game.solidierMng.aliveSolidierScriptList, s => s.state == BaseUnit.MonState.KNOCKBACK
+				&& Mathf.Abs(s.transform.localPosition.x - spring.localPosition.x) < 80);
+		}
+	}
 }
