@@ -26,6 +26,16 @@ namespace GameServerStandIn
 			if(kind == "char") u.Add(name, 1);
 			else if(kind == "pet") u.Pets.First(p => p.Code == name).Level++;
 			else u.Soldiers[name].Level++;
+			LabMission(u, kind == "pet" ? "pet_" + u.Pets.First(p => p.Code == name).Grade : kind + "_" + name, LabLevel(u, kind, name));
+		}
+
+		/// <summary>The level reached is the count of the accepted lab missions aiming at it (att2 "char_hark",
+		/// "solidier_goblinwarrior", "scroll_heal", "pet_jjuguri": their hints' O).</summary>
+		void LabMission(User u, string target, int level)
+		{
+			foreach(var m in u.MainMissions.Where(m => m.Value[1] == 0 && Tables.Str(tables.Row("mainmission", m.Key), "att1", null) == "lab"
+				&& Tables.Str(tables.Row("mainmission", m.Key), "att2", null) == target))
+				m.Value[0] = Math.Max(m.Value[0], level);
 		}
 
 		/// <summary>The item and count a lab level-up of kind needs for the next level.</summary>
@@ -137,6 +147,7 @@ namespace GameServerStandIn
 			if(cash)
 			{
 				u.Add("scroll_" + name, 1);
+				LabMission(u, "scroll_" + name, u.I("scroll_" + name));
 				if(u.S("smithlab_name") == name) { u.Set("smithlab_name", string.Empty); u.Set("smithlab_time", string.Empty); }
 				return u.S("gold") + "|" + u.S("cash") + "|" + Store.Now + "|" + u.Item(item);
 			}
@@ -150,6 +161,7 @@ namespace GameServerStandIn
 			User u = Me(r);
 			if(u.S("smithlab_name") == string.Empty) return "notime";
 			u.Add("scroll_" + u.S("smithlab_name"), 1);
+			LabMission(u, "scroll_" + u.S("smithlab_name"), u.I("scroll_" + u.S("smithlab_name")));
 			u.Set("smithlab_name", string.Empty);
 			u.Set("smithlab_time", string.Empty);
 			return Store.Now;

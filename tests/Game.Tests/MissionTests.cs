@@ -93,4 +93,41 @@ public class MissionTests
 			lock (run.Store) Assert.Contains(run.Me.Mails, m => m.Tag == "#mainmission#" && m.Count == 300);
 		}
 	}
+	/// <summary>The first pet's mission (lab, petcount_jjuguri): taken, a pet made in the lab (a jjuguri, the grade the lab
+	/// makes) counts at once, and it is claimed; aimed at the lowest grade it waited for the pet's tenth level and evolution.</summary>
+	[Fact]
+	public void APetMadeInTheLab_CountsTowardTheFirstPetsMission_WhichIsThenClaimed()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			// A lab on the account (building it is the build list's job), and the player at level 3.
+			string lab = run.Post("BUILD/CreateWorldBuilding.php", "name", "lab", "row", "50", "col", "56").Split('|')[1];
+			run.Post("BUILD/LevelUpFinishWorldBuilding.php", "code", lab, "cash", "0");
+			run.ReloadVillageAtLevel(3, lab);
+			GameRun.Click("mainicon_mainmission");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_poissible", "pet_first") != null, "the missions");
+			GameRun.Click("scrollview_left_poissible", "pet_first");
+			GameRun.Click("panel_mainmission", "btn_start");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_grid", "pet_first") != null, "the mission taken");
+			Assert.Equal(("0 / 1", "Go"), (Label("label_hint"), Label("label_btn")));
+			GameRun.Click("panel_mainmission", "btn_close");
+
+			GameRun.Click(lab, "tile");
+			GameRun.Click("buildInfoIcon2");
+			GameRun.Click("LAB(Clone)", "menu_pet");
+			GameRun.Click("root_pet0", "lab_pet(Clone)");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.petInven.Count == 1, "the new pet");
+			GameRun.Click("btn_all_close");
+
+			GameRun.Click("mainicon_mainmission");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_poissible", "build_goldmine") != null, "the missions");
+			GameRun.Click("panel_mainmission", "menu_2");
+			GameRun.Click("scrollview_left_grid", "pet_first");
+			Assert.Equal(("1 / 1", "Done"), (Label("label_hint"), Label("label_btn")));
+			GameRun.Click("panel_mainmission", "btn_start");
+			GameRun.RunUntil(() => GameRun.Under("scrollview_left_grid", "pet_first") == null, "the claim");
+			lock (run.Store) Assert.Contains(run.Me.Mails, m => m.Tag == "#mainmission#" && m.Kind == "gold" && m.Count == 500);
+		}
+	}
 }
