@@ -257,7 +257,7 @@ namespace GameServerStandIn
 				case "goldskull": u.Add("daily_count", count); return "goldskull_" + u.S("daily_count") + "_" + u.S("daily_counttime");
 				case "whiteskull": u.Add("ai_count", count); return "whiteskull_" + u.S("ai_count") + "_" + u.S("ai_counttime");
 				case "rune6": case "rune5": case "runegold": case "runecash":
-					return string.Join("|", Enumerable.Range(0, Math.Max(1, count)).Select(i => { Rune n = NewRune(u); return kind + "#" + n.Uid + "&" + n.Name + "&" + n.S1 + "&" + n.S2; }));
+					return string.Join("|", Enumerable.Range(0, Math.Max(1, count)).Select(i => { Rune n = NewRune(u, kind == "rune6"); return kind + "#" + n.Uid + "&" + n.Name + "&" + n.S1 + "&" + n.S2; }));
 				case "itemgacha":
 					return "itemgacha#" + string.Join("&", Enumerable.Range(0, Math.Max(1, count)).Select(i => { string it = RandomItem(); u.AddItem(it, 1); return it + "_1"; }));
 				case "battleshield":
@@ -288,10 +288,12 @@ namespace GameServerStandIn
 			return p;
 		}
 
-		/// <summary>A rune drawn from the public rune tables (those that appear) with bare sockets.</summary>
-		Rune NewRune(User u)
+		/// <summary>A rune drawn from the public rune tables (those that appear) with bare sockets; a
+		/// soldier's own rune (the rune6 ticket's) from the soldiers' own rows.</summary>
+		Rune NewRune(User u, bool own = false)
 		{
-			List<string> names = tables.RowsOf("runeinfo_public").Where(x => Tables.Int(x, "appearPer", 0) > 0).Select(x => x["key"]).ToList();
+			List<string> names = own ? tables.Column("runeinfo_private", "key")
+				: tables.RowsOf("runeinfo_public").Where(x => Tables.Int(x, "appearPer", 0) > 0).Select(x => x["key"]).ToList();
 			string name = names.Count > 0 ? names[random.Next(names.Count)] : "GW_CALL";
 			string[] codes = { "ATK", "DEF", "SUP" };
 			Rune r = new Rune { Uid = store.NextId(), Name = name, S1 = codes[random.Next(3)], S2 = codes[random.Next(3)] };
