@@ -255,6 +255,100 @@ public class SmithTests
 		}
 	}
 
+	/// <summary>The village again through Loading, which takes the account's soldiers and runes anew.</summary>
+	static void Again(string place)
+	{
+		SceneManager.Instance.LoadScene("Menu");
+		GameRun.RunUntil(() => Player.SceneName == "Loading", "the loading");
+		GameRun.RunUntil(() => SaveLoadManager.Instance.menuMng != null && Player.FindActive(place) != null, "the village again");
+	}
+
+	/// <summary>At the black place, a rune of the inventory put in its soldier's first slot (RUNE/setEquipRune.php).</summary>
+	static void Equip(string place, SaveLoadManager._tagRuneInven rune)
+	{
+		GameRun.Click(place, "tile");
+		GameRun.Click("buildInfoIcon2");
+		GameRun.RunUntil(() => Player.FindActive(rune.uid) != null, "the rune rows");
+		GameRun.Click(rune.uid);
+		GameRun.Click("panel_viewrune", "btn_close");
+		GameRun.Click("equip0");
+		GameRun.RunUntil(() => SaveLoadManager.Instance.GetEquipRune(DataBase.Instance.runeInfoList[rune.name].solidier, 0) == rune.name, "the rune equipped");
+	}
+
+	/// <summary>Stage 1 started, and once its countdown ends the soldier's card sent down lane 1 until a unit
+	/// of that kind comes out.</summary>
+	static BaseSolidier SendToStageOne(string soldier, string kind)
+	{
+		GameRun.OpenStageOne();
+		GameRun.Click("btn_start");
+		GameManager game = GameRun.ToTheBattle();
+		int card = CommonValue.Instance.GetSolidierNum(soldier);
+		BaseSolidier unit = null;
+		GameRun.RunUntil(() =>
+		{
+			if (!game.readying && game.amountSolidier[card] > 0 && Player.FindActive("card_" + card) != null)
+			{
+				Player.Click(Player.FindActive("card_" + card));
+				if (Player.FindActive("arrow_1") != null) GameRun.Click("arrow_1");
+			}
+			unit = game.solidierMng.aliveSolidierScriptList.OfType<BaseSolidier>().FirstOrDefault(u => u.monNameStr == kind);
+			return unit != null;
+		}, "a " + kind + " in the battle");
+		return unit;
+	}
+
+	[Fact]
+	public void SoldiersOwnRuneDrawnThroughRune6ActsInBattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			string place = BootAndBuild(run, "blackplace");
+			// A rune6 ticket by mail, as the season shop sends it for its red socks.
+			string mail;
+			lock (run.Store) mail = run.Store.AddMail(run.Me, "#shop_package#", "rune6", 1).Id;
+			GameRun.Click("mainicon_mail");
+			GameRun.RunUntil(() => Player.FindActive(mail) != null, "the mail");
+			Player.Click(Player.FindActive(mail).transform.Find("back_check").gameObject);
+			GameRun.Click("btn_bringgift");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Count == 3, "the rune drawn");
+			SaveLoadManager._tagRuneInven rune = SaveLoadManager.Instance.runeInven[2];
+			DataBase._tagRuneInfo info = DataBase.Instance.runeInfoList[rune.name];
+			// A soldier's own rune (its name tells its soldier: GW_ the goblin warrior's ...).
+			Assert.Contains(rune.name.Split('_')[0], new[] { "SH", "GW", "SK", "GABY", "GB", "GM", "MM", "RP" });
+			lock (run.Store) Assert.Contains(run.Me.Runes, r => r.Uid == rune.uid && r.Name == rune.name);
+
+			Equip(place, rune);
+			// Its soldiers, as the barracks would have made them in time.
+			lock (run.Store) run.Me.Soldiers[info.solidier].Count = 3;
+			Again(place);
+			BaseSolidier unit = SendToStageOne(info.solidier, info.solidier);
+			// It wears the rune, and the rune's stats are in its own (as RuneStatCheck adds them by the row's addtype order).
+			Assert.Equal(rune.name, unit.equiprune[0]);
+			Dictionary<string, float> stats = new Dictionary<string, float> { { "hp_p", unit.rune_hp_per }, { "power_p", unit.runepower_per },
+				{ "def_p", unit.rune_def_per }, { "mdef_p", unit.rune_mdef_per }, { "movespeed_p", unit.rune_movespeed_per },
+				{ "atspeed_p", unit.rune_attackterm_per }, { "ppass_p", unit.rune_ppass_per }, { "mpass_p", unit.rune_mpass_per } };
+			for (int k = 0; k < 4; k++)
+				if (info.addtype[k] != "x") Assert.Equal(info.addvalue[k], stats[info.addtype[k]], 3);
+		}
+	}
+
+	[Fact]
+	public void RuneSummonsItsUnitInAStageBattle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			string place = BootAndBuild(run, "blackplace");
+			// The goblin warrior's Call, as a rune6 ticket draws it.
+			lock (run.Store) run.Me.Runes.Add(new Rune { Uid = run.Store.NextId(), Name = "GW_CALL", S1 = "ATK", S2 = "DEF" });
+			Again(place);
+			Equip(place, SaveLoadManager.Instance.runeInven.First(r => r.name == "GW_CALL"));
+			// Hit in the battle, the goblin warrior calls a goblin bomber, with its own script, on its lane.
+			BaseSolidier bomber = SendToStageOne("goblinwarrior", "goblinbomber");
+			Assert.IsType<Solidier_GoblinBomber>(bomber);
+			Assert.Equal(1, bomber.track);
+		}
+	}
+
 	/// <summary>The rune pop-up's last two rows (the options after its stats): their titles.</summary>
 	static string[] Options()
 	{
