@@ -303,7 +303,7 @@ namespace GameServerStandIn
 			string kind = r["cashkind"];
 			if(u.Runes.Count + r.Int("gachacount") > u.I("runeinven")) return "error";
 			if(!Pay(u, kind, r.Int("price"))) return "nomoney";
-			var runes = Enumerable.Range(0, r.Int("gachacount")).Select(i => NewRune(u))
+			var runes = Enumerable.Range(0, r.Int("gachacount")).Select(i => NewRune(u, kind))
 				.Select(n => new Dictionary<string, string> { { "uid", n.Uid }, { "runename", n.Name }, { "socket1", n.S1 }, { "socket2", n.S2 } });
 			return u.S(kind) + "|" + Json(runes.ToList());
 		}

@@ -26,6 +26,11 @@ namespace GameServerStandIn
 		/// <summary>The coupons handed out: code to the reward's kind and count, each usable once per player.</summary>
 		public static readonly Dictionary<string, KeyValuePair<string, int>> Coupons = new Dictionary<string, KeyValuePair<string, int>> {
 			{ "WELCOME100", new KeyValuePair<string, int>("cash", 100) }, { "GOLD2000", new KeyValuePair<string, int>("gold", 2000) } };
+		/// <summary>How a rune draw picks the grade, in weights for grades 1 to 5: the gold gacha and the
+		/// gold ticket low grades, the cash ones every grade, the 5-star ticket grade 5 (Language 1614).</summary>
+		public static readonly Dictionary<string, int[]> RuneGrades = new Dictionary<string, int[]> {
+			{ "gold", new[] { 60, 30, 10, 0, 0 } }, { "runegold", new[] { 60, 30, 10, 0, 0 } },
+			{ "cash", new[] { 40, 30, 18, 9, 3 } }, { "runecash", new[] { 40, 30, 18, 9, 3 } }, { "rune5", new[] { 0, 0, 0, 0, 1 } } };
 	}
 
 	public partial class Handlers
@@ -257,7 +262,7 @@ namespace GameServerStandIn
 				case "goldskull": u.Add("daily_count", count); return "goldskull_" + u.S("daily_count") + "_" + u.S("daily_counttime");
 				case "whiteskull": u.Add("ai_count", count); return "whiteskull_" + u.S("ai_count") + "_" + u.S("ai_counttime");
 				case "rune6": case "rune5": case "runegold": case "runecash":
-					return string.Join("|", Enumerable.Range(0, Math.Max(1, count)).Select(i => { Rune n = NewRune(u); return kind + "#" + n.Uid + "&" + n.Name + "&" + n.S1 + "&" + n.S2; }));
+					return string.Join("|", Enumerable.Range(0, Math.Max(1, count)).Select(i => { Rune n = NewRune(u, kind); return kind + "#" + n.Uid + "&" + n.Name + "&" + n.S1 + "&" + n.S2; }));
 				case "itemgacha":
 					return "itemgacha#" + string.Join("&", Enumerable.Range(0, Math.Max(1, count)).Select(i => { string it = RandomItem(); u.AddItem(it, 1); return it + "_1"; }));
 				case "battleshield":
@@ -288,10 +293,17 @@ namespace GameServerStandIn
 			return p;
 		}
 
-		/// <summary>A rune drawn from the public rune tables (those that appear) with bare sockets.</summary>
-		Rune NewRune(User u)
+		/// <summary>A rune drawn from the public rune tables (those that appear) with bare sockets: a grade
+		/// by the draw's weights (Rules.RuneGrades, by the gacha's price kind or the ticket), then one
+		/// rune of that grade.</summary>
+		Rune NewRune(User u, string kind = "cash")
 		{
-			List<string> names = tables.RowsOf("runeinfo_public").Where(x => Tables.Int(x, "appearPer", 0) > 0).Select(x => x["key"]).ToList();
+			List<Dictionary<string, string>> rows = tables.RowsOf("runeinfo_public").Where(x => Tables.Int(x, "appearPer", 0) > 0).ToList();
+			int[] weights = Rules.RuneGrades.TryGetValue(kind, out int[] w) ? w : Rules.RuneGrades["cash"];
+			int[] grades = Enumerable.Range(1, 5).Where(g => weights[g - 1] > 0 && rows.Any(x => Tables.Int(x, "grade", 0) == g)).ToArray();
+			int pick = grades.Length > 0 ? random.Next(grades.Sum(g => weights[g - 1])) : 0;
+			int grade = grades.FirstOrDefault(g => (pick -= weights[g - 1]) < 0);
+			List<string> names = rows.Where(x => Tables.Int(x, "grade", 0) == grade).Select(x => x["key"]).ToList();
 			string name = names.Count > 0 ? names[random.Next(names.Count)] : "GW_CALL";
 			string[] codes = { "ATK", "DEF", "SUP" };
 			Rune r = new Rune { Uid = store.NextId(), Name = name, S1 = codes[random.Next(3)], S2 = codes[random.Next(3)] };

@@ -255,6 +255,67 @@ public class SmithTests
 		}
 	}
 
+	[Fact]
+	public void ARuneDrawnAtTheGacha_WornByItsSoldier_ActsInStageOne()
+	{
+		using (GameRun run = new GameRun())
+		{
+			string place = BootAndBuild(run, "blackplace");
+			User me = run.Me;
+			// The shop's rune gacha draws a rune of the public tables for 100 cash.
+			GameRun.Click("mainicon_shop");
+			GameRun.Click("menu_gacharune");
+			GameRun.Click("menu_special");
+			GameRun.Click("btn_startgacha");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Count == 3, "the rune drawn");
+			Assert.Equal(0, SaveLoadManager.Instance.GetProperty("cash"));
+
+			// The gold gacha's six runes, for the gold that the mines bring in time, until one for a soldier of the
+			// army that is always on (its stats, read as the soldier comes out); the rest deleted.
+			string[] army = { "shieldelemental", "goblinwarrior", "skeletonarcher" };
+			System.Func<string, bool> fits = n => { DataBase._tagRuneInfo i = DataBase.Instance.runeInfoList[n];
+				return army.Contains(i.solidier) && i.cooltime == 0 && (i.attritype[0] == "power_p" || i.attritype[0] == "atspeed_p"); };
+			string uid;
+			lock (run.Store) uid = me.Runes.Where(r => fits(r.Name)).Select(r => r.Uid).FirstOrDefault();
+			for (int draw = 0; uid == null && draw < 100; draw++)
+			{
+				lock (run.Store) me.Add("gold", 50000);
+				run.Post("RUNE/addGachaRune.php", "cashkind", "gold", "price", "50000", "gachacount", "6", "isShop", "1", "istuto", "0");
+				string others;
+				lock (run.Store) uid = me.Runes.Skip(3).Where(r => fits(r.Name)).Select(r => r.Uid).FirstOrDefault();
+				lock (run.Store) others = string.Join("|", me.Runes.Skip(3).Where(r => r.Uid != uid).Select(r => r.Uid));
+				run.Post("RUNE/deleteRune.php", "index", others);
+			}
+			Assert.NotNull(uid);
+			string name;
+			lock (run.Store) name = me.Runes.Single(r => r.Uid == uid).Name;
+			DataBase._tagRuneInfo rune = DataBase.Instance.runeInfoList[name];
+			Assert.DoesNotContain(name, new[] { "BLOW1", "BLOW2", "DEFENCESMASH1", "EYESTAB1" });
+
+			// Worn by its soldier at the black place.
+			Reload(run, "blackplace", place, 1);
+			Player.Frames(30);
+			GameRun.Click(place, "tile");
+
+			GameRun.Click("buildInfoIcon2");
+			GameRun.RunUntil(() => Player.FindActive(uid) != null, "the rune's row");
+			GameRun.Click(uid);
+			GameRun.Click("panel_viewrune", "btn_close");
+			GameRun.Click("equip0");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.GetEquipRune(rune.solidier, 0) == name, "the rune worn");
+
+			// In stage 1 that soldier comes out with the rune's power or attack speed.
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameManager game = GameRun.ToTheBattle();
+			GameRun.RunUntil(() => !game.readying, "the countdown");
+			BaseSolidier soldier = null;
+			GameRun.RunUntil(() => { GameRun.PlayBattle(); soldier = game.solidierMng.aliveSolidierScriptList.OfType<BaseSolidier>().FirstOrDefault(s => s.monNameStr == rune.solidier); return soldier != null; }, "the soldier out");
+			Assert.Equal(name, soldier.equiprune[0]);
+			Assert.Equal(rune.attrivalue[0], rune.attritype[0] == "power_p" ? soldier.runepower_per : soldier.rune_attackterm_per, 4);
+		}
+	}
+
 	/// <summary>The rune pop-up's last two rows (the options after its stats): their titles.</summary>
 	static string[] Options()
 	{
