@@ -26,7 +26,7 @@ namespace GameServerStandIn
 		};
 
 		/// <summary>Blank sound clips in each sound pack: up to the highest clip number the game plays.</summary>
-		static readonly Dictionary<string, int> SoundClips = new Dictionary<string, int> { { "sound_bgm", 9 }, { "sound_voice", 57 }, { "sound_effect", 117 } };
+		static readonly Dictionary<string, int> SoundClips = new Dictionary<string, int> { { "sound_bgm", 9 }, { "sound_voice", 77 }, { "sound_effect", 117 } };
 
 		static readonly string[] Soldiers = { "shieldelemental", "goblinwarrior", "skeletonarcher", "goblinbig", "gabbywarrior", "goblinmagic", "mummybig", "reapermagic" };
 		static readonly string[] Monsters = {
