@@ -267,8 +267,10 @@ public class SmithTests
 			GameRun.Click("menu_gacharune");
 			GameRun.Click("menu_special");
 			GameRun.Click("btn_startgacha");
-			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Count == 3, "the rune drawn");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Count == 3 && Player.FindActive("btn_closeGacha") != null, "the rune drawn");
 			Assert.Equal(0, SaveLoadManager.Instance.GetProperty("cash"));
+			GameRun.Click("btn_closeGacha");
+			Player.Back();
 
 			// The gold gacha's six runes, for the gold that the mines bring in time, until one for a soldier of the
 			// army that is always on (its stats, read as the soldier comes out); the rest deleted.
@@ -294,9 +296,10 @@ public class SmithTests
 
 			// Worn by its soldier at the black place.
 			Reload(run, "blackplace", place, 1);
-			Player.Frames(30);
+			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Any(r => r.uid == uid), "the runes loaded");
+			Player.Frames(60);
 			GameRun.Click(place, "tile");
-
+			GameRun.RunUntil(() => Player.FindActive("buildInfoIcon2") != null, "the black place's menu");
 			GameRun.Click("buildInfoIcon2");
 			GameRun.RunUntil(() => Player.FindActive(uid) != null, "the rune's row");
 			GameRun.Click(uid);
