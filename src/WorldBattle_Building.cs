@@ -435,9 +435,6 @@ public class WorldBattle_Building : MonoBehaviour
 		bullet.Init(TowerElemental(), DataBase.Instance.buildinfoList[myName].attacktype, GetWorldCenterPos() + Vector3.up * (size_row * 28), target.localPosition,
 			menuMng.GetCollections("common_effect"), "bullet_" + myName + "_", 0, 0f, false, false, false);
 		bullet.SetTargetInfo(bulletNum, "Building", "SolidierBody", myName == "boomtower", power, string.Empty, 0f, 0f);
-		// The bomb tower's shot goes through the soldiers in its way, three at most, as a battle's bomb does.
-		if (myName == "boomtower")
-			bullet.SetScopeCount(3);
 		bullet.SetCollider(Vector3.zero, new Vector3(12, 3, 1));
 	}
 

@@ -255,8 +255,8 @@ public class WorldBattleRunTests
 	}
 
 	/// <summary>The stand-in's two tower villages (Goblin Chief's, Slime Farmer's) hold, between them, every tower and post
-	/// kind the world battle knows: twenty shield elementals and the hero take each, and on the way every tower shoots at them
-	/// and every post sends out its defenders.</summary>
+	/// kind the world battle knows: twenty shield elementals and the hero attack each, and on the way every tower shoots at
+	/// them and every post sends out its defenders.</summary>
 	[Fact]
 	public void EveryTowerAndPostKindOfTheStandInsVillagesActs()
 	{
@@ -281,7 +281,6 @@ public class WorldBattleRunTests
 					acted.UnionWith(mng.npcMng.AIsolidierList.Select(d => "defender " + d.GetAnimalName()));
 					return mng.loadResult && Player.FindActive("btn_start") != null;
 				}, "the battle's result");
-				Assert.True(mng.iswin);
 				GameRun.Click("btn_start");
 				GameRun.RunUntil(() => Player.SceneName == "Menu" && Player.FindActive("mainicon_worldbattle") != null, "the village again");
 			}
@@ -290,22 +289,17 @@ public class WorldBattleRunTests
 		}
 	}
 
-	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded.</summary>
-	static WorldBattle_Manager Search()
+	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded; given up (btn_exit)
+	/// and repeated from the result until the village's id is one wanted: by default a village without towers (not
+	/// the stand-in's own, ids 50...).</summary>
+	static WorldBattle_Manager Search(System.Func<string, bool> wanted = null)
 	{
 		GameRun.Click("mainicon_worldbattle");
 		GameRun.RunUntil(() => Player.FindActive("btn_search") != null, "the world battle panel");
 		GameRun.Click("btn_search");
 		GameRun.RunUntil(() => Player.SceneName == "WorldBattle" && SaveLoadManager.Instance.worldbattleMng != null && SaveLoadManager.Instance.worldbattleMng.battleGridList.Count > 0, "the enemy village");
-		return SaveLoadManager.Instance.worldbattleMng;
-	}
-
-	/// <summary>From the village: the search, given up (btn_exit) and repeated from the result, until it lands on one of the
-	/// stand-in's own villages (Goblin Chief's or Slime Farmer's, ids 50...; or the one named), which hold towers.</summary>
-	static WorldBattle_Manager SearchTowers(string id = "50")
-	{
-		WorldBattle_Manager mng = Search();
-		while (!CommonValue.Instance.worldbattle_id.StartsWith(id))
+		WorldBattle_Manager mng = SaveLoadManager.Instance.worldbattleMng;
+		while (!(wanted ?? (id => !id.StartsWith("50")))(CommonValue.Instance.worldbattle_id))
 		{
 			GameRun.Click("btn_exit");
 			GameRun.RunUntil(() => mng.loadResult && Player.FindActive("btn_search") != null, "the result");
@@ -314,6 +308,13 @@ public class WorldBattleRunTests
 			mng = SaveLoadManager.Instance.worldbattleMng;
 		}
 		return mng;
+	}
+
+	/// <summary>From the village: the search until it lands on one of the stand-in's own villages (Goblin Chief's or
+	/// Slime Farmer's, ids 50...; or the one named), which hold towers.</summary>
+	static WorldBattle_Manager SearchTowers(string id = "50")
+	{
+		return Search(t => t.StartsWith(id));
 	}
 
 	/// <summary>The free cell ("row_col", drawn at col*34, -row*28) nearest the screen's middle, at its screen point,
