@@ -88,6 +88,17 @@ static partial class Scenes
 		mail.root_mail = Child(panel, "root_mail", typeof(UIScrollView)).transform;
 		Elements(mail, "item_realobj", 10);
 		Elements(mail, "item_gachaani", 10);
+		// The reveal (popup_gacha) holds the cards: a touch turns one over (ClickGachaCard reads its index after the
+		// name's first ten letters, gachacard_N), and its close.
+		Put(mail, "popup_gacha", Child(panel, "popup_gacha"));
+		for (int i = 0; i < 10; i++)
+		{
+			mail.item_gachaani[i].name = "gachacard_" + i;
+			mail.item_gachaani[i].transform.SetParent(mail.popup_gacha.transform, false);
+			mail.item_realobj[i].transform.SetParent(mail.popup_gacha.transform, false);
+			Sends(mail.item_gachaani[i].gameObject, panel, "ClickGachaCard");
+		}
+		Put(mail, "gacha_closebtn", Button(mail.popup_gacha, "btn_gachaclose", panel, "CloseGachaPopup").gameObject);
 		GameObject row = Resources.Load("UI/mailitem") as GameObject;
 		row.transform.Find("back_check").GetComponent<UIButtonMessage>().functionName = "ClickCheckMail";
 		row.transform.Find("icon").GetComponent<UIButtonMessage>().functionName = "ViewMailItem";

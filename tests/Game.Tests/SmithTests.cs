@@ -325,6 +325,12 @@ public class SmithTests
 			GameRun.RunUntil(() => SaveLoadManager.Instance.runeInven.Count == 3, "the rune drawn");
 			SaveLoadManager._tagRuneInven rune = SaveLoadManager.Instance.runeInven[2];
 			DataBase._tagRuneInfo info = DataBase.Instance.runeInfoList[rune.name];
+			// Its card, face down in the reveal, turned over shows its name; the reveal closed.
+			GameRun.Click("gachacard_0");
+			GameRun.RunUntil(() => Player.FindActive("item_realobj0") != null, "the card turned over");
+			Assert.Equal(info.runename, Player.FindActive("item_realobj0").transform.Find("label_name").GetComponent<UILabel>().text);
+			GameRun.Click("btn_gachaclose");
+			Assert.Null(Player.FindActive("popup_gacha"));
 			// A soldier's own rune (its name tells its soldier: GW_ the goblin warrior's ...).
 			Assert.Contains(rune.name.Split('_')[0], new[] { "SH", "GW", "SK", "GABY", "GB", "GM", "MM", "RP" });
 			lock (run.Store) Assert.Contains(run.Me.Runes, r => r.Uid == rune.uid && r.Name == rune.name);
