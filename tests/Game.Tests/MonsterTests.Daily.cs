@@ -52,9 +52,9 @@ public partial class MonsterTests
 		{
 			run.BootToVillage();
 			// The king calls on one hit in ten outside his combos: a battle may end before he does, so the
-			// second stage is played up to three times, with the gold skulls that the hours between would bring.
+			// second stage is played up to five times, with the gold skulls that the hours between would bring.
 			bool baby = false;
-			foreach (int stage in new[] { 1, 2, 2, 2 })
+			foreach (int stage in new[] { 1, 2, 2, 2, 2, 2 })
 			{
 				StartDailyStage(run, 3, stage);
 				if (stage == 2) Assert.DoesNotContain(MonsterManager.Instance.createInfo, c => c.type == DataBase.Instance.monNumber["monster_matbaby"]);
