@@ -33,21 +33,11 @@ namespace UnityEngine
 		/// <summary>Loads the first scene at once; frames then run with Frame.</summary>
 		public static void Start(string firstScene) { LoadSceneNow(firstScene); }
 
-		/// <summary>One frame: Start, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy, scene loading.</summary>
+		/// <summary>One frame: Start, Update, Invoke, coroutines, LateUpdate, Start, contacts, end of frame, Destroy, scene loading.</summary>
 		public static void Frame()
 		{
 			Time.BeginFrame();
-			// What a Start makes (a copied prefab) starts in the same frame, before the first Update.
-			for (bool any = true; any; )
-			{
-				any = false;
-				foreach (MonoBehaviour mb in behaviours.ToArray())
-					if (!mb.started && mb.awoken && !mb.destroyed && mb.isActiveAndEnabled)
-					{
-						mb.started = any = true;
-						if (Messages.Life(mb, "Start") is System.Collections.IEnumerator routine) mb.StartCoroutine(routine);
-					}
-			}
+			StartPending();
 			Send("FixedUpdate");
 			Send("Update");
 			foreach (Invocation i in invokes.ToArray())
@@ -59,6 +49,7 @@ namespace UnityEngine
 			}
 			Coroutine.RunAll(false);
 			Send("LateUpdate");
+			StartPending(); // what was switched on or made this frame: Start before a contact reaches it, as in Unity
 			Physics.Contacts(objects);
 			inEndOfFrame = true;
 			Coroutine.RunAll(true);
@@ -77,6 +68,22 @@ namespace UnityEngine
 		}
 
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
+
+		/// <summary>Start on every awake, enabled script that hasn't had it; what a Start makes (a copied prefab)
+		/// starts too, before the first Update.</summary>
+		static void StartPending()
+		{
+			for (bool any = true; any; )
+			{
+				any = false;
+				foreach (MonoBehaviour mb in behaviours.ToArray())
+					if (!mb.started && mb.awoken && !mb.destroyed && mb.isActiveAndEnabled)
+					{
+						mb.started = any = true;
+						if (Messages.Life(mb, "Start") is System.Collections.IEnumerator routine) mb.StartCoroutine(routine);
+					}
+			}
+		}
 
 		static void Send(string message)
 		{
