@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -41,14 +40,14 @@ sealed class GameRun : IDisposable
 		Player.Start("SplashDummy");
 	}
 
-	/// <summary>Runs frames until the condition holds; the requests run on other threads, so each
+	/// <summary>Runs frames until the condition holds, at most 30000 (some 17 minutes of game time; the longest
+	/// battle of the tests took 6305), however slow the machine; the requests run on other threads, so each
 	/// frame leaves them a moment.</summary>
 	public static void RunUntil(Func<bool> done, string what)
 	{
-		Stopwatch watch = Stopwatch.StartNew();
-		while (!done())
+		for (int frame = 0; !done(); frame++)
 		{
-			Assert.True(watch.Elapsed < TimeSpan.FromSeconds(180), "timed out waiting for " + what + " in scene " + Player.SceneName);
+			Assert.True(frame < 30000, "timed out waiting for " + what + " in scene " + Player.SceneName);
 			Player.Frame();
 			Thread.Sleep(1);
 		}
