@@ -13,8 +13,6 @@ static partial class Scenes
 		// The message popup stands hidden until a message opens it (the back key closes it first).
 		Set(menu, "popup_window", Root("popup_window"));
 		menu.popup_window.SetActive(false);
-		// Its message, which each message sets.
-		Set(menu, "label_window", Child(menu.popup_window, "label_window", typeof(UILabel)).GetComponent<UILabel>());
 		// Its blue button, whose functions close it as their button's parent (AiBattle.StartFreeRefresh).
 		Set(menu, "popup_window_btn_blue", Button(menu.popup_window, "popup_window_btn_blue", null, null).gameObject);
 		GameObject list = Resources.Load("UI_MENU/BUILD") as GameObject;
