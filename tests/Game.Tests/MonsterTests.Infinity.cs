@@ -54,9 +54,9 @@ public partial class MonsterTests
 		}
 	}
 	/// <summary>Infinity floor 1's springs, laid on the soldiers' way: a soldier walking onto one (his shadow on its box) is
-	/// thrown back, the spring playing (its box off meanwhile); its prefab and the soldiers' shadows held no box.</summary>
+	/// thrown (up and some 20 points forward in this dungeon), the spring playing (its box off meanwhile); its prefab and the soldiers' shadows held no box.</summary>
 	[Fact]
-	public void OnInfinityFloorOne_ASpringThrowsBackTheSoldierWhoWalksOntoIt()
+	public void OnInfinityFloorOne_ASpringThrowsTheSoldierWhoWalksOntoIt()
 	{
 		using (GameRun run = new GameRun())
 		{
