@@ -359,9 +359,8 @@ public class AiBattle : MonoBehaviour
 
 			if(!CommonValue.isStringNull(solarr[4]))
 			{
-				// float.Parse uses the current culture, so the decimal separator depends on the
-				// device locale.
-				rune1_value1[solnum] = float.Parse(solarr[4]);
+				// float.Parse uses the invariant culture, so the decimal separator is always a dot.
+				rune1_value1[solnum] = float.Parse(solarr[4], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else
 			{
@@ -379,7 +378,7 @@ public class AiBattle : MonoBehaviour
 
 			if(!CommonValue.isStringNull(solarr[6]))
 			{
-				rune1_value2[solnum] = float.Parse(solarr[6]);
+				rune1_value2[solnum] = float.Parse(solarr[6], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else
 			{
@@ -399,7 +398,7 @@ public class AiBattle : MonoBehaviour
 
 			if(!CommonValue.isStringNull(solarr[9]))
 			{
-				rune2_value1[solnum] = float.Parse(solarr[9]);
+				rune2_value1[solnum] = float.Parse(solarr[9], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else
 			{
@@ -417,7 +416,7 @@ public class AiBattle : MonoBehaviour
 
 			if(!CommonValue.isStringNull(solarr[11]))
 			{
-				rune2_value2[solnum] = float.Parse(solarr[11]);
+				rune2_value2[solnum] = float.Parse(solarr[11], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else
 			{
