@@ -71,9 +71,10 @@ public class AirLower : BasePet
 		}else{
 			if(DataBase.Instance.selectstage=="stage"||DataBase.Instance.selectstage=="daily"||DataBase.Instance.selectstage=="infinity"){
 				// In stage, daily and infinity modes a bat within range is targeted first, and the
-				// list scan still runs over whatever aiTempList already holds.
+				// list scan is then skipped.
 				if(MonsterManager.Instance.SearchBat(allPosition, range)<range){
 					targetObj=MonsterManager.Instance.batObj;
+					return;
 				}else{
 					aiTempList=MonsterManager.Instance.AliveMonsterList;
 				}
