@@ -56,6 +56,7 @@ public class AlertAnimation : MonoBehaviour
 
 	public void StartFinish()
 	{
+		start = false;
 		finish = true;
 	}
 
