@@ -73,9 +73,10 @@ public partial class AudioManager : MonoBehaviour
 
 		GameObject p_Obj = null;
 
-		// Any tag other than "effect", including "voice", targets the BGM group here.
+		// Any tag other than "effect" or "voice" targets the BGM group here.
 		switch(tag){
 		case "effect":
+		case "voice":
 			p_Obj = childSound[EFFECT];
 			break;
 		default:
