@@ -116,6 +116,8 @@ public class BasePet : MonoBehaviour
 			attackPossible = false;
 		} else {
 			attackPossible = true;
+			CancelInvoke("AttackPossible");
+			callAtkPossible = false;
 			// Releasing the lock must re-arm the cooldown, or attackPossible could be cleared
 			// again with no Invoke pending to set it.
 			SePettAttackPossibleInit();
