@@ -3019,15 +3019,15 @@ public class BaseUnit : MonoBehaviour
 		}
 
 		tempDefence = 1;
-		// The magic branch mixes in buff_def_per, and the physical branch below mixes in
-		// buff_mdef_per.
+		// The magic branch mixes in buff_mdef_per, and the physical branch below mixes in
+		// buff_def_per.
 		if(_attackType == "m" && !_egnoremdef && !IsBuff(UnitBuffType.CHANGE_MDEF_POWER)) {
 			// Final multiplier is a product of independent reductions, each as (1 - fraction).
 			// Example: mdef 0.2, rune 0.1, everything else 0 gives 0.8 * 0.9 = 0.72 of the
 			// incoming damage. Any factor of 1 or more drives the product to zero or below.
-			tempDefence = (1-mdef) * ((1-rune_mdef_per)*(1-potion_mdef)*(1-guild_mdef_per)*(1-(buff_damagereduce_per + buff_def_per))*(1- (_tempReduce + damagereduction))*(1-_elementalReduce));
+			tempDefence = (1-mdef) * ((1-rune_mdef_per)*(1-potion_mdef)*(1-guild_mdef_per)*(1-(buff_damagereduce_per + buff_mdef_per))*(1- (_tempReduce + damagereduction))*(1-_elementalReduce));
 		}else if(_attackType == "p" && !_egnoredef && !IsBuff(UnitBuffType.CHANGE_DEF_POWER)) {
-			tempDefence = (1-def) * ((1-rune_def_per)*(1-potion_def)*(1-guild_def_per)*(1-(buff_damagereduce_per + buff_mdef_per))*(1- (_tempReduce + damagereduction))*(1-_elementalReduce));
+			tempDefence = (1-def) * ((1-rune_def_per)*(1-potion_def)*(1-guild_def_per)*(1-(buff_damagereduce_per + buff_def_per))*(1- (_tempReduce + damagereduction))*(1-_elementalReduce));
 		}
 		float _passingreduce = 0;
 		if(attacker != null) {
@@ -3038,14 +3038,13 @@ public class BaseUnit : MonoBehaviour
 			}
 		}
 		isHitChange = false;
-		// A zero multiplier skips defence entirely, so full reduction ends up doing unreduced
-		// damage plus penetration rather than none.
+		// A zero multiplier means full reduction, so no damage is dealt.
 		if(tempDefence != 0) {
 			// Penetration scales the already-reduced damage up. Example: 100 damage, multiplier
 			// 0.5, pass 0.2 gives 100 * 0.5 * 1.2 = 60.
 			_damage *= tempDefence * (1f + _passingreduce);
 		}else {
-			_damage *= 1f + _passingreduce;
+			_damage = 0;
 		}
 		// Damage at or below zero is clamped and shown as the text label instead of a number.
 		if(_damage <= 0) {
@@ -3086,10 +3085,9 @@ public class BaseUnit : MonoBehaviour
 			effect.SetActive(false);
 			hp -= _damage;
 			ishitnext = false;
-			// This runs after the subtraction, so it compares the remaining hp against the damage.
-			// Example: hp 100, damage 60 leaves 40 <= 60 and triggers. The survival runes
-			// therefore fire on heavy hits, not only lethal ones, and each is consumed once.
-			if(hp <= _damage) {
+			// This runs after the subtraction, so the survival runes fire only on lethal hits,
+			// and each is consumed once.
+			if(hp <= 0) {
 				if(isTemper) {
 					isTemper = false;
 					hp = 1;
