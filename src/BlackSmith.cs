@@ -485,16 +485,20 @@ public class BlackSmith : MonoBehaviour
     int GetAllTime()
     {
         int alltime = 0;
+        bool first = true;
 
         for (int i = 0; i < SaveLoadManager.Instance.scrollWaitList.Count; i++)
         {
+            if (SaveLoadManager.Instance.scrollWaitList[i].buildindex != buildIndex) continue;
+
             tempStr = SaveLoadManager.Instance.scrollWaitList[i].itemname;
             tempcount = SaveLoadManager.Instance.scrollWaitList[i].count;
 
-            // Entry 0 is taken to be the one in progress, so one of its copies is counted through
-            // viewSec and not through smithtime.
-            if (i == 0)
+            // This building's first entry is taken to be the one in progress, so one of its copies
+            // is counted through viewSec and not through smithtime.
+            if (first)
             {
+                first = false;
                 tempcount--;
                 alltime += viewSec;
             }
@@ -1649,6 +1653,7 @@ public class BlackSmith : MonoBehaviour
         if (SaveLoadManager.Instance.nowSmithLabName == string.Empty)
         {
             Init_Scroll();
+            return;
         }
 
         tempName = SaveLoadManager.Instance.nowSmithLabName;
