@@ -733,6 +733,7 @@ public class Book : MonoBehaviour {
 							}
 						}
 					}
+					Init2();
 				}
 			}else{
 				BackGround.Instance.OpenPopup(Language.Instance.GetText(208) + "C002 (6) \n\n" + Language.Instance.GetText(209), "exit");
