@@ -580,7 +580,7 @@ public class Boss_Bee : BaseMonster {
 		tweenPos.PlayForward();
 		// With a zero-length tween the finish callback is not relied on; the next pattern is
 		// started directly.
-		if (pos == dirPos) {
+		if (!isRun && pos == dirPos) {
 			walktype = -1;
 			PlayNextPattern ();
 		}
@@ -811,6 +811,8 @@ public class Boss_Bee : BaseMonster {
 	private void FinishHold() {
 		StopCoroutine("GrogyAni");
 		waterballeffect.gameObject.SetActive(false);
+		if (state == MonState.DEAD)
+			return;
 		SetClearAttack();
 		SetClearWalk();
 		SelectWalkType(1);
