@@ -746,6 +746,9 @@ public class Boss_Doctor : BaseMonster
 		SetClearAttack();
 		SetClearWalk();
 		
+		if( state == MonState.DEAD )
+			return;
+		
 		SelectWalkType( 3 );
 	}
 	
