@@ -936,6 +936,8 @@ public class Boss_Gabby : BaseMonster
 	{
 		StopCoroutine("GrogyAni");
 		waterballeffect.gameObject.SetActive (false);
+		if (state == MonState.DEAD)
+			return;
 		SetClearAttack ();
 		SetClearWalk ();
 		SelectWalkType (1);
