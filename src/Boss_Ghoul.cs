@@ -741,6 +741,7 @@ public class Boss_Ghoul : BaseMonster
         isIceMagician = true;
         iceMagicianCount = 0;
         Invoke("IceMagician_Damage", 0.5f);
+        buneiceBomb = null;
 
         bulletNum = GameManager.Instance.bulletMng.ActiveBullet("boom");
         if (bulletNum != -1)
@@ -815,9 +816,12 @@ public class Boss_Ghoul : BaseMonster
     /// </summary>
     void StopIceMagician()
     {
-        // buneiceBomb was set by the last IceMagicianAni that got a pooled bullet. If none was
-        // free, this refers to an older or unset bomb.
-        buneiceBomb.SetCloseLooping();
+        // buneiceBomb is cleared by each IceMagicianAni and set only when a pooled bullet was
+        // free.
+        if (buneiceBomb != null)
+        {
+            buneiceBomb.SetCloseLooping();
+        }
         isIceMagician = false;
         nextAttack = -1;
         nextAttackComplete = false;
@@ -1990,13 +1994,13 @@ public class Boss_Ghoul : BaseMonster
         }
 
         // The first hit during the summon cancels it and deals no damage. nextAttackComplete =
-        // true stops SelectAttack from drawing a new set on this pass.
+        // false lets SelectAttack draw a new set afterwards.
         if (isCallGhoul)
         {
             isCallGhoul = false;
 
             nextAttack = -1;
-            nextAttackComplete = true;
+            nextAttackComplete = false;
             
             nextState = MonState.BREATH;
             return;
