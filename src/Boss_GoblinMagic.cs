@@ -458,6 +458,7 @@ public class Boss_GoblinMagic : BaseMonster
     {
         isFireMagician = true;
         Invoke("FireMagician_Damage", 0.5f);
+        bunefireBomb = null;
         bulletNum = GameManager.Instance.bulletMng.ActiveBullet("boom");
         if (bulletNum != -1)
         {
@@ -509,7 +510,10 @@ public class Boss_GoblinMagic : BaseMonster
     private void StopFireMagician()
     {
         // bunefireBomb is only assigned when a bullet was free in FireMagicianAni.
-        bunefireBomb.SetCloseLooping();
+        if (bunefireBomb != null)
+        {
+            bunefireBomb.SetCloseLooping();
+        }
         isFireMagician = false;
         nextAttack = -1;
         nextAttackComplete = false;
@@ -910,7 +914,10 @@ public class Boss_GoblinMagic : BaseMonster
         waterballeffect.gameObject.SetActive(false);
         SetClearAttack();
         SetClearWalk();
-        SelectWalkType(1);
+        if (state != MonState.DEAD)
+        {
+            SelectWalkType(1);
+        }
     }
 
     public override bool ChangeKnockBack()
