@@ -1193,6 +1193,7 @@ public class Boss_IckySlime : BaseMonster
 		if (col.CompareTag("Player")) {
 			helloPlayer = true;
 			CancelInvoke ("FinishStraightWalk");
+			CancelInvoke ("SetStraightWalk");
 			// Touching the player ends forward-only walking and restarts the 10-second cycle.
 			FinishStraightWalk ();
 		}
