@@ -783,6 +783,7 @@ public class Boss_Mummy : BaseMonster
 		if (hitchar)
 		{
 			dirPos = new Vector3(640 - (rand * 55), GameManager.Instance.solidierTrackY[rand2], 0);
+			walktype = TRACKMOVE_UP;
 			findOK = false;
 			nextState = BaseUnit.MonState.WALK;
 		}
@@ -1249,6 +1250,11 @@ public class Boss_Mummy : BaseMonster
 		StopCoroutine("GrogyAni");
 		
 		waterballeffect.gameObject.SetActive(false);
+
+		if (state == BaseUnit.MonState.DEAD)
+		{
+			return;
+		}
 
 		SetClearAttack();
 		SetClearWalk();
