@@ -788,6 +788,8 @@ public class Boss_Slime : BaseMonster {
 	{
 		StopCoroutine ("GrogyAni");
 		waterballeffect.gameObject.SetActive (false);
+		if (state == MonState.DEAD)
+			return;
 		SetClearAttack ();
 		SetClearWalk ();
 		SelectWalkType (1);
