@@ -295,9 +295,9 @@ public class BuildManager : MonoBehaviour
                 isUpgrade = false;
             }
 
-            // The delete lookup key is made from the level that GetBuildingLevel returns for this
-            // sprite and code.
-            if (SaveLoadManager.Instance.decoDeleteList.ContainsKey(_sprite + "_" + SaveLoadManager.Instance.GetBuildingLevel(_sprite, code)))
+            // The delete lookup key is made from the sprite and code, as for the upgrade check
+            // above.
+            if (SaveLoadManager.Instance.decoDeleteList.ContainsKey(_sprite + "_" + code))
             {
                 isDelete = true;
             }
