@@ -1461,7 +1461,10 @@ public class BuildUpgrade : MonoBehaviour {
 		if(nowCash <= SaveLoadManager.Instance.GetProperty("gold"))
 		{
 			// 돈이 있으면 시작하자.
-			menuMng.DeleteDeco(true,0,0,DataBase.Instance.treeDeleteList[int.Parse(SaveLoadManager.Instance.GetSaveData("deletetree"))+1].time);
+			if(DataBase.Instance.treeDeleteList.ContainsKey(int.Parse(SaveLoadManager.Instance.GetSaveData("deletetree"))+1))
+				menuMng.DeleteDeco(true,0,0,DataBase.Instance.treeDeleteList[int.Parse(SaveLoadManager.Instance.GetSaveData("deletetree"))+1].time);
+			else
+				menuMng.DeleteDeco(true,0,0,0);
 		}
 		else
 		{
@@ -1480,7 +1483,7 @@ public class BuildUpgrade : MonoBehaviour {
 		if(SaveLoadManager.Instance.decoDeleteList.ContainsKey(myType+"_"+myCode))
 		{
 			totalSec = (int)(DataBase.Instance.serverTime - SaveLoadManager.Instance.decoDeleteList[myType+"_"+myCode]).TotalSeconds;
-			tempTime = DataBase.Instance.treeDeleteList[int.Parse(SaveLoadManager.Instance.GetSaveData("deletetree"))+1].time;
+			tempTime = DataBase.Instance.treeDeleteList[SaveLoadManager.Instance.buildingList[myType+"_"+myCode].level].time;
 			tempTime = tempTime - totalSec;
 			nowCash = menuMng.GetNowCompleteCash(tempTime);
 			
@@ -1517,6 +1520,7 @@ public class BuildUpgrade : MonoBehaviour {
 			lackGold = 0;
 			needGold = 0;
 			tempTime = 1;
+			nowCash = menuMng.GetNowCompleteCash(tempTime);
 			ClickNowDelete_Res();
 		}
 	}
@@ -1611,7 +1615,7 @@ public class BuildUpgrade : MonoBehaviour {
 
 	/// <summary>
 	/// Countdown for a running removal. This path indexes treeDeleteList by the building's saved
-	/// level, not by the removal count used elsewhere.
+	/// level, which holds the removal's tier from when it started.
 	/// </summary>
 	private void SetCheckDeleteTime()
 	{
