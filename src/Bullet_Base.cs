@@ -781,6 +781,7 @@ public class Bullet_Base : MonoBehaviour
 		}
 
 		tornadoList.Clear();
+		puddleList.Clear();
 		puddleDamageList.Clear();
 
 		GameManager.Instance.bulletMng.DeleteBullet(myNum, this);
