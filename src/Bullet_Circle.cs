@@ -337,18 +337,20 @@ public class Bullet_Circle : Bullet_Base {
 					}
 					if(isDamagePuddle)
 					{
-						// This path does not check for -1 the way the whirl path above does.
+						// This path checks for -1 the way the whirl path above does.
 						bulletNum = GameManager.Instance.bulletMng.ActiveBullet("boom");
-						Bullet_Bomb bullet_bomb = GameManager.Instance.bulletMng.GetBulletBomb(bulletNum);
-						bullet_bomb.Init (elemental, attackType, null, this.transform.localPosition, Vector3.zero, GameManager.Instance.GetAtlas("common_effect"), "puddle_", 20, 0.12f, false, false, false);
-						bullet_bomb.SetTargetInfo (bulletNum, whosType, targetType, true, 0, "DamagePuddle", damagepuddlepower, damagepuddletime);
+						if(bulletNum != -1){
+							Bullet_Bomb bullet_bomb = GameManager.Instance.bulletMng.GetBulletBomb(bulletNum);
+							bullet_bomb.Init (elemental, attackType, null, this.transform.localPosition, Vector3.zero, GameManager.Instance.GetAtlas("common_effect"), "puddle_", 20, 0.12f, false, false, false);
+							bullet_bomb.SetTargetInfo (bulletNum, whosType, targetType, true, 0, "DamagePuddle", damagepuddlepower, damagepuddletime);
 						
-						bullet_bomb.SetColor("sprite", new Color(0, 0.2509804f, 0.01176471f));
-						bullet_bomb.SetAlphaAnimation(0.05f, 10f, true, false);
-						bullet_bomb.SetDepth(1);
-						bullet_bomb.SetEgnoreGate();
+							bullet_bomb.SetColor("sprite", new Color(0, 0.2509804f, 0.01176471f));
+							bullet_bomb.SetAlphaAnimation(0.05f, 10f, true, false);
+							bullet_bomb.SetDepth(1);
+							bullet_bomb.SetEgnoreGate();
 						
-						bullet_bomb.SetCollider (Vector3.zero, new Vector3(200,90,1));
+							bullet_bomb.SetCollider (Vector3.zero, new Vector3(200,90,1));
+						}
 					}
 				
 					// The shot stays alive when under or boom effects still need to play, so they
