@@ -273,7 +273,7 @@ public class Bullet_Meteo : Bullet_Base {
 					_pos.x -= tempX / 6;
 				}
 				if(rightstart){
-					_pos.x += tempX / 6;
+					_pos.x -= tempX / 6;
 				}
 			}
 			if(_pos.y < meteoheight){
