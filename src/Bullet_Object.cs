@@ -7,6 +7,7 @@ public class Bullet_Object : Bullet_Base {
 	private Color	color;
 	private Bullet_Object	bulletObj;
 	private Vector3 pos2;
+	private bool	isChild;
 	private void Start(){
 		BaseInit ();
 	}
@@ -15,6 +16,7 @@ public class Bullet_Object : Bullet_Base {
 		base.Init(elem, _attackType, _enemyunit, _StartPos, _TargetPos, _atlas, _spriteName, _aniMaxNum, _aniLoopTime, _isOnceLoop, _colUnder, _colBoom);
 		thisCollider.enabled = false;
 		hide = false;
+		isChild = false;
 		color = Color.white;
 		move = true;
 		
@@ -48,8 +50,8 @@ public class Bullet_Object : Bullet_Base {
 			pos.x = Mathf.Cos(angle / 180.0f * 3.14f) * speed * Time.deltaTime * GameManager.Instance.gameTimeScale + pos.x ;
 			pos.y = Mathf.Sin(angle/ 180.0f * 3.14f) * speed * Time.deltaTime * GameManager.Instance.gameTimeScale + pos.y ;
 			trans.localPosition = pos;
-			// Flight ends once x passes 0, and the scatter fires 0.1 s later.
-			if(pos.x > 0){
+			// A parent's flight ends once x passes 0, and the scatter fires 0.1 s later.
+			if(!isChild && pos.x > 0){
 				move = false;
 				Invoke ("FrankStopBolt", 0.1f);
 			}
@@ -110,6 +112,7 @@ public class Bullet_Object : Bullet_Base {
 			if(num2 != -1){
 				bulletObj = GameManager.Instance.bulletMng.GetBulletObject(num2);
 				bulletObj.Init (elemental, attackType, null, trans.localPosition, pos2, GameManager.Instance.GetAtlas("common_effect"), "fra_songgot", 0, 0, false, false, false);
+				bulletObj.isChild = true;
 				// The target info is fixed to "Player" hitting "MonsterShadow", whatever the
 				// parent's own whosType and targetType are.
 				bulletObj.SetTargetInfo (num2, "Player", "MonsterShadow", false, power, "Airborne", 0, 0);
