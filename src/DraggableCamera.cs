@@ -839,9 +839,9 @@ public class DraggableCamera : MonoBehaviour
 		//맥스값을 다시 설정해줘야 이동이 제대로 된다. 
 		Reset_XY( zf ) ;
 
-		// The move is passed through ScrollCamera_Move, so it is also scaled by m_logicRatio and
-		// divided by zf. It then sets m_accumlatedDelta, which the next line clears.
-		ScrollCamera_Move( new Vector2( dx - xDelta , dy - yDelta ), zf ) ;
+		// The move is passed through ScrollCamera_Move, so it is pre-scaled by zf and divided by
+		// m_logicRatio to cancel that conversion. It then sets m_accumlatedDelta, which the next line clears.
+		ScrollCamera_Move( new Vector2( dx - xDelta , dy - yDelta ) * zf / m_logicRatio, zf ) ;
 
 		m_tk2dC.ZoomFactor = zf;
 		
