@@ -521,6 +521,10 @@ public class DummyManager : MonoBehaviour
 					// The bundle is only needed in the cache here, so it is unloaded right after
 					// download.
 					uwww.assetBundle.Unload(true);
+				}else
+				{
+					BackGround.Instance.OpenPopup(Language.Instance.GetText(713),"");
+					yield break;
 				}
 
 			}
