@@ -86,11 +86,11 @@ public class EarthMiddle1 : BasePet
         {
             if (DataBase.Instance.selectstage == "stage" || DataBase.Instance.selectstage == "daily"  || DataBase.Instance.selectstage == "infinity")
             {
-                // A bat within range becomes the target first, but aiTempList then keeps its
-                // previous contents, and the loop below may still replace targetObj.
+                // A bat within range becomes the target, and the scan below is skipped.
                 if (MonsterManager.Instance.SearchBat(allPosition, range) < range)
                 {
                     targetObj = MonsterManager.Instance.batObj;
+                    return;
                 }
                 else
                 {
