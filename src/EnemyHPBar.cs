@@ -35,6 +35,9 @@ public class EnemyHPBar : MonoBehaviour
 
     public bool isEnd;
 
+    private int _shakeCount;
+    private Vector3 _shakeRest;
+
     public struct HpBarGroup
     {
         public string name;
@@ -329,13 +332,19 @@ public class EnemyHPBar : MonoBehaviour
             GameObject hpbarroot = hpbar.uisprite.gameObject.transform.parent.gameObject;
             // The resting position is saved first so overlapping shakes still end at a known
             // place.
-            Vector3 rootpos = hpbarroot.transform.localPosition;
+            if (_shakeCount == 0)
+            {
+                _shakeRest = hpbarroot.transform.localPosition;
+            }
+            _shakeCount++;
+            Vector3 rootpos = _shakeRest;
             Vector2 pos = new Vector2(UnityEngine.Random.Range(hpbarroot.transform.localPosition.x - 5f, hpbarroot.transform.localPosition.x + 5f), UnityEngine.Random.Range(hpbarroot.transform.localPosition.y - 5f, hpbarroot.transform.localPosition.y + 5f));
             
             yield return new WaitForSeconds(0.1f);
             hpbarroot.transform.localPosition = new Vector2(pos.x, pos.y);
             yield return new WaitForSeconds(0.1f);
             hpbarroot.transform.localPosition = rootpos;
+            _shakeCount--;
             start = true;
         }
     }
