@@ -83,6 +83,7 @@ public class FireMiddle1 : BasePet
                 if (MonsterManager.Instance.SearchBat(allPosition, range) < range)
                 {
                     targetObj = MonsterManager.Instance.batObj;
+                    return;
                 }
                 else {
                     aiTempList = MonsterManager.Instance.AliveMonsterList;
@@ -285,7 +286,7 @@ public class FireMiddle1 : BasePet
             bulletStraight.Init(elemental, attackType, null, trans.localPosition + allPosition, GameManager.Instance.petMng.skillRoundPos, GameManager.Instance.GetAtlas("common_effect"), "pnix_", 7, 0.05f, false, false, false);
             bulletStraight.SetMoveRange(range);
             // Skill damage scales by skillper, and this bullet is set deathless.
-            bulletStraight.SetTargetInfo(bulletNum, "Solidier", "Monster", true, attack * skillper, attackStr, 0.1f, 10f);
+            bulletStraight.SetTargetInfo(bulletNum, isAI ? "Monster" : "Solidier", isAI ? "NotMonster" : "Monster", true, attack * skillper, attackStr, 0.1f, 10f);
             bulletStraight.SetDeathless();
             bulletStraight.SetScale(0.7f);
 
