@@ -43,7 +43,7 @@ public class FriendNPCManager : MonoBehaviour
 		prefab_animal = Resources.Load("UI/npc_friendanimal") as GameObject;
 
 		// One animal slot for each pig and squirrel the friend owns. The species of each spawned
-		// animal is chosen at random below.
+		// animal follows its slot index below.
 		MAX_ANIMAL = CommonValue.Instance.friend_pig + CommonValue.Instance.friend_squirrel;
 		npc_animal = new FriendNPC_Character[MAX_ANIMAL];
 
@@ -240,8 +240,8 @@ public class FriendNPCManager : MonoBehaviour
 				GetRandTile();
 				userRow = randRow;
 				userCol = randCol;
-				// Random.Range with int bounds excludes the max, so rand is always 0 or 1.
-				rand = Random.Range(0, 2);
+				// The first friend_pig slots are pigs and the rest are squirrels, so rand is always 0 or 1.
+				rand = (i < CommonValue.Instance.friend_pig) ? 0 : 1;
 				if (rand == 0)
 				{
 					npc_animal[i].Init(menuMng, "pig", userRow, userCol);
