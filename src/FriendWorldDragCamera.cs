@@ -547,7 +547,7 @@ public class FriendWorldDragCamera : MonoBehaviour
 	public IEnumerator LerpMove(Vector2 pos)
 	{
 		lerp1 = transform.localPosition;
-		lerp2 = pos;
+		lerp2 = new Vector3(pos.x, pos.y, lerp1.z);
 		lerpLife = true;
 
 		while(lerpLife)
@@ -686,10 +686,11 @@ public class FriendWorldDragCamera : MonoBehaviour
 		float newPosX = oldPosX * (oldzf/zoom);
 		float newPosY = oldPosY * (oldzf/zoom);
 
-		// The bounds for the new zoom must be set before the move is clamped. The move divides by
-		// the new zoom, which cancels the scaling applied inside ScrollCamera_Move.
+		// The bounds for the new zoom must be set before the move is clamped. The map-unit delta is
+		// scaled by the new zoom and the inverse screen ratio, which cancels the scaling applied
+		// inside ScrollCamera_Move.
 		Reset_XY(zoom);
-		ScrollCamera_Move( new Vector2( oldPosX-newPosX, oldPosY-newPosY), zoom);
+		ScrollCamera_Move( new Vector2( oldPosX-newPosX, oldPosY-newPosY) * zoom / m_logicRatio, zoom);
 
 		m_tk2dC.ZoomFactor = zoom;
 		// Zooming leaves no fling momentum behind.
