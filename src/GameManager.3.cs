@@ -8,42 +8,42 @@ public partial class GameManager : MonoBehaviour
 	void Update(){
 		if(Input.GetKeyDown(KeyCode.Alpha1)){
 			if(solKeyboard.Contains(Constants.NAMELIST_SOLIDIER[0])){
-				ClickSolidier(CommonValue.Instance.GetSolidierNum(solKeyboard[0]));
+				ClickSolidier(CommonValue.Instance.GetSolidierNum(Constants.NAMELIST_SOLIDIER[0]));
 			}
 		}
 		if(Input.GetKeyDown(KeyCode.Alpha2)){
 			if(solKeyboard.Contains(Constants.NAMELIST_SOLIDIER[1])){
-				ClickSolidier(CommonValue.Instance.GetSolidierNum(solKeyboard[1]));
+				ClickSolidier(CommonValue.Instance.GetSolidierNum(Constants.NAMELIST_SOLIDIER[1]));
 			}
 		}
 		if(Input.GetKeyDown(KeyCode.Alpha3)){
 			if(solKeyboard.Contains(Constants.NAMELIST_SOLIDIER[2])){
-				ClickSolidier(CommonValue.Instance.GetSolidierNum(solKeyboard[2]));
+				ClickSolidier(CommonValue.Instance.GetSolidierNum(Constants.NAMELIST_SOLIDIER[2]));
 			}
 		}
 		if(Input.GetKeyDown(KeyCode.Alpha4)){
 			if(solKeyboard.Contains(Constants.NAMELIST_SOLIDIER[3])){
-				ClickSolidier(CommonValue.Instance.GetSolidierNum(solKeyboard[3]));
+				ClickSolidier(CommonValue.Instance.GetSolidierNum(Constants.NAMELIST_SOLIDIER[3]));
 			}
 		}
 		if(Input.GetKeyDown(KeyCode.Alpha5)){
 			if(solKeyboard.Contains(Constants.NAMELIST_SOLIDIER[4])){
-				ClickSolidier(CommonValue.Instance.GetSolidierNum(solKeyboard[4]));
+				ClickSolidier(CommonValue.Instance.GetSolidierNum(Constants.NAMELIST_SOLIDIER[4]));
 			}
 		}
 		if(Input.GetKeyDown(KeyCode.Alpha6)){
 			if(solKeyboard.Contains(Constants.NAMELIST_SOLIDIER[5])){
-				ClickSolidier(CommonValue.Instance.GetSolidierNum(solKeyboard[5]));
+				ClickSolidier(CommonValue.Instance.GetSolidierNum(Constants.NAMELIST_SOLIDIER[5]));
 			}
 		}
 		if(Input.GetKeyDown(KeyCode.Alpha7)){
 			if(solKeyboard.Contains(Constants.NAMELIST_SOLIDIER[6])){
-				ClickSolidier(CommonValue.Instance.GetSolidierNum(solKeyboard[6]));
+				ClickSolidier(CommonValue.Instance.GetSolidierNum(Constants.NAMELIST_SOLIDIER[6]));
 			}
 		}
 		if(Input.GetKeyDown(KeyCode.Alpha8)){
 			if(solKeyboard.Contains(Constants.NAMELIST_SOLIDIER[7])){
-				ClickSolidier(CommonValue.Instance.GetSolidierNum(solKeyboard[7]));
+				ClickSolidier(CommonValue.Instance.GetSolidierNum(Constants.NAMELIST_SOLIDIER[7]));
 			}
 		}
 
@@ -365,7 +365,7 @@ public partial class GameManager : MonoBehaviour
 		
 		
 		// Against a boss, a player win always frames the boss, at 0.1 speed; an AI hero boss is
-		// cleared and counts as a win.
+		// cleared when the player wins.
 		if(isboss != null){		//보스 상대 때
 			if(GetWin() == 0){
 				g = isboss;
@@ -373,7 +373,7 @@ public partial class GameManager : MonoBehaviour
 				gameTimeScale = 0.1f;
 			}
 			
-			if(isboss.tag == "AIPlayer"){
+			if(isboss.tag == "AIPlayer" && GetWin() == 0){
 				g = isboss;
 				isboss = null;
 				SetWin(0);
@@ -562,7 +562,7 @@ public partial class GameManager : MonoBehaviour
 					for(int i = 0 ; i < 4 ; i++){
 						// >= lets later lanes win ties, and lanes whose gate is destroyed are
 						// skipped, so the track stays -1 when every gate is gone.
-						if(gatelife[i] && solauto_mon[i] - solauto_sol[i] >= solauto_min){
+						if(gatelife[i] && (solauto_track == -1 || solauto_mon[i] - solauto_sol[i] >= solauto_min)){
 
 							solauto_min = solauto_mon[i] - solauto_sol[i];
 							solauto_track = i;
