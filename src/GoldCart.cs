@@ -513,7 +513,10 @@ public class GoldCart : MonoBehaviour
 			{
 				if(DataBase.Instance.goldcartList[selectItem].itemname != "clover")
 				{
-					if(DataBase.Instance.goldcartList[selectItem].itemname != "sotang")
+					if(DataBase.Instance.goldcartList[selectItem].itemname != "sotang"
+					   && DataBase.Instance.goldcartList[selectItem].itemname != "gold"
+					   && DataBase.Instance.goldcartList[selectItem].itemname != "food"
+					   && DataBase.Instance.goldcartList[selectItem].itemname != "cash")
 					{
 						if(SaveLoadManager.Instance.GetItemCount() >= SaveLoadManager.Instance.GetItemStorage())
 						{
