@@ -832,7 +832,7 @@ public class Hero_Miho : BaseHero
 								// A red tap beyond range is pulled back onto the range circle
 								// along the tap angle. The angle is in degrees and is converted
 								// with 3.14 as pi.
-								if(Vector2.Distance (GameManager.Instance.charPoint, GameManager.Instance.mainCamera.ScreenToWorldPoint(Input.mousePosition)) > range)
+								if(Vector2.Distance (GameManager.Instance.charPoint, attackPos) > range)
 								{
 									attackPos = new Vector3(trans.localPosition.x + Mathf.Cos(angle/180f*3.14f) * range, trans.localPosition.y + Mathf.Sin(angle/180f*3.14f) * range, 0);
 								}
