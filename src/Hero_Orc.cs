@@ -591,7 +591,7 @@ public class Hero_Orc : BaseHero
                 attackPos = mousePoint.localPosition;
                 // Tap attacks fire only ahead of the hero, at or to the right of it; attackTrue
                 // re-arms attackLife after attackSpeed seconds.
-                if (pos.x >= trans.localPosition.x)
+                if (pos.x >= trans.position.x)
                 {
                     attackLife = false;
                     angle = DataBase.Instance.GetAngle(trans.position, pos);
