@@ -12,7 +12,7 @@ public class IslandTree : MonoBehaviour
     private tk2dSprite tile;
     private tk2dSprite tower;
     public int mytema;
-    void Start()
+    void Awake()
     {
         trans = transform;
         tile = trans.Find("tile").GetComponent<tk2dSprite>();
