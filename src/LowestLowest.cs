@@ -70,6 +70,7 @@ public class LowestLowest : BasePet
                 if (MonsterManager.Instance.SearchBat(allPosition, range) < range)
                 {
                     targetObj = MonsterManager.Instance.batObj;
+                    return;
                 }
                 else
                 {
