@@ -467,6 +467,7 @@ public class Lvup_popup : MonoBehaviour
         infolavel[0].transform.localPosition = new Vector3(0,52,0);
         infolavel[0].GetComponent<UILabel>().text = Language.Instance.GetText(1050);
         infolavel[0].GetComponent<UILabel>().MakePixelPerfect();
+        infolavel[1].GetComponent<UILabel>().text = string.Empty;
         // The supply line is shown only when the new level raises supply.
         if (DataBase.Instance.guildUpgradeList[guildlevel - 1].supply < DataBase.Instance.guildUpgradeList[guildlevel].supply)
         {
@@ -545,11 +546,16 @@ public class Lvup_popup : MonoBehaviour
     }
     /// <summary>
     /// Automatic close after endtime. It runs the same follow-up as Close() but restores worldCol
-    /// instead of turning it off, and it does not clear the mode flags.
+    /// instead of turning it off. Like Close(), it clears the mode flags first.
     /// </summary>
     public IEnumerator end()
     {
         yield return new WaitForSeconds (endtime);
+        bool _start = isContents;
+        isMode = false;
+        isPumasi = false;
+        isGuild = false;
+        isContents = false;
         if(menuMng != null) {
             menuMng.worldCol.SetActive(worldCol);
         }
@@ -565,7 +571,7 @@ public class Lvup_popup : MonoBehaviour
             menuMng.StartModeOpen (reserveContents);
         }
 
-        if (isContents) {
+        if (_start) {
             switch (contentOpenType) {
                 case "aibattle":
                 // Each tutorial is started only if its trigger id, wrapped in pipes, is not
