@@ -430,8 +430,8 @@ public class MainStoryManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the suffix of the UI_MAINSTORY atlas that holds a face. Names not listed return an
-    /// empty suffix, which gives the path "UI_MAINSTORY" with no number.
+    /// Returns the suffix of the UI_MAINSTORY atlas that holds a face. Names not listed are in the
+    /// first atlas and return "1".
     /// </summary>
     string GetAtlasNum(string charname)
     {
@@ -477,7 +477,7 @@ public class MainStoryManager : MonoBehaviour
             case "slime":
                 return "3";
         }
-        return string.Empty;
+        return "1";
     }
 
     /// <summary>
