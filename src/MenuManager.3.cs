@@ -653,7 +653,7 @@ public partial class MenuManager : MonoBehaviour
 			// max-level check and the "_" + level stat lookup.
 			string key = item.Value.type + item.Value.grade;
 			string grade = item.Value.grade;
-			if (DataBase.Instance.petInfoList[key].maxlevel >= next_level && (SaveLoadManager.Instance.nowLabKind != "pet" || !(SaveLoadManager.Instance.nowLabName == item.Key)))
+			if (DataBase.Instance.petInfoList[key].maxlevel >= temp_level && (SaveLoadManager.Instance.nowLabKind != "pet" || !(SaveLoadManager.Instance.nowLabName == item.Key)))
 			{
 				// At max level, only the grades "jjuguri", "lower" and "lowest" have a further
 				// step; that step is priced from a fixed water pet stat row, not from this pet's
