@@ -297,7 +297,7 @@ public partial class MenuManager : MonoBehaviour
 		}
 		// When the reward and open stages fall on different pages, the reward is dropped so that
 		// its effect cannot target a star on the wrong page.
-		if (rewardpage != openpage)
+		if (openpage != -1 && rewardpage != openpage)
 		{
 			CommonValue.Instance.nextStarRewardStage = -1;
 		}
