@@ -446,7 +446,7 @@ public partial class MenuManager : MonoBehaviour
 							// Completion is handed to SaveLoadManager, which runs the coroutine,
 							// and FinishCountDown is passed as the callback. Until it updates the
 							// start time, every call while past due starts it again.
-							SaveLoadManager.Instance.StartCoroutine(SaveLoadManager.Instance.SetScrollCount(barIndexs[i], tempBarracks.itemname, SaveLoadManager.Instance.GetSolidierLevel(tempBarracks.itemname), FinishCountDown));
+							SaveLoadManager.Instance.StartCoroutine(SaveLoadManager.Instance.SetScrollCount(barIndexs[i], tempBarracks.itemname, SaveLoadManager.Instance.GetScrollLevel(tempBarracks.itemname), FinishCountDown));
 						}
 
 						break;
