@@ -498,16 +498,14 @@ public partial class MenuManager : MonoBehaviour
 		DateTime endtime = DateTime.Parse(SaveLoadManager.Instance.GetSaveData("banjjack_endtime"));
 		while(true)
 		{
-			// Once the sale has ended this shows the expired popup and stops every coroutine on
-			// this object, including this one, so the break below is only reached when the
-			// remaining time is negative without the earlier check.
+			// Once the sale has ended this shows the expired popup, hides the icon and ends only
+			// this coroutine.
 			if(DateTime.Compare(DataBase.Instance.serverTime, endtime) > 0)
 			{
 				OpenPopupWindow(Language.Instance.GetText(435));
-				StopAllCoroutines();
-				CloseBigPanel(this.gameObject);
 				
 				obj_banjjack.gameObject.SetActive(false);
+				break;
 			}
 
 			// Remaining time split for display, e.g. 3725 seconds gives 01:02:05; the hour field
