@@ -1509,7 +1509,7 @@ public class MonsterManager : MonoBehaviour
     {
         //웨이브 소환이 끝날 때까지 wave가 정지
 
-        isBossWaving = true;
+        isBossEventWaving = true;
 
         bosseventwaveNum = 0;
         while (bosseventwaveNum < BossEventWaveList[bossEventPageNum].Count)
