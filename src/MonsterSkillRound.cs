@@ -55,9 +55,8 @@ public class MonsterSkillRound : MonoBehaviour
 
 	public void StartBuff()
 	{
-		// Setting callfinish here means a later heal hit will not schedule FinishBuff; the caller
-		// must end the buff itself.
-		callfinish = true;
+		// Clearing callfinish here lets the first heal hit schedule FinishBuff once.
+		callfinish = false;
 		meshCol.SetActive(true);
 	}
 
