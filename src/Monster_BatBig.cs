@@ -11,6 +11,8 @@ public class Monster_BatBig : BaseMonster
 
 	private Transform pocketTrans;
 
+	private Vector3 pocketStartPos;
+
 	private bool idleOnce;
 
 	private float hitMove;
@@ -43,6 +45,7 @@ public class Monster_BatBig : BaseMonster
 		thisSprite = moveRoot.transform.Find("sprite").GetComponent<tk2dSprite>();
 		sp_pocket = moveRoot.transform.Find("sprite_pocket").GetComponent<tk2dSprite>();
 		pocketTrans = sp_pocket.transform;
+		pocketStartPos = pocketTrans.localPosition;
 		width = 158;
 		height = 132;
 		base.gameObject.SetActive(value: false);
@@ -62,6 +65,8 @@ public class Monster_BatBig : BaseMonster
 		thisSprite.color = Color.white;
 		sp_pocket.gameObject.SetActive(value: true);
 		sp_pocket.color = Color.white;
+		pocketTrans.localPosition = pocketStartPos;
+		sp_pocket.GetComponent<MeshRenderer>().enabled = true;
 	}
 
 	protected override IEnumerator AnimationLoop()
