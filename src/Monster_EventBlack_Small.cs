@@ -102,6 +102,7 @@ public class Monster_EventBlack_Small : BaseMonster
 		this.isRevival = _reserv;
 		this.pos = _pos;
 		this.row = _row;
+		this.targetRow = _row;
 		this.SetTrack(this.row);
 		this.moveRot.ResetToBeginning();
 		this.moveRot.from = new Vector3(0f, 0f, 0f);
@@ -574,11 +575,11 @@ public class Monster_EventBlack_Small : BaseMonster
 				}
 				this.nextAttack = -1;
 				this.nextAttackComplete = false;
+				// This runs only on the shot frame, so attackPossible stays false until
+				// SetAttackPossibleInit's timer sets it again.
+				this.attackPossible = false;
+				this.SetAttackPossibleInit();
 			}
-			// This runs every frame tick, not only on attacks, so attackPossible stays false until
-			// SetAttackPossibleInit's timer sets it again.
-			this.attackPossible = false;
-			this.SetAttackPossibleInit();
 			this.thisSprite.SetSprite(this.stateStr + "_" + this.num);
 			if (this.bashSpriteLife)
 			{
