@@ -40,6 +40,7 @@ public class Monster_GabbyBig : BaseMonster
     bool callHuddle;
     bool nextCry;
     bool nextHuddle;
+    bool huddleActive;
     Bullet_Bomb bulletBomb;
 
     public override void OnceInit()
@@ -100,6 +101,7 @@ public class Monster_GabbyBig : BaseMonster
         nextCry = false;
         callHuddle = false;
         nextHuddle = false;
+        huddleActive = false;
         nextAttack = -1;
         nextAttackComplete = false;
         nextState = MonState.WALK;
@@ -369,6 +371,7 @@ public class Monster_GabbyBig : BaseMonster
 
         // Reduction is additive so it stacks with other sources; FinishDefence must subtract the
         // same value exactly once.
+        huddleActive = true;
         damagereduction += DataBase.Instance.monSkillData["huddle_damage"];
         BashScaleUp();
         
@@ -385,7 +388,10 @@ public class Monster_GabbyBig : BaseMonster
         CallHuddld();
         nextAttack = -1;
         nextAttackComplete = false;
-        damagereduction -= DataBase.Instance.monSkillData["huddle_damage"];
+        if (huddleActive) {
+            huddleActive = false;
+            damagereduction -= DataBase.Instance.monSkillData["huddle_damage"];
+        }
         nextState = MonState.WALK;            
     }
 
