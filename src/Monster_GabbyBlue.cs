@@ -502,7 +502,7 @@ public class Monster_GabbyBlue : BaseMonster
                                 // The chance to freeze the ground is applied only when the unit is
                                 // not under the NOSKILL buff; when it applies, the effect and its
                                 // strength are passed to the bullet together.
-                                rand = (int)Random.Range(0f, DataBase.Instance.monHaveList[monNameStr + "_createice"]);
+                                rand = Random.Range(0, 100);
                                 bulletStraight.SetTargetInfo(
                                     bulletNum,
                                     "Monster",
@@ -537,7 +537,7 @@ public class Monster_GabbyBlue : BaseMonster
                     // fired (fastattack is reset to 0 in SelectAttackType), then the unit walks
                     // and the attack choice is cleared.
                     fastattack++;
-                    if (fastattack < 3)
+                    if (nextAttack == 1 && fastattack < 3)
                     {
                         nextState = MonState.ATTACK;
                     }
