@@ -167,11 +167,15 @@ public class Monster_GabbyRed : BaseMonster {
         ClearEnemy();
         helloPlayer = false;
         CancelInvoke("HPRestore");
+        bool guardUp = IsInvoking("FinishDefence");
         CancelInvoke("FinishDefence");
         FinishHeal();
-        // FinishDefence subtracts the huddle reduction, so it is called here even when no guard is
+        // FinishDefence subtracts the huddle reduction, so it is called here only while a guard is
         // up; damagereduction therefore depends on SKILL0 and this path staying paired.
-        FinishDefence();
+        if (guardUp)
+            FinishDefence();
+        else
+            FinishHuddle();
     }
 
     public override bool ChangeIdle0()
@@ -361,10 +365,13 @@ public class Monster_GabbyRed : BaseMonster {
         nextState = MonState.SKILL0;
         // The guard adds to damagereduction for huddle_time seconds; FinishDefence takes the same
         // amount back and returns to walking.
-        damagereduction += DataBase.Instance.monSkillData["huddle_damage"];
+        bool guardUp = IsInvoking("FinishDefence");
+        if (!guardUp)
+            damagereduction += DataBase.Instance.monSkillData["huddle_damage"];
 
         BashScaleUp();
-        Invoke("FinishDefence", DataBase.Instance.monSkillData["huddle_time"]);
+        if (!guardUp)
+            Invoke("FinishDefence", DataBase.Instance.monSkillData["huddle_time"]);
 
         return true;
     }
@@ -396,8 +403,7 @@ public class Monster_GabbyRed : BaseMonster {
         maxnum = idlenum;
         nextState = MonState.SKILL1;
         isSkillHit = false;
-        // Heals once per second starting at once, until HPRestore stops the repeat by a state
-        // change that cancels it.
+        // Heals once per second starting at once, until HPRestore cancels the repeat.
         InvokeRepeating("HPRestore", 0, 1);
 
         return true;
@@ -810,6 +816,7 @@ public class Monster_GabbyRed : BaseMonster {
             nextAttack = -1;
             nextAttackComplete = false;
             hpCount = 0;
+            CancelInvoke("HPRestore");
             ChangeState(MonState.WALK);
         }
     }        
