@@ -328,11 +328,11 @@ public class Monster_GhostMother : BaseMonster {
 						r[2] = row - 1;
 						r[3] = row + 1;
 						
-						// Columns are clamped to at least gateCol[i] + 1 and at most 17, and rows
+						// Columns are clamped to at least gateCol[track] + 1 and at most 17, and rows
 						// to 0..11, before spawning.
 						for(int i=0;i<4;i++){
-							if(c[i] < GameManager.Instance.gateCol[i] + 1){
-								c[i] = GameManager.Instance.gateCol[i] + 1;
+							if(c[i] < GameManager.Instance.gateCol[track] + 1){
+								c[i] = GameManager.Instance.gateCol[track] + 1;
 							}
 							if(c[i] >= 18){
 								c[i] = 17;
