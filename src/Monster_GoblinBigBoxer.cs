@@ -301,7 +301,7 @@ public class Monster_GoblinBigBoxer : BaseMonster
         // The tween stops on hit and attack. The waypoint is not reached, and walking starts a new
         // tween from the current position.
         tweenPos.enabled = false;
-        state = MonState.BREATH;
+        nextState = MonState.BREATH;
 
         return true;
     }
@@ -488,11 +488,11 @@ public class Monster_GoblinBigBoxer : BaseMonster
         SetTrack(row);
 
         // The start direction is set from the row's position within its three-row track.
-        // SetPosition uses the opposite assignment.
+        // SetPosition uses the same assignment.
         if ( (track*3)+1 > row ) {
-            startUp = false;
-        } else {
             startUp = true;
+        } else {
+            startUp = false;
         }
 
         targetRow = _row;
