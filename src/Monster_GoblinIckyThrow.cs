@@ -23,7 +23,7 @@ public class Monster_GoblinIckyThrow : BaseMonster
     int per_stun = 0;
     int per_fastattack = 0;
 
-    int fastattack = 0;
+    int fastattack = 3;
 
 
     Bullet_Straight bulletStraight;
@@ -437,7 +437,9 @@ public class Monster_GoblinIckyThrow : BaseMonster
                 bulletNum = GameManager.Instance.bulletMng.ActiveBullet("straight");
                 // The bullet's z is folded into y so depth offset becomes screen height.
                 searchAttackPos.y += searchAttackPos.z;
-                // The bullet is set up before the -1 check; only the target info is guarded.
+                // The bullet is set up only when the pool returned one.
+                if (bulletNum != -1)
+                {
                 bulletStraight = GameManager.Instance.bulletMng.GetBulletStraight(bulletNum);
                 bulletStraight.Init(elemental, attackType, this, searchAttackPos, searchAttackPos + Vector3.left, GameManager.Instance.GetAtlas("common_effect"), "ball_", 0, 0f, false, false, true);
                 bulletStraight.SetBoom(GameManager.Instance.GetAtlas("common_effect"), "ball_",3,0.05f,-1,true);
@@ -461,9 +463,10 @@ public class Monster_GoblinIckyThrow : BaseMonster
                 }
                 bulletStraight.SetCollider(new Vector3(30, 0, 0), new Vector3(-24, 25, 1));
                 bulletStraight.SetEgnoreGate();
+                }
 
                 // The count starts at 0 only for a burst, so a burst makes three throws. Other
-                // attacks keep a stale count, usually 3 or more, and stop after one throw.
+                // attacks keep a count of 3 or more and stop after one throw.
                 fastattack++;
                 if (fastattack < 3)
                 {
