@@ -208,6 +208,7 @@ public class Monster_GoblinIckyWarrior : BaseMonster {
 		// while the unit is knocked, stunned or airborne, and callheal would stay true and block
 		// new skill rolls.
 		CancelInvoke("HPRestore");
+		if(callheal == true) FinishHeal();
 		stateStr = "hit";
 		maxnum = hitnum;
 		
@@ -271,6 +272,7 @@ public class Monster_GoblinIckyWarrior : BaseMonster {
 		
 		nextState = MonState.WALK;
 		CancelInvoke("HPRestore");
+		if(callheal == true) FinishHeal();
 		StartCoroutine("AirboneMove");
 		return true;
 	}
@@ -281,6 +283,7 @@ public class Monster_GoblinIckyWarrior : BaseMonster {
 		maxnum = hitnum;
 		
 		CancelInvoke("HPRestore");
+		if(callheal == true) FinishHeal();
 		nextState = MonState.WAKE;
 		return true;
 	}
@@ -291,6 +294,7 @@ public class Monster_GoblinIckyWarrior : BaseMonster {
 		maxnum = hitnum;
 		
 		CancelInvoke("HPRestore");
+		if(callheal == true) FinishHeal();
 		nextState = MonState.WAKE;
 		return true;
 	}
@@ -301,6 +305,7 @@ public class Monster_GoblinIckyWarrior : BaseMonster {
 		maxnum = hitnum;
 		
 		CancelInvoke("HPRestore");
+		if(callheal == true) FinishHeal();
 		nextState = MonState.WAKE;
 		return true;
 	}
@@ -309,6 +314,7 @@ public class Monster_GoblinIckyWarrior : BaseMonster {
 		ChangeStateInit();
 		base.ChangeWake();
 		CancelInvoke("HPRestore");
+		if(callheal == true) FinishHeal();
 		return true;
 	}
 
