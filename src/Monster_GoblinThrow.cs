@@ -73,6 +73,7 @@ public class Monster_GoblinThrow : BaseMonster
 		this.pos.x = (float)_colx;
 		this.pos.y = (float)GameManager.Instance.monTrackY[_row];
 		this.row = _row;
+		this.targetRow = this.row;
 		this.SetTrack(this.row);
 		// Walk target is two columns in from this track's gate column; column c sits at x = 640 -
 		// 55*c, so column 3 would be x = 475.
