@@ -585,11 +585,12 @@ public class Monster_MatBaby : BaseMonster
 		void SelectAttack()
 		{
 				// In the tutorial without monster attacks, the target is dropped and the unit
-				// keeps breathing. Execution still continues below.
+				// keeps breathing. No attack is selected.
 				if(GameManager.Instance.tutoMonsterAttack == false)	// チュートリアルの時は、パターンに当った攻撃のみにしたい
 				{
 						ClearEnemy();
 						ChangeState(MonState.BREATH);
+						return;
 				}
 				// The attack is rolled only once until the attack fires or the unit walks again,
 				// so repeated calls do not reroll.
