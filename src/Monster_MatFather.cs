@@ -462,6 +462,8 @@ public class Monster_MatFather : BaseMonster {
                         // The charge restarts from waypoint 0 of the same route row; selectArr is
                         // not re-rolled.
                         selectPosIndex = 0;
+                        nextAttack = -1;
+                        nextAttackComplete = false;
                         BashScaleUp();
                         ChangeState(MonState.RUN, false);
                     }
