@@ -17,6 +17,7 @@ public class Monster_MummySmall : BaseMonster
 	private int attack1num;
 	
 	private bool evadeJumping;
+	private bool evadeRowSet;
 	
 	public override void OnceInit()
 	{
@@ -508,17 +509,22 @@ public class Monster_MummySmall : BaseMonster
 		isSkillHit = false;
 		evadeJumping = true;
 		// Lane groups are three rows apart. Track 0 can only move down and track 3 only up; the
-		// middle tracks pick a direction at random.
-		if(track == 0)
-			targetRow += 3;
-		else if(track == 3)
-			targetRow -= 3;
-		else
+		// middle tracks pick a direction at random. A jump cut short by another state goes on to
+		// the row it picked.
+		if(!evadeRowSet)
 		{
-			if(Random.Range(0, 2) == 0)
+			evadeRowSet = true;
+			if(track == 0)
+				targetRow += 3;
+			else if(track == 3)
 				targetRow -= 3;
 			else
-				targetRow += 3;
+			{
+				if(Random.Range(0, 2) == 0)
+					targetRow -= 3;
+				else
+					targetRow += 3;
+			}
 		}
 			
 		pos = trans.localPosition;
@@ -552,6 +558,7 @@ public class Monster_MummySmall : BaseMonster
 			{
 				evade = true;
 				evadeJumping = false;
+				evadeRowSet = false;
 			}
 		}
 		base.Hit(elem, _damage, _who, _attackLength, _attackType, attacker , _tempReduce, _egnoredef, _egnoremdef, _isBansa);
