@@ -477,6 +477,7 @@ public class Monster_ReaperDeathSide : BaseMonster
 		this.stateStr = "hit";
 		this.maxnum = this.hitnum;
 		this.skillRoundObj.SetActive(false);
+		this.CallCry();
 		this.nextState = BaseUnit.MonState.WAKE;
 		return true;
 	}
