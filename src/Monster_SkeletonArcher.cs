@@ -113,6 +113,7 @@ public class Monster_SkeletonArcher : BaseMonster
 		isRevival = _reserv;
 		pos = _pos;
 		row = _row;
+		targetRow = _row;
 
 		SetTrack(row);
 		
@@ -263,7 +264,7 @@ public class Monster_SkeletonArcher : BaseMonster
 		ChangeStateInit();
 		stateStr = "hit";
 		maxnum = hitnum;
-		tweenPos.enabled = false;
+		if(!evadeJumping) tweenPos.enabled = false;
 		nextState = MonState.WALK;
 		
 		return true;
