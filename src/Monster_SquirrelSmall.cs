@@ -79,9 +79,8 @@ public class Monster_SquirrelSmall : BaseMonster {
 		pos.x = 640 - _col * 55; 
 		pos.y = GameManager.Instance.monTrackY[_row];
 		row = _row;
-		// The int overload of Random.Range excludes 12, so this gives rows 0..11, the same range
-		// SetEvade clamps to.
-		targetRow = Random.Range(0, 12);
+		// A track evade starts from the row the unit is placed on.
+		targetRow = _row;
 		SetTrack(row);
 		
 		trans.localPosition = pos;
