@@ -497,7 +497,7 @@ public class Monster_TutoGabbyWarrior : BaseMonster
 				ClearEnemy();
 			}
 		}
-		else
+		else if(enemy == null)
 		{
 			ClearEnemy();
 		}
