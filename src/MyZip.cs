@@ -364,7 +364,7 @@ public class MyZip : MonoBehaviour {
 			tempValue += ori_value * DataBase.Instance.FindGuileSkillValue("heroattackper");
 			per += DataBase.Instance.FindGuileSkillValue("heroattackper");
 		}
-		tempValue += ori_value * SaveLoadManager.Instance.GetDecoStat("heroattackper");
+		tempValue += ori_value * SaveLoadManager.Instance.GetDecoStat("hero_power");
 		per += SaveLoadManager.Instance.GetDecoStat("hero_power");
 		// Only the elemental bonus matching the hero's own element is added. Unknown elements add
 		// nothing.
@@ -1095,7 +1095,7 @@ public class MyZip : MonoBehaviour {
 	private void RefreshPet()
 	{
 		select_pet = SaveLoadManager.Instance.GetEquipPet( select_petnum );
-		for ( int i=0; i<4; i++ )
+		for ( int i=0; i<root_pet.Length; i++ )
 		{
 			if ( beforepet != string.Empty )
 			{
