@@ -163,6 +163,8 @@ public class NPCManager : MonoBehaviour
                     {
                         if (npc_char[i].GetHammerIndex() == string.Empty)
                         {
+                            if (!HasFreeNeighbour(val.Value.GetMyRow(), val.Value.GetMyCol()))
+                                break;
                             npc_char[i].SetHammerIndex("kill", val.Key);
                             startPoint[0] = npc_char[i].GetMyCol();
                             startPoint[1] = npc_char[i].GetMyRow();
@@ -576,6 +578,22 @@ public class NPCManager : MonoBehaviour
                 break;
             }
         }
+    }
+
+    /// <summary>
+    /// True when one of the cells the kill-job sampling can pick next to (row, col) is free.
+    /// </summary>
+    private bool HasFreeNeighbour(int row, int col)
+    {
+        for (int dr = -1; dr <= 0; dr++)
+            for (int dc = -1; dc <= 0; dc++)
+            {
+                int r = Mathf.Clamp(row + dr, 0, charmapRowMax - 1);
+                int c = Mathf.Clamp(col + dc, 0, charmapColMax - 1);
+                if ((r != row || c != col) && worldmap.charmap[r, c] == 0)
+                    return true;
+            }
+        return false;
     }
 
     /// <summary>
