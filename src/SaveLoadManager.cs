@@ -859,9 +859,9 @@ public class SaveLoadManager : MonoBehaviour {
 					{
 						for(int a=1; a<=int.Parse(buildings["storagecount"]); a++)
 						{
-							// Storage codes are resolved by a substring match on the key in
+							// Storage codes are resolved by an exact index match on the key in
 							// buildingList, so the buildings must be loaded before this loop runs.
-							str = GetBuildingType_Index(buildings["storage"+a+"code"]);
+							str = GetBuildingKey_ExactIndex(buildings["storage"+a+"code"]);
 							if(str != null)
 								mineCreateList.Add(str, DateTime.Parse(buildings["storage"+a+"time"]));
 						}
@@ -2793,6 +2793,18 @@ public class SaveLoadManager : MonoBehaviour {
 		foreach(string a in buildingList.Keys)
 		{
 			if(a.Contains(index))
+			{
+				return a;
+			}
+		}
+		return null;
+	}
+	
+	private string GetBuildingKey_ExactIndex(string index)
+	{
+		foreach(string a in buildingList.Keys)
+		{
+			if(a.EndsWith("_" + index))
 			{
 				return a;
 			}
