@@ -524,8 +524,8 @@ public class Solidier_GoblinBig : BaseSolidier
 						SetDamageLabel(RUNELIST.GB_CHEERUP.ToString(),true);
 						if(isAI)
 						{
-							BaseUnit[] scrTemp = new BaseUnit[GameManager.Instance.solidierMng.aliveSolidierScriptList.Count];
-							GameManager.Instance.solidierMng.aliveSolidierScriptList.CopyTo(scrTemp);
+							BaseUnit[] scrTemp = new BaseUnit[GameManager.Instance.solidierMng.aialiveSolidierScriptList.Count];
+							GameManager.Instance.solidierMng.aialiveSolidierScriptList.CopyTo(scrTemp);
 							for(int i=0; i<scrTemp.Length; i++)
 							{
 								if(scrTemp[i].track==track)
@@ -1201,10 +1201,12 @@ public class Solidier_GoblinBig : BaseSolidier
 	{
 		BaseUpdate();
 		
+#if UNITY_EDITOR
 		if (Input.GetKeyDown (KeyCode.C))
 		{
 			StartCoroutine("CallBeast");
 		}
+#endif
 
 		switch (state)
 		{
