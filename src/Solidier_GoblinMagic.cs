@@ -562,9 +562,10 @@ public class Solidier_GoblinMagic : BaseSolidier
 		// Any state change during the fire-charmer channel removes the looping flame effect. The
 		// flag itself is cleared only by StopFireMagician, so damage ticks keep running until
 		// their count is used up.
-		if(isFireMagician)
+		if(isFireMagician && bunefireBomb != null)
 		{
 			bunefireBomb.Destroy();
+			bunefireBomb = null;
 		}
 	}
 	
@@ -986,6 +987,7 @@ public class Solidier_GoblinMagic : BaseSolidier
 	{
 		isFireMagician = true;
 		fireMagicianCount = 0;
+		bunefireBomb = null;
 		
 		Invoke("FireMagician_Damage", 0.1f);
 		
@@ -1073,8 +1075,12 @@ public class Solidier_GoblinMagic : BaseSolidier
 	/// </summary>
 	void StopFireMagician()
 	{
-		bunefireBomb.SetCloseLooping();
-		bunefireBomb.Destroy();
+		if(bunefireBomb != null)
+		{
+			bunefireBomb.SetCloseLooping();
+			bunefireBomb.Destroy();
+			bunefireBomb = null;
+		}
 		isFireMagician = false;
 		
 		nextAttack = -1;
@@ -1745,8 +1751,8 @@ public class Solidier_GoblinMagic : BaseSolidier
 		}
 		else
 		{
-			// If a target is found while the unit has the NOSKILL buff, nothing is rescheduled, so
-			// the confusion loop stops for the rest of this life.
+			// If a target is found while the unit has the NOSKILL buff, the check is retried 0.5
+			// seconds later.
 			if(!IsBuff(UnitBuffType.NOSKILL))
 			{
 				fastattack = false;
@@ -1754,6 +1760,10 @@ public class Solidier_GoblinMagic : BaseSolidier
 				nextAttackComplete = true;
 				SetSkillPing(3, MonState.BREATH);
 				Invoke("CheckConfusion", (float)DataBase.Instance.runeInfoList[RUNELIST.GM_CONFUSION.ToString()].cooltime);
+			}
+			else
+			{
+				Invoke("CheckConfusion", 0.5f);
 			}
 		}
 	}
@@ -1767,6 +1777,8 @@ public class Solidier_GoblinMagic : BaseSolidier
 		if(!IsBuff(UnitBuffType.NOSKILL) && nextAttack == -1)
 		{
 			nextAttack = 127;
+			nextAttackComplete = true;
+			SetSkillPing(3, MonState.BREATH);
 			Invoke("CheckPotential", (float)DataBase.Instance.runeInfoList[RUNELIST.GM_POTENTIALUP.ToString()].cooltime);
 		}
 		else
