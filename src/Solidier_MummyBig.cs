@@ -1185,7 +1185,7 @@ public class Solidier_MummyBig : BaseSolidier
             createThorn = true;
             CompleteDefRune(null, temprunename);
             Invoke("FinishCrimeThorn", DataBase.Instance.runeInfoList[temprunename].attrivalue[0]);
-            Invoke("CheckCrimethorn", (float)DataBase.Instance.runeInfoList[RUNELIST.RP_SEAL.ToString()].cooltime);
+            Invoke("CheckCrimethorn", (float)DataBase.Instance.runeInfoList[RUNELIST.MM_CRIMETHORN.ToString()].cooltime);
         } else {
             Invoke("CheckCrimethorn", 0.5f);
         }
