@@ -631,7 +631,13 @@ public class Solidier_ReaperMagic : BaseSolidier {
         // knockback interrupting the cast.
         if (isIceMagician)
         {
-            buneiceBomb.Destroy();
+            CancelInvoke("IceMagician_Damage");
+            isIceMagician = false;
+            if (buneiceBomb != null)
+            {
+                buneiceBomb.Destroy();
+                buneiceBomb = null;
+            }
         }
     }
 	
@@ -1202,6 +1208,7 @@ public class Solidier_ReaperMagic : BaseSolidier {
 
         Invoke("IceMagician_Damage", 0.1f);
 
+        buneiceBomb = null;
         bulletNum = GameManager.Instance.bulletMng.ActiveBullet("boom");
         if (bulletNum != -1)
         {
@@ -1283,7 +1290,11 @@ public class Solidier_ReaperMagic : BaseSolidier {
     {
         // Stops the looping visual started in IceMagicianAni. The flag is cleared afterwards so
         // the next wrap in AnimationLoop can change state.
-        buneiceBomb.SetCloseLooping();
+        if (buneiceBomb != null)
+        {
+            buneiceBomb.SetCloseLooping();
+            buneiceBomb = null;
+        }
         isIceMagician = false;
 
         nextAttack = -1;
@@ -1977,6 +1988,10 @@ public class Solidier_ReaperMagic : BaseSolidier {
             SetSkillPing(3, MonState.BREATH);
 
             Invoke("CheckWeakness", DataBase.Instance.runeInfoList[RUNELIST.RP_WEAKNESS.ToString()].cooltime);
+        }
+        else
+        {
+            Invoke("CheckWeakness", 0.5f);
         }
     }
 
