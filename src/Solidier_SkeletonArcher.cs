@@ -1091,9 +1091,11 @@ public class Solidier_SkeletonArcher : BaseSolidier {
 	}
 
 	private void DoubleCall() {
-		// The summoned archer is made with doublecall false but is not an AI unit, whatever side
-		// this one is on.
-		GameManager.Instance.solidierMng.CreateSolidier(monNameStr,false,track);
+		// The summoned archer is made as a double call (no card) on the same side as this one.
+		if(isAI)
+			GameManager.Instance.solidierMng.AICreateSolidier(monNameStr,false);
+		else
+			GameManager.Instance.solidierMng.CreateSolidier(monNameStr,false,track);
 	}
 	#endregion
 }
