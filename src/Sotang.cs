@@ -364,9 +364,10 @@ public class Sotang : MonoBehaviour {
 		}
 		else
 		{
-			if(int.Parse(itemname)<4)
+			int itemnum;
+			if(int.TryParse(itemname, out itemnum) && itemnum<4)
 			{
-				tempObj.transform.Find("img").GetComponent<UISprite>().spriteName = "piece_"+Constants.NAMELIST_CHAR[int.Parse(itemname)];
+				tempObj.transform.Find("img").GetComponent<UISprite>().spriteName = "piece_"+Constants.NAMELIST_CHAR[itemnum];
 			}
 			else
 			{
@@ -555,21 +556,21 @@ public class Sotang : MonoBehaviour {
 				maxarr[0] = 0;
 			}
 			else{
-				maxarr[0] = (int)(allcount*0.5f);
+				maxarr[0] = 50;
 			}	
 			if(resultItem[1] == "x")
 			{
-				maxarr[1] = 0;
+				maxarr[1] = maxarr[0];
 			}
 			else{
-				maxarr[1] = (int)((allcount*0.35f)+maxarr[0]);
+				maxarr[1] = 35+maxarr[0];
 			}
 			if(resultItem[2] == "x")
 			{
-				maxarr[2] = 0;
+				maxarr[2] = maxarr[1];
 			}
 			else{
-				maxarr[2] = (int)((allcount*0.15f)+maxarr[0]+maxarr[1]);
+				maxarr[2] = 15+maxarr[1];
 			}
 			
 			if(res < maxarr[0])
@@ -658,21 +659,21 @@ public class Sotang : MonoBehaviour {
 				maxarr2[0] = 0;
 			}
 			else{
-				maxarr2[0] = (int)(allcount2*0.5f);
+				maxarr2[0] = 50;
 			}	
 			if(resultItem[1] == "x")
 			{
-				maxarr2[1] = 0;
+				maxarr2[1] = maxarr2[0];
 			}
 			else{
-				maxarr2[1] = (int)((allcount2*0.35f)+maxarr2[0]);
+				maxarr2[1] = 35+maxarr2[0];
 			}
 			if(resultItem[2] == "x")
 			{
-				maxarr2[2] = 0;
+				maxarr2[2] = maxarr2[1];
 			}
 			else{
-				maxarr2[2] = (int)((allcount2*0.15f)+maxarr2[0]+maxarr2[1]);
+				maxarr2[2] = 15+maxarr2[1];
 			}
 			
 			if(res < maxarr2[0])
