@@ -214,6 +214,8 @@ public class StateBoard : MonoBehaviour
             firstload = true;
             label_delay.enabled = false;
         }
+        else if (successDailyData)
+            label_delay.enabled = false;
         // On failure the delay label stays visible and shows the failure text in place of the
         // loading text.
         if (!successDailyData)
