@@ -170,11 +170,10 @@ public class WaterLowest : BasePet
 	public override void Skill()
 	{
 		if (isAI) {
-			// The opponent sorts from its world position, while the player side passes only the
-			// local position.
+			// Both sides sort from the pet's world position.
 			skillTargetList = GameManager.Instance.solidierMng.SortSolidierDistance (trans.localPosition + allPosition, 5);
 		} else {
-			skillTargetList = MonsterManager.Instance.SortMonsterDistance (trans.localPosition, 5);
+			skillTargetList = MonsterManager.Instance.SortMonsterDistance (trans.localPosition + allPosition, 5);
 		}
 		// With no target found the skill does nothing, so isSkilling stays unset.
 		if (skillTargetList.Length > 0) {
