@@ -1287,13 +1287,15 @@ public class WorldBattle_Bullet_Base : MonoBehaviour {
 		{
 			move = false;
 			sprite_sprite.gameObject.SetActive(false);
-			Start_Under();
+			if(!sprite_under.gameObject.activeSelf)
+				Start_Under();
 		}
 		else if(colNextBoom == true)
 		{
 			move = false;
 			sprite_sprite.gameObject.SetActive(false);
-			Start_Boom();
+			if(!sprite_boom.gameObject.activeSelf)
+				Start_Boom();
 		}
 		else
 		{
