@@ -104,7 +104,8 @@ public class WorldBattle_Bullet_Circle : WorldBattle_Bullet_Base
     //타겟한 대상의 localPOs , 이동할 맥스 시간 , 이동할 맥스 높이
     public void SetCircle(GameObject _targetObj,float _maxTime,float _maxH,float _targetH)
     {
-        tempTargetPos = TargetPos + halfPos + Vector3.up*_targetH;
+        TargetPos = TargetPos + Vector3.up * _targetH;
+        tempTargetPos = TargetPos + halfPos;
         tempStartPos = StartPos + halfPos;
         this.maxTime = _maxTime;
         this.maxH = _maxH;
