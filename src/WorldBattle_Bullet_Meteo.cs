@@ -293,7 +293,7 @@ public class WorldBattle_Bullet_Meteo : WorldBattle_Bullet_Base
                 }
                 if (rightstart)
                 {
-                    _pos.x += tempX / 6;
+                    _pos.x -= tempX / 6;
                 }
             }
 
@@ -330,7 +330,7 @@ public class WorldBattle_Bullet_Meteo : WorldBattle_Bullet_Base
             }
             else
             {
-                if (aniMaxNum > 0)
+                if (aniMaxNum > 0 && num <= aniMaxNum)
                 {
                     sprite_sprite.SetSprite(spriteName + num);
                 }
@@ -349,7 +349,7 @@ public class WorldBattle_Bullet_Meteo : WorldBattle_Bullet_Base
             }
 
 
-            if (num > aniMaxNum)
+            if (num > aniMaxNum && !((meteoType == "meteo" || meteoType == "ice") && num < 6))
             {
                 num = 0;
                 StopCoroutine("Down");
