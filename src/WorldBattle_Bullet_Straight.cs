@@ -505,9 +505,12 @@ public class WorldBattle_Bullet_Straight : WorldBattle_Bullet_Base
 				}
 			}
 
-			// Let the next target be hit too; Destroy or the follow-up animation has already begun
-			// if the limit was reached.
-			isHit = false;
+			// Below the limit, let the next target be hit too; at the limit the hit flag stays set
+			// so Destroy or the follow-up animation runs once.
+			if (passcount < maxPasscount)
+			{
+				isHit = false;
+			}
 		}
 
 		if (isCite == true && isHit == true)		//인용
