@@ -421,13 +421,13 @@ public partial class WorldBattle_Character : MonoBehaviour
             // Damage multiplier is the product of independent reduction factors, so each factor
             // must stay below 1 or the result flips sign. Example: mdef 0.3, every other term 0
             // gives 0.7; adding pdef 0.2 gives 0.7 * 0.8 = 0.56.
-            tempconn = ((1f - mdef) * ((1f - rune_mdef_per) * (1f - guild_mdef_per) * (1f - (buff_damagereduce_per + buff_def_per)) * (1f - (pdef + damagereduce)) * (1f - _elementalReduce)));
+            tempconn = ((1f - mdef) * ((1f - rune_mdef_per) * (1f - guild_mdef_per) * (1f - (buff_damagereduce_per + buff_mdef_per)) * (1f - (pdef + damagereduce)) * (1f - _elementalReduce)));
         }
         else if (_attackPMType == "p" && !egnoredef && !IsBuff(UnitBuffType.CHANGE_DEF_POWER))
         {
-            // The physical branch multiplies in buff_mdef_per, while the magic branch above
-            // multiplies in buff_def_per.
-            tempconn = ((1f - def) * ((1f - rune_def_per) * (1f - guild_def_per) * (1f - (buff_damagereduce_per + buff_mdef_per)) * (1f - (pdef + damagereduce)) * (1f - _elementalReduce)));
+            // The physical branch multiplies in buff_def_per, while the magic branch above
+            // multiplies in buff_mdef_per.
+            tempconn = ((1f - def) * ((1f - rune_def_per) * (1f - guild_def_per) * (1f - (buff_damagereduce_per + buff_def_per)) * (1f - (pdef + damagereduce)) * (1f - _elementalReduce)));
         }
 
         float passdef = 0f;
