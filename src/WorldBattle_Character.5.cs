@@ -396,6 +396,21 @@ public partial class WorldBattle_Character : MonoBehaviour
         }
     }
 
+    private bool HasFreeCellAround(int row, int col)
+    {
+        for (int r = row - 1; r <= row + 1; ++r)
+        {
+            for (int c = col - 1; c <= col + 1; ++c)
+            {
+                if (r < 0 || c < 0 || r >= menuMng.worldmap.charmap.GetLength(0) || c >= menuMng.worldmap.charmap.GetLength(1))
+                    continue;
+                if (menuMng.worldmap.charmap[r, c] == 0)
+                    return true;
+            }
+        }
+        return false;
+    }
+
     void GetAngle()
     {
         if (state == "show") return;
@@ -570,10 +585,12 @@ public partial class WorldBattle_Character : MonoBehaviour
                                     // Two helpers are spawned, each on a random free cell among
                                     // the 3x3 cells around this unit, including its own cell. The
                                     // inner loop only exits on a cell whose charmap value is 0.
-                                    // With no such cell it never ends, and at the map edge the
-                                    // index can go out of range.
+                                    // With no such cell no helper is spawned, and cells off the
+                                    // map are skipped.
                                     for (int i = 0; i < 2; ++i)
                                     {
+                                        if (!HasFreeCellAround(myRow, myCol))
+                                            break;
                                         while (true)
                                         {
 
@@ -589,6 +606,8 @@ public partial class WorldBattle_Character : MonoBehaviour
                                                 case 1: tempCol = myCol + 1; break;
                                                 case 2: tempCol = myCol + 0; break;
                                             }
+                                            if (tempRow < 0 || tempCol < 0 || tempRow >= menuMng.worldmap.charmap.GetLength(0) || tempCol >= menuMng.worldmap.charmap.GetLength(1))
+                                                continue;
                                             if (menuMng.worldmap.charmap[tempRow, tempCol] == 0)
                                                 break;
                                         }
