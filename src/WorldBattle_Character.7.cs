@@ -384,6 +384,12 @@ public partial class WorldBattle_Character : MonoBehaviour
 			if (!this.buffList[i].isHappy)
 			{
 				num++;
+				if (this.buffList[i].name == UnitBuffType.NOATTACK || this.buffList[i].name == UnitBuffType.CHAOS)
+				{
+					this.noAttack = false;
+					this.callAtkPossible = false;
+					this.SetAttackPossibleInit();
+				}
 				this.buffList.RemoveAt(i);
 				i--;
 				this.RealSort();
