@@ -634,13 +634,13 @@ public partial class WorldBattle_Character : UnityEngine.MonoBehaviour
 
 	/// <summary>
 	/// No chance roll or cooldown check here. An equipped tribe rune adds attrivalue[0] to the
-	/// reduction on every hit from a goblin attacker.
+	/// reduction on every hit from an attacker of the rune's tribe.
 	/// </summary>
 	private void Rune_DuelTribe(WorldBattle_Character attacker)
 	{
 		if (attacker)
 		{
-			if (attacker.tribeType == UnitTribe.GOBLIN)
+			if (this.tempdefname.StartsWith("DEFENCE_" + attacker.tribeType.ToString()))
 			{
 				if (this.IsEquipRune(this.tempdefname))
 				{
