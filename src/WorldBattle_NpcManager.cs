@@ -226,11 +226,11 @@ public class WorldBattle_NpcManager : MonoBehaviour {
 		if(!skycheck && !menuMng.battleGridList.Contains((row+22) + "_" + (col+16)))
 			return false;
 				
-		// If no card is selected (-1), we return before a pool slot is taken. This way a failed
-		// tap leaves no active object behind.
+		// If no card is selected (-1) for a card spawn, we return before a pool slot is taken. This
+		// way a failed tap leaves no active object behind.
 		solidierNum = menuMng.solidierNum;
 		
-		if(solidierNum == -1)
+		if(solidierNum == -1 && !isDouble)
 			return false;
 		
 		createNpcNum = -1;
@@ -466,7 +466,7 @@ public class WorldBattle_NpcManager : MonoBehaviour {
 		
 		if(hereList.Contains(_char))
 		{
-			hereList.Remove(_char);
+			hereList.RemoveAll(c => c == _char);
 		}
 		
 		// Doubled copies are not added to the death stats. Only the first 8 names in
