@@ -205,9 +205,9 @@ public class WorldBattle_WorldDragCamera : MonoBehaviour
                  m_paddingScrollPixel, 
                  m_paddingMaxZF, m_paddingMinZF,
                  m_sensibilityScrollMomentum0_1);
-    // Restores the saved zoom without re-clamping, so m_maxX/Y still reflect the zoom used in
-    // ResetMapInfo until the next zoom change.
+    // Restores the saved zoom and recomputes m_maxX/Y for it.
     m_tk2dC.ZoomFactor = CommonValue.Instance.worldbattle_zoom;
+    Reset_MinMaxXY();
   }
 
   void Start()
@@ -596,7 +596,7 @@ public class WorldBattle_WorldDragCamera : MonoBehaviour
   public IEnumerator LerpMove(Vector2 pos)
   {
     lerp1 = transform.localPosition;
-    lerp2 = pos;
+    lerp2 = new Vector3(pos.x, pos.y, lerp1.z);
 
     lerpLife = true;
     // Eases 15% of the remaining distance every 0.02 s until within 5 units. Touch input is
@@ -770,7 +770,7 @@ public class WorldBattle_WorldDragCamera : MonoBehaviour
 
     // the point that has to be moved on screen to keep focus
     ScrollCamera_Move(new Vector2(diffFromCenterToWorldPosX - aposX, 
-                                  diffFromCenterToWorldPosY - aposY), zf_by_limit);
+                                  diffFromCenterToWorldPosY - aposY) * (zf_by_limit / m_logicRatio), zf_by_limit);
     
     // Zoom done!
     m_tk2dC.ZoomFactor = zf_by_limit;
