@@ -723,7 +723,7 @@ public class WorldDragCamera : MonoBehaviour
 	public IEnumerator LerpMove (Vector2 pos) {
 		// Uses the local position, unlike the logic helpers, which work in world space.
 		lerp1 = transform.localPosition;
-		lerp2 = pos;
+		lerp2 = new Vector3(pos.x, pos.y, lerp1.z);
 		lerpLife = true;
 		while(lerpLife) {
 			lerp1.x= Mathf.Lerp(lerp1.x, lerp2.x, 0.15f);
@@ -929,9 +929,9 @@ public class WorldDragCamera : MonoBehaviour
         // The bounds must be recalculated for the new zoom before moving, so the clamp inside
         // ScrollCamera_Move uses the correct limits.
         Reset_XY(newZoom);  // 상대 XY좌표의 최고값을 재계산하기 위해 진행.
-        // ScrollCamera_Move divides by the zoom and multiplies by m_logicRatio again, on top of a
-        // delta that is already in logic units.
-        ScrollCamera_Move(new Vector2(dX - dNewX, dY - dNewY), newZoom);
+        // ScrollCamera_Move divides by the zoom and multiplies by m_logicRatio, so the logic-unit
+        // delta is converted back to pixels first.
+        ScrollCamera_Move(new Vector2(dX - dNewX, dY - dNewY) * newZoom / m_logicRatio, newZoom);
 
         m_tk2dC.ZoomFactor = newZoom;
 
