@@ -486,6 +486,7 @@ public class Boss_Bee : BaseMonster {
 		SetClearAttack();
 		if (hitchar) {
 			dirPos = new Vector3(640 - rand * 55, GameManager.Instance.solidierTrackY[rand2], 0);
+			walktype = TRACKMOVE_UP;
 			findOK = false;
 			nextState = MonState.WALK;
 		} else {
