@@ -456,6 +456,7 @@ public class Boss_Doctor : BaseMonster
         {
             // rand 2 to 5 means x between 530 and 365, with a random soldier track as y.
             dirPos = new Vector3((float)(640 - rand * 55), (float)GameManager.Instance.solidierTrackY[rand2], 0);
+            walktype = TRACKMOVE_UP;
             findOK = false;
             nextState = MonState.WALK;
         }
