@@ -505,6 +505,7 @@ public class Boss_Gabby : BaseMonster
 		if(hitchar)
 		{
 			dirPos = new Vector3(640-rand*55,GameManager.Instance.solidierTrackY[rand2],0f);
+			walktype=TRACKMOVE_UP;
 			findOK=false;
 			nextState=MonState.WALK;
 		}
