@@ -600,6 +600,7 @@ public class Boss_GoblinMagic : BaseMonster
         {
             // rand 2 to 5 gives x between 530 and 365. rand2 picks one of the four soldier tracks.
             dirPos = new Vector3(640 - (rand * 55), GameManager.Instance.solidierTrackY[rand2], 0);
+            walktype = TRACKMOVE;
             findOK = false;
             nextState = MonState.WALK;
         }
