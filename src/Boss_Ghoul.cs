@@ -933,6 +933,7 @@ public class Boss_Ghoul : BaseMonster
             // Column c maps to x = 640 - 55c, the same grid used by SetPosition. For example,
             // column 3 gives x = 475.
             dirPos = new Vector3(640 - rand * 55, GameManager.Instance.solidierTrackY[rand2], 0);
+            walktype = TRACKMOVE_UP;
             findOK = false;
             nextState = MonState.WALK;
         }
@@ -1432,6 +1433,10 @@ public class Boss_Ghoul : BaseMonster
     {
         StopCoroutine("GrogyAni");
         waterballeffect.gameObject.SetActive(false);
+        if (state == MonState.DEAD)
+        {
+            return;
+        }
 
         SetClearAttack();
         SetClearWalk();
