@@ -542,6 +542,7 @@ public class Boss_Skeleton : BaseMonster
         if (hitchar)
         {
             this.dirPos = new Vector3((float)(640 - this.rand * 55), (float)GameManager.Instance.solidierTrackY[this.rand2], 0f);
+            this.walktype = TRACKMOVE_UP;
             this.findOK = false;
             this.nextState = BaseUnit.MonState.WALK;
         }
@@ -896,6 +897,10 @@ public class Boss_Skeleton : BaseMonster
     {
         base.StopCoroutine("GrogyAni");
         this.waterballeffect.gameObject.SetActive(false);
+        if (this.state == BaseUnit.MonState.DEAD)
+        {
+            return;
+        }
         this.SetClearAttack();
         this.SetClearWalk();
         this.SelectWalkType(1);
