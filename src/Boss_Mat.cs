@@ -854,6 +854,10 @@ public class Boss_Mat : BaseMonster
 	{
 		StopCoroutine("GrogyAni");
 		waterballeffect.gameObject.SetActive(false);
+		if (state == MonState.DEAD)
+		{
+			return;
+		}
 		SetClearAttack();
 		SetClearWalk();
 		// After the daze, any walk except FORWARD.
