@@ -708,6 +708,7 @@ public class Boss_Mummy : BaseMonster
 		isPoisonMagician = true;
 		
 		Invoke("PoisonMagician_Damage", .5f);
+		bunefireBomb = null;
 		
 		bulletNum = GameManager.Instance.bulletMng.ActiveBullet("boom");
 		
@@ -799,7 +800,10 @@ public class Boss_Mummy : BaseMonster
 	//PoisonMagician
 	void StopPoisonMagician()
 	{
-		bunefireBomb.SetCloseLooping();
+		if (bunefireBomb != null)
+		{
+			bunefireBomb.SetCloseLooping();
+		}
 		
 		isPoisonMagician = false;
 		
