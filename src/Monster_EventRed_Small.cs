@@ -100,6 +100,7 @@ public class Monster_EventRed_Small : BaseMonster{
 		
 		pos = _pos;
 		row = _row;
+		targetRow = _row;
 		SetTrack(row);
 
 		// The zero-duration rotation and position tweens are replayed so any tween left from a
@@ -458,12 +459,12 @@ public class Monster_EventRed_Small : BaseMonster{
 					
 					nextAttack = -1;
 					nextAttackComplete = false;
+					// Runs only on the throw frame, so the attack timer restarts after each throw.
+					attackPossible = false;
+					SetAttackPossibleInit();
 				}
 				
 			}
-			// Runs every frame, so the attack timer restarts each tick.
-			attackPossible = false;
-			SetAttackPossibleInit();
 
 				thisSprite.SetSprite(stateStr+"_"+num);
 				if(bashSpriteLife){
