@@ -27,6 +27,29 @@ public partial class MonsterTests
 		}
 	}
 
+	/// <summary>Infinity floor 4's doctor, dazed (HOLD, which a full gauge brings) and felled there by a hit (three times as hard
+	/// while dazed), stays dead past the daze's end five seconds on.</summary>
+	[Fact]
+	public void OnInfinityFloorFour_TheDoctorFelledWhileDazed_StaysDead()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			lock (run.Store) run.Me.Set("infinitystage", 4);
+			run.ReloadVillageAtLevel(300, "btn_infinity");
+			GameRun.StartInfinityFloor("4");
+			GameRun.ToTheBattle();
+			GameRun.RunUntil(() => MonsterManager.Instance.AliveMonsterScriptList.OfType<Boss_Doctor>().Any(d => d.state == BaseUnit.MonState.WALK), "the doctor walking");
+			Boss_Doctor doctor = MonsterManager.Instance.AliveMonsterScriptList.OfType<Boss_Doctor>().Single();
+			doctor.ChangeState(BaseUnit.MonState.HOLD);
+			Assert.Equal(BaseUnit.MonState.HOLD, doctor.state);
+			doctor.Hit(typeElemental.NONE, doctor.hp, "Player", "long", "p", null, 0f, true, true);
+			GameRun.RunUntil(() => doctor.state == BaseUnit.MonState.DEAD, "the doctor's fall");
+			Player.Frames(200);
+			Assert.Equal(BaseUnit.MonState.DEAD, doctor.state);
+		}
+	}
+
 	/// <summary>Infinity floor 1's disaster, named in its stage panel: some 50 seconds into the battle (its cooldown, 60, less 10 a
 	/// ten floors) lightning strikes and shocks the soldiers on the field; the floor's row named "meteo", which no case takes.</summary>
 	[Fact]
