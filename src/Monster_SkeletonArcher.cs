@@ -14,6 +14,7 @@ public class Monster_SkeletonArcher : BaseMonster
 	Monster_GoblinThrowEffect childEffectScript;
 
 	int targetRow = 0;
+	bool evadeRowSet = false;
 	int targetCol = 0;
 
 	TweenPosition tweenPos = null;
@@ -619,6 +620,7 @@ public class Monster_SkeletonArcher : BaseMonster
 			{
 				evade = true;
 				evadeJumping = false;
+				evadeRowSet = false;
 			}	
 		}
 
@@ -639,18 +641,23 @@ public class Monster_SkeletonArcher : BaseMonster
 
 		SetTrack();
 
-		if(track == 0)
+		// A dodge cut short by another state goes on to the row it picked.
+		if(!evadeRowSet)
 		{
-			targetRow += 3;
-		}
-		else if(track == 3)
-		{
-			targetRow -= 3;
-		}
-		else
-		{
-			if(Random.Range(0, 2) == 0)	targetRow -= 3;
-			else								targetRow += 3;
+			evadeRowSet = true;
+			if(track == 0)
+			{
+				targetRow += 3;
+			}
+			else if(track == 3)
+			{
+				targetRow -= 3;
+			}
+			else
+			{
+				if(Random.Range(0, 2) == 0)	targetRow -= 3;
+				else								targetRow += 3;
+			}
 		}
 		
 		if(targetRow < 0) targetRow = 0;
