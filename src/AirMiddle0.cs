@@ -72,6 +72,7 @@ public class AirMiddle0 : BasePet
 			if(DataBase.Instance.selectstage=="stage"||DataBase.Instance.selectstage=="daily"||DataBase.Instance.selectstage=="infinity"){
 				if(MonsterManager.Instance.SearchBat(allPosition, range)<range){
 					targetObj=MonsterManager.Instance.batObj;
+					return;
 				}else{
 					aiTempList=MonsterManager.Instance.AliveMonsterList;
 				}
