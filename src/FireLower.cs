@@ -65,11 +65,11 @@ public class FireLower : BasePet
         {
             if (DataBase.Instance.selectstage == "stage" || DataBase.Instance.selectstage == "daily" || DataBase.Instance.selectstage == "infinity")
             {
-                // A bat in range is chosen first, but a stale aiTempList can still replace it in
-                // the loop below.
+                // A bat in range is chosen first, and the loop below is then skipped.
                 if (MonsterManager.Instance.SearchBat(allPosition, range) < range)
                 {
                     targetObj = MonsterManager.Instance.batObj;
+                    return;
                 }
                 else
                 {
