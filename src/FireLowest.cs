@@ -72,6 +72,7 @@ public class FireLowest : BasePet
                 if (MonsterManager.Instance.SearchBat(allPosition, range) < range)
                 {
                     targetObj = MonsterManager.Instance.batObj;
+                    return;
                 }
                 else
                 {
