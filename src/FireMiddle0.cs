@@ -61,8 +61,8 @@ public class FireMiddle0 : BasePet
     }
 
     /// <summary>
-    /// Nearest active enemy strictly inside range; a bat in range is chosen first, but the scan
-    /// below can still override it.
+    /// Nearest active enemy strictly inside range; a bat in range is chosen first, and the scan
+    /// below is then skipped.
     /// </summary>
     protected override void AttackCheck()
     {
@@ -82,6 +82,7 @@ public class FireMiddle0 : BasePet
                 if (MonsterManager.Instance.SearchBat(allPosition, range) < range)
                 {
                     targetObj = MonsterManager.Instance.batObj;
+                    return;
                 }
                 else
                 {
