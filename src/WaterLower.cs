@@ -60,6 +60,7 @@ public class WaterLower : BasePet
 				// On monster stages a bat within range takes priority over every other target.
 				if (MonsterManager.Instance.SearchBat (allPosition, range) < range) {
 					targetObj = MonsterManager.Instance.batObj;
+					return;
 				} else {
 					aiTempList = MonsterManager.Instance.AliveMonsterList;
 				}
