@@ -71,6 +71,7 @@ public class WaterMiddle0 : BasePet
 				|| DataBase.Instance.selectstage == "infinity") {
 				if (MonsterManager.Instance.SearchBat (allPosition, range) < range) {
 					targetObj = MonsterManager.Instance.batObj;
+					return;
 				} else {
 					aiTempList = MonsterManager.Instance.AliveMonsterList;
 				}
