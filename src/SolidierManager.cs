@@ -1462,6 +1462,9 @@ public class SolidierManager : MonoBehaviour
 			{
 				aisolidierList[index][i].SetActive(true);
 				aisolidierList[index][i].GetComponent<BaseSolidier>().Init();
+				// As in CreateSolidier, a non-card spawn is a double call and rolls for no further copy.
+				if(!isCard)
+					aisolidierList[index][i].GetComponent<BaseSolidier>().SetDoubleCall(true);
 				aisolidierList[index][i].GetComponent<BaseSolidier>().SetPosition(solidierPoint, -16);
 				aisolidierList[index][i].GetComponent<BaseSolidier>().SetCostCur(isCard);
 				aialiveSolidierList.Add(aisolidierList[index][i]);
