@@ -1490,6 +1490,9 @@ public class Solidier_GoblinBig : BaseSolidier
 
 	void DoubleCall()
 	{
-		GameManager.Instance.solidierMng.CreateSolidier(monNameStr,false,track);
+		if(isAI)
+			GameManager.Instance.solidierMng.AICreateSolidier(monNameStr,false);
+		else
+			GameManager.Instance.solidierMng.CreateSolidier(monNameStr,false,track);
 	}
 }
