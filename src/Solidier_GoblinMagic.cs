@@ -338,7 +338,10 @@ public class Solidier_GoblinMagic : BaseSolidier
 	
 	void DoubleCall()
 	{
-		GameManager.Instance.solidierMng.CreateSolidier(monNameStr, false, track);
+		if(isAI)
+			GameManager.Instance.solidierMng.AICreateSolidier(monNameStr, false);
+		else
+			GameManager.Instance.solidierMng.CreateSolidier(monNameStr, false, track);
 	}
 	
 	
