@@ -1170,7 +1170,10 @@ public class Solidier_MummyBig : BaseSolidier
     
     private void DoubleCall()
     {
-        GameManager.Instance.solidierMng.CreateSolidier(monNameStr, false, track);
+        if (isAI)
+            GameManager.Instance.solidierMng.AICreateSolidier(monNameStr, false);
+        else
+            GameManager.Instance.solidierMng.CreateSolidier(monNameStr, false, track);
     }
 
     private void CheckCrimethorn()
