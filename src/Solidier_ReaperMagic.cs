@@ -370,7 +370,10 @@ public class Solidier_ReaperMagic : BaseSolidier {
 
     private void DoubleCall()
     {
-        GameManager.Instance.solidierMng.CreateSolidier(monNameStr, false, track);
+        if (isAI)
+            GameManager.Instance.solidierMng.AICreateSolidier(monNameStr, false);
+        else
+            GameManager.Instance.solidierMng.CreateSolidier(monNameStr, false, track);
     }
 
 	public override bool ChangeIdle0() {
