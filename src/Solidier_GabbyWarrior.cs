@@ -1164,7 +1164,10 @@ public class Solidier_GabbyWarrior : BaseSolidier {
 	}
 
 	void DoubleCall() {
-		GameManager.Instance.solidierMng.CreateSolidier ( monNameStr, false, track );
+		if ( isAI )
+			GameManager.Instance.solidierMng.AICreateSolidier ( monNameStr, false );
+		else
+			GameManager.Instance.solidierMng.CreateSolidier ( monNameStr, false, track );
 	}
 	
 	void CheckSpeeding() {
