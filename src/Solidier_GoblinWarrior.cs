@@ -1058,6 +1058,9 @@ public class Solidier_GoblinWarrior : BaseSolidier
 
 	private void DoubleCall()
 	{
-		GameManager.Instance.solidierMng.CreateSolidier(this.monNameStr, false, this.track);
+		if (this.isAI)
+			GameManager.Instance.solidierMng.AICreateSolidier(this.monNameStr, false);
+		else
+			GameManager.Instance.solidierMng.CreateSolidier(this.monNameStr, false, this.track);
 	}
 }
