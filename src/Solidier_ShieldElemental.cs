@@ -741,11 +741,14 @@ public class Solidier_ShieldElemental : BaseSolidier
 	}
 
 	/// <summary>
-	/// The twin is created on the same track. It is a separate unit that makes its own roll.
+	/// The twin is created on this unit's side, as a double call, so it makes no roll of its own.
 	/// </summary>
 	void DoubleCall ()
 	{
-		GameManager.Instance.solidierMng.CreateSolidier (monNameStr, false, track);
+		if (isAI)
+			GameManager.Instance.solidierMng.AICreateSolidier (monNameStr, false);
+		else
+			GameManager.Instance.solidierMng.CreateSolidier (monNameStr, false, track);
 	}
 
 	public override void Hit (typeElemental elem, float _damage, string _who, string _attackLength, string _attackType, BaseUnit attacker,
