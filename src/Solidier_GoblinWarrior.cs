@@ -803,11 +803,13 @@ public class Solidier_GoblinWarrior : BaseSolidier
 	private void Update()
 	{
 		this.BaseUpdate();
+#if UNITY_EDITOR
 		// Pressing C knocks this unit back regardless of its state.
 		if (Input.GetKeyDown(KeyCode.C))
 		{
             KnockbackSet((float)-7, 0.01f, false, 0f, false);
 		}
+#endif
 		switch (this.state)
 		{
 			case BaseUnit.MonState.WALK:
