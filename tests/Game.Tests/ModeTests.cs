@@ -449,4 +449,29 @@ public class ModeTests
 			Assert.Equal(game.aigateMaxhp[0], game.aigatehp_me[0]);
 		}
 	}
+
+	/// <summary>The opponent's shield elemental's double call (the roll its socket wins, called here): the copy
+	/// comes out on the opponent's side, made with no card, and none on the player's, who has shields of his own.</summary>
+	[Fact]
+	public void InAnAiBattle_AnOpponentsDoubleCall_BringsItsCopyOnItsOwnSide()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(20, "btn_ai");
+			GameRun.Click("btn_ai");
+			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the opponents");
+			GameRun.Click("root_list_user", "btn_battle");
+			GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the boosters");
+			GameRun.Click("btn_gamestart");
+			GameManager game = GameRun.ToTheBattle();
+			SolidierManager army = game.solidierMng;
+			BaseUnit shield = null;
+			GameRun.RunUntil(() => (shield = army.aialiveSolidierScriptList.Find(s => s.monNameStr == "shieldelemental")) != null, "the opponent's shield");
+			typeof(Solidier_ShieldElemental).GetMethod("DoubleCall", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(shield, null);
+			Assert.Empty(army.aliveSolidierList);
+			Assert.Equal(2, army.aialiveSolidierScriptList.Count(s => s.monNameStr == "shieldelemental"));
+			Assert.Contains(army.aialiveSolidierScriptList, s => s.monNameStr == "shieldelemental" && !s.GetCostCur());
+		}
+	}
 }
