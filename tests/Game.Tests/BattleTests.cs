@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
@@ -282,6 +283,32 @@ public class BattleTests
 				return shots > 0 && heroHits >= 10 && reused || game.GetGameFinish();
 			}, "a shot's hit, a label taken again and ten hits on the hero");
 			Assert.True(shots > 0 && heroHits >= 10 && reused, "shots " + shots + ", hits on the hero " + heroHits + ", a label taken again: " + reused);
+		}
+	}
+
+	/// <summary>A soldier's defence in stage 1: a magic blow on full magic defence takes nothing, and a heavy blow
+	/// that leaves some hp leaves its temper rune (which keeps a lethal blow at 1 hp) unspent.</summary>
+	[Fact]
+	public void StageOne_ASoldierWithFullDefenceTakesNothing_AndATemperRuneWaitsForALethalBlow()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameManager game = GameRun.StartStageOne();
+			GameRun.Click("card_1");
+			GameRun.Click("arrow_1");
+			BaseUnit soldier = game.solidierMng.aliveSolidierScriptList[0];
+			GameRun.RunUntil(() => soldier.isStartAni, "the soldier out");
+			soldier.hp = 1000;
+			soldier.mdef = 1;
+			soldier.Hit(typeElemental.NONE, 60, "no", "long", "m", null, 0, false, false);
+			Assert.Equal(1000, soldier.hp);
+
+			FieldInfo temper = typeof(BaseUnit).GetField("isTemper", BindingFlags.NonPublic | BindingFlags.Instance);
+			temper.SetValue(soldier, true);
+			soldier.hp = 100;
+			soldier.Hit(typeElemental.NONE, 60, "no", "short", "p", null, 0, true, false);
+			Assert.Equal((40f, true), (soldier.hp, (bool)temper.GetValue(soldier)));
 		}
 	}
 }
