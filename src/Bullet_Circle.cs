@@ -129,7 +129,8 @@ public class Bullet_Circle : Bullet_Base {
 	/// of the landing equation, and fv_x covers the horizontal gap in exactly that time.
 	/// </summary>
 	public void SetCircle(GameObject _targetObj, float _maxTime, float _maxH, float _targetH) {
-		tempTargetPos = TargetPos + halfPos + Vector3.up * _targetH; 
+		TargetPos = TargetPos + Vector3.up * _targetH;
+		tempTargetPos = TargetPos + halfPos; 
 		tempStartPos = StartPos+halfPos;
 		maxTime = _maxTime;
 		maxH = _maxH;
