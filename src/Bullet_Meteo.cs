@@ -296,7 +296,7 @@ public class Bullet_Meteo : Bullet_Base {
 					num += 1;
 				}
 			}else{
-				if(aniMaxNum > 0)
+				if(aniMaxNum > 0 && num <= aniMaxNum)
 				{
 					sprite_sprite.SetSprite(spriteName + num);
 				}
@@ -313,7 +313,7 @@ public class Bullet_Meteo : Bullet_Base {
 				}
 			}
 
-			if(num > aniMaxNum) {
+			if(num > aniMaxNum && !((meteoType == "meteo" || meteoType == "ice") && num < 6)) {
 				num = 0;
 				StopCoroutine("Down");
 				sprite_sprite.gameObject.SetActive(false);
