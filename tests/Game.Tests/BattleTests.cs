@@ -311,4 +311,38 @@ public class BattleTests
 			Assert.Equal((40f, true), (soldier.hp, (bool)temper.GetValue(soldier)));
 		}
 	}
+
+	/// <summary>A water pet's puddle (as WaterLower's skill puts it down, the computer's pet's, on soldiers) where a soldier
+	/// walks slows him and hurts him each second; ended, its pooled object put down again far from him hurts him no more.</summary>
+	[Fact]
+	public void APuddleTakenAgainFromThePool_HurtsNoSoldierOfItsLastUse()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameManager game = GameRun.StartStageOne();
+			GameRun.Click("card_1");
+			GameRun.Click("arrow_1");
+			BaseUnit soldier = game.solidierMng.aliveSolidierScriptList.Single();
+			int num = game.bulletMng.ActiveBullet("boom");
+			Bullet_Bomb puddle = game.bulletMng.GetBulletBomb(num);
+			void PutDown(Vector3 at)
+			{
+				puddle.Init(typeElemental.WATER, "m", null, at, Vector3.zero, game.GetAtlas("common_effect"), "puddle_", 20, 0.12f, false, false, false);
+				puddle.SetTargetInfo(num, "Monster", "SolidierShadow", true, 0f, "Puddle", 20f, -0.5f);
+				puddle.SetAlphaAnimation(0.05f, 10f, true, false);
+				puddle.SetCollider(Vector3.zero, new Vector3(200, 90, 1));
+			}
+			PutDown(soldier.trans.localPosition);
+			GameRun.RunUntil(() => soldier.IsBuff(UnitBuffType.PUDDLESPEED), "the soldier in the puddle");
+			puddle.Destroy();
+			Assert.False(soldier.IsBuff(UnitBuffType.PUDDLESPEED));
+			float hp = soldier.hp;
+			Player.Frames(1);
+			puddle.gameObject.SetActive(true); // as the pool takes it again
+			PutDown(soldier.trans.localPosition + new Vector3(0, 2000, 0));
+			Player.Frames(45);
+			Assert.Equal(hp, soldier.hp);
+		}
+	}
 }
