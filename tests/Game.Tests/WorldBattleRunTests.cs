@@ -289,6 +289,27 @@ public class WorldBattleRunTests
 		}
 	}
 
+	/// <summary>A double call's copy (what NpcManager.CreateDouble sends 0.3 s after a soldier) comes also after the
+	/// card's last soldier, whose sending put the card away.</summary>
+	[Fact]
+	public void ADoubleCallsCopyComesAfterTheCardsLastSoldier()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			WorldBattle_Manager mng = Search();
+			int[] cell = mng.battleGridList.First().Split('_').Select(int.Parse).ToArray();
+			Vector3 at = new Vector3(cell[1] * 34 + 17, -cell[0] * 28 - 14, 0f);
+			GameRun.Click("card_0");
+			while (mng.amountSolidier[0] > 0) mng.PutOnMap(at);
+			Assert.Equal(-1, mng.solidierNum);
+			int sent = mng.npcMng.solidierList.Count;
+			Assert.True(mng.npcMng.Create(at, mng.npcMng.solidierList[sent - 1].GetAnimalName(), true));
+			Assert.Equal(sent + 1, mng.npcMng.solidierList.Count);
+		}
+	}
+
 	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded; given up (btn_exit)
 	/// and repeated from the result until the village's id is one wanted: by default a village without towers (not
 	/// the stand-in's own, ids 50...).</summary>
