@@ -264,12 +264,12 @@ public class DailyStage : MonoBehaviour
 		}
 		else
 		{
-			// Any key other than gold or food must parse as an integer. Values below 4 use a
-			// character piece sprite chosen through NAMELIST_CHAR; higher values use the key
-			// itself as the sprite name.
-			if(int.Parse(itemname)<4)
+			// Integer keys below 4 use a character piece sprite chosen through NAMELIST_CHAR; any
+			// other key is used as the sprite name.
+			int itemnum;
+			if(int.TryParse(itemname, out itemnum) && itemnum<4)
 			{
-				tempObj.transform.Find("img").GetComponent<UISprite>().spriteName = "piece_"+Constants.NAMELIST_CHAR[int.Parse(itemname)];
+				tempObj.transform.Find("img").GetComponent<UISprite>().spriteName = "piece_"+Constants.NAMELIST_CHAR[itemnum];
 			}
 			else
 			{
