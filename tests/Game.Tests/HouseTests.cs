@@ -66,6 +66,29 @@ public class HouseTests
 	}
 
 	[Fact]
+	public void TheGoldCartSellsGoldWhileTheItemStorageIsFull()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			User user = run.Store.State.Users[DataBase.Instance.uid];
+			lock (run.Store) user.Items["0"] = SaveLoadManager.Instance.GetItemStorage();
+			run.ReloadVillageAtLevel(1, "obj_goldcart");
+			Assert.True(SaveLoadManager.Instance.GetItemCount() >= SaveLoadManager.Instance.GetItemStorage());
+			int gold = SaveLoadManager.Instance.GetProperty("gold");
+
+			// Offer 11: gold for clovers, which takes no room in the item storage.
+			GameRun.Click("obj_goldcart");
+			GameRun.RunUntil(() => GameRun.Under("GOLDCART(Clone)", "11") != null, "the cart's offers");
+			GameRun.Click("GOLDCART(Clone)", "11");
+			GameRun.Click("popup_window_btn_blue");
+			GameRun.RunUntil(() => PopupText() == "Storage is full." || SaveLoadManager.Instance.GetProperty("gold") != gold, "the purchase");
+			Assert.NotEqual("Storage is full.", PopupText());
+			GameRun.RunUntil(() => { lock (run.Store) return user.CartBought.Contains(11); }, "the cart's bought list");
+		}
+	}
+
+	[Fact]
 	public void TheHouseChangesTheHeroForTheBattleAndEquipsAPet()
 	{
 		using (GameRun run = new GameRun())
