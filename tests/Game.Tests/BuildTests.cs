@@ -172,6 +172,36 @@ public class BuildTests
 	}
 
 	[Fact]
+	public void TheLastRemovalRunningIsFinishedAtOnceForItsCash()
+	{
+		using (GameRun run = new GameRun())
+		{
+			User user = Village(run);
+			GameServerStandIn.Building tree = First(run, user, "tree");
+			int last = DataBase.Instance.treeDeleteList.Count;
+			lock (run.Store)
+			{
+				First(run, user, "myzip").Level = DataBase.Instance.treeDeleteList[last].myziplevel;
+				user.Set("deletetree", last - 1);
+			}
+			run.ReloadVillageAtLevel(1, "label_gold");
+
+			GameRun.Click(tree.Index, "tile");
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.decoDeleteList.ContainsKey("tree_" + tree.Index), "the tree's removal started");
+			int cash = SaveLoadManager.Instance.GetProperty("cash") - SaveLoadManager.Instance.menuMng.GetNowCompleteCash(DataBase.Instance.treeDeleteList[last].time);
+
+			// At once from its panel, for the cash of the time left of its own (the last) tier.
+			GameRun.Click(tree.Index, "tile");
+			GameRun.Click("buildInfoIcon1");
+			GameRun.Click("btn_upgrade_now");
+			GameRun.RunUntil(() => Player.FindActive(tree.Index) == null, "the tree removed");
+			lock (run.Store) Assert.Equal((cash, last), (user.I("cash"), user.I("deletetree")));
+		}
+	}
+
+	[Fact]
 	public void AGoldMineIsUpgradedAtOnceFromItsPanelForItsGoldAndTheCashForItsTime()
 	{
 		using (GameRun run = new GameRun())
