@@ -754,7 +754,7 @@ public class Hero_Frank : BaseHero
                 attackPos = mousePoint.localPosition;
                 // Clicks behind the hero, with x less than the hero's, are ignored, so the hero
                 // only throws forward.
-                if (pos.x >= trans.localPosition.x)
+                if (pos.x >= trans.position.x)
                 {
                     // attackLife blocks new attacks until attackTrue runs after attackSpeed
                     // seconds.
