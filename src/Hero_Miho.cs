@@ -820,7 +820,7 @@ public class Hero_Miho : BaseHero
 						mousePoint.position = pos;
 						attackPos = mousePoint.localPosition;
 						
-						if(pos.x >= trans.localPosition.x)
+						if(pos.x >= trans.position.x)
 						{
 							attackLife = false;
 							angle = DataBase.Instance.GetAngle (trans.position, pos);
