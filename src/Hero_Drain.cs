@@ -596,7 +596,7 @@ public class Hero_Drain : BaseHero {
 				attackPos = mousePoint.localPosition;
 				// Taps behind the hero are ignored; only targets at or right of its x start an
 				// attack.
-				if(pos.x >= trans.localPosition.x)
+				if(pos.x >= trans.position.x)
 				{
 					attackLife = false;
 					angle = DataBase.Instance.GetAngle(trans.position, pos);
