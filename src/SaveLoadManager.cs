@@ -952,7 +952,7 @@ public class SaveLoadManager : MonoBehaviour {
 								// rune_N is
 								// "uid|name|socket1|value1|count1|socket2|value2|count2". The
 								// socket fields are decoded by _tagRuneInven.
-								runeInven.Add(new _tagRuneInven(tempstr[0], tempstr[1], tempstr[2], float.Parse(tempstr[3]), int.Parse(tempstr[4]), tempstr[5], float.Parse(tempstr[6]), int.Parse(tempstr[7])));
+								runeInven.Add(new _tagRuneInven(tempstr[0], tempstr[1], tempstr[2], float.Parse(tempstr[3], System.Globalization.CultureInfo.InvariantCulture), int.Parse(tempstr[4]), tempstr[5], float.Parse(tempstr[6], System.Globalization.CultureInfo.InvariantCulture), int.Parse(tempstr[7])));
 							}
 						}
 						
@@ -4365,7 +4365,7 @@ public class SaveLoadManager : MonoBehaviour {
 		form.AddField("runegrade", DataBase.Instance.runeInfoList[GetRuneName(runeuid)].grade);
 		form.AddField("socketnum", socketnum);
 		form.AddField("socketcode", socketcode);
-		form.AddField("socketvalue", socketvalue.ToString());
+		form.AddField("socketvalue", socketvalue.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		
 		form.AddField("successitem", isSuccessItem ? 1 : 0);
 		
@@ -6385,15 +6385,15 @@ public class SaveLoadManager : MonoBehaviour {
 						
 						CommonValue.Instance.worldbattle_solidier_rune1[i] = sol[1];
 						CommonValue.Instance.worldbattle_solidier_rune1_socket1[i] = sol[2];
-						CommonValue.Instance.worldbattle_solidier_rune1_value1[i] = float.Parse(sol[3]);
+						CommonValue.Instance.worldbattle_solidier_rune1_value1[i] = float.Parse(sol[3], System.Globalization.CultureInfo.InvariantCulture);
 						CommonValue.Instance.worldbattle_solidier_rune1_socket2[i] = sol[4];
-						CommonValue.Instance.worldbattle_solidier_rune1_value2[i] = float.Parse(sol[5]);
+						CommonValue.Instance.worldbattle_solidier_rune1_value2[i] = float.Parse(sol[5], System.Globalization.CultureInfo.InvariantCulture);
 						
 						CommonValue.Instance.worldbattle_solidier_rune2[i] = sol[6];
 						CommonValue.Instance.worldbattle_solidier_rune2_socket1[i] = sol[7];
-						CommonValue.Instance.worldbattle_solidier_rune2_value1[i] = float.Parse(sol[8]);
+						CommonValue.Instance.worldbattle_solidier_rune2_value1[i] = float.Parse(sol[8], System.Globalization.CultureInfo.InvariantCulture);
 						CommonValue.Instance.worldbattle_solidier_rune2_socket2[i] = sol[9];
-						CommonValue.Instance.worldbattle_solidier_rune2_value2[i] = float.Parse(sol[10]);
+						CommonValue.Instance.worldbattle_solidier_rune2_value2[i] = float.Parse(sol[10], System.Globalization.CultureInfo.InvariantCulture);
 					}
 					
 					CommonValue.Instance.worldbattle_myrank = int.Parse(worldinfo["myranking"]);
