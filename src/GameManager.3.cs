@@ -581,7 +581,7 @@ public partial class GameManager : MonoBehaviour
                             tempcooltime = DataBase.Instance.solidierStatList[Constants.NAMELIST_SOLIDIER[0] + "_" + SaveLoadManager.Instance.GetSolidierLevel(Constants.NAMELIST_SOLIDIER[0])].cooltime;
 
                             if (CommonValue.Instance.aibattle_booster_shield){
-								tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"]);
+								tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"], System.Globalization.CultureInfo.InvariantCulture);
 							}
 
                             cardCoolScript[0].Init(0, tempcooltime);
@@ -611,7 +611,7 @@ public partial class GameManager : MonoBehaviour
                                 tempcooltime = DataBase.Instance.solidierStatList[Constants.NAMELIST_SOLIDIER[0] + "_" + SaveLoadManager.Instance.GetSolidierLevel(Constants.NAMELIST_SOLIDIER[0])].cooltime;
                                 
                                 if (CommonValue.Instance.aibattle_booster_shield){
-                                    tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"]);
+                                    tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"], System.Globalization.CultureInfo.InvariantCulture);
                                 }
 
                                 cardCoolScript[0].Init(0, tempcooltime);
@@ -692,7 +692,7 @@ public partial class GameManager : MonoBehaviour
                         tempcooltime = DataBase.Instance.solidierStatList[Constants.NAMELIST_SOLIDIER[autoSolidierNum] + "_" + SaveLoadManager.Instance.GetSolidierLevel(Constants.NAMELIST_SOLIDIER[autoSolidierNum])].cooltime;
 
                         if (CommonValue.Instance.aibattle_booster_shield){
-							tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"]);
+							tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"], System.Globalization.CultureInfo.InvariantCulture);
 						}
 
                         cardCoolScript[autoSolidierNum].Init(autoSolidierNum, tempcooltime);
@@ -727,7 +727,7 @@ public partial class GameManager : MonoBehaviour
                             tempcooltime = DataBase.Instance.solidierStatList[Constants.NAMELIST_SOLIDIER[autoSolidierNum] + "_" + SaveLoadManager.Instance.GetSolidierLevel(Constants.NAMELIST_SOLIDIER[autoSolidierNum])].cooltime;
 
                             if (CommonValue.Instance.aibattle_booster_shield){
-								tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"]);
+								tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"], System.Globalization.CultureInfo.InvariantCulture);
 							}
 
                             cardCoolScript[autoSolidierNum].Init(autoSolidierNum, tempcooltime);
