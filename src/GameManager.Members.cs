@@ -235,7 +235,7 @@ public partial class GameManager : MonoBehaviour
 		cardlife[_num] = false;
 		tempcooltime = DataBase.Instance.solidierStatList[Constants.NAMELIST_SOLIDIER[_num] + "_" + SaveLoadManager.Instance.GetSolidierLevel(Constants.NAMELIST_SOLIDIER[_num])].cooltime;
 		if (CommonValue.Instance.aibattle_booster_shield) {
-			tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"]);
+			tempcooltime *= float.Parse(DataBase.Instance.gamedataList["aibooster_cool_per"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		cardCoolScript[_num].Init(_num, tempcooltime);
 	}
