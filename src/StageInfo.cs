@@ -991,7 +991,7 @@ public class StageInfo : MonoBehaviour
                 tempObj.transform.Find("boss").gameObject.SetActive(false);
 
                 float tempInfinityStat;
-                float value_hp = float.Parse(DataBase.Instance.gamedataList["infinity_hp"]);
+                float value_hp = float.Parse(DataBase.Instance.gamedataList["infinity_hp"], System.Globalization.CultureInfo.InvariantCulture);
 
                 tempInfinityStat = DataBase.Instance.monsterStatList["monster_" + str.Substring(8) + "_30"].hp;
 
@@ -1000,7 +1000,7 @@ public class StageInfo : MonoBehaviour
 
                 monhp += (int)tempInfinityStat * temp_count;
 
-                float value_power = float.Parse(DataBase.Instance.gamedataList["infinity_power"]);
+                float value_power = float.Parse(DataBase.Instance.gamedataList["infinity_power"], System.Globalization.CultureInfo.InvariantCulture);
 
                 tempInfinityStat = DataBase.Instance.monsterStatList["monster_" + str.Substring(8) + "_30"].power;
 
@@ -1637,7 +1637,7 @@ public class StageInfo : MonoBehaviour
         float finalinfinity = DataBase.Instance.monsterStatList[g.name].hp;
         if (DataBase.Instance.selectstage == "infinity")
         {
-            float value_hp = float.Parse(DataBase.Instance.gamedataList["infinity_hp"]);
+            float value_hp = float.Parse(DataBase.Instance.gamedataList["infinity_hp"], System.Globalization.CultureInfo.InvariantCulture);
             if (DataBase.Instance.selectstage == "infinity")
             {
                 finalinfinity += finalinfinity * (value_hp * (selectStage - 1));
@@ -1658,7 +1658,7 @@ public class StageInfo : MonoBehaviour
         finalinfinity = DataBase.Instance.monsterStatList[g.name].power;
         if (DataBase.Instance.selectstage == "infinity")
         {
-            float value_power = float.Parse(DataBase.Instance.gamedataList["infinity_power"]);
+            float value_power = float.Parse(DataBase.Instance.gamedataList["infinity_power"], System.Globalization.CultureInfo.InvariantCulture);
             if (DataBase.Instance.selectstage == "infinity")
             {
                 finalinfinity += finalinfinity * (value_power * (selectStage - 1));
@@ -1672,7 +1672,7 @@ public class StageInfo : MonoBehaviour
         float tempspeed = DataBase.Instance.monsterStatList[g.name].attackspeed;
         if (DataBase.Instance.selectstage == "infinity")
         {
-            float infinity_up_hp = float.Parse(DataBase.Instance.gamedataList["infinity_attackspeed"]);
+            float infinity_up_hp = float.Parse(DataBase.Instance.gamedataList["infinity_attackspeed"], System.Globalization.CultureInfo.InvariantCulture);
 
             infinity_up_hp *= (selectStage / 10);
 
@@ -1695,14 +1695,14 @@ public class StageInfo : MonoBehaviour
         float tempdef = DataBase.Instance.monsterStatList[g.name].def;
         if (DataBase.Instance.selectstage == "infinity")
         {
-            float infinity_up_hp = float.Parse(DataBase.Instance.gamedataList["infinity_def"]);
+            float infinity_up_hp = float.Parse(DataBase.Instance.gamedataList["infinity_def"], System.Globalization.CultureInfo.InvariantCulture);
 
             infinity_up_hp *= (selectStage / 10);
            tempdef += infinity_up_hp;
         }
-        if (tempdef > float.Parse(DataBase.Instance.gamedataList["monster_maxdef"]))
+        if (tempdef > float.Parse(DataBase.Instance.gamedataList["monster_maxdef"], System.Globalization.CultureInfo.InvariantCulture))
         {
-            tempdef = float.Parse(DataBase.Instance.gamedataList["monster_maxdef"]);
+            tempdef = float.Parse(DataBase.Instance.gamedataList["monster_maxdef"], System.Globalization.CultureInfo.InvariantCulture);
         }
         MenuMng.mng_viewwindow.SetInfoValue(3, (tempdef * 100f).ToString());
 
@@ -1712,14 +1712,14 @@ public class StageInfo : MonoBehaviour
         float tempmdef = DataBase.Instance.monsterStatList[g.name].mdef;
         if (DataBase.Instance.selectstage == "infinity")
         {
-            float infinity_up_hp = float.Parse(DataBase.Instance.gamedataList["infinity_def"]);
+            float infinity_up_hp = float.Parse(DataBase.Instance.gamedataList["infinity_def"], System.Globalization.CultureInfo.InvariantCulture);
 
             infinity_up_hp *= (selectStage / 10);
            tempmdef += infinity_up_hp;
         }
-        if (tempmdef > float.Parse(DataBase.Instance.gamedataList["monster_maxdef"]))
+        if (tempmdef > float.Parse(DataBase.Instance.gamedataList["monster_maxdef"], System.Globalization.CultureInfo.InvariantCulture))
         {
-            tempmdef = float.Parse(DataBase.Instance.gamedataList["monster_maxdef"]);
+            tempmdef = float.Parse(DataBase.Instance.gamedataList["monster_maxdef"], System.Globalization.CultureInfo.InvariantCulture);
         }
         MenuMng.mng_viewwindow.SetInfoValue(4, (tempmdef * 100f).ToString());
 
