@@ -468,7 +468,7 @@ public class PigManager : MonoBehaviour
                 foreach (JObject key in jsonObjects)
                 {
                     ticketList.Add(int.Parse(key["inning"].ToString()),
-                                   new _tagTicket(int.Parse(key["winner"].ToString()), int.Parse(key["winnernum"].ToString()), key["winnername"].ToString(), float.Parse(key["winlate"].ToString()),
+                                   new _tagTicket(int.Parse(key["winner"].ToString()), int.Parse(key["winnernum"].ToString()), key["winnername"].ToString(), float.Parse(key["winlate"].ToString(), System.Globalization.CultureInfo.InvariantCulture),
                                                     int.Parse(key["racer1"].ToString()), int.Parse(key["racer2"].ToString()), int.Parse(key["racer3"].ToString()), int.Parse(key["racer4"].ToString()), int.Parse(key["racer5"].ToString()), int.Parse(key["racer6"].ToString())));
                 }
                 // A ticket for the current inning is made with zero counts and a rate of 1.1 when
