@@ -18,7 +18,7 @@ namespace GameServerStandIn
 		{
 			Rune x = o.Runes.FirstOrDefault(n => n.Uid == uid);
 			if(name == "x" || x == null) return new[] { "x", "x", "0", "x", "0" };
-			return new[] { name, x.S1.Split('#')[0], x.V1.ToString(), x.S2.Split('#')[0], x.V2.ToString() };
+			return new[] { name, x.S1.Split('#')[0], x.V1.ToString(System.Globalization.CultureInfo.InvariantCulture), x.S2.Split('#')[0], x.V2.ToString(System.Globalization.CultureInfo.InvariantCulture) };
 		}
 
 		/// <summary>An opponent as the AI lists read it: u, n, sc, pv, bs, supply, pets, the character's
