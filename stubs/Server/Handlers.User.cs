@@ -191,7 +191,7 @@ namespace GameServerStandIn
 			for(int i = 0; i < u.Runes.Count; i++)
 			{
 				Rune x = u.Runes[i];
-				d["rune" + (i + 1)] = string.Join("|", x.Uid, x.Name, x.S1, x.V1, x.C1, x.S2, x.V2, x.C2);
+				d["rune" + (i + 1)] = string.Join("|", x.Uid, x.Name, x.S1, x.V1.ToString(System.Globalization.CultureInfo.InvariantCulture), x.C1, x.S2, x.V2.ToString(System.Globalization.CultureInfo.InvariantCulture), x.C2);
 			}
 			foreach(var kv in u.Soldiers)
 			{
