@@ -3036,9 +3036,9 @@ public class SaveLoadManager : MonoBehaviour {
 					
 					CommonValue.Instance.friendPumasiCount = int.Parse(tempstr[0]);
 					
-					tempBuild = buildingList[GetBuildingType_Index(_index)];
+					tempBuild = buildingList[GetBuildingKey_ExactIndex(_index)];
 					tempBuild.other1 = tempstr[1];
-					buildingList[GetBuildingType_Index(_index)] = tempBuild;
+					buildingList[GetBuildingKey_ExactIndex(_index)] = tempBuild;
 					
 					callback();
 					
