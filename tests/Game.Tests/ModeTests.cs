@@ -474,4 +474,37 @@ public class ModeTests
 			Assert.Contains(army.aialiveSolidierScriptList, s => s.monNameStr == "shieldelemental" && !s.GetCostCur());
 		}
 	}
+
+	/// <summary>On a device whose locale writes decimals with a comma, an opponent's rune socket value, which
+	/// the server sends with a dot (0.5), reaches the battle as 0.5.</summary>
+	[Fact]
+	public void AiBattle_OpponentsRuneValue_IsReadWithADot_UnderACommaLocale()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			lock (run.Store)
+				foreach (GameServerStandIn.User o in run.Store.State.Users.Values.Where(u => u.Uid != DataBase.Instance.uid))
+				{
+					o.Runes[0].V1 = 0.5f;
+					o.Soldiers["goblinwarrior"].Rune1 = o.Runes[0].Name;
+					o.Soldiers["goblinwarrior"].Uid1 = o.Runes[0].Uid;
+				}
+			run.ReloadVillageAtLevel(20, "btn_ai");
+			System.Globalization.CultureInfo before = System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			System.Globalization.CultureInfo.CurrentCulture = comma;
+			try
+			{
+				GameRun.Click("btn_ai");
+				GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the opponents");
+				GameRun.Click("root_list_user", "btn_battle");
+				GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the boosters");
+			}
+			finally { System.Globalization.CultureInfo.CurrentCulture = before; }
+			Assert.Equal(0.5f, CommonValue.Instance.game_aisolidierrune1_value1[1]);
+		}
+	}
 }
