@@ -38,4 +38,23 @@ public class VillageTests
 			Assert.False(bubble.gameObject.activeSelf);
 		}
 	}
+
+	/// <summary>A mine whose index is part of another building's index (5 of the house's 15) gets its
+	/// production time on load, and the house gets none.</summary>
+	[Fact]
+	public void AMinesTime_GoesToTheMine_WhenItsIndexIsPartOfAnothers()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			lock (run.Store)
+			{
+				run.Me.Buildings.First(b => b.Type == "myzip").Index = "15";
+				run.Me.Buildings.First(b => b.Type == "goldmine").Index = "5";
+			}
+			run.ReloadVillageAtLevel(run.Me.I("playerlevel"), "label_gold");
+			Assert.True(SaveLoadManager.Instance.mineCreateList.ContainsKey("goldmine_5"));
+			Assert.False(SaveLoadManager.Instance.mineCreateList.ContainsKey("myzip_15"));
+		}
+	}
 }
