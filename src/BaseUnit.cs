@@ -1542,6 +1542,11 @@ public class BaseUnit : MonoBehaviour
 			for(int i = 0; i < buffList.Count; i++) {
 				if(!buffList[i].isHappy) {
 					returnCount++;
+					if(buffList[i].name == UnitBuffType.NOATTACK) {
+						noAttack = false;
+						callAtkPossible = false;
+						SetAttackPossibleInit();
+					}
 					buffList.RemoveAt(i);
 					i--;
 					RealSort();
