@@ -95,7 +95,7 @@ public class BaseMonster : BaseUnit {
 
 	protected override void ReadTextFile() {
 		float tempStat;
-		float tempIncHp = float.Parse(DataBase.Instance.gamedataList["infinity_hp"]);
+		float tempIncHp = float.Parse(DataBase.Instance.gamedataList["infinity_hp"], System.Globalization.CultureInfo.InvariantCulture);
 		tempStat = DataBase.Instance.monsterStatList[typeNameStr + "_" + monNameStr + "_" + level].hp;
 		if(DataBase.Instance.selectstage == "infinity") {
 			// In the endless mode, hp grows linearly with the stage number, and stage 1 keeps the
@@ -109,7 +109,7 @@ public class BaseMonster : BaseUnit {
 		// later.
 		inithp = hp;
 		hpguage.ClipRect = new Rect(0, 0, 1, 1);
-		float tempIncpower = float.Parse(DataBase.Instance.gamedataList["infinity_power"]);
+		float tempIncpower = float.Parse(DataBase.Instance.gamedataList["infinity_power"], System.Globalization.CultureInfo.InvariantCulture);
 		tempStat = DataBase.Instance.monsterStatList[typeNameStr + "_" + monNameStr + "_" + level].power;
 		if(DataBase.Instance.selectstage == "infinity") {
 			// Power scales the same way as hp. Base power 20 with infinity_power 0.05 at stage 3
@@ -122,19 +122,19 @@ public class BaseMonster : BaseUnit {
 		speed = DataBase.Instance.monsterStatList[typeNameStr + "_" + monNameStr + "_" + level].movespeed;
 		beforespeed = speed;
 		initspeed = speed;
-		float tempDef = float.Parse(DataBase.Instance.gamedataList["infinity_def"]);
+		float tempDef = float.Parse(DataBase.Instance.gamedataList["infinity_def"], System.Globalization.CultureInfo.InvariantCulture);
 		// The defence bonus grows in steps of ten stages. It is added to both def and mdef, and
 		// each is then capped at monster_maxdef.
 		tempDef = tempDef * (SaveLoadManager.Instance.GetInfinityStage() / 10);
 		def = DataBase.Instance.monsterStatList[typeNameStr + "_" + monNameStr + "_" + level].def + tempDef;
-		if(def > float.Parse(DataBase.Instance.gamedataList["monster_maxdef"])) {
-			def = float.Parse(DataBase.Instance.gamedataList["monster_maxdef"]);
+		if(def > float.Parse(DataBase.Instance.gamedataList["monster_maxdef"], System.Globalization.CultureInfo.InvariantCulture)) {
+			def = float.Parse(DataBase.Instance.gamedataList["monster_maxdef"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		mdef = DataBase.Instance.monsterStatList[typeNameStr + "_" + monNameStr + "_" + level].mdef + tempDef;
-		if(mdef > float.Parse(DataBase.Instance.gamedataList["monster_maxdef"])) {
-			mdef = float.Parse(DataBase.Instance.gamedataList["monster_maxdef"]);
+		if(mdef > float.Parse(DataBase.Instance.gamedataList["monster_maxdef"], System.Globalization.CultureInfo.InvariantCulture)) {
+			mdef = float.Parse(DataBase.Instance.gamedataList["monster_maxdef"], System.Globalization.CultureInfo.InvariantCulture);
 		}
-		float tempAspeed = float.Parse(DataBase.Instance.gamedataList["infinity_attackspeed"]);
+		float tempAspeed = float.Parse(DataBase.Instance.gamedataList["infinity_attackspeed"], System.Globalization.CultureInfo.InvariantCulture);
 		// The attack speed bonus is capped at monster_maxattackspeed before it is taken off the
 		// base attack interval.
 		tempAspeed = tempAspeed * (SaveLoadManager.Instance.GetInfinityStage() / 10);
