@@ -767,13 +767,13 @@ public class BaseSolidier : BaseUnit
 				// The attack booster raises power and move speed by the same fraction and lowers
 				// the attack interval by it, which is why it is subtracted from the attack-term
 				// field.
-				potionpower_per += float.Parse(DataBase.Instance.gamedataList["aibooster_atk_per"]);
-				potion_movespeed_per += float.Parse(DataBase.Instance.gamedataList["aibooster_atk_per"]);
-				potion_attackterm_per -= float.Parse(DataBase.Instance.gamedataList["aibooster_atk_per"]);
+				potionpower_per += float.Parse(DataBase.Instance.gamedataList["aibooster_atk_per"], System.Globalization.CultureInfo.InvariantCulture);
+				potion_movespeed_per += float.Parse(DataBase.Instance.gamedataList["aibooster_atk_per"], System.Globalization.CultureInfo.InvariantCulture);
+				potion_attackterm_per -= float.Parse(DataBase.Instance.gamedataList["aibooster_atk_per"], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			if(CommonValue.Instance.aibattle_booster_shield==true) {
-				potion_def += float.Parse(DataBase.Instance.gamedataList["aibooster_def_per"]);
-				potion_mdef += float.Parse(DataBase.Instance.gamedataList["aibooster_def_per"]);
+				potion_def += float.Parse(DataBase.Instance.gamedataList["aibooster_def_per"], System.Globalization.CultureInfo.InvariantCulture);
+				potion_mdef += float.Parse(DataBase.Instance.gamedataList["aibooster_def_per"], System.Globalization.CultureInfo.InvariantCulture);
 			}
 			
 			if(SaveLoadManager.Instance.IsPotingIng("potionattack")==true) {
