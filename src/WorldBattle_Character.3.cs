@@ -445,12 +445,11 @@ public partial class WorldBattle_Character : MonoBehaviour
             }
         }
 
-        // A multiplier of exactly zero is treated as "no reduction", so full defence applies only
-        // the pass bonus. Example: passdef 0.1 then gives damage * 1.1 rather than zero.
+        // A multiplier of exactly zero means full reduction, so no damage is dealt.
         if(tempconn != 0)
             damage *= tempconn * (1f + passdef);
         else
-            damage *= 1f + passdef;
+            damage = 0;
 
         // Receives the damage after defence but before any shield absorbs it.
         DefenceRune(attacker, attackbuild, damage, _attackPMType);
