@@ -2241,7 +2241,7 @@ public class BaseSolidier : BaseUnit
 	{
 		tempdefname = _name;
 		
-		if(attacker && attacker.tribeType == UnitTribe.GOBLIN)
+		if(attacker && tempdefname.StartsWith("DEFENCE_" + attacker.tribeType.ToString()))
 		{
 			tempdefreduce += DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
 			CompleteDefRune(null,tempdefname);
