@@ -295,7 +295,7 @@ public partial class GameManager : MonoBehaviour {
 	//==========================================================
 	// gate 상태 초기화 및 gate animation 시작
 	//==========================================================
-	private void PartialInit00 () {
+	private void InitGates () {
 		// The gate arrays are reset by the length of gatestate, so gatehpstate must be at least
 		// that long.
 		for(int i=0; i<gatestate.Length; i++){
