@@ -678,7 +678,7 @@ public partial class MenuManager : MonoBehaviour {
         // This compares server time with the last tap. After 600 seconds (ten minutes) without a
         // mouse or touch press, the player is sent back to the title scene. The return skips the
         // login-time check for this frame.
-        if ((DataBase.Instance.serverTime - aliveTime).TotalSeconds >= 600d) {
+        if ((DataBase.Instance.serverTime - aliveTime).TotalSeconds >= Constants.AliveCheckTime) {
             BackGround.Instance.OpenPopup(Language.Instance.GetText(105), string.Empty);
             SceneManager.Instance.LoadScene("Title");
             return;
