@@ -270,10 +270,10 @@ public class Lab : MonoBehaviour
 		solName = new string[8];
 		for (int i = 0; i < item_evelo.Length; i++)
 		{
-			UISprite uISprite = sprite_evelo_item[i] = item_evelo[i].transform.Find("itemimg_0").GetComponent<UISprite>();
-			UISprite uISprite2 = sprite_evelo_itemguage[i] = item_evelo[i].transform.Find("itemguage_input").GetComponent<UISprite>();
-			UILabel uILabel = label_evelo_item[i] = item_evelo[i].transform.Find("itemlabel_0").GetComponent<UILabel>();
-			UILabel uILabel2 = label_evelo_price[i] = item_evelo[i].transform.Find("label_input").GetComponent<UILabel>();
+			sprite_evelo_item[i] = item_evelo[i].transform.Find("itemimg_0").GetComponent<UISprite>();
+			sprite_evelo_itemguage[i] = item_evelo[i].transform.Find("itemguage_input").GetComponent<UISprite>();
+			label_evelo_item[i] = item_evelo[i].transform.Find("itemlabel_0").GetComponent<UILabel>();
+			label_evelo_price[i] = item_evelo[i].transform.Find("label_input").GetComponent<UILabel>();
 		}
 		index = 0;
 		foreach (KeyValuePair<string, DataBase._tagCharInfo> item in DataBase.Instance.charInfoList)
@@ -684,9 +684,7 @@ public class Lab : MonoBehaviour
 					item_char[i].GetComponent<UIButtonMessage>().target = base.gameObject;
 					item_char[i].GetComponent<UIButtonMessage>().functionName = "UpgradeChar";
 					label_char_price[i].gameObject.SetActive(true);
-					UILabel uILabel = label_char_price[i];
-					DataBase.charStat charStat = DataBase.Instance.charStatList[charName[i] + "_" + next_level];
-					uILabel.text = charStat.price_food.ToString();
+					label_char_price[i].text = DataBase.Instance.charStatList[charName[i] + "_" + next_level].price_food.ToString();
 					if (DataBase.Instance.charStatList[charName[i] + "_" + next_level].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 					{
 						label_char_price[i].color = Color.white;
@@ -729,11 +727,7 @@ public class Lab : MonoBehaviour
 				else
 				{
 					isLabBg = false;
-					UILabel uILabel2 = label_char_not[i];
-					string text = Language.Instance.GetText(124);
-					string oldValue = "X";
-					DataBase.charStat charStat = DataBase.Instance.charStatList[charName[i] + "_" + next_level];
-					uILabel2.text = text.Replace(oldValue, charStat.lablevel.ToString());
+					label_char_not[i].text = Language.Instance.GetText(124).Replace("X", DataBase.Instance.charStatList[charName[i] + "_" + next_level].lablevel.ToString());
 				}
 				if (!life)
 				{
@@ -915,23 +909,11 @@ public class Lab : MonoBehaviour
 			menuMng.mng_viewwindow.SetBigImg("bigicon", "piece_" + select_char, 0.3f);
 			if (SaveLoadManager.Instance.GetItemInven(charName_str[select_char].ToString()) < DataBase.Instance.charStatList[select_char + "_" + next_level].piece)
 			{
-				ViewWindow viewWindow = menuMng.mng_viewwindow;
-				string item_name = "bigicon";
-				string iconname = "piece_" + select_char;
-				float size = 0.4f;
-				Color textcolor = Constants.COLOR_DEFAULTRED;
-				DataBase.charStat charStat = DataBase.Instance.charStatList[next_name];
-				viewWindow.SetUpgradeItem(item_name, iconname, size, textcolor, charStat.piece.ToString());
+				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", "piece_" + select_char, 0.4f, Constants.COLOR_DEFAULTRED, DataBase.Instance.charStatList[next_name].piece.ToString());
 			}
 			else
 			{
-				ViewWindow viewWindow2 = menuMng.mng_viewwindow;
-				string item_name2 = "bigicon";
-				string iconname2 = "piece_" + select_char;
-				float size2 = 0.4f;
-				Color textcolor2 = Color.white;
-				DataBase.charStat charStat2 = DataBase.Instance.charStatList[next_name];
-				viewWindow2.SetUpgradeItem(item_name2, iconname2, size2, textcolor2, charStat2.piece.ToString());
+				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", "piece_" + select_char, 0.4f, Color.white, DataBase.Instance.charStatList[next_name].piece.ToString());
 			}
 			// Price and time are computed once at once. If this hero is the one researching, a 1 s
 			// refresh runs and closing the window must go through PopupViewClose to stop it.
@@ -949,10 +931,7 @@ public class Lab : MonoBehaviour
 		menuMng.mng_viewwindow.SetInfoIcon(0, "infoicon_hp");
 		if (isArrowView)
 		{
-			ViewWindow viewWindow3 = menuMng.mng_viewwindow;
-			int add = 0;
-			DataBase.charStat charStat3 = DataBase.Instance.charStatList[next_name];
-			viewWindow3.SetInfoValue(add, charStat3.hp.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(0, DataBase.Instance.charStatList[next_name].hp.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -961,19 +940,13 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow4 = menuMng.mng_viewwindow;
-					int arg = 0;
-					DataBase.charStat charStat4 = DataBase.Instance.charStatList[next_name];
-					viewWindow4.SetInfoArrow(arg, charStat4.hp.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(0, DataBase.Instance.charStatList[next_name].hp.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow5 = menuMng.mng_viewwindow;
-			int att = 0;
-			DataBase.charStat charStat5 = DataBase.Instance.charStatList[now_name];
-			viewWindow5.SetInfoValue(att, charStat5.hp.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(0, DataBase.Instance.charStatList[now_name].hp.ToString());
 		}
 		if (DataBase.Instance.charInfoList[select_char].attacktype == "p")
 		{
@@ -987,10 +960,7 @@ public class Lab : MonoBehaviour
 		}
 		if (isArrowView)
 		{
-			ViewWindow viewWindow6 = menuMng.mng_viewwindow;
-			int bad = 1;
-			DataBase.charStat charStat6 = DataBase.Instance.charStatList[next_name];
-			viewWindow6.SetInfoValue(bad, charStat6.power.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(1, DataBase.Instance.charStatList[next_name].power.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -999,28 +969,19 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow7 = menuMng.mng_viewwindow;
-					int col = 1;
-					DataBase.charStat charStat7 = DataBase.Instance.charStatList[next_name];
-					viewWindow7.SetInfoArrow(col, charStat7.power.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(1, DataBase.Instance.charStatList[next_name].power.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow8 = menuMng.mng_viewwindow;
-			int cry = 1;
-			DataBase.charStat charStat8 = DataBase.Instance.charStatList[now_name];
-			viewWindow8.SetInfoValue(cry, charStat8.power.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(1, DataBase.Instance.charStatList[now_name].power.ToString());
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(2, Language.Instance.GetText(1203));
 		menuMng.mng_viewwindow.SetInfoIcon(2, "infoicon_attackspeed");
 		if (isArrowView)
 		{
-			ViewWindow viewWindow9 = menuMng.mng_viewwindow;
-			int def = 2;
-			DataBase.charStat charStat9 = DataBase.Instance.charStatList[next_name];
-			viewWindow9.SetInfoValue(def, charStat9.attackspeed.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(2, DataBase.Instance.charStatList[next_name].attackspeed.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -1029,19 +990,13 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow10 = menuMng.mng_viewwindow;
-					int end = 2;
-					DataBase.charStat charStat10 = DataBase.Instance.charStatList[next_name];
-					viewWindow10.SetInfoArrow(end, charStat10.attackspeed.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(2, DataBase.Instance.charStatList[next_name].attackspeed.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow11 = menuMng.mng_viewwindow;
-			int exp = 2;
-			DataBase.charStat charStat11 = DataBase.Instance.charStatList[now_name];
-			viewWindow11.SetInfoValue(exp, charStat11.attackspeed.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(2, DataBase.Instance.charStatList[now_name].attackspeed.ToString());
 		}
 		menuMng.mng_viewwindow.SetInfoIcon(3, "infoicon_physhield");
 		menuMng.mng_viewwindow.SetInfoTitle(3, Language.Instance.GetText(1204));
@@ -1058,10 +1013,7 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow12 = menuMng.mng_viewwindow;
-					int col2 = 3;
-					DataBase.charStat charStat12 = DataBase.Instance.charStatList[next_name];
-					viewWindow12.SetInfoArrow(col2, charStat12.def.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(3, DataBase.Instance.charStatList[next_name].def.ToString());
 				}
 			}
 		}
@@ -1082,10 +1034,7 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow13 = menuMng.mng_viewwindow;
-					int end2 = 4;
-					DataBase.charStat charStat13 = DataBase.Instance.charStatList[next_name];
-					viewWindow13.SetInfoArrow(end2, charStat13.mdef.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(4, DataBase.Instance.charStatList[next_name].mdef.ToString());
 				}
 			}
 		}
@@ -1095,16 +1044,10 @@ public class Lab : MonoBehaviour
 		}
 		menuMng.mng_viewwindow.SetInfoIcon(5, "infoicon_attackrange");
 		menuMng.mng_viewwindow.SetInfoTitle(5, Language.Instance.GetText(1201));
-		ViewWindow viewWindow14 = menuMng.mng_viewwindow;
-		int forindex = 5;
-		DataBase._tagCharInfo charInfo = DataBase.Instance.charInfoList[select_char];
-		viewWindow14.SetInfoValue(forindex, charInfo.range.ToString());
+		menuMng.mng_viewwindow.SetInfoValue(5, DataBase.Instance.charInfoList[select_char].range.ToString());
 		menuMng.mng_viewwindow.SetInfoTitle(6, Language.Instance.GetText(1230));
 		menuMng.mng_viewwindow.SetInfoIcon(6, "infoicon_skilltime");
-		ViewWindow viewWindow15 = menuMng.mng_viewwindow;
-		int getindex = 6;
-		DataBase.charStat charStat14 = DataBase.Instance.charStatList[now_name];
-		viewWindow15.SetInfoValue(getindex, charStat14.cooltime.ToString());
+		menuMng.mng_viewwindow.SetInfoValue(6, DataBase.Instance.charStatList[now_name].cooltime.ToString());
 		menuMng.mng_viewwindow.SetInfoTitle(7, Language.Instance.GetText(1234));
 		menuMng.mng_viewwindow.SetInfoIcon(7, "infoicon_skill");
 		menuMng.mng_viewwindow.SetInfoValue(7, string.Empty);
@@ -1524,9 +1467,7 @@ public class Lab : MonoBehaviour
 		tempObj.GetComponent<UIButtonMessage>().target = base.gameObject;
 		tempObj.GetComponent<UIButtonMessage>().functionName = "CreateJjuguri";
 		label_pet_price.gameObject.SetActive(true);
-		UILabel uILabel = label_pet_price;
-		DataBase.petStat petStat = DataBase.Instance.petStatList["jjugurijjuguri_1"];
-		uILabel.text = petStat.price_food.ToString();
+		label_pet_price.text = DataBase.Instance.petStatList["jjugurijjuguri_1"].price_food.ToString();
 		if (DataBase.Instance.petStatList["jjugurijjuguri_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 		{
 			label_pet_price.color = Color.white;
@@ -1754,9 +1695,7 @@ public class Lab : MonoBehaviour
 					// tempStr.
 					if (_grade == "jjuguri")
 					{
-						UILabel uILabel = label_pet_price;
-						DataBase.petStat petStat = DataBase.Instance.petStatList["waterlowest_1"];
-						uILabel.text = petStat.price_food.ToString();
+						label_pet_price.text = DataBase.Instance.petStatList["waterlowest_1"].price_food.ToString();
 						if (DataBase.Instance.petStatList["waterlowest_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 						{
 							label_pet_price.color = Color.white;
@@ -1769,19 +1708,13 @@ public class Lab : MonoBehaviour
 						if (DataBase.Instance.petStatList["waterlowest_1"].lablevel > buildingLevel)
 						{
 							life = false;
-							UILabel uILabel2 = label_pet_not;
-							string text = Language.Instance.GetText(124);
-							string oldValue = "X";
-							DataBase.petStat petStat2 = DataBase.Instance.petStatList["waterlowest_1"];
-							uILabel2.text = text.Replace(oldValue, petStat2.lablevel.ToString());
+							label_pet_not.text = Language.Instance.GetText(124).Replace("X", DataBase.Instance.petStatList["waterlowest_1"].lablevel.ToString());
 							tempTrans.GetComponent<UIButtonMessage>().functionName = string.Empty;
 						}
 					}
 					else if (_grade == "lowest")
 					{
-						UILabel uILabel3 = label_pet_price;
-						DataBase.petStat petStat3 = DataBase.Instance.petStatList["waterlower_1"];
-						uILabel3.text = petStat3.price_food.ToString();
+						label_pet_price.text = DataBase.Instance.petStatList["waterlower_1"].price_food.ToString();
 						if (DataBase.Instance.petStatList["waterlower_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 						{
 							label_pet_price.color = Color.white;
@@ -1794,19 +1727,13 @@ public class Lab : MonoBehaviour
 						if (DataBase.Instance.petStatList["waterlower_1"].lablevel > buildingLevel)
 						{
 							life = false;
-							UILabel uILabel4 = label_pet_not;
-							string text2 = Language.Instance.GetText(124);
-							string oldValue2 = "X";
-							DataBase.petStat petStat4 = DataBase.Instance.petStatList["waterlower_1"];
-							uILabel4.text = text2.Replace(oldValue2, petStat4.lablevel.ToString());
+							label_pet_not.text = Language.Instance.GetText(124).Replace("X", DataBase.Instance.petStatList["waterlower_1"].lablevel.ToString());
 							tempTrans.GetComponent<UIButtonMessage>().functionName = string.Empty;
 						}
 					}
 					else if (_grade == "lower")
 					{
-						UILabel uILabel5 = label_pet_price;
-						DataBase.petStat petStat5 = DataBase.Instance.petStatList["watermiddle0_1"];
-						uILabel5.text = petStat5.price_food.ToString();
+						label_pet_price.text = DataBase.Instance.petStatList["watermiddle0_1"].price_food.ToString();
 						if (DataBase.Instance.petStatList["watermiddle0_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 						{
 							label_pet_price.color = Color.white;
@@ -1819,11 +1746,7 @@ public class Lab : MonoBehaviour
 						if (DataBase.Instance.petStatList["watermiddle0_1"].lablevel > buildingLevel)
 						{
 							life = false;
-							UILabel uILabel6 = label_pet_not;
-							string text3 = Language.Instance.GetText(124);
-							string oldValue3 = "X";
-							DataBase.petStat petStat6 = DataBase.Instance.petStatList["watermiddle0_1"];
-							uILabel6.text = text3.Replace(oldValue3, petStat6.lablevel.ToString());
+							label_pet_not.text = Language.Instance.GetText(124).Replace("X", DataBase.Instance.petStatList["watermiddle0_1"].lablevel.ToString());
 							tempTrans.GetComponent<UIButtonMessage>().functionName = string.Empty;
 						}
 					}
@@ -1865,24 +1788,8 @@ public class Lab : MonoBehaviour
 					tempTrans.Find("itemimg_0").GetComponent<UISprite>().spriteName = DataBase.Instance.petInfoList[tempStr].itemname;
 					tempTrans.Find("itemimg_0").GetComponent<UISprite>().MakePixelPerfect();
 					tempTrans.Find("itemimg_0").localScale = Vector3.one * 0.5f;
-					UILabel uILabel7 = tempTrans.Find("itemlabel_0").GetComponent<UILabel>();
-					// Label text is "<owned> / <needed>". Slots 4 and 5 stay null, and
-					// string.Concat treats them as empty.
-					string[] obj = new string[6]
-					{
-						string.Empty,
-						null,
-						null,
-						null,
-						null,
-						null
-					};
-					object button = SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[tempStr].itemname);
-					obj[1] = button.ToString();
-					obj[2] = " / ";
-					DataBase.petStat petStat7 = DataBase.Instance.petStatList[tempStr2];
-					obj[3] = petStat7.itemcount.ToString();
-					uILabel7.text = string.Concat(obj);
+					// Label text is "<owned> / <needed>".
+					tempTrans.Find("itemlabel_0").GetComponent<UILabel>().text = SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[tempStr].itemname) + " / " + DataBase.Instance.petStatList[tempStr2].itemcount;
 					if (SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[tempStr].itemname) < DataBase.Instance.petStatList[tempStr2].itemcount)
 					{
 						tempTrans.Find("itemlabel_0").GetComponent<UILabel>().color = Constants.COLOR_DEFAULTRED;
@@ -1912,11 +1819,7 @@ public class Lab : MonoBehaviour
 			else if (DataBase.Instance.petStatList[petname + "_" + next_level].lablevel > buildingLevel)
 			{
 				isLabBg = false;
-				UILabel uILabel8 = label_pet_not;
-				string text4 = Language.Instance.GetText(124);
-				string oldValue4 = "X";
-				DataBase.petStat petStat8 = DataBase.Instance.petStatList[petname + "_" + next_level];
-				uILabel8.text = text4.Replace(oldValue4, petStat8.lablevel.ToString());
+				label_pet_not.text = Language.Instance.GetText(124).Replace("X", DataBase.Instance.petStatList[petname + "_" + next_level].lablevel.ToString());
 			}
 			else
 			{
@@ -1925,9 +1828,7 @@ public class Lab : MonoBehaviour
 				tempTrans.gameObject.GetComponent<UIButtonMessage>().target = base.gameObject;
 				tempTrans.gameObject.GetComponent<UIButtonMessage>().functionName = "UpgradePet";
 				label_pet_price.gameObject.SetActive(true);
-				UILabel uILabel9 = label_pet_price;
-				DataBase.petStat petStat9 = DataBase.Instance.petStatList[petname + "_" + next_level];
-				uILabel9.text = petStat9.price_food.ToString();
+				label_pet_price.text = DataBase.Instance.petStatList[petname + "_" + next_level].price_food.ToString();
 				if (DataBase.Instance.petStatList[petname + "_" + next_level].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 				{
 					label_pet_price.color = Color.white;
@@ -1947,22 +1848,7 @@ public class Lab : MonoBehaviour
 					tempTrans.Find("itemimg_0").GetComponent<UISprite>().spriteName = DataBase.Instance.petInfoList[petname].itemname;
 					tempTrans.Find("itemimg_0").GetComponent<UISprite>().MakePixelPerfect();
 					tempTrans.Find("itemimg_0").localScale = Vector3.one * 0.5f;
-					UILabel uILabel10 = tempTrans.Find("itemlabel_0").GetComponent<UILabel>();
-					string[] obj2 = new string[6]
-					{
-						string.Empty,
-						null,
-						null,
-						null,
-						null,
-						null
-					};
-					object button2 = SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[petname].itemname);
-					obj2[1] = button2.ToString();
-					obj2[2] = " / ";
-					DataBase.petStat petStat10 = DataBase.Instance.petStatList[petname + "_" + next_level];
-					obj2[3] = petStat10.itemcount.ToString();
-					uILabel10.text = string.Concat(obj2);
+					tempTrans.Find("itemlabel_0").GetComponent<UILabel>().text = SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[petname].itemname) + " / " + DataBase.Instance.petStatList[petname + "_" + next_level].itemcount;
 					if (SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[petname].itemname) < DataBase.Instance.petStatList[petname + "_" + next_level].itemcount)
 					{
 						tempTrans.Find("itemlabel_0").GetComponent<UILabel>().color = Constants.COLOR_DEFAULTRED;
@@ -2162,23 +2048,11 @@ public class Lab : MonoBehaviour
 			menuMng.mng_viewwindow.SetUpgradeGold("food", DataBase.Instance.petStatList[temp_pettype + temp_grade + "_" + next_level].price_food);
 			if (SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname) < DataBase.Instance.petStatList[temp_pettype + temp_grade + "_" + next_level].itemcount)
 			{
-				ViewWindow viewWindow = menuMng.mng_viewwindow;
-				string item_name = "bigicon";
-				string iconname = DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname;
-				float size = 0.4f;
-				Color textcolor = Constants.COLOR_DEFAULTRED;
-				DataBase.petStat petStat = DataBase.Instance.petStatList[temp_pettype + temp_grade + "_" + next_level];
-				viewWindow.SetUpgradeItem(item_name, iconname, size, textcolor, petStat.itemcount.ToString());
+				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname, 0.4f, Constants.COLOR_DEFAULTRED, DataBase.Instance.petStatList[temp_pettype + temp_grade + "_" + next_level].itemcount.ToString());
 			}
 			else
 			{
-				ViewWindow viewWindow2 = menuMng.mng_viewwindow;
-				string item_name2 = "bigicon";
-				string iconname2 = DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname;
-				float size2 = 0.4f;
-				Color textcolor2 = Color.white;
-				DataBase.petStat petStat2 = DataBase.Instance.petStatList[temp_pettype + temp_grade + "_" + next_level];
-				viewWindow2.SetUpgradeItem(item_name2, iconname2, size2, textcolor2, petStat2.itemcount.ToString());
+				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname, 0.4f, Color.white, DataBase.Instance.petStatList[temp_pettype + temp_grade + "_" + next_level].itemcount.ToString());
 			}
 			SetPetCashCheck();
 			isInvokeCashCheck = false;
@@ -2201,10 +2075,7 @@ public class Lab : MonoBehaviour
 		}
 		if (isArrowView)
 		{
-			ViewWindow viewWindow3 = menuMng.mng_viewwindow;
-			int bad = 0;
-			DataBase.petStat petStat3 = DataBase.Instance.petStatList[next_name];
-			viewWindow3.SetInfoValue(bad, petStat3.power.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(0, DataBase.Instance.petStatList[next_name].power.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -2213,28 +2084,19 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow4 = menuMng.mng_viewwindow;
-					int col = 0;
-					DataBase.petStat petStat4 = DataBase.Instance.petStatList[next_name];
-					viewWindow4.SetInfoArrow(col, petStat4.power.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(0, DataBase.Instance.petStatList[next_name].power.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow5 = menuMng.mng_viewwindow;
-			int cry = 0;
-			DataBase.petStat petStat5 = DataBase.Instance.petStatList[now_name];
-			viewWindow5.SetInfoValue(cry, petStat5.power.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(0, DataBase.Instance.petStatList[now_name].power.ToString());
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(1, Language.Instance.GetText(1203));
 		menuMng.mng_viewwindow.SetInfoIcon(1, "infoicon_attackspeed");
 		if (isArrowView)
 		{
-			ViewWindow viewWindow6 = menuMng.mng_viewwindow;
-			int def = 1;
-			DataBase.petStat petStat6 = DataBase.Instance.petStatList[next_name];
-			viewWindow6.SetInfoValue(def, petStat6.attackspeed.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(1, DataBase.Instance.petStatList[next_name].attackspeed.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -2243,28 +2105,19 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow7 = menuMng.mng_viewwindow;
-					int arg = 1;
-					DataBase.petStat petStat7 = DataBase.Instance.petStatList[next_name];
-					viewWindow7.SetInfoArrow(arg, petStat7.attackspeed.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(1, DataBase.Instance.petStatList[next_name].attackspeed.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow8 = menuMng.mng_viewwindow;
-			int att = 1;
-			DataBase.petStat petStat8 = DataBase.Instance.petStatList[now_name];
-			viewWindow8.SetInfoValue(att, petStat8.attackspeed.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(1, DataBase.Instance.petStatList[now_name].attackspeed.ToString());
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(2, Language.Instance.GetText(161));
 		menuMng.mng_viewwindow.SetInfoIcon(2, "infoicon_attackrange");
 		if (isArrowView)
 		{
-			ViewWindow viewWindow9 = menuMng.mng_viewwindow;
-			int end = 2;
-			DataBase.petStat petStat9 = DataBase.Instance.petStatList[next_name];
-			viewWindow9.SetInfoValue(end, petStat9.range.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(2, DataBase.Instance.petStatList[next_name].range.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -2273,19 +2126,13 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow10 = menuMng.mng_viewwindow;
-					int exp = 2;
-					DataBase.petStat petStat10 = DataBase.Instance.petStatList[next_name];
-					viewWindow10.SetInfoArrow(exp, petStat10.range.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(2, DataBase.Instance.petStatList[next_name].range.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow11 = menuMng.mng_viewwindow;
-			int elo = 2;
-			DataBase.petStat petStat11 = DataBase.Instance.petStatList[now_name];
-			viewWindow11.SetInfoValue(elo, petStat11.range.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(2, DataBase.Instance.petStatList[now_name].range.ToString());
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(3, Language.Instance.GetText(1234));
 		menuMng.mng_viewwindow.SetInfoIcon(3, "infoicon_skill");
@@ -2347,28 +2194,19 @@ public class Lab : MonoBehaviour
 		if (g.name == "skillbtn_0")
 		{
 			tempStr = DataBase.Instance.GetText("petInfo_attackstory", temp_pettype + temp_grade);
-			string text = tempStr;
-			string oldValue = "A";
-			DataBase.petStat petStat = DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name];
 			// "A" is replaced before "Z", and "S1" before "SP1". If "SP1" were replaced later by
 			// "S1" rules, the "S1" inside "SP1"... the order as written keeps "SP1" intact because
 			// "S1" isn't a substring of "SP1".
-			tempStr = text.Replace(oldValue, petStat.attackper.ToString());
+			tempStr = tempStr.Replace("A", DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name].attackper.ToString());
 			tempStr = tempStr.Replace("Z", (DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name].attackper * 100f).ToString());
 			menuMng.mng_viewwindow.SetSkillInfo(0, tempStr);
 		}
 		else
 		{
 			tempStr = DataBase.Instance.GetText("petInfo_skillstory", temp_pettype + temp_grade);
-			string text2 = tempStr;
-			string oldValue2 = "S1";
-			DataBase.petStat petStat2 = DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name];
-			tempStr = text2.Replace(oldValue2, petStat2.skillper.ToString());
+			tempStr = tempStr.Replace("S1", DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name].skillper.ToString());
 			tempStr = tempStr.Replace("SP1", (DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name].skillper * 100f).ToString());
-			string text3 = tempStr;
-			string oldValue3 = "S2";
-			DataBase.petStat petStat3 = DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name];
-			tempStr = text3.Replace(oldValue3, petStat3.skillper2.ToString());
+			tempStr = tempStr.Replace("S2", DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name].skillper2.ToString());
 			tempStr = tempStr.Replace("SP2", (DataBase.Instance.petStatList[(!isUpgradeInfo) ? now_name : next_name].skillper2 * 100f).ToString());
 			menuMng.mng_viewwindow.SetSkillInfo(1, tempStr);
 		}
@@ -2558,9 +2396,7 @@ public class Lab : MonoBehaviour
 			sprite_evelo_img[1].spriteName = "iller_pet_earthlowest";
 			sprite_evelo_img[2].spriteName = "iller_pet_waterlowest";
 			sprite_evelo_img[3].spriteName = "iller_pet_firelowest";
-			UILabel uILabel3 = label_evelo_price[0];
-			DataBase.petStat petStat3 = DataBase.Instance.petStatList["airlowest_1"];
-			uILabel3.text = petStat3.price_food.ToString();
+			label_evelo_price[0].text = DataBase.Instance.petStatList["airlowest_1"].price_food.ToString();
 			if (DataBase.Instance.petStatList["airlowest_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 			{
 				label_evelo_price[0].color = Color.white;
@@ -2569,9 +2405,7 @@ public class Lab : MonoBehaviour
 			{
 				label_evelo_price[0].color = Constants.COLOR_DEFAULTRED;
 			}
-			UILabel uILabel4 = label_evelo_price[1];
-			DataBase.petStat petStat4 = DataBase.Instance.petStatList["earthlowest_1"];
-			uILabel4.text = petStat4.price_food.ToString();
+			label_evelo_price[1].text = DataBase.Instance.petStatList["earthlowest_1"].price_food.ToString();
 			if (DataBase.Instance.petStatList["earthlowest_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 			{
 				label_evelo_price[1].color = Color.white;
@@ -2580,9 +2414,7 @@ public class Lab : MonoBehaviour
 			{
 				label_evelo_price[1].color = Constants.COLOR_DEFAULTRED;
 			}
-			UILabel uILabel5 = label_evelo_price[2];
-			DataBase.petStat petStat5 = DataBase.Instance.petStatList["waterlowest_1"];
-			uILabel5.text = petStat5.price_food.ToString();
+			label_evelo_price[2].text = DataBase.Instance.petStatList["waterlowest_1"].price_food.ToString();
 			if (DataBase.Instance.petStatList["waterlowest_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 			{
 				label_evelo_price[2].color = Color.white;
@@ -2591,9 +2423,7 @@ public class Lab : MonoBehaviour
 			{
 				label_evelo_price[2].color = Constants.COLOR_DEFAULTRED;
 			}
-			UILabel uILabel6 = label_evelo_price[3];
-			DataBase.petStat petStat6 = DataBase.Instance.petStatList["firelowest_1"];
-			uILabel6.text = petStat6.price_food.ToString();
+			label_evelo_price[3].text = DataBase.Instance.petStatList["firelowest_1"].price_food.ToString();
 			if (DataBase.Instance.petStatList["firelowest_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 			{
 				label_evelo_price[3].color = Color.white;
@@ -2617,9 +2447,7 @@ public class Lab : MonoBehaviour
 			item_evelo[0].SetActive(true);
 			item_evelo[0].transform.localPosition = new Vector3(640f, -360f, 0f);
 			sprite_evelo_img[0].spriteName = "iller_pet_" + temp_pettype + "lower";
-			UILabel uILabel2 = label_evelo_price[0];
-			DataBase.petStat petStat2 = DataBase.Instance.petStatList[temp_pettype + "lower_1"];
-			uILabel2.text = petStat2.price_food.ToString();
+			label_evelo_price[0].text = DataBase.Instance.petStatList[temp_pettype + "lower_1"].price_food.ToString();
 			if (DataBase.Instance.petStatList[temp_pettype + "lower_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 			{
 				label_evelo_price[0].color = Color.white;
@@ -2640,9 +2468,7 @@ public class Lab : MonoBehaviour
 			item_evelo[1].transform.localPosition = new Vector3(800f, -360f, 0f);
 			sprite_evelo_img[0].spriteName = "iller_pet_" + temp_pettype + "middle0";
 			sprite_evelo_img[1].spriteName = "iller_pet_" + temp_pettype + "middle1";
-			UILabel uILabel = label_evelo_price[0];
-			DataBase.petStat petStat = DataBase.Instance.petStatList[temp_pettype + "middle0_1"];
-			uILabel.text = petStat.price_food.ToString();
+			label_evelo_price[0].text = DataBase.Instance.petStatList[temp_pettype + "middle0_1"].price_food.ToString();
 			if (DataBase.Instance.petStatList[temp_pettype + "middle0_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 			{
 				label_evelo_price[0].color = Color.white;
@@ -2651,9 +2477,7 @@ public class Lab : MonoBehaviour
 			{
 				label_evelo_price[0].color = Constants.COLOR_DEFAULTRED;
 			}
-			UILabel uILabel7 = label_evelo_price[1];
-			DataBase.petStat petStat7 = DataBase.Instance.petStatList[temp_pettype + "middle1_1"];
-			uILabel7.text = petStat7.price_food.ToString();
+			label_evelo_price[1].text = DataBase.Instance.petStatList[temp_pettype + "middle1_1"].price_food.ToString();
 			if (DataBase.Instance.petStatList[temp_pettype + "middle1_1"].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 			{
 				label_evelo_price[1].color = Color.white;
@@ -2680,22 +2504,7 @@ public class Lab : MonoBehaviour
 		sprite_evelo_item[index].spriteName = DataBase.Instance.petInfoList[tempNextName].itemname;
 		sprite_evelo_item[index].MakePixelPerfect();
 		sprite_evelo_item[index].transform.localScale = Vector3.one * 0.5f;
-		UILabel uILabel = label_evelo_item[index];
-		object[] obj = new object[6]
-		{
-			string.Empty,
-			null,
-			null,
-			null,
-			null,
-			null
-		};
-		object button = SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[tempNextName].itemname);
-		obj[1] = button;
-		obj[2] = " / ";
-		DataBase.petStat petStat = DataBase.Instance.petStatList[tempNextName + "_1"];
-		obj[3] = petStat.itemcount.ToString();
-		uILabel.text = string.Concat(obj);
+		label_evelo_item[index].text = SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[tempNextName].itemname) + " / " + DataBase.Instance.petStatList[tempNextName + "_1"].itemcount;
 		if (SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[tempNextName].itemname) < DataBase.Instance.petStatList[tempNextName + "_1"].itemcount)
 		{
 			label_evelo_item[index].color = Constants.COLOR_DEFAULTRED;
@@ -2846,23 +2655,11 @@ public class Lab : MonoBehaviour
 			menuMng.mng_viewwindow.SetUpgradeGold("food", DataBase.Instance.petStatList[nextEvolName].price_food);
 			if (SaveLoadManager.Instance.GetItemInven(DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname) < DataBase.Instance.petStatList[nextEvolName].itemcount)
 			{
-				ViewWindow viewWindow = menuMng.mng_viewwindow;
-				string item_name = "bigicon";
-				string iconname = DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname;
-				float size = 0.4f;
-				Color textcolor = Constants.COLOR_DEFAULTRED;
-				DataBase.petStat petStat = DataBase.Instance.petStatList[nextEvolName];
-				viewWindow.SetUpgradeItem(item_name, iconname, size, textcolor, petStat.itemcount.ToString());
+				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname, 0.4f, Constants.COLOR_DEFAULTRED, DataBase.Instance.petStatList[nextEvolName].itemcount.ToString());
 			}
 			else
 			{
-				ViewWindow viewWindow2 = menuMng.mng_viewwindow;
-				string item_name2 = "bigicon";
-				string iconname2 = DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname;
-				float size2 = 0.4f;
-				Color textcolor2 = Color.white;
-				DataBase.petStat petStat2 = DataBase.Instance.petStatList[nextEvolName];
-				viewWindow2.SetUpgradeItem(item_name2, iconname2, size2, textcolor2, petStat2.itemcount.ToString());
+				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname, 0.4f, Color.white, DataBase.Instance.petStatList[nextEvolName].itemcount.ToString());
 			}
 			SetPetCashCheck();
 			isInvokeCashCheck = false;
@@ -2883,10 +2680,7 @@ public class Lab : MonoBehaviour
 			menuMng.mng_viewwindow.SetInfoTitle(0, Language.Instance.GetText(1219));
 			menuMng.mng_viewwindow.SetInfoIcon(0, "infoicon_mpower");
 		}
-		ViewWindow viewWindow3 = menuMng.mng_viewwindow;
-		int bad = 0;
-		DataBase.petStat petStat3 = DataBase.Instance.petStatList[nextEvolName];
-		viewWindow3.SetInfoValue(bad, petStat3.power.ToString());
+		menuMng.mng_viewwindow.SetInfoValue(0, DataBase.Instance.petStatList[nextEvolName].power.ToString());
 		if (isArrowView)
 		{
 			if (temp_level > 0)
@@ -2895,18 +2689,12 @@ public class Lab : MonoBehaviour
 			}
 			else
 			{
-				ViewWindow viewWindow4 = menuMng.mng_viewwindow;
-				int cry = 0;
-				DataBase.petStat petStat4 = DataBase.Instance.petStatList[nextEvolName];
-				viewWindow4.SetInfoArrow(cry, petStat4.power.ToString());
+				menuMng.mng_viewwindow.SetInfoArrow(0, DataBase.Instance.petStatList[nextEvolName].power.ToString());
 			}
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(1, Language.Instance.GetText(1203));
 		menuMng.mng_viewwindow.SetInfoIcon(1, "infoicon_attackspeed");
-		ViewWindow viewWindow5 = menuMng.mng_viewwindow;
-		int del = 1;
-		DataBase.petStat petStat5 = DataBase.Instance.petStatList[nextEvolName];
-		viewWindow5.SetInfoValue(del, petStat5.attackspeed.ToString());
+		menuMng.mng_viewwindow.SetInfoValue(1, DataBase.Instance.petStatList[nextEvolName].attackspeed.ToString());
 		if (isArrowView)
 		{
 			if (temp_level > 0)
@@ -2915,18 +2703,12 @@ public class Lab : MonoBehaviour
 			}
 			else
 			{
-				ViewWindow viewWindow6 = menuMng.mng_viewwindow;
-				int def = 1;
-				DataBase.petStat petStat6 = DataBase.Instance.petStatList[nextEvolName];
-				viewWindow6.SetInfoArrow(def, petStat6.attackspeed.ToString());
+				menuMng.mng_viewwindow.SetInfoArrow(1, DataBase.Instance.petStatList[nextEvolName].attackspeed.ToString());
 			}
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(2, Language.Instance.GetText(161));
 		menuMng.mng_viewwindow.SetInfoIcon(2, "infoicon_attackrange");
-		ViewWindow viewWindow7 = menuMng.mng_viewwindow;
-		int ele = 2;
-		DataBase.petStat petStat7 = DataBase.Instance.petStatList[nextEvolName];
-		viewWindow7.SetInfoValue(ele, petStat7.range.ToString());
+		menuMng.mng_viewwindow.SetInfoValue(2, DataBase.Instance.petStatList[nextEvolName].range.ToString());
 		if (isArrowView)
 		{
 			if (temp_level > 0)
@@ -2935,10 +2717,7 @@ public class Lab : MonoBehaviour
 			}
 			else
 			{
-				ViewWindow viewWindow8 = menuMng.mng_viewwindow;
-				int end = 2;
-				DataBase.petStat petStat8 = DataBase.Instance.petStatList[nextEvolName];
-				viewWindow8.SetInfoArrow(end, petStat8.range.ToString());
+				menuMng.mng_viewwindow.SetInfoArrow(2, DataBase.Instance.petStatList[nextEvolName].range.ToString());
 			}
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(3, Language.Instance.GetText(1234));
@@ -2959,25 +2738,16 @@ public class Lab : MonoBehaviour
 		if (g.name == "skillbtn_0")
 		{
 			tempStr = DataBase.Instance.GetText("petInfo_attackstory", temp_pettype + temp_grade);
-			string text = tempStr;
-			string oldValue = "A";
-			DataBase.petStat petStat = DataBase.Instance.petStatList[nextEvolName];
-			tempStr = text.Replace(oldValue, petStat.attackper.ToString());
+			tempStr = tempStr.Replace("A", DataBase.Instance.petStatList[nextEvolName].attackper.ToString());
 			tempStr = tempStr.Replace("Z", (DataBase.Instance.petStatList[nextEvolName].attackper * 100f).ToString());
 			menuMng.mng_viewwindow.SetSkillInfo(0, tempStr);
 		}
 		else
 		{
 			tempStr = DataBase.Instance.GetText("petInfo_skillstory", temp_pettype + temp_grade);
-			string text2 = tempStr;
-			string oldValue2 = "S1";
-			DataBase.petStat petStat2 = DataBase.Instance.petStatList[nextEvolName];
-			tempStr = text2.Replace(oldValue2, petStat2.skillper.ToString());
+			tempStr = tempStr.Replace("S1", DataBase.Instance.petStatList[nextEvolName].skillper.ToString());
 			tempStr = tempStr.Replace("SP1", (DataBase.Instance.petStatList[nextEvolName].skillper * 100f).ToString());
-			string text3 = tempStr;
-			string oldValue3 = "S2";
-			DataBase.petStat petStat3 = DataBase.Instance.petStatList[nextEvolName];
-			tempStr = text3.Replace(oldValue3, petStat3.skillper2.ToString());
+			tempStr = tempStr.Replace("S2", DataBase.Instance.petStatList[nextEvolName].skillper2.ToString());
 			tempStr = tempStr.Replace("SP2", (DataBase.Instance.petStatList[nextEvolName].skillper2 * 100f).ToString());
 			menuMng.mng_viewwindow.SetSkillInfo(1, tempStr);
 		}
@@ -3046,9 +2816,7 @@ public class Lab : MonoBehaviour
 					life = true;
 					label_sol_not[i].gameObject.SetActive(false);
 					label_sol_price[i].gameObject.SetActive(true);
-					UILabel uILabel = label_sol_price[i];
-					DataBase._tagSolidierStat solidierStat = DataBase.Instance.solidierStatList[solName[i] + "_" + next_level];
-					uILabel.text = solidierStat.price_food.ToString();
+					label_sol_price[i].text = DataBase.Instance.solidierStatList[solName[i] + "_" + next_level].price_food.ToString();
 					if (DataBase.Instance.solidierStatList[solName[i] + "_" + next_level].price_food <= SaveLoadManager.Instance.GetProperty("food"))
 					{
 						label_sol_price[i].color = Color.white;
@@ -3062,22 +2830,7 @@ public class Lab : MonoBehaviour
 					sprite_sol_item[i].gameObject.SetActive(true);
 					sprite_sol_itemguage[i].gameObject.SetActive(true);
 					sprite_sol_itemback[i].gameObject.SetActive(true);
-					UILabel uILabel2 = label_sol_item[i];
-					string[] obj = new string[6]
-					{
-						string.Empty,
-						null,
-						null,
-						null,
-						null,
-						null
-					};
-					object button = SaveLoadManager.Instance.GetItemInven(DataBase.Instance.solidierInfoList[solName[i]].itemname);
-					obj[1] = button.ToString();
-					obj[2] = " / ";
-					DataBase._tagSolidierStat solidierStat2 = DataBase.Instance.solidierStatList[solName[i] + "_" + next_level];
-					obj[3] = solidierStat2.itemcount.ToString();
-					uILabel2.text = string.Concat(obj);
+					label_sol_item[i].text = SaveLoadManager.Instance.GetItemInven(DataBase.Instance.solidierInfoList[solName[i]].itemname) + " / " + DataBase.Instance.solidierStatList[solName[i] + "_" + next_level].itemcount;
 					sprite_sol_item[i].spriteName = DataBase.Instance.solidierInfoList[solName[i]].itemname;
 					sprite_sol_item[i].MakePixelPerfect();
 					sprite_sol_item[i].transform.localScale = Vector3.one * 0.5f;
@@ -3102,11 +2855,7 @@ public class Lab : MonoBehaviour
 				else
 				{
 					isLabBg = false;
-					UILabel uILabel3 = label_sol_not[i];
-					string text = Language.Instance.GetText(124);
-					string oldValue = "X";
-					DataBase._tagSolidierStat solidierStat3 = DataBase.Instance.solidierStatList[solName[i] + "_" + next_level];
-					uILabel3.text = text.Replace(oldValue, solidierStat3.lablevel.ToString());
+					label_sol_not[i].text = Language.Instance.GetText(124).Replace("X", DataBase.Instance.solidierStatList[solName[i] + "_" + next_level].lablevel.ToString());
 				}
 				if (!life)
 				{
@@ -3327,23 +3076,11 @@ public class Lab : MonoBehaviour
 			menuMng.mng_viewwindow.SetUpgradeGold("food", DataBase.Instance.solidierStatList[next_name].price_food);
 			if (SaveLoadManager.Instance.GetItemInven(DataBase.Instance.solidierInfoList[select_char].itemname) < DataBase.Instance.solidierStatList[select_char + "_" + next_level].itemcount)
 			{
-				ViewWindow viewWindow = menuMng.mng_viewwindow;
-				string item_name = "bigicon";
-				string iconname = DataBase.Instance.solidierInfoList[select_char].itemname;
-				float size = 0.4f;
-				Color textcolor = Constants.COLOR_DEFAULTRED;
-				DataBase._tagSolidierStat solidierStat = DataBase.Instance.solidierStatList[select_char + "_" + next_level];
-				viewWindow.SetUpgradeItem(item_name, iconname, size, textcolor, solidierStat.itemcount.ToString());
+				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.solidierInfoList[select_char].itemname, 0.4f, Constants.COLOR_DEFAULTRED, DataBase.Instance.solidierStatList[select_char + "_" + next_level].itemcount.ToString());
 			}
 			else
 			{
-				ViewWindow viewWindow2 = menuMng.mng_viewwindow;
-				string item_name2 = "bigicon";
-				string iconname2 = DataBase.Instance.solidierInfoList[select_char].itemname;
-				float size2 = 0.4f;
-				Color textcolor2 = Color.white;
-				DataBase._tagSolidierStat solidierStat2 = DataBase.Instance.solidierStatList[select_char + "_" + next_level];
-				viewWindow2.SetUpgradeItem(item_name2, iconname2, size2, textcolor2, solidierStat2.itemcount.ToString());
+				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.solidierInfoList[select_char].itemname, 0.4f, Color.white, DataBase.Instance.solidierStatList[select_char + "_" + next_level].itemcount.ToString());
 			}
 			SetSolidierCashCheck();
 			isInvokeCashCheck = false;
@@ -3358,10 +3095,7 @@ public class Lab : MonoBehaviour
 		menuMng.mng_viewwindow.SetInfoIcon(0, "infoicon_hp");
 		if (isArrowView)
 		{
-			ViewWindow viewWindow3 = menuMng.mng_viewwindow;
-			int add = 0;
-			DataBase._tagSolidierStat solidierStat3 = DataBase.Instance.solidierStatList[next_name];
-			viewWindow3.SetInfoValue(add, solidierStat3.hp.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(0, DataBase.Instance.solidierStatList[next_name].hp.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -3370,19 +3104,13 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow4 = menuMng.mng_viewwindow;
-					int arg = 0;
-					DataBase._tagSolidierStat solidierStat4 = DataBase.Instance.solidierStatList[next_name];
-					viewWindow4.SetInfoArrow(arg, solidierStat4.hp.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(0, DataBase.Instance.solidierStatList[next_name].hp.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow5 = menuMng.mng_viewwindow;
-			int att = 0;
-			DataBase._tagSolidierStat solidierStat5 = DataBase.Instance.solidierStatList[now_name];
-			viewWindow5.SetInfoValue(att, solidierStat5.hp.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(0, DataBase.Instance.solidierStatList[now_name].hp.ToString());
 		}
 		if (DataBase.Instance.solidierInfoList[select_char].attacktype == "p")
 		{
@@ -3396,10 +3124,7 @@ public class Lab : MonoBehaviour
 		}
 		if (isArrowView)
 		{
-			ViewWindow viewWindow6 = menuMng.mng_viewwindow;
-			int big = 1;
-			DataBase._tagSolidierStat solidierStat6 = DataBase.Instance.solidierStatList[next_name];
-			viewWindow6.SetInfoValue(big, solidierStat6.power.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(1, DataBase.Instance.solidierStatList[next_name].power.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -3408,28 +3133,19 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow7 = menuMng.mng_viewwindow;
-					int col = 1;
-					DataBase._tagSolidierStat solidierStat7 = DataBase.Instance.solidierStatList[next_name];
-					viewWindow7.SetInfoArrow(col, solidierStat7.power.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(1, DataBase.Instance.solidierStatList[next_name].power.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow8 = menuMng.mng_viewwindow;
-			int cry = 1;
-			DataBase._tagSolidierStat solidierStat8 = DataBase.Instance.solidierStatList[now_name];
-			viewWindow8.SetInfoValue(cry, solidierStat8.power.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(1, DataBase.Instance.solidierStatList[now_name].power.ToString());
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(2, Language.Instance.GetText(1203));
 		menuMng.mng_viewwindow.SetInfoIcon(2, "infoicon_attackspeed");
 		if (isArrowView)
 		{
-			ViewWindow viewWindow9 = menuMng.mng_viewwindow;
-			int def = 2;
-			DataBase._tagSolidierStat solidierStat9 = DataBase.Instance.solidierStatList[next_name];
-			viewWindow9.SetInfoValue(def, solidierStat9.attackspeed.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(2, DataBase.Instance.solidierStatList[next_name].attackspeed.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -3438,19 +3154,13 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow10 = menuMng.mng_viewwindow;
-					int end = 2;
-					DataBase._tagSolidierStat solidierStat10 = DataBase.Instance.solidierStatList[next_name];
-					viewWindow10.SetInfoArrow(end, solidierStat10.attackspeed.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(2, DataBase.Instance.solidierStatList[next_name].attackspeed.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow11 = menuMng.mng_viewwindow;
-			int exp = 2;
-			DataBase._tagSolidierStat solidierStat11 = DataBase.Instance.solidierStatList[now_name];
-			viewWindow11.SetInfoValue(exp, solidierStat11.attackspeed.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(2, DataBase.Instance.solidierStatList[now_name].attackspeed.ToString());
 		}
 		menuMng.mng_viewwindow.SetInfoIcon(3, "infoicon_physhield");
 		menuMng.mng_viewwindow.SetInfoTitle(3, Language.Instance.GetText(1204));
@@ -3465,10 +3175,7 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow12 = menuMng.mng_viewwindow;
-					int col2 = 3;
-					DataBase._tagSolidierStat solidierStat12 = DataBase.Instance.solidierStatList[next_name];
-					viewWindow12.SetInfoArrow(col2, solidierStat12.def.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(3, DataBase.Instance.solidierStatList[next_name].def.ToString());
 				}
 			}
 		}
@@ -3489,10 +3196,7 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow13 = menuMng.mng_viewwindow;
-					int end2 = 4;
-					DataBase._tagSolidierStat solidierStat13 = DataBase.Instance.solidierStatList[next_name];
-					viewWindow13.SetInfoArrow(end2, solidierStat13.mdef.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(4, DataBase.Instance.solidierStatList[next_name].mdef.ToString());
 				}
 			}
 		}
@@ -3504,10 +3208,7 @@ public class Lab : MonoBehaviour
 		menuMng.mng_viewwindow.SetInfoIcon(5, "infoicon_attackrange");
 		if (isArrowView)
 		{
-			ViewWindow viewWindow14 = menuMng.mng_viewwindow;
-			int forindex = 5;
-			DataBase._tagSolidierStat solidierStat14 = DataBase.Instance.solidierStatList[next_name];
-			viewWindow14.SetInfoValue(forindex, solidierStat14.range.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(5, DataBase.Instance.solidierStatList[next_name].range.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -3516,28 +3217,19 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow15 = menuMng.mng_viewwindow;
-					int end3 = 5;
-					DataBase._tagSolidierStat solidierStat15 = DataBase.Instance.solidierStatList[next_name];
-					viewWindow15.SetInfoArrow(end3, solidierStat15.range.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(5, DataBase.Instance.solidierStatList[next_name].range.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow16 = menuMng.mng_viewwindow;
-			int get = 5;
-			DataBase._tagSolidierStat solidierStat16 = DataBase.Instance.solidierStatList[now_name];
-			viewWindow16.SetInfoValue(get, solidierStat16.range.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(5, DataBase.Instance.solidierStatList[now_name].range.ToString());
 		}
 		menuMng.mng_viewwindow.SetInfoTitle(6, Language.Instance.GetText(1202));
 		menuMng.mng_viewwindow.SetInfoIcon(6, "infoicon_movespeed");
 		if (isArrowView)
 		{
-			ViewWindow viewWindow17 = menuMng.mng_viewwindow;
-			int ind10 = 6;
-			DataBase._tagSolidierStat solidierStat17 = DataBase.Instance.solidierStatList[next_name];
-			viewWindow17.SetInfoValue(ind10, solidierStat17.movespeed.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(6, DataBase.Instance.solidierStatList[next_name].movespeed.ToString());
 			if (temp_level != max_level)
 			{
 				if (temp_level > 0)
@@ -3546,19 +3238,13 @@ public class Lab : MonoBehaviour
 				}
 				else
 				{
-					ViewWindow viewWindow18 = menuMng.mng_viewwindow;
-					int voi10 = 6;
-					DataBase._tagSolidierStat solidierStat18 = DataBase.Instance.solidierStatList[next_name];
-					viewWindow18.SetInfoArrow(voi10, solidierStat18.movespeed.ToString());
+					menuMng.mng_viewwindow.SetInfoArrow(6, DataBase.Instance.solidierStatList[next_name].movespeed.ToString());
 				}
 			}
 		}
 		else
 		{
-			ViewWindow viewWindow19 = menuMng.mng_viewwindow;
-			int ind11 = 6;
-			DataBase._tagSolidierStat solidierStat19 = DataBase.Instance.solidierStatList[now_name];
-			viewWindow19.SetInfoValue(ind11, solidierStat19.movespeed.ToString());
+			menuMng.mng_viewwindow.SetInfoValue(6, DataBase.Instance.solidierStatList[now_name].movespeed.ToString());
 		}
 		menuMng.mng_viewwindow.SetEnableWorldBattleTitle(7);
 		menuMng.mng_viewwindow.SetInfoIcon(8, "infoicon_worldbattletarget");
