@@ -99,10 +99,7 @@ public class EventPage : MonoBehaviour
             for (int index1 = 0; index1 < MAX_MONTH; ++index1)
             {
                 this.attendmonthlist[index1].transform.Find("label_day").GetComponent<UILabel>().text = (index1 + 1).ToString();
-                UILabel component = this.attendmonthlist[index1].transform.Find("label_count").GetComponent<UILabel>();
-                _tagAttendList tagAttendList = this.attendList[index1 + 1];
-                string str = tagAttendList.count.ToString();
-                component.text = str;
+                this.attendmonthlist[index1].transform.Find("label_count").GetComponent<UILabel>().text = this.attendList[index1 + 1].count.ToString();
                 this.attendmonthlist[index1].transform.Find("label_count").GetComponent<UILabel>().MakePixelPerfect();
                 this.attendmonthlist[index1].transform.Find("img").GetComponent<UISprite>().enabled = true;
                 this.attendmonthlist[index1].transform.Find("img").GetComponent<UISprite>().atlas = this.menuMng.GetAtlas("bigicon");
@@ -232,21 +229,11 @@ public class EventPage : MonoBehaviour
                     case "potionexp":
                         // Potions use the "main" atlas instead of "bigicon".
                         this.attendmonthlist[index1].transform.Find("img").GetComponent<UISprite>().atlas = this.menuMng.GetAtlas("main");
-                        UISprite component1 = this.attendmonthlist[index1].transform.Find("img").GetComponent<UISprite>();
-                        string str1 = "potion_";
-                        _tagAttendList tagAttendList1 = this.attendList[index1 + 1];
                         // Substring(6) removes the "potion" prefix: "potionattack" gives sprite
                         // "potion_attack_big" and shop key "attack".
-                        string str2 = tagAttendList1.item.Substring(6) + "_big";
-                        string str3 = str1 + str2;
-                        component1.spriteName = str3;
+                        this.attendmonthlist[index1].transform.Find("img").GetComponent<UISprite>().spriteName = "potion_" + this.attendList[index1 + 1].item.Substring(6) + "_big";
                         this.attendmonthlist[index1].transform.Find("img").GetComponent<UISprite>().MakePixelPerfect();
-                        UILabel component2 = this.attendmonthlist[index1].transform.Find("label_name").GetComponent<UILabel>();
-                        Dictionary<string, DataBase._tagShopPotion> shopPotionList = DataBase.Instance.shop_potionList;
-                        _tagAttendList tagAttendList2 = this.attendList[index1 + 1];
-                        string key = tagAttendList2.item.Substring(6);
-                        string title = shopPotionList[key].title;
-                        component2.text = title;
+                        this.attendmonthlist[index1].transform.Find("label_name").GetComponent<UILabel>().text = DataBase.Instance.shop_potionList[this.attendList[index1 + 1].item.Substring(6)].title;
                         break;
                     case "clover":
                         this.attendmonthlist[index1].transform.Find("img").GetComponent<UISprite>().spriteName = "clover_50";
