@@ -187,12 +187,12 @@ public class WorldBattle_WorldDragCamera : MonoBehaviour
       m_widthMap = 2048.0f;
       m_heightMap = 2048.0f;
       
-      m_minZoomFactor = (float)0.6f;
-      m_maxZoomFactor = (float)2.0f;
+      m_minZoomFactor = 0.6f;
+      m_maxZoomFactor = 2.0f;
       
-      m_paddingScrollPixel = (float)100.0f;
-      m_paddingMinZF = (float)0.05f;
-      m_paddingMaxZF = (float)0.5f;
+      m_paddingScrollPixel = 100.0f;
+      m_paddingMinZF = 0.05f;
+      m_paddingMaxZF = 0.5f;
     }
     
     // 카메라 객체 및 기초 사항 초기화
