@@ -231,8 +231,8 @@ public class Movie : MonoBehaviour
 
         guage_time_movie.fillAmount = (float)((int.Parse(DataBase.Instance.gamedataList["movietime"]) * 60) - totalSec) / (int.Parse(DataBase.Instance.gamedataList["movietime"]) * 60);
 
-        hour = Mathf.FloorToInt(totalSec / (float)(3600));
-        min = Mathf.FloorToInt((totalSec % 3600) / (float)(60));
+        hour = Mathf.FloorToInt(totalSec / 3600f);
+        min = Mathf.FloorToInt((totalSec % 3600) / 60f);
         sec = Mathf.FloorToInt((totalSec % 60));
 
         label_time_movie.text = string.Format("{0:00}:{1:00}:{2:00}", hour, min, sec);
@@ -266,8 +266,8 @@ public class Movie : MonoBehaviour
 
         guage_time_movie3.fillAmount = (float)((int.Parse(DataBase.Instance.gamedataList["movietime"]) * 60) - totalSec) / (int.Parse(DataBase.Instance.gamedataList["movietime"]) * 60);
 
-        hour = Mathf.FloorToInt(totalSec / (float)(3600));
-        min = Mathf.FloorToInt((totalSec % 3600) / (float)(60));
+        hour = Mathf.FloorToInt(totalSec / 3600f);
+        min = Mathf.FloorToInt((totalSec % 3600) / 60f);
         sec = Mathf.FloorToInt((totalSec % 60));
 
         label_time_movie3.text = string.Format("{0:00}:{1:00}:{2:00}", hour, min, sec);
@@ -299,8 +299,8 @@ public class Movie : MonoBehaviour
 
         guage_time_popup.fillAmount = (float)((int.Parse(DataBase.Instance.gamedataList["popuptime"]) * 60) - totalSec) / (int.Parse(DataBase.Instance.gamedataList["popuptime"]) * 60);
 
-        hour = Mathf.FloorToInt(totalSec / (float)(3600));
-        min = Mathf.FloorToInt((totalSec % 3600) / (float)(60));
+        hour = Mathf.FloorToInt(totalSec / 3600f);
+        min = Mathf.FloorToInt((totalSec % 3600) / 60f);
         sec = Mathf.FloorToInt((totalSec % 60));
 
         label_time_popup.text = string.Format("{0:00}:{1:00}:{2:00}", hour, min, sec);
