@@ -69,7 +69,7 @@ public partial class GameManager : MonoBehaviour {
                 starcheck = true;
                 CommonValue.Instance.nextStarOpenStage = SaveLoadManager.Instance.GetMaxStage();
                 // Clearing stage 60 opens the next tema, up to tema 5.
-                if (playstage == 60 && playtema < 5)
+                if (playstage == Constants.MAX_STAGE && playtema < Constants.MAX_REALTEMA)
                 {
                     CommonValue.Instance.openMode_Tema = playtema + 1;
                 }

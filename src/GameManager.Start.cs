@@ -106,7 +106,7 @@ public partial class GameManager : MonoBehaviour
 
 		// The battle's music, by the clip number the result screen fades out: the AI battle's 8, the
 		// boss stage's 3, every other battle's 1.
-		AudioManager.Instance.Play(DataBase.Instance.selectstage == "aibattle" ? 8 : DataBase.Instance.selectstage == "stage" && stage == 60 ? 3 : 1, true, "bgm");
+		AudioManager.Instance.Play(DataBase.Instance.selectstage == "aibattle" ? 8 : DataBase.Instance.selectstage == "stage" && stage == Constants.BOSSSTAGE ? 3 : 1, true, "bgm");
 		InitGates();
 		BackgroundSet();
 		StartCoroutine("SolidierAutoSum");

@@ -140,7 +140,7 @@ public class GameResult_New : MonoBehaviour
 
 		switch (DataBase.Instance.selectstage) {
 		case "stage":
-			if(SaveLoadManager.Instance.GetNowStage() == 60) {
+			if(SaveLoadManager.Instance.GetNowStage() == Constants.BOSSSTAGE) {
 				bgmsource = AudioManager.Instance.SetVolumeStart("bgm", "3", 0f, 0.3f);
 			}
 			else {
@@ -927,8 +927,8 @@ public class GameResult_New : MonoBehaviour
 					// Moves on past stage 60 into stage 1 of the next theme, e.g. 61 becomes
 					// theme+1, stage 1. At theme 5 there is no next theme, so the target falls
 					// back to the played stage.
-					if(CommonValue.Instance.nextInfoOpenStage > 60) {
-					   if(CommonValue.Instance.nextInfoOpenTema + 1 > 5) {
+					if(CommonValue.Instance.nextInfoOpenStage > Constants.MAX_STAGE) {
+					   if(CommonValue.Instance.nextInfoOpenTema + 1 > Constants.MAX_REALTEMA) {
 							CommonValue.Instance.nextInfoOpenStage = GameManager.Instance.playstage;
 					   }
 					   else {

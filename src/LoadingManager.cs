@@ -213,7 +213,7 @@ public class LoadingManager : MonoBehaviour
 					
 			// Stage 60 is the theme's boss stage. It also needs the 3 boss wave tables and the 10
 			// event wave tables.
-			if (SaveLoadManager.Instance.GetNowStage() == 60)
+			if (SaveLoadManager.Instance.GetNowStage() == Constants.BOSSSTAGE)
 			{
 				if (SceneManager.Instance.isTool)
 				{

@@ -323,7 +323,7 @@ public class MonsterManager : MonoBehaviour
 
             // Stage 60 of a theme is the boss stage. It loads three HP-based boss pages and ten
             // event pages, then starts boss waves shortly after spawning begins.
-            if (SaveLoadManager.Instance.GetNowStage() == 60)
+            if (SaveLoadManager.Instance.GetNowStage() == Constants.BOSSSTAGE)
             {
                 GameManager.Instance.sell_elemental.SetActive(false);
                 obj_moncount.SetActive(false);

@@ -1260,7 +1260,7 @@ public class SaveLoadManager : MonoBehaviour {
 	public void SetMaxStageAdd()
 	{
 		int tempstage = GetMaxStage() + 1;
-		if(tempstage > 60)
+		if(tempstage > Constants.MAX_STAGE)
 		{
 			tempstage = 1;
 			SetMaxTemaAdd();

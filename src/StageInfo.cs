@@ -251,7 +251,7 @@ public class StageInfo : MonoBehaviour
                 ReInit(initTitle, DataBase.Instance.selectstage, selectTema, selectStage - 1);
                 break;
             case "btn_right":
-                if (selectStage == 60) return;
+                if (selectStage == Constants.MAX_STAGE) return;
                 MenuMng.ClickContinuePause();
                 ReInit(initTitle, DataBase.Instance.selectstage, selectTema, selectStage + 1);
                 break;
@@ -556,7 +556,7 @@ public class StageInfo : MonoBehaviour
     {
         isRune = false;
         obj_clover.SetActive(true);
-        if (type == "stage" && _stage == 60)
+        if (type == "stage" && _stage == Constants.BOSSSTAGE)
         {
             btnobj_start.gameObject.SetActive(false);
             btnobj_sotang.gameObject.SetActive(false);
@@ -1087,12 +1087,12 @@ public class StageInfo : MonoBehaviour
             {
                 obj_continue.SetActive(false);
             }
-            if (selectStage == 60)
+            if (selectStage == Constants.BOSSSTAGE)
             {
                 obj_continue.SetActive(false);
             }
 
-            if (selectStage == 60)
+            if (selectStage == Constants.BOSSSTAGE)
             {
                 btnobj_sotang.SetActive(false);
             }
@@ -1105,7 +1105,7 @@ public class StageInfo : MonoBehaviour
             {
                 btn_left.SetActive(true);
             }
-            if (selectStage == 60)
+            if (selectStage == Constants.MAX_STAGE)
             {
                 btn_right.SetActive(false);
             }
@@ -1173,7 +1173,7 @@ public class StageInfo : MonoBehaviour
             exptext += (int)(exptext * SaveLoadManager.Instance.GetDecoStat("other_exp"));
             label_exp.text = exptext + "";
 
-            if (selectStage == 60)
+            if (selectStage == Constants.BOSSSTAGE)
             {
                 label_bosscount.enabled = true;
                 label_bosscount.text = Language.Instance.GetText(331) + " " + SaveLoadManager.Instance.GetSaveData("boss_" + selectTema + "_count") + " / " + DataBase.Instance.gamedataList["join_ingame_bossstage"];
@@ -2009,7 +2009,7 @@ public class StageInfo : MonoBehaviour
                     MenuMng.StartContinueResult();
                 }
             }
-            else if (DataBase.Instance.selectstage == "stage" && selectStage == 60 && int.Parse(SaveLoadManager.Instance.GetSaveData("boss_" + selectTema + "_count")) <= 0)
+            else if (DataBase.Instance.selectstage == "stage" && selectStage == Constants.BOSSSTAGE && int.Parse(SaveLoadManager.Instance.GetSaveData("boss_" + selectTema + "_count")) <= 0)
             {
                 if (CommonValue.Instance.GetContinueResult())
                 {
