@@ -417,7 +417,7 @@ public class Monster_PuppetBigRed : BaseMonster
 			}
 			pos.x -= Time.deltaTime * speed * GameManager.Instance.gameTimeScale;
 			// Outside the infinity stage the walk stops at x -350.
-			if((string)DataBase.Instance.selectstage != "infinity" && pos.x < -350.0f) pos.x = -350.0f;
+			if(DataBase.Instance.selectstage != "infinity" && pos.x < -350.0f) pos.x = -350.0f;
 			trans.localPosition = pos;
 			break;
 		case MonState.IDLE0:

@@ -329,7 +329,7 @@ public class Monster_PuppetSmallBlue : BaseMonster
 
 			pos = trans.localPosition;
 			pos.x -= Time.deltaTime * speed * GameManager.Instance.gameTimeScale;
-			if((string)DataBase.Instance.selectstage != "infinity" && pos.x < -350.0f) pos.x = -350.0f;
+			if(DataBase.Instance.selectstage != "infinity" && pos.x < -350.0f) pos.x = -350.0f;
 			trans.localPosition = pos;
 
 			break;

@@ -284,7 +284,7 @@ public class Monster_SlimeIckyFire : BaseMonster {
 		base.ChangeDead();
 
 //스프라이트를 사라지게 하고
-		((Component)thisSprite).gameObject.SetActive(false);
+		thisSprite.gameObject.SetActive(false);
 //충돌체 off
 		bodyCollider.enabled = false;
 

@@ -539,9 +539,9 @@ public class Solidier_GoblinWarrior : BaseSolidier
 					this.pos.x = GameManager.Instance.aigateObj[2].transform.localPosition.x - 27.5f;
 				}
 			}
-			else if (this.pos.x > GameManager.Instance.X_RIGHT[this.track] - (float)60)
+			else if (this.pos.x > GameManager.Instance.X_RIGHT[this.track] - 60f)
 			{
-				this.pos.x = GameManager.Instance.X_RIGHT[this.track] - (float)60;
+				this.pos.x = GameManager.Instance.X_RIGHT[this.track] - 60f;
 			}
 			this.trans.localPosition = this.pos;
 			// The wait is shorter than a typical frame, so in practice about one step runs per
