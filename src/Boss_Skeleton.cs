@@ -234,7 +234,7 @@ public class Boss_Skeleton : BaseMonster
     {
         this.pos = Vector3.zero;
         // Columns step 55 units leftward from x = 640. For example, column 4 sits at 420.
-        this.pos.x = (float)(640 - 55 * _col);
+        this.pos.x = 640 - 55 * _col;
         this.pos.y = GameManager.Instance.monTrackY[_row];
         // The sprite starts 900 units up, and the SHOW state drops it down.
         this.moveRootTrans.localPosition = Vector3.up * 900f;
@@ -411,7 +411,7 @@ public class Boss_Skeleton : BaseMonster
                 switch (this.nextAttack)
                 {
                 case 4:
-                    MonsterManager.Instance.CreateMonster("monster_skeletonhead", new Vector3(this.trans.localPosition.x - 82.5f, (float)GameManager.Instance.solidierTrackY[this.recallTrack], 0f), this.recallTrack * 3 + 1, false, MonsterManager.Instance.levelInfo[DataBase.Instance.monNumber["monster_skeletonhead"]]);
+                    MonsterManager.Instance.CreateMonster("monster_skeletonhead", new Vector3(this.trans.localPosition.x - 82.5f, GameManager.Instance.solidierTrackY[this.recallTrack], 0f), this.recallTrack * 3 + 1, false, MonsterManager.Instance.levelInfo[DataBase.Instance.monNumber["monster_skeletonhead"]]);
                     GameManager.Instance.Shake_Game.SetOption(10f, 1500f);
                     GameManager.Instance.Shake_Game.StartLTopRBottomShake(0.2f);
                     this.recallTrack++;
@@ -481,7 +481,7 @@ public class Boss_Skeleton : BaseMonster
             {
                 this.randY = UnityEngine.Random.Range(0, 12);
                 this.randX = UnityEngine.Random.Range(0, 18);
-                this.pos = new Vector3((float)(640 - this.randX * 55), (float)GameManager.Instance.monTrackY[this.randY], 0f);
+                this.pos = new Vector3(640 - this.randX * 55, GameManager.Instance.monTrackY[this.randY], 0f);
                 this.bulletMeteo = GameManager.Instance.bulletMng.GetBulletMeteo(this.bulletNum);
                 // The meteo is initialised with a null owner.
                 this.bulletMeteo.Init(typeElemental.FIRE, "m", null, this.pos, Vector3.zero, GameManager.Instance.GetAtlas("common_effect"), "sword_full_dark", -1, 0f, false, false, false);
@@ -541,7 +541,7 @@ public class Boss_Skeleton : BaseMonster
         // takes a walk of a type other than egnorewalk.
         if (hitchar)
         {
-            this.dirPos = new Vector3((float)(640 - this.rand * 55), (float)GameManager.Instance.solidierTrackY[this.rand2], 0f);
+            this.dirPos = new Vector3(640 - this.rand * 55, GameManager.Instance.solidierTrackY[this.rand2], 0f);
             this.walktype = TRACKMOVE_UP;
             this.findOK = false;
             this.nextState = BaseUnit.MonState.WALK;

@@ -350,7 +350,7 @@ public class Monster_PuppetSmallRed : BaseMonster
 	{
 		this.pos = Vector3.zero;
 		// Columns step 55 units left from x = 640, e.g. column 2 gives 530.
-		this.pos.x = (float)(640 - _col * 55);
+		this.pos.x = 640 - _col * 55;
 		this.pos.y = GameManager.Instance.monTrackY[_row];
 		this.row = _row;
 		this.SetTrack(this.row);

@@ -682,7 +682,7 @@ public class Monster_SlimeIckyAir : BaseMonster
 		// track scale processing.
 		SetTrackScale(pos);
 
-		TargetPos = new Vector3((float)(640 - _targetcol * 55), (float)GameManager.Instance.monTrackY[_targetrow], 0.0f);
+		TargetPos = new Vector3(640 - _targetcol * 55, GameManager.Instance.monTrackY[_targetrow], 0.0f);
 		
 		StartPos = trans.localPosition;
 		

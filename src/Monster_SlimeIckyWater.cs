@@ -714,15 +714,15 @@ public class Monster_SlimeIckyWater : BaseMonster
     {
         this.pos = Vector3.zero;
         // Columns count leftward from x = 640 in 55-unit steps; column 2 gives x = 530.
-        this.pos.x = (float)(640 - _col * 55);
-        this.pos.y = (float)GameManager.Instance.monTrackY[_row];
+        this.pos.x = 640 - _col * 55;
+        this.pos.y = GameManager.Instance.monTrackY[_row];
         this.row = _row;
         this.SetTrack(this.row);
         this.trans.localPosition = this.pos;
         this.SetSpriteDepth(false, -1);
         base.egnore_statebad = true;
         this.SetTrackScale(this.pos);
-        this.TargetPos = new Vector3((float)(640 - _targetcol * 55), (float)GameManager.Instance.monTrackY[_targetrow], 0f);
+        this.TargetPos = new Vector3(640 - _targetcol * 55, GameManager.Instance.monTrackY[_targetrow], 0f);
         this.StartPos = this.trans.localPosition;
         // Both endpoints are shifted by halfPos before the height maths, so the heights are
         // measured from that offset origin rather than from local coordinates.

@@ -352,7 +352,7 @@ public class Monster_SquirrelBig : BaseMonster
 			pos = trans.localPosition;
 			// Stops once at the placement column to play idle before walking on; idleOnce prevents
 			// repeating.
-			if (pos.x <= (float)(640 - 55 * targetCol) && !idleOnce)
+			if (pos.x <= 640 - 55 * targetCol && !idleOnce)
 			{
 				idleOnce = true;
 				ChangeState(MonState.IDLE0);

@@ -1002,12 +1002,12 @@ public class Solidier_GoblinWarrior : BaseSolidier
 		{
 			// Columns step 55 units left from x 640, e.g. column 2 gives 530. In aibattle and
 			// infinity the y value comes from a random track of three.
-			this.pos.x = (float)(640 - _col * 55);
+			this.pos.x = 640 - _col * 55;
 			this.pos.y = GameManager.Instance.aisolidierTrack[UnityEngine.Random.Range(0, 3)];
 		}
 		else
 		{
-			this.pos.x = (float)(640 - _col * 55);
+			this.pos.x = 640 - _col * 55;
 			this.pos.y = GameManager.Instance.monTrackY[_row];
 		}
 		if (this.isAI)

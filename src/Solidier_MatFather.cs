@@ -317,14 +317,14 @@ public class Solidier_MatFather : BaseSolidier
 		pos = Vector3.zero;
 		if (DataBase.Instance.selectstage == "aibattle" || DataBase.Instance.selectstage == "infinity")
 		{
-			pos.x = (float)(640 - _col * 55);
+			pos.x = 640 - _col * 55;
 			// In aibattle and infinity stages the lane is random among 3 tracks and _row is
 			// ignored for height.
 			pos.y = GameManager.Instance.aisolidierTrack[Random.Range(0, 3)];
 		}
 		else
 		{
-			pos.x = (float)(640 - _col * 55);
+			pos.x = 640 - _col * 55;
 			pos.y = GameManager.Instance.monTrackY[_row];
 		}
 		if (!isAI)
