@@ -375,15 +375,15 @@ public partial class MenuManager : MonoBehaviour
 	private int allsolidier;
 	private int allbar;
 	private int index;
-	private List<string> list1 = new List<string>();
-	private List<string> list2 = new List<string>();
-	private List<string> list3 = new List<string>();
-	private List<string> list4 = new List<string>();
-	private List<string> list5 = new List<string>();
-	private List<string> list6 = new List<string>();
-	private List<string> list7 = new List<string>();
-	private List<string> list8 = new List<string>();
-	private List<string> list9 = new List<string>();
+	private List<string> temaMonsters1 = new List<string>();
+	private List<string> temaMonsters2 = new List<string>();
+	private List<string> temaMonsters3 = new List<string>();
+	private List<string> temaMonsters4 = new List<string>();
+	private List<string> temaMonsters5 = new List<string>();
+	private List<string> temaMonsters6 = new List<string>();
+	private List<string> temaMonsters7 = new List<string>();
+	private List<string> temaMonsters8 = new List<string>();
+	private List<string> temaMonsters9 = new List<string>();
 
 	// Clocks and countdowns.
 	private DateTime aliveTime;

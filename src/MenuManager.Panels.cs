@@ -941,53 +941,53 @@ public partial class MenuManager : MonoBehaviour
             }
         }
 
-        this.list1.Clear();
-        this.list2.Clear();
-        this.list3.Clear();
-        this.list4.Clear();
-        this.list5.Clear();
-        this.list6.Clear();
-        this.list7.Clear();
-        this.list8.Clear();
-        this.list9.Clear();
+        this.temaMonsters1.Clear();
+        this.temaMonsters2.Clear();
+        this.temaMonsters3.Clear();
+        this.temaMonsters4.Clear();
+        this.temaMonsters5.Clear();
+        this.temaMonsters6.Clear();
+        this.temaMonsters7.Clear();
+        this.temaMonsters8.Clear();
+        this.temaMonsters9.Clear();
 
         foreach (KeyValuePair<string, DataBase._tagInfinityMonster> monster in DataBase.Instance.infinity_monster)
         {
             if (monster.Value.tema == 1)
             {
-                this.list1.Add(monster.Key);
+                this.temaMonsters1.Add(monster.Key);
             }
             if (monster.Value.tema == 2)
             {
-                this.list2.Add(monster.Key);
+                this.temaMonsters2.Add(monster.Key);
             }
             if (monster.Value.tema == 3)
             {
-                this.list3.Add(monster.Key);
+                this.temaMonsters3.Add(monster.Key);
             }
             if (monster.Value.tema == 4)
             {
-                this.list4.Add(monster.Key);
+                this.temaMonsters4.Add(monster.Key);
             }
             if (monster.Value.tema == 5)
             {
-                this.list5.Add(monster.Key);
+                this.temaMonsters5.Add(monster.Key);
             }
             if (monster.Value.tema == 6)
             {
-                this.list6.Add(monster.Key);
+                this.temaMonsters6.Add(monster.Key);
             }
             if (monster.Value.tema == 7)
             {
-                this.list7.Add(monster.Key);
+                this.temaMonsters7.Add(monster.Key);
             }
             if (monster.Value.tema == 8)
             {
-                this.list8.Add(monster.Key);
+                this.temaMonsters8.Add(monster.Key);
             }
             if (monster.Value.tema == 9)
             {
-                this.list9.Add(monster.Key);
+                this.temaMonsters9.Add(monster.Key);
             }
         }
 
@@ -1017,48 +1017,48 @@ public partial class MenuManager : MonoBehaviour
 
         if (tema == 1)
         {
-            index = UnityEngine.Random.Range(0, this.list1.Count);
-            return this.list1[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters1.Count);
+            return this.temaMonsters1[index];
         }
         else if (tema == 2)
         {
-            index = UnityEngine.Random.Range(0, this.list2.Count);
-            return this.list2[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters2.Count);
+            return this.temaMonsters2[index];
         }
         else if (tema == 3)
         {
-            index = UnityEngine.Random.Range(0, this.list3.Count);
-            return this.list3[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters3.Count);
+            return this.temaMonsters3[index];
         }
         else if (tema == 4)
         {
-            index = UnityEngine.Random.Range(0, this.list4.Count);
-            return this.list4[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters4.Count);
+            return this.temaMonsters4[index];
         }
         else if (tema == 5)
         {
-            index = UnityEngine.Random.Range(0, this.list5.Count);
-            return this.list5[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters5.Count);
+            return this.temaMonsters5[index];
         }
         else if (tema == 6)
         {
-            index = UnityEngine.Random.Range(0, this.list6.Count);
-            return this.list6[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters6.Count);
+            return this.temaMonsters6[index];
         }
         else if (tema == 7)
         {
-            index = UnityEngine.Random.Range(0, this.list7.Count);
-            return this.list7[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters7.Count);
+            return this.temaMonsters7[index];
         }
         else if (tema == 8)
         {
-            index = UnityEngine.Random.Range(0, this.list8.Count);
-            return this.list8[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters8.Count);
+            return this.temaMonsters8[index];
         }
         else if (tema == 9)
         {
-            index = UnityEngine.Random.Range(0, this.list9.Count);
-            return this.list9[index];
+            index = UnityEngine.Random.Range(0, this.temaMonsters9.Count);
+            return this.temaMonsters9[index];
         }
 
         return string.Empty;
