@@ -870,8 +870,8 @@ public class Hero_Miho : BaseHero
 			{
 				//attack범위를 적부대 또는 게이트만
 				attackPos = GameManager.Instance.solidierMng.SearchNearSolidierAndGate(GameManager.Instance.aicharPoint, range);
-				// The search returns the origin point it was given when nothing is in range, so
-				// equality with that point means "no target".
+				// The search returns the player's hero point (charPoint) when nothing is in range,
+				// so equality with that point means "no target".
 				if(attackPos == GameManager.Instance.charPoint)
 				{
 					attackok = false;
