@@ -20,6 +20,18 @@ public class ModeTests
 		GameRun.RunUntil(() => { GameRun.PlayBattle(); return GameManager.Instance.GetGameFinish(); }, "the end of the battle");
 	}
 
+	/// <summary>From the village at level 20 through the AI panel's first opponent and the boosters to the battle.</summary>
+	static GameManager ToAnAiBattle(GameRun run)
+	{
+		run.ReloadVillageAtLevel(20, "btn_ai");
+		GameRun.Click("btn_ai");
+		GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the opponents");
+		GameRun.Click("root_list_user", "btn_battle");
+		GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the boosters");
+		GameRun.Click("btn_gamestart");
+		return GameRun.ToTheBattle();
+	}
+
 	[Fact]
 	public void DailyStage_FromItsIcon_IsPlayedToItsResult_AndASkullIsSpent()
 	{
@@ -427,13 +439,7 @@ public class ModeTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			run.ReloadVillageAtLevel(20, "btn_ai");
-			GameRun.Click("btn_ai");
-			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the opponents");
-			GameRun.Click("root_list_user", "btn_battle");
-			GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the boosters");
-			GameRun.Click("btn_gamestart");
-			GameManager game = GameRun.ToTheBattle();
+			GameManager game = ToAnAiBattle(run);
 			GameRun.RunUntil(() => !game.readying, "the countdown");
 
 			// Goblin warriors, who fight hand to hand (a card sends its soldier at once here): at the first gate
@@ -458,13 +464,7 @@ public class ModeTests
 		using (GameRun run = new GameRun())
 		{
 			run.BootToVillage();
-			run.ReloadVillageAtLevel(20, "btn_ai");
-			GameRun.Click("btn_ai");
-			GameRun.RunUntil(() => Player.FindActive("root_list_user") != null && GameRun.Under("root_list_user", "btn_battle") != null, "the opponents");
-			GameRun.Click("root_list_user", "btn_battle");
-			GameRun.RunUntil(() => Player.FindActive("popup_booster") != null, "the boosters");
-			GameRun.Click("btn_gamestart");
-			GameManager game = GameRun.ToTheBattle();
+			GameManager game = ToAnAiBattle(run);
 			SolidierManager army = game.solidierMng;
 			BaseUnit shield = null;
 			GameRun.RunUntil(() => (shield = army.aialiveSolidierScriptList.Find(s => s.monNameStr == "shieldelemental")) != null, "the opponent's shield");
