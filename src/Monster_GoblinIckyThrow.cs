@@ -440,12 +440,10 @@ public class Monster_GoblinIckyThrow : BaseMonster
                 // The bullet is set up only when the pool returned one.
                 if (bulletNum != -1)
                 {
-                bulletStraight = GameManager.Instance.bulletMng.GetBulletStraight(bulletNum);
-                bulletStraight.Init(elemental, attackType, this, searchAttackPos, searchAttackPos + Vector3.left, GameManager.Instance.GetAtlas("common_effect"), "ball_", 0, 0f, false, false, true);
-                bulletStraight.SetBoom(GameManager.Instance.GetAtlas("common_effect"), "ball_",3,0.05f,-1,true);
-                bulletStraight.SetTurn(string.Empty, 180f);
-                if (bulletNum != -1)
-                {
+                    bulletStraight = GameManager.Instance.bulletMng.GetBulletStraight(bulletNum);
+                    bulletStraight.Init(elemental, attackType, this, searchAttackPos, searchAttackPos + Vector3.left, GameManager.Instance.GetAtlas("common_effect"), "ball_", 0, 0f, false, false, true);
+                    bulletStraight.SetBoom(GameManager.Instance.GetAtlas("common_effect"), "ball_",3,0.05f,-1,true);
+                    bulletStraight.SetTurn(string.Empty, 180f);
                     switch (nextAttack)
                     {
                         case 0:
@@ -460,9 +458,8 @@ public class Monster_GoblinIckyThrow : BaseMonster
                             bulletStraight.SetTargetInfo(bulletNum, "Monster", "NotMonster", false, GetFinalPower(0f), "Airborne");
                             break;
                     }
-                }
-                bulletStraight.SetCollider(new Vector3(30, 0, 0), new Vector3(-24, 25, 1));
-                bulletStraight.SetEgnoreGate();
+                    bulletStraight.SetCollider(new Vector3(30, 0, 0), new Vector3(-24, 25, 1));
+                    bulletStraight.SetEgnoreGate();
                 }
 
                 // The count starts at 0 only for a burst, so a burst makes three throws. Other
