@@ -1448,12 +1448,12 @@ public class BaseUnit : MonoBehaviour
 		case UnitBuffType.PUDDLEDAMAGE:
 		case UnitBuffType.NOATTACK:
 		case UnitBuffType.NOMOVE:
-		case UnitBuffType.INVINCIBLE:
 		case UnitBuffType.DRAINCURSE:
 		case UnitBuffType.HURT:
-		case UnitBuffType.EGNORE_STATEBAD:
 		case UnitBuffType.BOSS_SKELETON_DEADCURSE:
 			return false;
+		case UnitBuffType.INVINCIBLE:
+		case UnitBuffType.EGNORE_STATEBAD:
 		case UnitBuffType.GODBUFF:
 		case UnitBuffType.MUMMY_FLAG:
 		case UnitBuffType.BOSS_MAT_DEFENCE:

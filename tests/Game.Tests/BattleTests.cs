@@ -345,4 +345,24 @@ public class BattleTests
 			Assert.Equal(hp, soldier.hp);
 		}
 	}
+
+	/// <summary>A soldier's invincibility (as the ambitious rune gives it) renewed while it lasts takes the new time, and a
+	/// cleanse of bad effects (as the goblin chief's cheer runs it) leaves it on.</summary>
+	[Fact]
+	public void StageOne_ASoldiersInvincibilityRenewedWhileItLasts_OutlastsTheFirst_AndNoCleanseTakesIt()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameManager game = GameRun.StartStageOne();
+			GameRun.Click("card_1");
+			GameRun.Click("arrow_1");
+			BaseUnit soldier = game.solidierMng.aliveSolidierScriptList.Single();
+			soldier.AddBuff(UnitBuffType.INVINCIBLE, 0f, 1f);
+			soldier.AddBuff(UnitBuffType.INVINCIBLE, 0f, 10f);
+			Assert.Equal(0, soldier.DeleteUnHappyBuffCount(1));
+			Player.Frames(60);
+			Assert.True(soldier.IsBuff(UnitBuffType.INVINCIBLE));
+		}
+	}
 }
