@@ -945,8 +945,8 @@ public class BaseSolidier : BaseUnit
 	protected float normalAtkAddSkill_time = 0f;
 	/// <summary>
 	/// Clears the result fields first, so a roll that fails, or NOSKILL, leaves no effect from the
-	/// previous hit. Each branch also needs the rune's cooldown entry to be ready, yet it does not
-	/// start a cooldown itself.
+	/// previous hit. Each branch also needs the rune's cooldown entry to be ready, and starts the
+	/// rune's cooldown when its effect is chosen.
 	/// </summary>
 	protected void NormalAttackSkill()
 	{
@@ -979,6 +979,7 @@ public class BaseSolidier : BaseUnit
 						if(enemyScript.IsUnHappyBuff()==true) {
 							normalAtkAddSkill_name = "AddHitCurse";
 							normalAtkAddSkill_value = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+							skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 						}
 						return;
 					}
@@ -992,6 +993,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "CreateIceEarth";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1002,6 +1004,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "CreateIceEarth";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1012,6 +1015,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "CreateIceEarth";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1022,6 +1026,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "Stun";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1032,6 +1037,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "Stun";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1042,6 +1048,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "Stun";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1051,6 +1058,7 @@ public class BaseSolidier : BaseUnit
 				if(randf<DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 				{
 					normalAtkAddSkill_name = "OverDue";
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1060,6 +1068,7 @@ public class BaseSolidier : BaseUnit
 				if(randf<DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 				{
 					normalAtkAddSkill_name = "OverDue";
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1069,6 +1078,7 @@ public class BaseSolidier : BaseUnit
 				if(randf<DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 				{
 					normalAtkAddSkill_name = "OverDue";
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1078,6 +1088,7 @@ public class BaseSolidier : BaseUnit
 				if(randf<DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 				{
 					normalAtkAddSkill_name = "Airborne";
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1087,6 +1098,7 @@ public class BaseSolidier : BaseUnit
 				if(randf<DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 				{
 					normalAtkAddSkill_name = "Airborne";
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1096,6 +1108,7 @@ public class BaseSolidier : BaseUnit
 				if(randf<DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 				{
 					normalAtkAddSkill_name = "Airborne";
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1106,6 +1119,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "Hurt";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1116,6 +1130,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "Hurt";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;
@@ -1126,6 +1141,7 @@ public class BaseSolidier : BaseUnit
 				{
 					normalAtkAddSkill_name = "Hurt";
 					normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname,DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 					return;
 				}
 				break;

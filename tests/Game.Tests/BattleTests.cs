@@ -365,4 +365,31 @@ public class BattleTests
 			Assert.True(soldier.IsBuff(UnitBuffType.INVINCIBLE));
 		}
 	}
+
+	/// <summary>A stun rune (the gabby warrior's headbutt) that lands on a normal hit starts its cooldown, so the hits
+	/// right after it stun no more.</summary>
+	[Fact]
+	public void StageOne_AStunRuneThatLandsOnAHit_WaitsForItsCooldown()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameManager game = GameRun.StartStageOne();
+			GameRun.Click("card_1");
+			GameRun.Click("arrow_1");
+			BaseSolidier soldier = (BaseSolidier)game.solidierMng.aliveSolidierScriptList.Single();
+			soldier.equiprune[0] = "HEADBANG5";
+			soldier.skillCoolList["HEADBANG5"] = true;
+			MethodInfo roll = typeof(BaseSolidier).GetMethod("NormalAttackSkill", BindingFlags.NonPublic | BindingFlags.Instance);
+			FieldInfo effect = typeof(BaseSolidier).GetField("normalAtkAddSkill_name", BindingFlags.NonPublic | BindingFlags.Instance);
+			int stuns = 0;
+			for (int hit = 0; hit < 200; hit++)
+			{
+				roll.Invoke(soldier, null);
+				if ((string)effect.GetValue(soldier) == "Stun") stuns++;
+			}
+			Assert.Equal(1, stuns);
+			Assert.False(soldier.skillCoolList["HEADBANG5"]);
+		}
+	}
 }
