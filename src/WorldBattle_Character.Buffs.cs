@@ -315,10 +315,11 @@ public partial class WorldBattle_Character : MonoBehaviour
 		case UnitBuffType.PUDDLEDAMAGE:
 		case UnitBuffType.NOATTACK:
 		case UnitBuffType.NOMOVE:
-		case UnitBuffType.INVINCIBLE:
 		case UnitBuffType.HURT:
-		case UnitBuffType.EGNORE_STATEBAD:
 			return false;
+		case UnitBuffType.INVINCIBLE:
+		case UnitBuffType.EGNORE_STATEBAD:
+			return true;
 		}
 		return false;
 	}

@@ -310,6 +310,28 @@ public class WorldBattleRunTests
 		}
 	}
 
+	/// <summary>A shield elemental wearing the sky soldier rune drops in by balloon, kept from bad effects: that guard
+	/// counts as no bad effect, and an invincibility given meanwhile (as the ambitious rune gives it) holds.</summary>
+	[Fact]
+	public void ASkySoldierDroppingIn_CarriesNoBadEffect_AndTakesInvincibility()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			PlayerPrefs.SetString("solidierrune_shieldelemental_0", "SH_SKYSOLDIER");
+			WorldBattle_Manager mng = Search();
+			int[] cell = mng.battleGridList.First().Split('_').Select(int.Parse).ToArray();
+			GameRun.Click("card_0");
+			mng.PutOnMap(new Vector3(cell[1] * 34 + 17, -cell[0] * 28 - 14, 0f));
+			WorldBattle_Character soldier = mng.npcMng.solidierList.Single();
+			Assert.True(soldier.GetState() == "sky" && soldier.IsBuff(UnitBuffType.EGNORE_STATEBAD));
+			Assert.False(soldier.IsUnHappyBuff());
+			soldier.AddBuff(UnitBuffType.INVINCIBLE, 0f, 5f, false, true);
+			Assert.True(soldier.IsBuff(UnitBuffType.INVINCIBLE));
+		}
+	}
+
 	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded; given up (btn_exit)
 	/// and repeated from the result until the village's id is one wanted: by default a village without towers (not
 	/// the stand-in's own, ids 50...).</summary>
