@@ -34,6 +34,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 					// Only the value is set for the curse; callers add it to addpower instead of
 					// treating it as a timed effect.
 					normalAtkAddSkill_value = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+					skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				}
 				return;
 			}
@@ -49,6 +50,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "CreateIce";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -60,6 +62,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "CreateIce";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -71,6 +74,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "CreateIce";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -83,6 +87,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "Stun";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -94,6 +99,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "Stun";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -105,6 +111,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "Stun";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -118,6 +125,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			if(randf < DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 			{
 				normalAtkAddSkill_name = "OverDue";
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -128,6 +136,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			if(randf < DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 			{
 				normalAtkAddSkill_name = "OverDue";
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -138,6 +147,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			if(randf < DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 			{
 				normalAtkAddSkill_name = "OverDue";
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -149,6 +159,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			if(randf < DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 			{
 				normalAtkAddSkill_name = "AirBone";
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -159,6 +170,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			if(randf < DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 			{
 				normalAtkAddSkill_name = "AirBone";
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -169,6 +181,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			if(randf < DataBase.Instance.runeInfoList[tempdefname].appearPer && skillCoolList.ContainsKey(tempdefname) && skillCoolList[tempdefname])
 			{
 				normalAtkAddSkill_name = "AirBone";
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -182,6 +195,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "Hurt";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -193,6 +207,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "Hurt";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}
@@ -204,6 +219,7 @@ public partial class WorldBattle_Character : MonoBehaviour
 			{
 				normalAtkAddSkill_name = "Hurt";
 				normalAtkAddSkill_time = DataBase.Instance.runeInfoList[tempdefname].attrivalue[0];
+				skillCoroutine.Add(StartCoroutine(SkillCoolCheck(tempdefname, DataBase.Instance.runeInfoList[tempdefname].cooltime)));
 				return;
 			}
 		}

@@ -332,6 +332,35 @@ public class WorldBattleRunTests
 		}
 	}
 
+	/// <summary>A stun rune that lands on a world battle soldier's normal hit starts its cooldown, so the hits right after
+	/// it stun no more.</summary>
+	[Fact]
+	public void AStunRuneThatLandsOnAHit_WaitsForItsCooldown()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			PlayerPrefs.SetString("solidierrune_shieldelemental_0", "HEADBANG5");
+			WorldBattle_Manager mng = Search();
+			int[] cell = mng.battleGridList.First().Split('_').Select(int.Parse).ToArray();
+			GameRun.Click("card_0");
+			mng.PutOnMap(new Vector3(cell[1] * 34 + 17, -cell[0] * 28 - 14, 0f));
+			WorldBattle_Character soldier = mng.npcMng.solidierList.Single();
+			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+			var cool = (System.Collections.Generic.Dictionary<string, bool>)typeof(WorldBattle_Character).GetField("skillCoolList", flags).GetValue(soldier);
+			cool["HEADBANG5"] = true;
+			int stuns = 0;
+			for (int hit = 0; hit < 200; hit++)
+			{
+				typeof(WorldBattle_Character).GetMethod("NormalAttackSkill", flags).Invoke(soldier, null);
+				if ((string)typeof(WorldBattle_Character).GetField("normalAtkAddSkill_name", flags).GetValue(soldier) == "Stun") stuns++;
+			}
+			Assert.Equal(1, stuns);
+			Assert.False(cool["HEADBANG5"]);
+		}
+	}
+
 	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded; given up (btn_exit)
 	/// and repeated from the result until the village's id is one wanted: by default a village without towers (not
 	/// the stand-in's own, ids 50...).</summary>
