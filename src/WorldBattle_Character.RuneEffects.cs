@@ -254,10 +254,12 @@ public partial class WorldBattle_Character : UnityEngine.MonoBehaviour
 			attacker.StartIcicleEffect((float)DataBase.Instance.runeInfoList[RUNELIST.SH_ICESHIELD.ToString()].attrivalue[0]);
 			this.skillCoroutine.Add(base.StartCoroutine(this.SkillCoolCheck(RUNELIST.SH_ICESHIELD.ToString(), DataBase.Instance.runeInfoList[RUNELIST.SH_ICESHIELD.ToString()].cooltime)));
 		}
-		// Pushes the attacker away from this unit's position. No cooldown is started here.
+		// Pushes the attacker away from this unit's position, then starts its own cooldown as the
+		// ice shield does.
 		if (this.IsEquipRune(RUNELIST.SH_PUSHSHIELD.ToString()) && this.skillCoolList.ContainsKey(RUNELIST.SH_PUSHSHIELD.ToString()) && this.skillCoolList[RUNELIST.SH_PUSHSHIELD.ToString()] && attacker != null)
 		{
 			attacker.SetKnockBack(base.transform.localPosition);
+			this.skillCoroutine.Add(base.StartCoroutine(this.SkillCoolCheck(RUNELIST.SH_PUSHSHIELD.ToString(), DataBase.Instance.runeInfoList[RUNELIST.SH_PUSHSHIELD.ToString()].cooltime)));
 		}
 		this.tempdefname = RUNELIST.WEAPONBREAK5.ToString();
 		this.Rune_WeaponBreak(attacker);

@@ -361,6 +361,31 @@ public class WorldBattleRunTests
 		}
 	}
 
+	/// <summary>A shield elemental's push shield that throws back its attacker starts its cooldown.</summary>
+	[Fact]
+	public void APushShieldThatThrowsBackItsAttacker_WaitsForItsCooldown()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+			PlayerPrefs.SetString("solidierrune_shieldelemental_0", "SH_PUSHSHIELD");
+			WorldBattle_Manager mng = Search();
+			// Two cells of the same row, the attacker's two columns on.
+			int[][] cells = mng.battleGridList.Select(c => c.Split('_').Select(int.Parse).ToArray()).Where(c => mng.battleGridList.Contains(c[0] + "_" + (c[1] + 4))).ToArray();
+			int[] cell = cells[cells.Length / 2];
+			GameRun.Click("card_0");
+			mng.PutOnMap(new Vector3(cell[1] * 34 + 17, -cell[0] * 28 - 14, 0f));
+			mng.PutOnMap(new Vector3((cell[1] + 2) * 34 + 17, -cell[0] * 28 - 14, 0f));
+			WorldBattle_Character soldier = mng.npcMng.solidierList[0], attacker = mng.npcMng.solidierList[1];
+			var cool = (System.Collections.Generic.Dictionary<string, bool>)typeof(WorldBattle_Character)
+				.GetField("skillCoolList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(soldier);
+			cool["SH_PUSHSHIELD"] = true;
+			soldier.SetHp(attacker, null, "short", "p", 1f, 0f, false, false);
+			Assert.False(cool["SH_PUSHSHIELD"]);
+		}
+	}
+
 	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded; given up (btn_exit)
 	/// and repeated from the result until the village's id is one wanted: by default a village without towers (not
 	/// the stand-in's own, ids 50...).</summary>
