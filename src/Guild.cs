@@ -922,11 +922,10 @@ public class Guild : MonoBehaviour
                 }
                 else
                 {
-                    // This shows guildUpgradeList[myGuildLevel].price, which is the current
-                    // level's row, while GuildUpgrade charges row myGuildLevel + 1.
-                    tool_label_price.text = DataBase.Instance.guildUpgradeList[myGuildLevel].price.ToString();
+                    // The price shown and checked is the next level's row, which GuildUpgrade charges.
+                    tool_label_price.text = DataBase.Instance.guildUpgradeList[myGuildLevel + 1].price.ToString();
                     create_label_price.text = DataBase.Instance.guildUpgradeList[myGuildLevel].price.ToString();
-                    if (SaveLoadManager.Instance.GetProperty("gold") < DataBase.Instance.guildUpgradeList[myGuildLevel].price)
+                    if (SaveLoadManager.Instance.GetProperty("gold") < DataBase.Instance.guildUpgradeList[myGuildLevel + 1].price)
                     {
                         create_label_price.color = Constants.COLOR_DEFAULTRED;
                         tool_label_price.color = Constants.COLOR_DEFAULTRED;

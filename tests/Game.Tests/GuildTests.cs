@@ -331,6 +331,23 @@ public class GuildTests
 	}
 
 	[Fact]
+	public void TheToolTabShowsThePriceOfTheNextLevelThatTheUpgradeCharges()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			WithGuildBuilding(run);
+			GameRun.Click("mainicon_guild");
+			GameRun.Click("menu_create");
+			Type("create_input_guildname", "Wolves");
+			GameRun.Click("btn_create");
+			GameRun.RunUntil(() => Player.FindActive("menu_tool") != null, "the master's tool tab");
+			GameRun.Click("menu_tool");
+			Assert.Equal(DataBase.Instance.guildUpgradeList[2].price.ToString(), Label("tool_label_price").text);
+		}
+	}
+
+	[Fact]
 	public void SearchFiltersNarrowTheListAndAMemberViewsTheSkillsAndLeaves()
 	{
 		using (GameRun run = new GameRun())
