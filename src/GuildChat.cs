@@ -7,8 +7,8 @@ public class GuildChat : MonoBehaviour
     public UITable chatTable;
 
     //버튼 미리 만들어두는 형 최대 5개
-    List<GameObject> btnObjList = new List<GameObject>();
-    List<GameObject> chatList = new List<GameObject>();
+    public List<GameObject> btnObjList = new List<GameObject>();
+    public List<GameObject> chatList = new List<GameObject>();
 
     // Use this for initialization
     void Start ()	{
@@ -21,7 +21,7 @@ public class GuildChat : MonoBehaviour
         float height=0;
         for(int i=0;i<5;i++)
         {
-            // Indexes 0 to 4 must already exist in the list; an empty list throws here.
+            // Indexes 0 to 4 are the buttons that the scene holds in the list.
             btnObjList[i].SetActive(true);
 
             btnObjList[i].transform.Find("label_chat").GetComponent<UILabel>().text = "^^" + i + i + i + i + i + i+ i + i + i;
