@@ -494,8 +494,7 @@ public class LoadingManager : MonoBehaviour
 			using (WWW www = WWW.LoadFromCacheOrDownload(CommonValue.Instance.downloadip + needGameList[i3] + ".unity3d", DataBase.Instance.assetVersionList[needGameList[i3]]))
 			{
 				yield return www;
-				// A failed download is skipped silently, so the pack is simply missing from
-				// gameCollect or gameTexture. Nothing here retries it or reports it.
+				// A failed download opens the error popup, which goes back to Title.
 				if (www.error == null)
 				{
 					// Dictionary.Add throws on a duplicate key. This relies on StartInit having
@@ -509,6 +508,10 @@ public class LoadingManager : MonoBehaviour
 					// objects.
 					www.assetBundle.Unload(false);
 				}	
+				else
+				{
+					BackGround.Instance.OpenErrorPopup("ASSETLOAD", 1);
+				}
 			}		
 		}
 
@@ -525,6 +528,10 @@ public class LoadingManager : MonoBehaviour
 					// Unload(false), and StartInit frees it on the next load.
 					www.assetBundle.Unload(false);
 				}	
+				else
+				{
+					BackGround.Instance.OpenErrorPopup("ASSETLOAD", 1);
+				}
 			}		
 		}
 			
@@ -539,6 +546,10 @@ public class LoadingManager : MonoBehaviour
 					// are read from the bundle later. StartInit unloads them with Unload(true).
 					DataBase.Instance.gameTexture.Add(needTextureList[i3], www.assetBundle);
 				}		
+				else
+				{
+					BackGround.Instance.OpenErrorPopup("ASSETLOAD", 1);
+				}
 			}
 		}
 	}
@@ -632,7 +643,7 @@ public class LoadingManager : MonoBehaviour
 
 	public IEnumerator LoadTextOther() 
 	{
-		UnityWebRequest request = UnityWebRequest.GetAssetBundle("text_other.unity3d", (uint)DataBase.Instance.assetVersionList["text_other"], 0);
+		UnityWebRequest request = UnityWebRequest.GetAssetBundle(CommonValue.Instance.downloadip + "text_other.unity3d", (uint)DataBase.Instance.assetVersionList["text_other"], 0);
 		
 		// Wait for download to complete
 		yield return request.Send();
@@ -642,6 +653,10 @@ public class LoadingManager : MonoBehaviour
 		{
 			AssetBundle content = DownloadHandlerAssetBundle.GetContent(request);
 			textBundle = content;
+		}
+		else
+		{
+			BackGround.Instance.OpenErrorPopup("TEXTLOAD", 1);
 		}
 	}
 	

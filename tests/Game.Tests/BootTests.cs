@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -34,6 +35,36 @@ public class BootTests
 			int gold = int.Parse((string)JObject.Parse(inventory)["gold"]);
 			Assert.True(gold > 0);
 			Assert.Equal(gold.ToString("##,##"), label);
+		}
+	}
+
+	/// <summary>The text tables' download failing (the server gone once the title is touched): the error popup, on the title again.</summary>
+	[Fact]
+	public void TextTablesThatFailToDownload_ShowTheErrorOnTheTitle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToStart();
+			run.Server.Stop();
+			GameRun.RunUntil(() => Player.SceneName == "Title" && Player.FindActive("PopupWindow") != null, "the error on the title");
+			Assert.Contains("TEXTLOAD_NOCONNECT", GameRun.Text("Popup_info"));
+		}
+	}
+
+	/// <summary>A pack's download failing (not in the cache, the server gone) while a stage loads: the error popup, on the title again.</summary>
+	[Fact]
+	public void APackThatFailsToDownload_ShowsTheErrorOnTheTitle()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.BootToVillage();
+			GameRun.OpenStageOne();
+			GameRun.Click("btn_start");
+			GameRun.RunUntil(() => Player.SceneName == "Loading", "the loading");
+			Directory.Delete(Path.Combine(Application.persistentDataPath, "Caching"), true);
+			run.Server.Stop();
+			GameRun.RunUntil(() => Player.SceneName == "Title" && Player.FindActive("PopupWindow") != null, "the error on the title");
+			Assert.Contains("ASSETLOAD_NOCONNECT", GameRun.Text("Popup_info"));
 		}
 	}
 }
