@@ -280,7 +280,7 @@ public class ToolGameManager : MonoBehaviour
 
     /// <summary>
     /// Buttons switch both the visible menu and the save mode by their object name. Any other name
-    /// restores the saved mode's menu and reloads the loadout.
+    /// restores the saved mode and its menu and reloads the loadout.
     /// </summary>
     void menuChange(GameObject g)
     {
@@ -307,14 +307,17 @@ public class ToolGameManager : MonoBehaviour
             if (PlayerPrefs.GetString("tool_stagetype") == "stage")
             {
                 stsgeMenu.SetActive(true);
+                stagetype = "stage";
             }
-            else if (PlayerPrefs.GetString("tool_stagetype") == "infinity")
+            else if (PlayerPrefs.GetString("tool_stagetype") == "daily")
             {
                 dailyMenu.SetActive(true);
+                stagetype = "daily";
             }
             else
             {
                 infinityMenu.SetActive(true);
+                stagetype = "infinity";
             }
             LoadSaveInfo();
         }
@@ -468,7 +471,7 @@ public class ToolGameManager : MonoBehaviour
             // Each entry's time is a delay since the previous monster, so column positions
             // accumulate: with a step of 0.5, times 1.0 and 1.5 land in col_2 and then col_5.
             Stage_num = Stage_num + (createInfo[i].time / _time);
-            col = _map.transform.Find("col_" + Stage_num).gameObject;
+            col = _map.transform.Find("col_" + Mathf.RoundToInt(Stage_num)).gameObject;
             col = col.transform.Find("row" + createInfo[i].row).gameObject;
             col.GetComponent<tk2dSprite>().color = Color.green;
             col.transform.Find("sprite").gameObject.SetActive(true);

@@ -394,6 +394,30 @@ public class ModeTests
 		}
 	}
 
+	/// <summary>The stages' menu loading stage 1 at a time step of 0.3 s, which its delays (2 s, then 1.5 s) are no whole number of:
+	/// each monster in the nearest column, the last at 12.5 s in col_42.</summary>
+	[Fact]
+	public void StageTool_LoadsAStageAtAStepItsDelaysAreNoMultipleOf()
+	{
+		Environment.SetEnvironmentVariable("GAME_TOOL", "1");
+		try
+		{
+			using (GameRun run = new GameRun())
+			{
+				run.BootToStart();
+				GameRun.RunUntil(() => Player.SceneName == "ToolGame" && Player.FindActive("btn_teststart") != null, "the stage tool");
+				Player.Frames(2);
+				ToolGameManager tool = Player.FindActive("ToolGameManager").GetComponent<ToolGameManager>();
+				GameRun.Click("stsgebut");
+				Type("input_stage", "1");
+				tool._Time_imput.value = "0.3";
+				GameRun.Click("stsgeMenu", "btn_load");
+				Assert.NotNull(GameRun.Under("col_42", "sprite"));
+			}
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_TOOL", null); }
+	}
+
 	/// <summary>What the start's `input NAME TEXT` does.</summary>
 	static void Type(string path, string text)
 	{
