@@ -917,8 +917,8 @@ public class Lab : MonoBehaviour
 			}
 			// Price and time are computed once at once. If this hero is the one researching, a 1 s
 			// refresh runs and closing the window must go through PopupViewClose to stop it.
-			SetCharCashCheck();
 			isInvokeCashCheck = false;
+			SetCharCashCheck();
 			if (SaveLoadManager.Instance.nowLabKind == "char" && SaveLoadManager.Instance.nowLabName == select_char)
 			{
 				isInvokeCashCheck = true;
@@ -2054,8 +2054,8 @@ public class Lab : MonoBehaviour
 			{
 				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname, 0.4f, Color.white, DataBase.Instance.petStatList[temp_pettype + temp_grade + "_" + next_level].itemcount.ToString());
 			}
-			SetPetCashCheck();
 			isInvokeCashCheck = false;
+			SetPetCashCheck();
 			if (SaveLoadManager.Instance.nowLabKind == "pet" && SaveLoadManager.Instance.nowLabName == select_char)
 			{
 				isInvokeCashCheck = true;
@@ -2661,8 +2661,8 @@ public class Lab : MonoBehaviour
 			{
 				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.petInfoList[temp_pettype + temp_grade].itemname, 0.4f, Color.white, DataBase.Instance.petStatList[nextEvolName].itemcount.ToString());
 			}
-			SetPetCashCheck();
 			isInvokeCashCheck = false;
+			SetPetCashCheck();
 			if (SaveLoadManager.Instance.nowLabKind == "pet" && SaveLoadManager.Instance.nowLabName == select_char)
 			{
 				isInvokeCashCheck = true;
@@ -3082,8 +3082,8 @@ public class Lab : MonoBehaviour
 			{
 				menuMng.mng_viewwindow.SetUpgradeItem("bigicon", DataBase.Instance.solidierInfoList[select_char].itemname, 0.4f, Color.white, DataBase.Instance.solidierStatList[select_char + "_" + next_level].itemcount.ToString());
 			}
-			SetSolidierCashCheck();
 			isInvokeCashCheck = false;
+			SetSolidierCashCheck();
 			if (SaveLoadManager.Instance.nowLabKind == "solidier" && SaveLoadManager.Instance.nowLabName == select_char)
 			{
 				isInvokeCashCheck = true;

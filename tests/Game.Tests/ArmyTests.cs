@@ -192,6 +192,24 @@ public class ArmyTests
 		}
 	}
 
+	/// <summary>The window of the hero in the lab, closed, then a hero's window that isn't in the lab: it stays open.</summary>
+	[Fact]
+	public void AfterTheLabHerosWindowCloses_AnotherHerosWindowStaysOpen()
+	{
+		using (GameRun run = new GameRun())
+		{
+			OpenLab(run, 2);
+			GameRun.Click("root_char", "hark");
+			GameRun.Click("panel_viewWindow", "btn_upgrade_blue");
+			GameRun.RunUntil(() => SaveLoadManager.Instance.nowLabKind == "char", "the hero in the lab");
+			GameRun.Click("root_char", "hark");
+			GameRun.Click("panel_viewWindow", "btn_close");
+			Assert.Null(Player.FindActive("panel_viewWindow"));
+			GameRun.Click("root_char", "frank");
+			Assert.NotNull(Player.FindActive("panel_viewWindow"));
+		}
+	}
+
 	[Fact]
 	public void ALabLevelUpRefusedForItems_ShowsTheLackingItemAndWhereToGetIt()
 	{
