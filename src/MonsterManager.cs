@@ -1863,7 +1863,8 @@ public class MonsterManager : MonoBehaviour
 
     /// <summary>
     /// This returns true with the nearest monster ahead on the same track that lies strictly within
-    /// range. This applies when startMe is set.
+    /// range. This applies when startMe is set; without it, the first such monster in the list that
+    /// is not a big bat is returned.
     /// </summary>
     public bool SearchTrackMonster(Vector3 solidierPos, int track, bool startMe, int range, out BaseUnit enemy)
     {
@@ -1901,7 +1902,7 @@ public class MonsterManager : MonoBehaviour
 
             else
             {
-                if (disBetweenEnemy < range && isfind)
+                if (disBetweenEnemy < range && !isfind)
                 {
                     if (AliveMonsterList[i].name != "monster_batbig")
                     {
