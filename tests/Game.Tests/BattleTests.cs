@@ -293,11 +293,7 @@ public class BattleTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			GameManager game = GameRun.StartStageOne();
-			GameRun.Click("card_1");
-			GameRun.Click("arrow_1");
-			BaseUnit soldier = game.solidierMng.aliveSolidierScriptList[0];
+			BaseUnit soldier = SendASoldierInStageOne(run, out _);
 			GameRun.RunUntil(() => soldier.isStartAni, "the soldier out");
 			soldier.hp = 1000;
 			soldier.mdef = 1;
@@ -319,11 +315,7 @@ public class BattleTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			GameManager game = GameRun.StartStageOne();
-			GameRun.Click("card_1");
-			GameRun.Click("arrow_1");
-			BaseUnit soldier = game.solidierMng.aliveSolidierScriptList.Single();
+			BaseUnit soldier = SendASoldierInStageOne(run, out GameManager game);
 			int num = game.bulletMng.ActiveBullet("boom");
 			Bullet_Bomb puddle = game.bulletMng.GetBulletBomb(num);
 			void PutDown(Vector3 at)
@@ -353,11 +345,7 @@ public class BattleTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			GameManager game = GameRun.StartStageOne();
-			GameRun.Click("card_1");
-			GameRun.Click("arrow_1");
-			BaseUnit soldier = game.solidierMng.aliveSolidierScriptList.Single();
+			BaseUnit soldier = SendASoldierInStageOne(run, out _);
 			soldier.AddBuff(UnitBuffType.INVINCIBLE, 0f, 1f);
 			soldier.AddBuff(UnitBuffType.INVINCIBLE, 0f, 10f);
 			Assert.Equal(0, soldier.DeleteUnHappyBuffCount(1));
@@ -373,11 +361,7 @@ public class BattleTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			GameManager game = GameRun.StartStageOne();
-			GameRun.Click("card_1");
-			GameRun.Click("arrow_1");
-			BaseSolidier soldier = (BaseSolidier)game.solidierMng.aliveSolidierScriptList.Single();
+			BaseSolidier soldier = (BaseSolidier)SendASoldierInStageOne(run, out _);
 			soldier.equiprune[0] = "HEADBANG5";
 			soldier.skillCoolList["HEADBANG5"] = true;
 			MethodInfo roll = typeof(BaseSolidier).GetMethod("NormalAttackSkill", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -391,5 +375,15 @@ public class BattleTests
 			Assert.Equal(1, stuns);
 			Assert.False(soldier.skillCoolList["HEADBANG5"]);
 		}
+	}
+
+	/// <summary>From the village: stage 1 started, and card 1's soldier sent down lane 1; the soldier.</summary>
+	static BaseUnit SendASoldierInStageOne(GameRun run, out GameManager game)
+	{
+		run.BootToVillage();
+		game = GameRun.StartStageOne();
+		GameRun.Click("card_1");
+		GameRun.Click("arrow_1");
+		return game.solidierMng.aliveSolidierScriptList.Single();
 	}
 }

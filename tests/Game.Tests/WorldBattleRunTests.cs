@@ -299,8 +299,7 @@ public class WorldBattleRunTests
 			run.BootToVillage();
 			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
 			WorldBattle_Manager mng = Search();
-			int[] cell = mng.battleGridList.First().Split('_').Select(int.Parse).ToArray();
-			Vector3 at = new Vector3(cell[1] * 34 + 17, -cell[0] * 28 - 14, 0f);
+			Vector3 at = CellPoint(mng.battleGridList.First());
 			GameRun.Click("card_0");
 			while (mng.amountSolidier[0] > 0) mng.PutOnMap(at);
 			Assert.Equal(-1, mng.solidierNum);
@@ -317,13 +316,9 @@ public class WorldBattleRunTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
-			PlayerPrefs.SetString("solidierrune_shieldelemental_0", "SH_SKYSOLDIER");
-			WorldBattle_Manager mng = Search();
-			int[] cell = mng.battleGridList.First().Split('_').Select(int.Parse).ToArray();
+			WorldBattle_Manager mng = SearchWithShieldRune(run, "SH_SKYSOLDIER");
 			GameRun.Click("card_0");
-			mng.PutOnMap(new Vector3(cell[1] * 34 + 17, -cell[0] * 28 - 14, 0f));
+			mng.PutOnMap(CellPoint(mng.battleGridList.First()));
 			WorldBattle_Character soldier = mng.npcMng.solidierList.Single();
 			Assert.True(soldier.GetState() == "sky" && soldier.IsBuff(UnitBuffType.EGNORE_STATEBAD));
 			Assert.False(soldier.IsUnHappyBuff());
@@ -339,22 +334,20 @@ public class WorldBattleRunTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
-			PlayerPrefs.SetString("solidierrune_shieldelemental_0", "HEADBANG5");
-			WorldBattle_Manager mng = Search();
-			int[] cell = mng.battleGridList.First().Split('_').Select(int.Parse).ToArray();
+			WorldBattle_Manager mng = SearchWithShieldRune(run, "HEADBANG5");
 			GameRun.Click("card_0");
-			mng.PutOnMap(new Vector3(cell[1] * 34 + 17, -cell[0] * 28 - 14, 0f));
+			mng.PutOnMap(CellPoint(mng.battleGridList.First()));
 			WorldBattle_Character soldier = mng.npcMng.solidierList.Single();
 			System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 			var cool = (System.Collections.Generic.Dictionary<string, bool>)typeof(WorldBattle_Character).GetField("skillCoolList", flags).GetValue(soldier);
 			cool["HEADBANG5"] = true;
+			System.Reflection.MethodInfo roll = typeof(WorldBattle_Character).GetMethod("NormalAttackSkill", flags);
+			System.Reflection.FieldInfo effect = typeof(WorldBattle_Character).GetField("normalAtkAddSkill_name", flags);
 			int stuns = 0;
 			for (int hit = 0; hit < 200; hit++)
 			{
-				typeof(WorldBattle_Character).GetMethod("NormalAttackSkill", flags).Invoke(soldier, null);
-				if ((string)typeof(WorldBattle_Character).GetField("normalAtkAddSkill_name", flags).GetValue(soldier) == "Stun") stuns++;
+				roll.Invoke(soldier, null);
+				if ((string)effect.GetValue(soldier) == "Stun") stuns++;
 			}
 			Assert.Equal(1, stuns);
 			Assert.False(cool["HEADBANG5"]);
@@ -367,16 +360,14 @@ public class WorldBattleRunTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			run.BootToVillage();
-			run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
-			PlayerPrefs.SetString("solidierrune_shieldelemental_0", "SH_PUSHSHIELD");
-			WorldBattle_Manager mng = Search();
+			WorldBattle_Manager mng = SearchWithShieldRune(run, "SH_PUSHSHIELD");
 			// Two cells of the same row, the attacker's two columns on.
-			int[][] cells = mng.battleGridList.Select(c => c.Split('_').Select(int.Parse).ToArray()).Where(c => mng.battleGridList.Contains(c[0] + "_" + (c[1] + 4))).ToArray();
-			int[] cell = cells[cells.Length / 2];
+			var points = mng.battleGridList.Select(c => CellPoint(c)).ToList();
+			string[] cells = mng.battleGridList.Where(c => points.Contains(CellPoint(c, 4))).ToArray();
+			string cell = cells[cells.Length / 2];
 			GameRun.Click("card_0");
-			mng.PutOnMap(new Vector3(cell[1] * 34 + 17, -cell[0] * 28 - 14, 0f));
-			mng.PutOnMap(new Vector3((cell[1] + 2) * 34 + 17, -cell[0] * 28 - 14, 0f));
+			mng.PutOnMap(CellPoint(cell));
+			mng.PutOnMap(CellPoint(cell, 2));
 			WorldBattle_Character soldier = mng.npcMng.solidierList[0], attacker = mng.npcMng.solidierList[1];
 			var cool = (System.Collections.Generic.Dictionary<string, bool>)typeof(WorldBattle_Character)
 				.GetField("skillCoolList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(soldier);
@@ -384,6 +375,22 @@ public class WorldBattleRunTests
 			soldier.SetHp(attacker, null, "short", "p", 1f, 0f, false, false);
 			Assert.False(cool["SH_PUSHSHIELD"]);
 		}
+	}
+
+	/// <summary>From the village at level 5: the world battle panel's search, with card 0's shield elemental wearing RUNE.</summary>
+	static WorldBattle_Manager SearchWithShieldRune(GameRun run, string rune)
+	{
+		run.BootToVillage();
+		run.ReloadVillageAtLevel(5, "mainicon_worldbattle");
+		PlayerPrefs.SetString("solidierrune_shieldelemental_0", rune);
+		return Search();
+	}
+
+	/// <summary>The map point of a cell ("row_col", drawn at col*34, -row*28), COLS columns on.</summary>
+	static Vector3 CellPoint(string cell, int cols = 0)
+	{
+		int[] c = cell.Split('_').Select(int.Parse).ToArray();
+		return new Vector3((c[1] + cols) * 34 + 17, -c[0] * 28 - 14, 0f);
 	}
 
 	/// <summary>From the village: the world battle panel's search, until the enemy village is loaded; given up (btn_exit)
@@ -422,8 +429,7 @@ public class WorldBattleRunTests
 		Player.Frames(30);
 		Camera camera = mng.worldcamera;
 		Vector3 origin = camera.ScreenToWorldPoint(Vector3.zero), unit = camera.ScreenToWorldPoint(Vector3.one) - origin;
-		return mng.battleGridList.Select(c => c.Split('_').Select(int.Parse).ToArray())
-			.Select(c => mng.npcMng.transform.position + new Vector3(c[1] * 34 + 17, -c[0] * 28 - 14, 0f))
+		return mng.battleGridList.Select(c => mng.npcMng.transform.position + CellPoint(c))
 			.Select(w => new Vector2((w.x - origin.x) / unit.x, (w.y - origin.y) / unit.y))
 			.OrderBy(p => Mathf.Abs(p.x - 640) + Mathf.Abs(p.y - 360)).First();
 	}
